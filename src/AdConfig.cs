@@ -1,0 +1,6 @@
+public class AdConfig
+{
+    public AdConfig()
+    {
+    }
+}

@@ -1,0 +1,6 @@
+public class ApplovinConfig : AdConfig
+{
+    public ApplovinConfig()
+    {
+    }
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class EnterSecondaryMachineMinimalOperation : MachineOperation
+{
+    public EnterSecondaryMachineMinimalOperation(SimpleMachineFeature view)
+    {
+        View = view;
+    }
+
+    public SimpleMachineFeature View
+    {
+        get; set;
+    } // View
+
+    /// <summary>
+    /// Resets the win amount label when completed or skipped
+    /// </summary>
+    protected override void OnSkippedOrCompleted()
+    {
+        View.Root.UI.CurrentSlotMachineUI.ResetMinimalWinAmount();
+    }
+}

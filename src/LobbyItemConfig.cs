@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using Engine;
+
+public class LobbyItemConfig : LobbyItem
+{
+  public List<Condition> Conditions;
+
+  public void ParseLobbyItemConfig(Dictionary<string, object> dataObject)
+  {
+    this.Conditions = dataObject.ContainsKey("Conditions") ? Condition.ParseConditions(dataObject["Conditions"] as List<object>, string.Empty) : new List<Condition>();
+  }
+}

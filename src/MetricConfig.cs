@@ -1,0 +1,6 @@
+public class MetricConfig
+{
+    public MetricConfig()
+    {
+    }
+}

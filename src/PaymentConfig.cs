@@ -1,0 +1,6 @@
+public class PaymentConfig
+{
+    public PaymentConfig()
+    {
+    }
+}

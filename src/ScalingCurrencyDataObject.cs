@@ -1,0 +1,8 @@
+public class ScalingCurrencyDataObject : ICurrencyDataObject, IModuleDataObject
+{
+    public const string Type = "Currency";
+
+    public string Currency { get; set; }
+    public float BaseScaleFactor { get; set; }
+    public bool IncludeVIP { get; set; }
+}

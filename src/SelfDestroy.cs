@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SelfDestroy : MonoBehaviour
+{
+    public float _delay = 1f;
+
+    private void Start()
+    {
+        Destroy((Object) this.gameObject, this._delay);
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SimpleTransitionEvent : MonoBehaviour
+{
+    public string EventName;
+
+}

@@ -1,0 +1,9 @@
+public class SpecialOfferCurrencyDataObject : ICurrencyDataObject, IModuleDataObject
+{
+    public const string Type = "SpecialOffer";
+
+    public string Currency { get; set; }
+    public float BaseScaleFactor { get; set; }
+    public float DiscountOverride { get; set; }
+    public bool IncludeVIP { get; set; }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class WatermarkContainer : MonoBehaviour
+{
+	public tk2dSprite MatchCount;
+	public tk2dTextMesh RewardText;
+}
