@@ -1,0 +1,20 @@
+// Stand-in for UnityEngine: Gizmos, the editor's debug drawing; it keeps its colour and draws nothing.
+namespace UnityEngine
+{
+	public static class Gizmos
+	{
+		public static Color color = Color.white;
+
+		public static void DrawLine(Vector3 from, Vector3 to)
+		{
+		}
+
+		public static void DrawSphere(Vector3 center, float radius)
+		{
+		}
+
+		public static void DrawWireSphere(Vector3 center, float radius)
+		{
+		}
+	}
+}
