@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine: CustomYieldInstruction, a wait that a coroutine polls each frame.
+using System.Collections;
+
+namespace UnityEngine
+{
+	public abstract class CustomYieldInstruction : IEnumerator
+	{
+		public abstract bool keepWaiting { get; }
+
+		public object Current { get { return null; } }
+
+		public bool MoveNext() { return keepWaiting; }
+
+		public void Reset()
+		{
+		}
+	}
+}

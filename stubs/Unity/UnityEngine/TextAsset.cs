@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine: TextAsset, a text or binary file asset (the host makes them from files).
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		readonly byte[] m_Bytes;
+
+		public TextAsset() : this("")
+		{
+		}
+
+		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
+
+		public TextAsset(byte[] bytes) { m_Bytes = bytes ?? new byte[0]; }
+
+		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
+		public byte[] bytes { get { return (byte[])m_Bytes.Clone(); } }
+
+		public override string ToString() { return text; }
+	}
+}
