@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine: Object, base of every engine object: identity, destroyed-is-null, Instantiate, Destroy, Find.
+#pragma warning disable SYSLIB0050
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -226,7 +227,7 @@ namespace UnityEngine
 						bool all = IsEngineType(t);
 						foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 						{
-							if (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.IsNotSerialized) continue;
+							if (typeof(Delegate).IsAssignableFrom(f.FieldType) || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
 							if (!all && (f.IsInitOnly || !(f.IsPublic || HasAttribute(f, "SerializeField")))) continue;
 							list.Add(f);
 						}
@@ -303,8 +304,8 @@ namespace UnityEngine
 					}
 					return copy;
 				}
-				bool plain = type.IsSerializable && type.Namespace != null && !type.Namespace.StartsWith("System", StringComparison.Ordinal);
-				plain |= type.IsSerializable && type.Namespace == null;
+				bool plain = (type.Attributes & TypeAttributes.Serializable) != 0 && type.Namespace != null && !type.Namespace.StartsWith("System", StringComparison.Ordinal);
+				plain |= (type.Attributes & TypeAttributes.Serializable) != 0 && type.Namespace == null;
 				if (plain)
 				{
 					object copy = Create(type);
@@ -324,7 +325,7 @@ namespace UnityEngine
 				{
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						if (typeof(Delegate).IsAssignableFrom(f.FieldType) || f.IsNotSerialized) continue;
+						if (typeof(Delegate).IsAssignableFrom(f.FieldType) || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
 						if (!all && !IsEngineType(t) && (f.IsInitOnly || !(f.IsPublic || HasAttribute(f, "SerializeField")))) continue;
 						yield return f;
 					}

@@ -15,7 +15,14 @@ namespace UnityEngine
 
 		public TextAsset(byte[] bytes) { m_Bytes = bytes ?? new byte[0]; }
 
-		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
+		public string text
+		{
+			get
+			{
+				bool bom = m_Bytes.Length >= 3 && m_Bytes[0] == 0xEF && m_Bytes[1] == 0xBB && m_Bytes[2] == 0xBF;
+				return bom ? Encoding.UTF8.GetString(m_Bytes, 3, m_Bytes.Length - 3) : Encoding.UTF8.GetString(m_Bytes);
+			}
+		}
 		public byte[] bytes { get { return (byte[])m_Bytes.Clone(); } }
 
 		public override string ToString() { return text; }
