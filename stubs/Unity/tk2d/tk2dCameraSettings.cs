@@ -1,0 +1,5 @@
+// Stand-in for 2D Toolkit: a camera's projection settings.
+public class tk2dCameraSettings
+{
+	public float orthographicSize = 10f;
+}
