@@ -1,4 +1,5 @@
 // Stand-in for 2D Toolkit: an animation clip: its name, frames, frame rate and wrap mode.
+[System.Serializable]
 public class tk2dSpriteAnimationClip
 {
 	public enum WrapMode

@@ -1,4 +1,5 @@
 // Stand-in for 2D Toolkit: the size a collection is built for, as pixels per unit.
+[System.Serializable]
 public class tk2dSpriteCollectionSize
 {
 	public float pixelsPerMeter = 100f;

@@ -1,6 +1,7 @@
 // Stand-in for 2D Toolkit: one sprite of a collection: its name and bounds (center, size).
 using UnityEngine;
 
+[System.Serializable]
 public class tk2dSpriteDefinition
 {
 	public string name;
