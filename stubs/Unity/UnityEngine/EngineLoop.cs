@@ -94,6 +94,7 @@ namespace UnityEngine
 			RunInvokes();
 			RunCoroutines(Coroutine.Wait.NextFrame);
 			CallAll("LateUpdate");
+			CallAll("OnGUI");
 			RunCoroutines(Coroutine.Wait.EndOfFrame);
 			RunDestroys();
 			Compact();
