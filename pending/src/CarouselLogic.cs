@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CarouselLogic : MonoBehaviour
+{
+	public virtual void Click()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+public class DownTimeCondition : Condition
+{
+	public enum DownTimeType
+	{
+		Challenge,
+		Event
+	}
+}

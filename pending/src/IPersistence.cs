@@ -1,0 +1,7 @@
+using System;
+
+public interface IPersistence
+{
+	void SaveUser(Engine.User user, Action onComplete);
+	void LoadUser(Action<Engine.User> onComplete);
+}

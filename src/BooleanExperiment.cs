@@ -1,0 +1,4 @@
+public enum BooleanExperiment
+{
+	Enabled = 1
+}

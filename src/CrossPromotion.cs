@@ -1,0 +1,11 @@
+public class CrossPromotion
+{
+	public enum Placement
+	{
+		LobbyDialog,
+		LobbyCard,
+		Machine,
+		Ooc,
+		OocDialog
+	}
+}

@@ -1,0 +1,12 @@
+namespace Engine
+{
+    public enum CardSize
+    {
+        Single,
+        Tall,
+        Big,
+        Medium,
+        Featured,
+        DeluxeSmall
+    }
+}

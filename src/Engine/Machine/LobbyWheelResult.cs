@@ -1,0 +1,6 @@
+namespace Engine.Machine
+{
+    public class LobbyWheelResult
+    {
+    }
+}

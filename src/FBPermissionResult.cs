@@ -1,0 +1,7 @@
+public enum FBPermissionResult
+{
+	Granted,
+	Declined,
+	NotAsked,
+	NotGranted
+}

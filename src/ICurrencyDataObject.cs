@@ -1,0 +1,6 @@
+public interface ICurrencyDataObject : IModuleDataObject
+{
+	string Currency { get; set; }
+	float BaseScaleFactor { get; set; }
+	bool IncludeVIP { get; set; }
+}

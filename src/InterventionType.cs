@@ -1,0 +1,9 @@
+public enum InterventionType
+{
+	None,
+	Sale,
+	XP,
+	RTP,
+	BonusCredits,
+	Lobby
+}

@@ -1,0 +1,9 @@
+public enum MachineEventSound
+{
+	RESOURCE_DROP,
+	START_ROUND,
+	END_ROUND,
+	BONUS_MUSIC,
+	BONUS_END,
+	OPEN_GIFT
+}

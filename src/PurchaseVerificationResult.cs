@@ -1,0 +1,6 @@
+public enum PurchaseVerificationResult
+{
+	Real,
+	Fake,
+	Unknown
+}

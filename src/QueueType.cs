@@ -1,0 +1,6 @@
+public enum QueueType
+{
+	LINEAR,
+	CYCLIC,
+	RANDOM
+}

@@ -1,0 +1,6 @@
+namespace RTTournaments
+{
+	public class WeeklyLeaderboardData
+	{
+	}
+}

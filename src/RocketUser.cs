@@ -1,0 +1,7 @@
+public class RocketUser
+{
+	public enum AuthenticationType
+	{
+		Facebook
+	}
+}

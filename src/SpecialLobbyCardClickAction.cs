@@ -1,0 +1,6 @@
+public enum SpecialLobbyCardClickAction
+{
+	OpenMachine,
+	OpenPromoDialog,
+	OpenSalesDialog
+}

@@ -1,0 +1,6 @@
+namespace Talvirio.Api.Parameters
+{
+  public class LinkIncentive
+  {
+  }
+}

@@ -1,0 +1,9 @@
+namespace Talvirio.Api.Requests
+{
+  public class RocketIdentifyRequest : ITalvirioRequest
+  {
+    public class NetworkData
+    {
+    }
+  }
+}

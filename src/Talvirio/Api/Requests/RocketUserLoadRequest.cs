@@ -1,0 +1,6 @@
+namespace Talvirio.Api.Requests
+{
+  public class RocketUserLoadRequest : ITalvirioRequest
+  {
+  }
+}

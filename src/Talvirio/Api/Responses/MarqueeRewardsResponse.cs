@@ -1,0 +1,6 @@
+namespace Talvirio.Api.Responses
+{
+  public class MarqueeRewardsResponse : ITalvirioResponse
+  {
+  }
+}

@@ -1,0 +1,10 @@
+namespace Talvirio.Api.Responses
+{
+  public class RocketNetworkResponse : ITalvirioResponse
+  {
+    public enum NetworkId
+    {
+      EMAIL
+    }
+  }
+}

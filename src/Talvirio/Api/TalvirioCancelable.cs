@@ -1,0 +1,4 @@
+namespace Talvirio.Api
+{
+  public delegate void TalvirioCancelable(string reason);
+}

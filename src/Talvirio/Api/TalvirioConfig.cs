@@ -1,0 +1,6 @@
+namespace Talvirio.Api
+{
+  public class TalvirioConfig
+  {
+  }
+}

@@ -1,0 +1,10 @@
+public class ThreadedJob
+{
+	protected virtual void ThreadFunction()
+	{
+	}
+
+	protected virtual void OnFinished()
+	{
+	}
+}

@@ -1,0 +1,9 @@
+public class WinCreditsMission : Mission
+{
+	public enum DuringType
+	{
+		All,
+		FreeSpin,
+		Bonus
+	}
+}
