@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class DialogView : MonoBehaviour
+{
+	public virtual void Open()
+	{
+	}
+
+	public virtual void Close()
+	{
+	}
+}

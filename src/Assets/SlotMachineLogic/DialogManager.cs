@@ -1,0 +1,6 @@
+namespace Assets.SlotMachineLogic
+{
+	public class DialogManager
+	{
+	}
+}

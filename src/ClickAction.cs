@@ -1,0 +1,10 @@
+public enum ClickAction
+{
+	Close,
+	Map,
+	Purchase,
+	Help,
+	Support,
+	TermOfService,
+	Marquee
+}

@@ -1,0 +1,12 @@
+namespace Engine
+{
+	public static class Logger
+	{
+		public enum LogLevel
+		{
+			Debug,
+			Warning,
+			Error
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Engine
+{
+	public class User
+	{
+		public class ResetEntry
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Engine
+{
+	public enum ViewType
+	{
+		SlotMachine,
+		SimpleSlot,
+		TournamentBoard
+	}
+}

@@ -1,0 +1,49 @@
+using System.Collections;
+
+public class MachineOperation
+{
+	public MachineOperation()
+	{
+		AutoComplete = true;
+	}
+
+	public bool Skippable { get; set; }
+	public bool SkipBlock { get; set; }
+	public bool AutoComplete { get; set; }
+	public bool RunInBackground { get; set; }
+	public bool IsDone { get; private set; }
+
+	protected virtual IEnumerator Process()
+	{
+		yield break;
+	}
+
+	public virtual bool Skip()
+	{
+		if (!Skippable || IsDone)
+		{
+			return false;
+		}
+		OnSkipped();
+		Complete();
+		return true;
+	}
+
+	protected virtual void OnSkipped()
+	{
+	}
+
+	protected virtual void OnSkippedOrCompleted()
+	{
+	}
+
+	protected void Complete()
+	{
+		if (IsDone)
+		{
+			return;
+		}
+		IsDone = true;
+		OnSkippedOrCompleted();
+	}
+}
