@@ -1,0 +1,3 @@
+public class ChallengeToasterViewV2 : ToasterView
+{
+}

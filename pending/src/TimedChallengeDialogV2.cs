@@ -1,0 +1,3 @@
+public class TimedChallengeDialogV2 : DialogView
+{
+}

@@ -1,0 +1,8 @@
+public class VIPMemberDialog : DialogView
+{
+	public enum AnimationType
+	{
+		Default,
+		CardSlot
+	}
+}

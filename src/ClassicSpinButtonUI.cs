@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ClassicSpinButtonUI : MonoBehaviour
+{
+	public enum States
+	{
+		Autospin,
+		SlowSpin
+	}
+}

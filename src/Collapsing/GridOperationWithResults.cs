@@ -1,0 +1,6 @@
+namespace Collapsing
+{
+	public class GridOperationWithResults
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Collapsing
+{
+	public class PayPerSymbolConfig
+	{
+		public class PayConfig
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Engine
+{
+	public class WeightedReelLayout : List<WeightedSymbol>
+	{
+	}
+}

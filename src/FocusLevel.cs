@@ -1,0 +1,6 @@
+public enum FocusLevel
+{
+	Animation,
+	Bright,
+	FlashAnimation
+}

@@ -1,0 +1,10 @@
+public class GameState
+{
+	public virtual void EnterState()
+	{
+	}
+
+	public virtual void ExitState()
+	{
+	}
+}

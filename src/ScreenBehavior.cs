@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ScreenBehavior : MonoBehaviour
+{
+	public virtual void ChangeSnapshot()
+	{
+	}
+}

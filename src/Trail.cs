@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Trail : MonoBehaviour
+{
+	public class Point
+	{
+	}
+}

@@ -1,0 +1,8 @@
+public enum TransitionTarget
+{
+	MainSlot,
+	FreeSpinSlot,
+	Bonus,
+	Progressive,
+	MachineEvent
+}

@@ -1,0 +1,9 @@
+public enum TransitionType
+{
+	FadeBlack,
+	FlashWhite,
+	FlashWhiteFast,
+	FlashWhiteSuperFast,
+	Flip,
+	Slide
+}

@@ -1,0 +1,10 @@
+public enum TriggerPoint
+{
+	StartBonusEntrance,
+	StartBonusExit,
+	StartFreeSpinEntrance,
+	StartFreeSpinExit,
+	StartProgressiveEntrance,
+	StartProgressiveExit,
+	AchievementComplete
+}
