@@ -4,7 +4,7 @@ public class ClassicSpinButtonUI : MonoBehaviour
 {
 	public enum States
 	{
-		Autospin,
-		SlowSpin
+		Autospin = 1,
+		SlowSpin = 2
 	}
 }
