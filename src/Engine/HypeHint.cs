@@ -1,6 +1,6 @@
 namespace Engine
 {
-    public class HypeHint
-    {
-    }
+	public class HypeHint
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Engine
 {
-    public static class HypeTypeHelper
-    {
-    }
+	public static class HypeTypeHelper
+	{
+	}
 }

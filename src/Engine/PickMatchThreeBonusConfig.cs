@@ -1,6 +1,6 @@
 namespace Engine
 {
-    public class PickMatchThreeBonusConfig
-    {
-    }
+	public class PickMatchThreeBonusConfig
+	{
+	}
 }

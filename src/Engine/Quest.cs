@@ -1,6 +1,6 @@
 namespace Engine
 {
-    public class Quest
-    {
-    }
+	public class Quest
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Engine
 {
-    public class SpinResult
-    {
-    }
+	public class SpinResult
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Engine
 {
-    public class Tournament
-    {
-    }
+	public class Tournament
+	{
+	}
 }

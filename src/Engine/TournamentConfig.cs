@@ -1,6 +1,6 @@
 namespace Engine
 {
-    public class TournamentConfig
-    {
-    }
+	public class TournamentConfig
+	{
+	}
 }

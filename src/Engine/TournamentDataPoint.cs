@@ -1,6 +1,6 @@
 namespace Engine
 {
-    public class TournamentDataPoint
-    {
-    }
+	public class TournamentDataPoint
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Engine
 {
-    public class TournamentEntrant
-    {
-    }
+	public class TournamentEntrant
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Engine
 {
-    public class TournamentPlayer
-    {
-    }
+	public class TournamentPlayer
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Engine.Machine
 {
-    public class LobbyDailyBonusWheelMachine : LobbyWheelMachine
-    {
-    }
+	public class LobbyDailyBonusWheelMachine : LobbyWheelMachine
+	{
+	}
 }

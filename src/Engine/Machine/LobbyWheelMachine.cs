@@ -1,6 +1,6 @@
 namespace Engine.Machine
 {
-    public class LobbyWheelMachine
-    {
-    }
+	public class LobbyWheelMachine
+	{
+	}
 }

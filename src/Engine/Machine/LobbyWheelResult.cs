@@ -1,6 +1,6 @@
 namespace Engine.Machine
 {
-    public class LobbyWheelResult
-    {
-    }
+	public class LobbyWheelResult
+	{
+	}
 }

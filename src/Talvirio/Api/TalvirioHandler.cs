@@ -1,6 +1,6 @@
 namespace Talvirio.Api
 {
-  public class TalvirioHandler
-  {
-  }
+	public class TalvirioHandler
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api
 {
-  public class TalvirioStandardWrapper : ITalvirioRequestWrapper
-  {
-  }
+	public class TalvirioStandardWrapper : ITalvirioRequestWrapper
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Parameters
 {
-  public class LinkIncentive
-  {
-  }
+	public class LinkIncentive
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class ClaimIncentiveRequest : ITalvirioRequest
-  {
-  }
+	public class ClaimIncentiveRequest : ITalvirioRequest
+	{
+	}
 }

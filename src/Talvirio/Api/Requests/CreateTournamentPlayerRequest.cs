@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class CreateTournamentPlayerRequest : ITalvirioRequest
-  {
-  }
+	public class CreateTournamentPlayerRequest : ITalvirioRequest
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class DeviceRegisterRequest : ITalvirioRequest
-  {
-  }
+	public class DeviceRegisterRequest : ITalvirioRequest
+	{
+	}
 }

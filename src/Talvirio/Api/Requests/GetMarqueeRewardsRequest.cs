@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class GetMarqueeRewardsRequest : ITalvirioRequest
-  {
-  }
+	public class GetMarqueeRewardsRequest : ITalvirioRequest
+	{
+	}
 }

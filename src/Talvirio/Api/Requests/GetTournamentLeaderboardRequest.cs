@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class GetTournamentLeaderboardRequest : ITalvirioRequest
-  {
-  }
+	public class GetTournamentLeaderboardRequest : ITalvirioRequest
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class GetTournamentPlayerRequest : ITalvirioRequest
-  {
-  }
+	public class GetTournamentPlayerRequest : ITalvirioRequest
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class LinkMarqueeRewardsRequest : ITalvirioRequest
-  {
-  }
+	public class LinkMarqueeRewardsRequest : ITalvirioRequest
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class NetworkAuthData
-  {
-  }
+	public class NetworkAuthData
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class NetworkConfigRequest : ITalvirioRequest
-  {
-  }
+	public class NetworkConfigRequest : ITalvirioRequest
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class RocketGetRequest : ITalvirioRequest
-  {
-  }
+	public class RocketGetRequest : ITalvirioRequest
+	{
+	}
 }

@@ -1,9 +1,9 @@
 namespace Talvirio.Api.Requests
 {
-  public class RocketIdentifyRequest : ITalvirioRequest
-  {
-    public class NetworkData
-    {
-    }
-  }
+	public class RocketIdentifyRequest : ITalvirioRequest
+	{
+		public class NetworkData
+		{
+		}
+	}
 }

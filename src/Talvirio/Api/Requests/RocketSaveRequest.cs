@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class RocketSaveRequest : ITalvirioRequest
-  {
-  }
+	public class RocketSaveRequest : ITalvirioRequest
+	{
+	}
 }

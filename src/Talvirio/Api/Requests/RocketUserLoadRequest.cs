@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class RocketUserLoadRequest : ITalvirioRequest
-  {
-  }
+	public class RocketUserLoadRequest : ITalvirioRequest
+	{
+	}
 }

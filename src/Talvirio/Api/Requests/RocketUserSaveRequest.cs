@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class RocketUserSaveRequest : ITalvirioRequest
-  {
-  }
+	public class RocketUserSaveRequest : ITalvirioRequest
+	{
+	}
 }

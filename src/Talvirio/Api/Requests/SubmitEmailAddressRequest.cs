@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class SubmitEmailAddressRequest : ITalvirioRequest
-  {
-  }
+	public class SubmitEmailAddressRequest : ITalvirioRequest
+	{
+	}
 }

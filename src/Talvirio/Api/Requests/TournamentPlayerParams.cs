@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public struct TournamentPlayerParams
-  {
-  }
+	public struct TournamentPlayerParams
+	{
+	}
 }

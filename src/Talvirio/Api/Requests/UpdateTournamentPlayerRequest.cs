@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class UpdateTournamentPlayerRequest : ITalvirioRequest
-  {
-  }
+	public class UpdateTournamentPlayerRequest : ITalvirioRequest
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class UpdateTournamentScoreRequest : ITalvirioRequest
-  {
-  }
+	public class UpdateTournamentScoreRequest : ITalvirioRequest
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class VerifyAmazonPurchaseRequest : ITalvirioRequest
-  {
-  }
+	public class VerifyAmazonPurchaseRequest : ITalvirioRequest
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class VerifyApplePurchaseRequest : ITalvirioRequest
-  {
-  }
+	public class VerifyApplePurchaseRequest : ITalvirioRequest
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Requests
 {
-  public class VerifyGooglePurchaseRequest : ITalvirioRequest
-  {
-  }
+	public class VerifyGooglePurchaseRequest : ITalvirioRequest
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Responses
 {
-  public class ClaimIncentiveResponse : ITalvirioResponse
-  {
-  }
+	public class ClaimIncentiveResponse : ITalvirioResponse
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Responses
 {
-  public class DeviceRegisterResponse : ITalvirioResponse
-  {
-  }
+	public class DeviceRegisterResponse : ITalvirioResponse
+	{
+	}
 }

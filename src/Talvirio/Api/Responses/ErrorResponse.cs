@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Responses
 {
-  public class ErrorResponse : ITalvirioResponse
-  {
-  }
+	public class ErrorResponse : ITalvirioResponse
+	{
+	}
 }

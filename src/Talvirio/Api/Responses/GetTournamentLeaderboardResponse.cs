@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Responses
 {
-  public class GetTournamentLeaderboardResponse : ITalvirioResponse
-  {
-  }
+	public class GetTournamentLeaderboardResponse : ITalvirioResponse
+	{
+	}
 }

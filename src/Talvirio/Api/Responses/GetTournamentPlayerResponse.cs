@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Responses
 {
-  public class GetTournamentPlayerResponse : ITalvirioResponse
-  {
-  }
+	public class GetTournamentPlayerResponse : ITalvirioResponse
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Responses
 {
-  public class MarqueeRewardsResponse : ITalvirioResponse
-  {
-  }
+	public class MarqueeRewardsResponse : ITalvirioResponse
+	{
+	}
 }

@@ -1,13 +1,13 @@
 namespace Talvirio.Api.Responses
 {
-  public class NetworkConfigResponse : ITalvirioResponse
-  {
-    public class NetworkExperiment
-    {
-      public enum ExperimentType
-      {
-        Fixed
-      }
-    }
-  }
+	public class NetworkConfigResponse : ITalvirioResponse
+	{
+		public class NetworkExperiment
+		{
+			public enum ExperimentType
+			{
+				Fixed
+			}
+		}
+	}
 }

@@ -1,10 +1,10 @@
 namespace Talvirio.Api.Responses
 {
-  public class RocketNetworkResponse : ITalvirioResponse
-  {
-    public enum NetworkId
-    {
-      EMAIL
-    }
-  }
+	public class RocketNetworkResponse : ITalvirioResponse
+	{
+		public enum NetworkId
+		{
+			EMAIL
+		}
+	}
 }

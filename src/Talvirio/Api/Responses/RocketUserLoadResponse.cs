@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Responses
 {
-  public class RocketUserLoadResponse : ITalvirioResponse
-  {
-  }
+	public class RocketUserLoadResponse : ITalvirioResponse
+	{
+	}
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Responses
 {
-  public class RocketUserSaveResponse : ITalvirioResponse
-  {
-  }
+	public class RocketUserSaveResponse : ITalvirioResponse
+	{
+	}
 }

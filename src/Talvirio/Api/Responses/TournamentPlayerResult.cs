@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Responses
 {
-  public class TournamentPlayerResult
-  {
-  }
+	public class TournamentPlayerResult
+	{
+	}
 }

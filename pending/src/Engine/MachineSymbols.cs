@@ -1,8 +1,0 @@
-using System.Collections.Generic;
-
-namespace Engine
-{
-    public class MachineSymbols : List<List<Symbol>>
-    {
-    }
-}

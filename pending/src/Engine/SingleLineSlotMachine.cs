@@ -1,9 +1,0 @@
-namespace Engine
-{
-    public class SingleLineSlotMachine : ISlotMachine
-    {
-        public class PayoutBucket
-        {
-        }
-    }
-}

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Engine
+{
+	public class MachineSymbols : List<List<Symbol>>
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Engine
+{
+	public class SingleLineSlotMachine : ISlotMachine
+	{
+		public class PayoutBucket
+		{
+		}
+	}
+}
