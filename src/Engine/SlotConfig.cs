@@ -1,6 +1,6 @@
 namespace Engine
 {
-	public class SlotConfig
+	public class SlotConfig : MachineConfig
 	{
 	}
 }
