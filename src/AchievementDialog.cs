@@ -18,7 +18,7 @@ public class AchievementDialog : MonoBehaviour
 
     public tk2dUIItem LockedDialogButton;
 
-    public Action<Engine.Config.Achievement> OnInfoClick;
+    public Action<Engine.Achievement> OnInfoClick;
     public Action OnLockedClick;
 
     void Start()

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Engine.Config;
+using Engine;
 
 public class AchievementInfoDialog : DialogView
 {

@@ -3,6 +3,7 @@ using UnityEngine;
 using Engine;
 using System.Linq;
 using System.Collections.Generic;
+using Wellezo.Economy;
 
 public class BadgeUIItem : MonoBehaviour
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Holoville.HOTween;
 using UnityEngine;
 using Engine;
+using Wellezo.Economy;
 
 public abstract class BaseMachineSpecificUI : MonoBehaviour
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using Radical;
 using Engine;
 using UnityEngine.Networking;
+using Wellezo.Economy;
 
 
 public class ChallengeManager

@@ -8,6 +8,7 @@ using Holoville.HOTween.Plugins;
 using Holoville.HOTween.Plugins.Core;
 using UnityEngine;
 using Collapsing;
+using Wellezo.Economy;
 
 public partial class ClassicMachineSpecificUI : BaseMachineSpecificUI
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Engine;
+using Wellezo.Economy;
 public class CooldownCondition : Condition
 {
 	public const string ConfigKey = "TimeLimit";

@@ -267,7 +267,7 @@ public class LobbyMissionLogic : LobbyOrthoLogic
 			List<Mission> missions = nextStage.GetEligibleMissions();
 			if (missions.Count() > 1)
 			{
-				MissionCompleteDialog dialog = DialogManager.CreateAndQueueDialog<MissionCompleteDialog>("MissionCompleteDialog");
+				MissionCompleteDialog dialog = UI.DialogManager.CreateAndQueueDialog<MissionCompleteDialog>("MissionCompleteDialog");
 				dialog.Init (StageManager.Instance.LastCompletedStage, MissionManager.Instance.LastCompletedMission, nextStage);
 				dialog.OnMissionSelect += () =>
 				{
@@ -318,7 +318,7 @@ public class LobbyMissionLogic : LobbyOrthoLogic
 			List<Mission> missions = stage.GetEligibleMissions();
 			if (missions.Count() > 1)
 			{
-				MissionSelectDialog dialog = DialogManager.CreateAndQueueDialog<MissionSelectDialog>("MissionSelectDialog");
+				MissionSelectDialog dialog = UI.DialogManager.CreateAndQueueDialog<MissionSelectDialog>("MissionSelectDialog");
 				dialog.Init (stage);
 				dialog.OnMissionSelect += () =>
 				{
@@ -496,7 +496,7 @@ public class LobbyMissionLogic : LobbyOrthoLogic
 	private void FreePlayButton_OnClick()
 	{
 		MissionManager.Instance.PauseActiveMission();
-		MissionFreePlayDialog dialog = DialogManager.CreateAndQueueDialog<MissionFreePlayDialog>("MissionFreePlayDialog");
+		MissionFreePlayDialog dialog = UI.DialogManager.CreateAndQueueDialog<MissionFreePlayDialog>("MissionFreePlayDialog");
 		dialog.Init ();
 		dialog.OnMissionSelect += () =>
 		{

@@ -6,6 +6,7 @@ using Engine.Machine;
 using Engine;
 using System.Collections;
 using Holoville.HOTween;
+using Wellezo.Economy;
 using Object = UnityEngine.Object;
 
 public class LobbyOrthoLogic : LobbyBaseBehaviour {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Holoville.HOTween;
 using Engine;
+using Holoville.HOTween.Plugins.Core;
 
 /// <summary>
 /// Pachinko bonus view.

@@ -11,6 +11,7 @@ using Game;
 using ProtoBuf;
 using UI;
 using Types;
+using Wellezo.Economy;
 
 [Serializable]
 public class RemoteConfig

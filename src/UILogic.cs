@@ -7,6 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.IO;
+using Wellezo.Economy;
 
 //A centralized script for managing UI
 
