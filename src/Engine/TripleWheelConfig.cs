@@ -1,6 +1,6 @@
 namespace Engine
 {
-	public class TripleWheelConfig
+	public class TripleWheelConfig : BonusBaseConfig
 	{
 	}
 }
