@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Engine;
-using Engine.Impl;
 using Holoville.HOTween;
 
 public class DailyBonusLobbyLogic : MonoBehaviour

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Soomla.Store;
 using Facebook.Unity;
 using System;
 using Talvirio;

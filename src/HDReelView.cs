@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Engine.Pay;
 using Holoville.HOTween;
 using System.Linq;
 using Holoville.HOTween.Core;

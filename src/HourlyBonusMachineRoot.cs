@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Engine;
-using Engine.Pay;
 using tk2dRuntime;
 
 public class HourlyBonusMachineRoot : SimpleMachineRoot {

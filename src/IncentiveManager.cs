@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Engine;
 using UnityEngine;
-using FacebookData;
 using Talvirio.Api;
 using Talvirio.Api.Parameters;
 using Talvirio.Api.Responses;

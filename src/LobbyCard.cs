@@ -1,4 +1,3 @@
-using Collapsing.GuiPopups;
 using Engine;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;

@@ -8,10 +8,8 @@ using DigitalRuby.FastLineRenderer;
 using Holoville.HOTween;
 using Holoville.HOTween.Plugins.Core;
 
-using Soomla;
 using UnityEngine;
 using Engine;
-using UI;
 
 public class LobbyMissionLogic : LobbyOrthoLogic
 {

@@ -1,4 +1,3 @@
-using Assets.Scripts.Common.Logic.MachineEvents;
 using Holoville.HOTween;
 using Holoville.HOTween.Plugins.Core;
 using System;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Engine;
 using Holoville.HOTween;
-using Garneto;
 using Collapsing;
 using UnityEngine;
 

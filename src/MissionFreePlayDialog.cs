@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Engine;
 using Holoville.HOTween;
-using Garneto;
 using Collapsing;
 using UnityEngine;
 

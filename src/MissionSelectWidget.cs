@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Engine;
-using Garneto;
 using Collapsing;
 using UnityEngine;
 

@@ -1,6 +1,4 @@
 using System;
-using DataRowMessenger;
-using Garneto;
 using Collapsing;
 using UnityEngine;
 using Engine;

@@ -1,5 +1,4 @@
 using System;
-using DataRowMessenger;
 using UnityEngine;
 
 public class NetworkIssuesDialog : DialogView

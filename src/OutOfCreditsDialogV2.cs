@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Assets.Payments;
 using Engine;
-using DataRowMessenger;
-using Garneto;
 using UnityEngine;
 
 public class OutOfCreditsDialogV2 : DialogView

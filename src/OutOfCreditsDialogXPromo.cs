@@ -1,6 +1,4 @@
 using System;
-using DataRowMessenger;
-using Garneto;
 using UnityEngine;
 
 public class OutOfCreditsDialogXPromo : OutOfCreditsDialogV2

@@ -1,22 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
 using Assets.SlotMachineLogic;
 using Engine;
-using Session;
 using Facebook.Unity;
 using UnityEngine.SceneManagement;
 using Talvirio.Api;
-using Talvirio.Sandbox;
 using UnityEngine;
-using Objectives;
 using System.Linq;
-using Facebook.MiniJSON;
 using RTTournaments;
-using UltimateFractals;
-using UltimateGames.ELAN;
-using Soomla.Store;
 using UnityEngine.Analytics;
 
 public class PreLobbyLogic : MonoBehaviour

@@ -1,11 +1,8 @@
 using System;
-using Assets.RTSLots.Stats;
 using Engine;
 using Holoville.HOTween;
-using IxviZo.UI;
 using UnityEngine;
 using System.Collections.Generic;
-using Engine.Constants;
 
 public class RateAppFlow : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using System;
-using Assets.RTSLots.Stats;
 using UnityEngine;
 
 public class RateAppRequest : DialogView

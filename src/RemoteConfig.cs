@@ -1,16 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Com.Scheduler;
-using Prime31;
 using UnityEngine;
 using UnityEngine.Networking;
 using Collapsing;
 using Engine;
-using Game;
 using ProtoBuf;
-using UI;
-using Types;
 using Wellezo.Economy;
 
 [Serializable]

@@ -1,7 +1,5 @@
-using IxviZo.AssetsDependencies.Code.UI.Dialogs;
 using UnityEngine;
 using System;
-using Engine.Constants;
 using Assets.SlotMachineLogic;
 using Engine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Engine;
-using Engine.Constants;
 using Holoville.HOTween;
 using UnityEngine;
 

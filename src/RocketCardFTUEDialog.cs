@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Engine.Constants;
 using UnityEngine;
 
 public class RocketCardFTUEDialog : DialogView

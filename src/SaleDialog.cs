@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Payments;
 using Engine;
-using Engine.Constants;
-using Engine.Events;
 using Holoville.HOTween;
 using UnityEngine;
 

@@ -1,11 +1,8 @@
 using Collapsing;
 using Engine;
 using Engine.Config;
-using Engine.Userflow;
-using GenericMissions;
 using Holoville.HOTween;
 using RTTournaments;
-using Simple;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,7 +14,7 @@ using UnityEngine.SceneManagement;
 
 public class SimpleMachineRoot : MonoBehaviour
 {
-  public Simple.SimpleSound Sound { get; protected set; }
+  public SimpleSound Sound { get; protected set; }
 
   public UnityEngine.TextAsset PhysicalConfigAsset;
   public UnityEngine.TextAsset SingleLineConfigAsset;
@@ -31,11 +28,11 @@ public class SimpleMachineRoot : MonoBehaviour
 
   // Used to override specific machine variants MachineAudioReferences.
   // This allows us to load machine sounds into each experiment without needing putting them all into the inspector.
-  public Simple.AudioClipReferences AudioReferences;
+  public AudioClipReferences AudioReferences;
 
   // Used to override specific machine variants MachinePrefabReferences. 
   // This allows us to load machine prefabs into each experiment without needing putting them all into the inspector.
-  public Simple.PrefabReferences PrefabReferences;
+  public PrefabReferences PrefabReferences;
 
   // Primary Machine
   public SimpleMachineView MainMachineView;
@@ -240,11 +237,11 @@ public class SimpleMachineRoot : MonoBehaviour
 
     if (AudioReferences != null)
     {
-      Sound = new Simple.SimpleSound(AudioReferences.ToLookupMap());
+      Sound = new SimpleSound(AudioReferences.ToLookupMap());
     }
     else
     {
-      Sound = new Simple.SimpleSound(MachineName);
+      Sound = new SimpleSound(MachineName);
     }
 
     // Turn off transition simulators if any...

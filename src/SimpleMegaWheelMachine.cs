@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using Holoville.HOTween;
-using tk2dRuntime.TileMap;
 
 public class SimpleMegaWheelMachine : SimpleMachineFeature
 {

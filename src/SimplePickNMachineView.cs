@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SimpleJSON;
 using UnityEngine;
-using CustomExtensions;
 using System.Linq;
 
 public class SimplePickNMachineView : SimpleMachineFeature

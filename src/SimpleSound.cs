@@ -2,7 +2,6 @@ using Engine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Engine.Util;
 
 public class SimpleSound
 {

@@ -6,7 +6,6 @@ using System;
 using System.Linq;
 using Engine;
 using Engine.Config;
-using Engine.Features;
 using Assets.SlotMachineLogic;
 using Holoville.HOTween;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using Engine;
 
 using RTTournaments;
-using Engine.Tournaments;
 using Facebook.Unity;
 
 using com.adjust.sdk;

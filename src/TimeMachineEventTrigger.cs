@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Objectivity;
 
 public sealed class TimeMachineEventTrigger : MachineEventTrigger {
 

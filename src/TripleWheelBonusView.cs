@@ -6,7 +6,6 @@ using Engine;
 using Holoville.HOTween.Plugins.Core;
 using Holoville.HOTween.Plugins;
 using UnityEngine;
-using Engine.Collapsing;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using System.IO;

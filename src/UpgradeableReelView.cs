@@ -1,5 +1,4 @@
 using Engine;
-using HighStakesSlots;
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,9 +1,7 @@
 using System;
 using System.Net.NetworkInformation;
-using Soomla.Store;
 
 #if (UNITY_ANDROID || UNITY_IPHONE)
-using MoPub;
 #endif
 using System.Security.Cryptography;
 using System.Text;

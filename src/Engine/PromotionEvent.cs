@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RTPromoModifiers;
 using UnityEngine;
 
 namespace Engine
