@@ -93,7 +93,7 @@ namespace Holoville.HOTween
 			return this;
 		}
 
-		public TweenParms OnComplete(TweenDelegate.TweenCallbackWParms p_function, params object[] p_funcParms)
+		internal TweenParms OnCompleteWParms(TweenDelegate.TweenCallbackWParms p_function, object[] p_funcParms)
 		{
 			onCompleteWParms = p_function;
 			onCompleteParms = p_funcParms;
