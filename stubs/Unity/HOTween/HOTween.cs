@@ -75,6 +75,7 @@ namespace Holoville.HOTween
 			if (runner == null)
 			{
 				GameObject go = new GameObject("HOTween");
+				go.hideFlags = HideFlags.HideAndDontSave;
 				UnityEngine.Object.DontDestroyOnLoad(go);
 				runner = go.AddComponent<HOTweenRunner>();
 			}
@@ -98,6 +99,7 @@ namespace Holoville.HOTween
 				catch (Exception e)
 				{
 					Debug.LogException(e);
+					tween.Kill();
 				}
 				if (tween.isComplete && !tween.destroyed) tween.Kill();
 			}
