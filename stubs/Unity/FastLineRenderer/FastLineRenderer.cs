@@ -1,5 +1,4 @@
-// Stand-in for FastLineRenderer: FastLineRenderer, keeps the lines added to it (each a copy of its properties, until Reset or the end
-// of its life time) and draws nothing. The properties type (FastLineRendererProperties) is the game's own file, so it comes in as T.
+// Stand-in for FastLineRenderer: FastLineRenderer, keeps copies of the lines added (until Reset or their life time ends) and draws nothing; the properties type is the game's own file, so it comes in as T.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// Stand-in for HOTween: TweenParms.OnComplete taking a TweenEvent callback. It is an extension, not a second instance overload, so that
-// the game's parameterless `OnComplete(delegate { ... })` binds to the plain callback under the C# compiler instead of being ambiguous.
+// Stand-in for HOTween: TweenParms.OnComplete with a TweenEvent callback, an extension so that a parameterless `delegate { }` binds to the plain OnComplete.
 using Holoville.HOTween.Core;
 
 namespace Holoville.HOTween

@@ -1,5 +1,4 @@
-// Stand-in for HOTween: the plug-in picked for a field or property given a plain end value (float, int, Vector2, Vector3, Color, Quaternion),
-// with ValueSplit, which turns such values into numbers to tween and back.
+// Stand-in for HOTween: the plug-in picked for a plain end value (float, int, Vector2, Vector3, Color, Quaternion) and ValueSplit, which turns such values into numbers and back.
 using System;
 using UnityEngine;
 
