@@ -2,5 +2,7 @@ namespace Engine
 {
 	public class LevelWithPercentage
 	{
+		public Level Level { get; set; }
+		public float Percent { get; set; }
 	}
 }

@@ -2,5 +2,7 @@ namespace Engine
 {
 	public class Resource
 	{
+		public string Name { get; set; }
+		public double Count { get; set; }
 	}
 }
