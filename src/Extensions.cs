@@ -1,3 +1,15 @@
 public static class Extensions
 {
+	public static string Ordinal(this int number)
+	{
+		int tens = number % 100;
+		int ones = number % 10;
+		string suffix = tens >= 11 && tens <= 13 ? "th" : ones == 1 ? "st" : ones == 2 ? "nd" : ones == 3 ? "rd" : "th";
+		return number + suffix;
+	}
+
+	public static string CreditFormat(this double value, bool roundToThousands = false, bool roundToMillions = false, Util.DecimalFormat decimals = Util.DecimalFormat.OptionalDecimals)
+	{
+		return Util.CreditFormat(value, roundToThousands, roundToMillions, decimals);
+	}
 }

@@ -19,6 +19,8 @@ using GZip = global::ICSharpCode.SharpZipLib.GZip;
 
 public class Util
 {
+    public const int Thousand = 1000;
+
     public static System.Globalization.NumberFormatInfo NFI = new System.Globalization.NumberFormatInfo
     {
         NumberGroupSeparator = ",",
@@ -310,6 +312,8 @@ public class Util
         return "Web Player";
 #elif UNITY_METRO
         return "Windows8";
+#else
+        return "Desktop";
 #endif
     }
 

@@ -20,7 +20,7 @@ namespace Engine
 			}
 		}
 
-		public Variants<List<Level>> LevelVariants { get; set; } = new Variants<List<Level>>();
+		public ConfigVariants<List<Level>> LevelVariants { get; set; } = new ConfigVariants<List<Level>>();
 
 		[JsonIgnore]
 		public List<Level> Levels

@@ -1,3 +1,5 @@
+using System;
+
 namespace Engine
 {
 	public static class Logger
@@ -7,6 +9,16 @@ namespace Engine
 			Debug,
 			Warning,
 			Error
+		}
+
+		public static event Action<string, LogLevel> LogHandlers;
+
+		public static void Log(string message, LogLevel level = LogLevel.Debug)
+		{
+			if (LogHandlers != null)
+			{
+				LogHandlers(message, level);
+			}
 		}
 	}
 }

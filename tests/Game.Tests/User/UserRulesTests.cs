@@ -10,7 +10,7 @@ namespace Game.Tests.UserRules
 		private static GameConfig Levels()
 		{
 			var config = new GameConfig();
-			config.LevelVariants.Values.Add(new List<Level>
+			config.LevelVariants.Add(new List<Level>
 			{
 				new Level { LevelNum = 1, RequiredExp = 0, ExpSpinMultiplier = 1 },
 				new Level { LevelNum = 2, RequiredExp = 100, CreditGrant = 500, ExpSpinMultiplier = 2 },
