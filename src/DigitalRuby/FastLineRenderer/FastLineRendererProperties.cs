@@ -121,7 +121,7 @@ namespace DigitalRuby.FastLineRenderer
         /// <summary>
         /// Color of the line
         /// </summary>
-        public Color32 Color = Color.white;
+        public Color32 Color = UnityEngine.Color.white;
         /// <summary>
         /// Width multiplier for the glow
         /// </summary>
