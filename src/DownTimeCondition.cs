@@ -1,5 +1,7 @@
 public class DownTimeCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 	public enum DownTimeType
 	{
 		Challenge,

@@ -1,3 +1,5 @@
 public class ExperimentCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

@@ -1,3 +1,5 @@
 public class HasPurchasedCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

@@ -1,3 +1,5 @@
 public class IsPayerCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

@@ -1,3 +1,5 @@
 public class LastPurchaseCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

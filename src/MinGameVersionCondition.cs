@@ -1,3 +1,5 @@
 public class MinGameVersionCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

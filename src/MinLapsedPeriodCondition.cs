@@ -1,3 +1,5 @@
 public class MinLapsedPeriodCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

@@ -1,3 +1,5 @@
 public class PlatformCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

@@ -1,3 +1,5 @@
 public class PlayerCreditsCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

@@ -1,3 +1,5 @@
 public class PlayerLevelCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

@@ -1,3 +1,5 @@
 public class PlayerSessionStartCreditsCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

@@ -1,3 +1,5 @@
 public class PlayerStageCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

@@ -1,3 +1,5 @@
 public class PurchaseCooldownCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

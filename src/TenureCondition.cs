@@ -1,3 +1,5 @@
 public class TenureCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

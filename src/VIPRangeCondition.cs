@@ -1,3 +1,5 @@
 public class VIPRangeCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }

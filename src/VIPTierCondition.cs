@@ -1,3 +1,5 @@
 public class VIPTierCondition : Condition
 {
+	public override bool IsValid() { return false; }
+
 }
