@@ -1,3 +1,5 @@
 public class Experiment
 {
+	public string Name { get; set; }
+	public int Value { get; set; }
 }

@@ -1,3 +1,5 @@
 public class MissionAppConfig
 {
+	public bool DisableLeveling { get; set; }
+	public double EnergyExtendRatio { get; set; }
 }

@@ -1,11 +1,23 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using Engine.Config;
 using Newtonsoft.Json;
 
 namespace Engine
 {
-	public class GameConfig
+	// The game's economy (Game.bytes, JSON): levels, progressive jackpots, tournaments, achievements and the managed settings,
+	// several of them in variants that experiments choose between.
+	public partial class GameConfig
 	{
+		public class VIPPointGrant
+		{
+			public int Level { get; set; }
+			public double Points { get; set; }
+		}
+
+		public const string MachineXPResource = "MachineXP_";
+
 		public static GameConfig Instance { get; set; }
 
 		public GameConfig()
@@ -20,7 +32,18 @@ namespace Engine
 			}
 		}
 
+		public int Version { get; set; }
 		public ConfigVariants<List<Level>> LevelVariants { get; set; } = new ConfigVariants<List<Level>>();
+		public ConfigVariants<List<Level>> MachineLevelVariants { get; set; } = new ConfigVariants<List<Level>>();
+		public ConfigVariants<List<AchievementGroupReward>> AchievementGroupRewardVariants { get; set; } = new ConfigVariants<List<AchievementGroupReward>>();
+		public ConfigVariants<ManagedGameConfig> ManagedGameConfigVariants { get; set; } = new ConfigVariants<ManagedGameConfig>();
+		public Dictionary<string, ProgressiveJackpotConfig> ProgressiveJackpotConfigs { get; set; } = new Dictionary<string, ProgressiveJackpotConfig>();
+		public Dictionary<string, TournamentConfig> TournamentConfigs { get; set; } = new Dictionary<string, TournamentConfig>();
+		public List<VIPPointGrant> VIPPoints { get; set; }
+		public double XpPerDoober { get; set; } = 1;
+		public int MaxXpDoobers { get; set; } = 10;
+		public int MaxFtueSeedsSpins { get; set; }
+		public Dictionary<string, int> ExperimentValues { get; set; } = new Dictionary<string, int>();
 
 		[JsonIgnore]
 		public List<Level> Levels
@@ -28,9 +51,53 @@ namespace Engine
 			get { return LevelVariants.Current ?? new List<Level>(); }
 		}
 
+		[JsonIgnore]
+		public List<Level> MachineLevels
+		{
+			get { return MachineLevelVariants.Current ?? new List<Level>(); }
+		}
+
+		[JsonIgnore]
+		public List<AchievementGroupReward> AchievementGroupRewards
+		{
+			get { return AchievementGroupRewardVariants.Current ?? new List<AchievementGroupReward>(); }
+		}
+
+		[JsonIgnore]
+		public ManagedGameConfig ManagedGameConfig
+		{
+			get { return ManagedGameConfigVariants.Current ?? new ManagedGameConfig(); }
+		}
+
+		// The version of a Game.bytes without keeping it (a downloaded file is only looked at).
+		public static int FindVersionNumber(Stream stream)
+		{
+			return new GameConfig(stream).Version;
+		}
+
+		public static double GetMachineXP(BundleDescription bundle, User user)
+		{
+			return user.GetResource(MachineXPResource + bundle.Name).Count;
+		}
+
 		public void SetLevelVariant(int variant)
 		{
 			LevelVariants.SetVariant(variant);
+		}
+
+		public void SetExperimentValues(Dictionary<string, int> values)
+		{
+			foreach (KeyValuePair<string, int> value in values)
+			{
+				ExperimentValues[value.Key] = value.Value;
+			}
+		}
+
+		// Variant 1 of the "Bets" experiment starts a machine at its lowest bet.
+		public bool DefaultMinBet()
+		{
+			int bets;
+			return ExperimentValues.TryGetValue("Bets", out bets) && bets == 1;
 		}
 
 		public Level HighestLevel()
@@ -66,11 +133,44 @@ namespace Engine
 			}
 			if (current == null)
 			{
-				current = next ?? new Level { LevelNum = 1 };
-				return new LevelWithPercentage { Level = current, Percent = 0 };
+				return new LevelWithPercentage { Level = next ?? new Level { LevelNum = 1 }, Percent = 0 };
 			}
 			float percent = next == null ? 1f : (float)((exp - current.RequiredExp) / (next.RequiredExp - current.RequiredExp));
 			return new LevelWithPercentage { Level = current, Percent = percent };
+		}
+
+		// One XP doober flies for every XpPerDoober of experience (scaled by the level's XP multiplier), at least one, at most MaxXpDoobers.
+		public int NumberOfXpDoobers(int levelNum, double exp)
+		{
+			if (exp <= 0)
+			{
+				return 0;
+			}
+			Level level = Levels.Find(l => l.LevelNum == levelNum);
+			double perDoober = XpPerDoober * (level == null || level.ExpSpinMultiplier <= 0 ? 1 : level.ExpSpinMultiplier);
+			return (int)Math.Max(1, Math.Min(MaxXpDoobers, Math.Ceiling(exp / perDoober)));
+		}
+
+		public bool HasProgressiveConfigForMachine(string machineName)
+		{
+			return machineName != null && ProgressiveJackpotConfigs.ContainsKey(machineName);
+		}
+
+		public ProgressiveJackpotConfig GetProgressiveConfigForMachine(string machineName)
+		{
+			ProgressiveJackpotConfig config;
+			return machineName != null && ProgressiveJackpotConfigs.TryGetValue(machineName, out config) ? config : null;
+		}
+
+		public bool HasTournamentConfigForMachine(string machineName)
+		{
+			return machineName != null && TournamentConfigs.ContainsKey(machineName);
+		}
+
+		public TournamentConfig GetTournamentConfigForMachine(string machineName)
+		{
+			TournamentConfig config;
+			return machineName != null && TournamentConfigs.TryGetValue(machineName, out config) ? config : null;
 		}
 	}
 }

@@ -11,5 +11,6 @@ namespace Engine
 		public int RocketCardGrant { get; set; }
 		public double WinPointsOnCollect { get; set; }
 		public double LowBalanceThreshold0 { get; set; }
+		public double[] DailyBonusCreditReward { get; set; }
 	}
 }

@@ -2,5 +2,6 @@ namespace Engine.Config
 {
 	public class AchievementGroupReward
 	{
+		public string RewardText { get; set; }
 	}
 }
