@@ -2,5 +2,6 @@ namespace Engine
 {
 	public class Bet
 	{
+		public double BetAmount { get; set; }
 	}
 }

@@ -1,6 +1,14 @@
+using System.Collections.Generic;
+
 namespace Engine
 {
+	// A super symbol of Size x Size reels and rows drawn at reel X, row Y.
 	public class SuperSymbolVisualBuff : Buff
 	{
+		public Symbol SuperSymbol { get; set; }
+		public int X { get; set; }
+		public int Y { get; set; }
+		public int Size { get; set; }
+		public List<int> TeaseOffsets { get; set; } = new List<int>();
 	}
 }

@@ -2,5 +2,6 @@ namespace Engine
 {
 	public class WinningProgressiveJackpot : Winning
 	{
+		public string JackPotTier { get; set; }
 	}
 }
