@@ -36,7 +36,7 @@ namespace Game.Tests.Slot
 		private static Engine.User Player(double credits)
 		{
 			GameConfig.Instance = new GameConfig();
-			GameConfig.Instance.LevelVariants.Values.Add(new List<Level> { new Level { LevelNum = 1, RequiredExp = 0 }, new Level { LevelNum = 2, RequiredExp = 100, CreditGrant = 50 } });
+			GameConfig.Instance.LevelVariants.Add(new List<Level> { new Level { LevelNum = 1, RequiredExp = 0 }, new Level { LevelNum = 2, RequiredExp = 100, CreditGrant = 50 } });
 			return new Engine.User { Credits = credits };
 		}
 
