@@ -1,3 +1,9 @@
 public class GooglePaymentConfig : PaymentConfig
 {
+	public string StoreKey { get; private set; }
+
+	public GooglePaymentConfig(string storeKey)
+	{
+		StoreKey = storeKey;
+	}
 }

@@ -1,3 +1,8 @@
+using System.Collections.Generic;
+
 public class MaxBetMission : Mission
 {
+	public MaxBetMission(Dictionary<string, object> data, Stage stage) : base(data, stage)
+	{
+	}
 }

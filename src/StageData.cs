@@ -1,3 +1,8 @@
+using System;
+
 public class StageData
 {
+	public int ID { get; set; }
+	public bool Completed { get; set; }
+	public DateTime CompletedTime { get; set; }
 }

@@ -1,3 +1,9 @@
 public class VIPLevelUpTriggerParams : TriggerParams
 {
+	public int Tier { get; private set; }
+
+	public VIPLevelUpTriggerParams(int tier)
+	{
+		Tier = tier;
+	}
 }

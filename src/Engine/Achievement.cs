@@ -14,6 +14,23 @@ namespace Engine
 
         public bool Above50 { get; set; }
 
+        public string Title { get; set; }
+        public string Description { get; set; }
+        public string Icon { get; set; }
+        public int Group { get; set; }
+        public int Count { get; set; }
+        public double CreditReward { get; set; }
+
+        public string GetResourceKey()
+        {
+            return Set;
+        }
+
+        public string GetCompletionKey()
+        {
+            return Set + "_" + Title + "_Completed";
+        }
+
         public Quest CurrentQuest(User user)
         {
             Quest selected = null;
