@@ -12,6 +12,8 @@ public class Stage
 		Unknown = 0,
 		Active = 1,
 		Completed = 2,
+		Locked = Unknown,
+		Available = Active,
 	}
 
 	public enum StageType

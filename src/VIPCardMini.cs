@@ -1,5 +1,9 @@
 using UnityEngine;
 
-public class VIPCardMini : MonoBehaviour
+public class VIPCardMini : VIPCardBorder
 {
+	public void Init()
+	{
+		Init(UserManager.Instance.User);
+	}
 }

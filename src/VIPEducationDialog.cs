@@ -1,3 +1,3 @@
-public class VIPEducationDialog : DialogView
+public class VIPEducationDialog : VIPBecomeMemberDialog
 {
 }
