@@ -125,6 +125,11 @@ public class StageManager
         }
     }
 
+	public void SkipToStage(int stageTarget)
+	{
+		SkipToStage(stageTarget, false);
+	}
+
 	/// <summary>
 	/// Warp through the Stage progression, optionally granting all passed Stage rewards to land on a specific stageTarget.
 	/// </summary>
