@@ -1,3 +1,5 @@
 public class MarqueeRewardsConfig
 {
+	public int ShowAtLevel;
+	public long LinkReward;
 }

@@ -2,5 +2,7 @@ namespace Engine
 {
 	public class TournamentConfig
 	{
+		public double Time;
+		public double TargetScoreScalar;
 	}
 }

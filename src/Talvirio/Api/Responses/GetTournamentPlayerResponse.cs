@@ -2,5 +2,6 @@ namespace Talvirio.Api.Responses
 {
 	public class GetTournamentPlayerResponse : ITalvirioResponse
 	{
+		public TournamentPlayerResult TournamentPlayer { get; set; }
 	}
 }

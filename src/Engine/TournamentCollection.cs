@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Engine
+{
+	public class TournamentCollection
+	{
+		public TournamentPlayer UserPlayer;
+		public int TournamentsPlayed;
+		public Dictionary<string, Tournament> Tournaments = new Dictionary<string, Tournament>();
+	}
+}
