@@ -1,3 +1,4 @@
 public class DailyBonusConfig
 {
+	public int StreakMultiplier { get; set; }
 }

@@ -7,6 +7,20 @@ namespace UnityEngine
 {
 	public static class Application
 	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		public static event LogCallback logMessageReceived;
+
+		internal static void RaiseLog(string condition, object message, LogType type)
+		{
+			LogCallback handler = logMessageReceived;
+			if (handler != null)
+			{
+				Exception exception = message as Exception;
+				handler(condition, exception != null ? exception.StackTrace ?? string.Empty : Environment.StackTrace, type);
+			}
+		}
+
 		internal static string s_PersistentDataPath;
 
 		public static string persistentDataPath

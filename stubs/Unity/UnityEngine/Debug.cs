@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: Debug, logging to the console (messages to standard output, warnings and errors to standard error).
+// Stand-in for UnityEngine: Debug, logging to the console (messages to standard output, warnings and errors to standard error) and to Application.logMessageReceived.
 using System;
 
 namespace UnityEngine
@@ -25,6 +25,7 @@ namespace UnityEngine
 			{
 				Console.Error.WriteLine(type + ": " + text);
 			}
+			Application.RaiseLog(text, message, type);
 		}
 	}
 }
