@@ -1,0 +1,103 @@
+// The start: plays the engine's part and nothing more. It starts the server stand-in when none answers, registers a
+// builder for each scene and prefab the game loads (Scenes.cs), loads the first scene, runs the frame loop and reads
+// commands from standard input, one a line: click NAME, wait SECONDS, screen, quit.
+using System;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+		if (string.IsNullOrEmpty(url))
+		{
+			url = "http://127.0.0.1:5080";
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+		}
+		StartServerIfNeeded(new Uri(url));
+		Scenes.Register();
+		UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.First);
+		EngineLoop.Step();
+
+		string line;
+		while ((line = Console.ReadLine()) != null && !EngineLoop.QuitRequested)
+		{
+			string[] words = line.Trim().Split(new[] { ' ' }, 2);
+			string arg = words.Length > 1 ? words[1].Trim() : "";
+			switch (words[0])
+			{
+				case "": break;
+				case "wait": EngineLoop.RunFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+				case "click": Click(arg); break;
+				case "screen": Console.Write(Screen()); break;
+				case "quit": return 0;
+				default: Console.WriteLine("unknown command: " + words[0]); break;
+			}
+		}
+		return 0;
+	}
+
+	static void Click(string name)
+	{
+		tk2dUIItem item = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().FirstOrDefault(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
+		if (item == null)
+		{
+			Console.WriteLine("nothing to click named " + name);
+			return;
+		}
+		item.SimulateClick();
+		EngineLoop.Step();
+	}
+
+	// "The screen": the active objects' names, indented under their parents, with the texts they show.
+	public static string Screen()
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null))
+		{
+			Print(sb, root.transform, 0);
+		}
+		return sb.ToString();
+	}
+
+	static void Print(StringBuilder sb, Transform t, int depth)
+	{
+		if (!t.gameObject.activeSelf)
+		{
+			return;
+		}
+		tk2dTextMesh text = t.GetComponent<tk2dTextMesh>();
+		sb.Append(' ', depth * 2).Append(t.name);
+		if (text != null && !string.IsNullOrEmpty(text.text))
+		{
+			sb.Append(": ").Append(text.text.Replace("\n", " "));
+		}
+		sb.Append('\n');
+		for (int i = 0; i < t.childCount; i++)
+		{
+			Print(sb, t.GetChild(i), depth + 1);
+		}
+	}
+
+	static void StartServerIfNeeded(Uri url)
+	{
+		try
+		{
+			using (TcpClient client = new TcpClient())
+			{
+				client.Connect(url.Host, url.Port);
+				return;
+			}
+		}
+		catch (SocketException)
+		{
+		}
+		Thread server = new Thread(() => GameServer.Program.Main(new[] { url.Port.ToString() })) { IsBackground = true };
+		server.Start();
+		Thread.Sleep(300);
+	}
+}
