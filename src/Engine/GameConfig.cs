@@ -40,6 +40,9 @@ namespace Engine
 		public Dictionary<string, ProgressiveJackpotConfig> ProgressiveJackpotConfigs { get; set; } = new Dictionary<string, ProgressiveJackpotConfig>();
 		public Dictionary<string, TournamentConfig> TournamentConfigs { get; set; } = new Dictionary<string, TournamentConfig>();
 		public List<VIPPointGrant> VIPPoints { get; set; }
+		public List<WheelReward> WheelRewards { get; set; } = new List<WheelReward>();
+		public ConfigVariants<List<WheelRewardPayout>> WheelRewardPayoutVariants { get; set; } = new ConfigVariants<List<WheelRewardPayout>>();
+		public ConfigVariants<List<WheelReward>> WheelFTUEVariants { get; set; } = new ConfigVariants<List<WheelReward>>();
 		public double XpPerDoober { get; set; } = 1;
 		public int MaxXpDoobers { get; set; } = 10;
 		public int MaxFtueSeedsSpins { get; set; }
@@ -49,6 +52,12 @@ namespace Engine
 		public List<Level> Levels
 		{
 			get { return LevelVariants.Current ?? new List<Level>(); }
+		}
+
+		[JsonIgnore]
+		public List<WheelRewardPayout> WheelRewardPayouts
+		{
+			get { return WheelRewardPayoutVariants.Current ?? new List<WheelRewardPayout>(); }
 		}
 
 		[JsonIgnore]

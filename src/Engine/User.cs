@@ -348,6 +348,143 @@ namespace Engine
 			return resets;
 		}
 
+		public static readonly double[] TournamentRewardShares = { 0.5, 0.3, 0.2 };
+
+		public Tournament GetTournamentForMachine(string machineName)
+		{
+			Tournament tournament;
+			return TournamentCollection.Tournaments.TryGetValue(machineName, out tournament) ? tournament : null;
+		}
+
+		public void SetTournamentForMachine(string machineName, Tournament tournament)
+		{
+			TournamentCollection.Tournaments[machineName] = tournament;
+		}
+
+		public bool HasTournamentForMachine(string machineName)
+		{
+			return GetTournamentForMachine(machineName) != null;
+		}
+
+		public void ClearTournamentForMachine(string machineName)
+		{
+			TournamentCollection.Tournaments.Remove(machineName);
+		}
+
+		public bool HasTournamentStarted(string machineName)
+		{
+			Tournament tournament = GetTournamentForMachine(machineName);
+			return tournament != null && DateTime.UtcNow >= tournament.StartTime;
+		}
+
+		public bool HasTournamantStarted(string machineName)
+		{
+			return HasTournamentStarted(machineName);
+		}
+
+		public bool HasTournamantExpired(string machineName)
+		{
+			Tournament tournament = GetTournamentForMachine(machineName);
+			return tournament != null && DateTime.UtcNow >= tournament.StartTime + tournament.Duration;
+		}
+
+		// Moves the opponents along their recorded runs to the time gone by in the tournament.
+		public void StepTournament(string machineName)
+		{
+			Tournament tournament = GetTournamentForMachine(machineName);
+			if (tournament == null)
+			{
+				return;
+			}
+			TimeSpan elapsed = DateTime.UtcNow - tournament.StartTime;
+			foreach (TournamentEntrant opponent in tournament.Opponents)
+			{
+				foreach (TournamentDataPoint point in opponent.Recording ?? new List<TournamentDataPoint>())
+				{
+					if (point.Time <= elapsed)
+					{
+						opponent.CurrentScore = Math.Max(opponent.CurrentScore, point.EndScore);
+					}
+				}
+			}
+		}
+
+		// 0 is first: the opponents that scored more than the user are ahead of them.
+		public int GetPlaceInTournament(string machineName)
+		{
+			Tournament tournament = GetTournamentForMachine(machineName);
+			if (tournament == null)
+			{
+				return -1;
+			}
+			int place = 0;
+			foreach (TournamentEntrant opponent in tournament.Opponents)
+			{
+				if (opponent.CurrentScore > tournament.UserCurrentScore)
+				{
+					place++;
+				}
+			}
+			return place;
+		}
+
+		// The first three places share the reward pool: half, three tenths and a fifth.
+		public double CalculateTournamentRewardForPlace(string machineName, int place)
+		{
+			Tournament tournament = GetTournamentForMachine(machineName);
+			if (tournament == null || place < 0 || place >= TournamentRewardShares.Length)
+			{
+				return 0;
+			}
+			return Math.Floor(tournament.CurrentRewardPool * TournamentRewardShares[place]);
+		}
+
+		public double GrantTournamentReward(string machineName)
+		{
+			double reward = CalculateTournamentRewardForPlace(machineName, GetPlaceInTournament(machineName));
+			Credits += reward;
+			return reward;
+		}
+
+		// A spin in the machine's running tournament: its bet and win count for the user's score and run.
+		public void RecordSpin(string machineName, double bet, double win, bool bigWin)
+		{
+			Tournament tournament = GetTournamentForMachine(machineName);
+			if (tournament == null || !HasTournamentStarted(machineName) || HasTournamantExpired(machineName))
+			{
+				return;
+			}
+			double start = tournament.UserCurrentScore;
+			tournament.UserTotalBet += bet;
+			tournament.UserCurrentScore += win;
+			tournament.UserSpinCount++;
+			tournament.HasWonOneSpin |= win > 0;
+			tournament.UserRecording.Add(new TournamentDataPoint { Time = DateTime.UtcNow - tournament.StartTime, StartScore = start, EndScore = tournament.UserCurrentScore });
+		}
+
+		public void CompleteTurn(string machineName)
+		{
+			if (HasTournamentForMachine(machineName))
+			{
+				TournamentCollection.TournamentsPlayed++;
+			}
+		}
+
+		// Steps every tournament; returns the machines whose tournament is over.
+		public List<string> UpdateTournaments()
+		{
+			List<string> finished = new List<string>();
+			foreach (string machineName in new List<string>(TournamentCollection.Tournaments.Keys))
+			{
+				StepTournament(machineName);
+				if (HasTournamantExpired(machineName))
+				{
+					finished.Add(machineName);
+				}
+			}
+			return finished;
+		}
+
 		public void EnsureSetup(string deviceID)
 		{
 			if (string.IsNullOrEmpty(UserID))
