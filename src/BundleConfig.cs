@@ -4,7 +4,7 @@ using Engine;
 using Newtonsoft.Json;
 
 // The lobby side of the game's content (Bundles.bytes, JSON): its lobbies, high-roller machines, gifts and card colours.
-public class BundleConfig
+public partial class BundleConfig
 {
 	public static Platform CurrentPlatform { get; set; }
 
