@@ -92,6 +92,11 @@ public class Util
         ShowDecimals,
     }
 
+    public static string CreditFormat(double value, bool roundToThousands = false, bool roundToMillions = false)
+    {
+        return CreditFormat(value, roundToThousands, roundToMillions, DecimalFormat.OptionalDecimals);
+    }
+
     public static string CreditFormat(double value, bool roundToThousands, bool roundToMillions, DecimalFormat decimals)
     {
         string bucket = string.Empty;
