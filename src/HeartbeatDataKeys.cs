@@ -1,3 +1,5 @@
 public static class HeartbeatDataKeys
 {
+	public const string Inflow = "Inflow";
+	public const string TimedChallenge = "TimedChallenge";
 }
