@@ -2,4 +2,5 @@ using UnityEngine;
 
 public class TournamentMoreInfoWindow : MonoBehaviour
 {
+	public bool Open;
 }

@@ -1,3 +1,5 @@
 public class UserModNotif : DialogView
 {
+	public tk2dTextMesh Text;
+	public bool CloseOnReload;
 }
