@@ -21,6 +21,9 @@ public class LobbyCard : DownloadableLobbyCard
         Featured,
         FeaturedPointer,
         VIP,
+        Default = Standard,
+        ShowAsVIP = NewVIP,
+        CanClaimVIP = VIP,
         NewVIP
     }
     #endregion

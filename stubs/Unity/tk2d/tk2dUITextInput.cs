@@ -17,4 +17,9 @@ public class tk2dUITextInput : MonoBehaviour
 	{
 		isSelected = focus;
 	}
+
+	public void InputDeselected()
+	{
+		SetFocus(false);
+	}
 }
