@@ -6,11 +6,12 @@ public static class CrossPromotionManager
 {
 	private const string ConfigFile = "CrossPromotion.txt";
 
+	private static readonly RemoteAssetManager Assets = new RemoteAssetManager();
 	private static CrossPromotion current;
 
 	public static void Init()
 	{
-		RemoteJSON config = Util.AssetManager.Load<RemoteJSON>(RemoteAssetManager.GetPlatformUrl(ConfigFile));
+		RemoteJSON config = Assets.Load<RemoteJSON>(RemoteAssetManager.GetPlatformUrl(ConfigFile));
 		config.OnComplete += asset =>
 		{
 			current = config.Data != null && config.Data.ContainsKey("id") ? new CrossPromotion(config.Data) : null;

@@ -3,11 +3,12 @@ using UnityEngine;
 
 public class StageCard : MonoBehaviour
 {
-	public tk2dUIItem Button;
 	public tk2dTextMesh TitleText;
-	public GameObject LockedRoot;
-	public GameObject ActiveRoot;
-	public GameObject CompletedRoot;
+	public tk2dTextMesh DescriptionText;
+	public GameObject LockedState;
+	public GameObject ActiveState;
+	public GameObject CompletedState;
+	public tk2dUIItem Button;
 
 	public event Action<Stage> OnClick;
 
@@ -19,37 +20,37 @@ public class StageCard : MonoBehaviour
 		if (TitleText != null)
 		{
 			TitleText.text = stage.Title;
-			TitleText.Commit();
+		}
+		if (DescriptionText != null)
+		{
+			DescriptionText.text = stage.Description;
 		}
 		if (Button != null)
 		{
-			Button.OnClick -= Clicked;
-			Button.OnClick += Clicked;
+			Button.OnClick += () =>
+			{
+				if (OnClick != null)
+				{
+					OnClick(Stage);
+				}
+			};
 		}
 		TransitionToState(oldState ?? StageManager.Instance.GetCurrentState(stage));
 	}
 
 	public void TransitionToState(Stage.StageState state)
 	{
-		if (ActiveRoot != null)
+		if (LockedState != null)
 		{
-			ActiveRoot.SetActive(state == Stage.StageState.Active);
+			LockedState.SetActive(state == Stage.StageState.Unknown);
 		}
-		if (CompletedRoot != null)
+		if (ActiveState != null)
 		{
-			CompletedRoot.SetActive(state == Stage.StageState.Completed);
+			ActiveState.SetActive(state == Stage.StageState.Active);
 		}
-		if (LockedRoot != null)
+		if (CompletedState != null)
 		{
-			LockedRoot.SetActive(state != Stage.StageState.Active && state != Stage.StageState.Completed);
-		}
-	}
-
-	private void Clicked()
-	{
-		if (OnClick != null)
-		{
-			OnClick(Stage);
+			CompletedState.SetActive(state == Stage.StageState.Completed);
 		}
 	}
 }
