@@ -1,3 +1,41 @@
+using System;
+
 public class IdleGameState : SlotsGameState
 {
+	public override void EnterState()
+	{
+		base.EnterState();
+		View.OnSpin += View_OnSpin;
+		if (SlotsStateMachine.Autospinning)
+		{
+			View.AddTimerEntry(0.5f, () =>
+			{
+				if (Active && SlotsStateMachine.Autospinning)
+				{
+					View.Spin();
+				}
+			});
+		}
+	}
+
+	public override void ExitState()
+	{
+		View.OnSpin -= View_OnSpin;
+		base.ExitState();
+	}
+
+	private void View_OnSpin(object sender, EventArgs e)
+	{
+		if (!SlotMachine.CanSpin(User.BetAmount, User))
+		{
+			SlotsStateMachine.Autospinning = false;
+			View.RaiseCannotAffordSpin();
+			return;
+		}
+		View.StopAnimations(false);
+		LastSpin = SlotMachine.Spin(User.BetAmount, User, null);
+		View.SpinningStarted();
+		View.StartSpinningAllReels();
+		StateMachine.TransitionTo(new StopSpinningGameState());
+	}
 }

@@ -13,6 +13,23 @@ public class MachineOperation
 	public bool RunInBackground { get; set; }
 	public bool IsDone { get; private set; }
 
+	public IEnumerator Execute()
+	{
+		IEnumerator process = Process();
+		while (!IsDone && process.MoveNext())
+		{
+			yield return process.Current;
+		}
+		if (AutoComplete)
+		{
+			Complete();
+		}
+		while (!IsDone)
+		{
+			yield return null;
+		}
+	}
+
 	protected virtual IEnumerator Process()
 	{
 		yield break;
