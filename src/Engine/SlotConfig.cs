@@ -29,7 +29,6 @@ namespace Engine
 
 		public string Name { get; set; }
 		// What a spin costs: Credits (the bet), or one of another resource (e.g. FreeSpin).
-		public string BetResource { get; set; } = "Credits";
 		public int VisibleSymbolsPerReel { get; set; } = 3;
 		public string MachineCategory { get; set; }
 		public string MachineType { get; set; }
