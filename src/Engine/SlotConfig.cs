@@ -28,7 +28,6 @@ namespace Engine
 		}
 
 		public string Name { get; set; }
-		// What a spin costs: Credits (the bet), or one of another resource (e.g. FreeSpin).
 		public int VisibleSymbolsPerReel { get; set; } = 3;
 		public string MachineCategory { get; set; }
 		public string MachineType { get; set; }
