@@ -3,7 +3,8 @@ using System.Collections.Generic;
 namespace Engine
 {
 	// A machine's progressive jackpots (GameConfig.ProgressiveJackpotConfigs, by machine name): a bet of at least MinBet
-	// qualifies for them; each tier grows from its start value until won, the grand one up to GrandJackpotCap (0: no cap).
+	// qualifies for them; each tier grows from its start value until won (with time, and by BetContribution of each qualifying bet),
+	// the grand one up to GrandJackpotCap (0: no cap).
 	public class ProgressiveJackpotConfig
 	{
 		public class Tier
@@ -12,6 +13,7 @@ namespace Engine
 			public double StartValue { get; set; }
 			public double GrowthPerSecond { get; set; }
 			public double WinChancePerSecond { get; set; }
+			public double BetContribution { get; set; }
 		}
 
 		public double MinBet { get; set; }

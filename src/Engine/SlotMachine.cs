@@ -49,7 +49,7 @@ namespace Engine
 
 		public bool CanSpin(double betAmount, User user)
 		{
-			return betAmount > 0 && user.GetResource(GetBetResourceName()).Count >= GetSpinCost(betAmount);
+			return RespinPending(user) || betAmount > 0 && user.GetResource(GetBetResourceName()).Count >= GetSpinCost(betAmount);
 		}
 
 		public virtual Spin Spin(double betAmount, User user, SpinOptions options)
@@ -61,18 +61,112 @@ namespace Engine
 			}
 			Spin spin = new Spin { BetAmount = betAmount, SpinOptions = options };
 			SpinResult result = spin.Result;
-			result.SpinCost = new Resource { Name = GetBetResourceName(), Count = GetSpinCost(betAmount) };
+			bool respin = RespinPending(user);
+			user.BuffManager.Tick(Config.Name, GetBetResourceName());
+			result.SpinCost = new Resource { Name = GetBetResourceName(), Count = respin ? 0 : GetSpinCost(betAmount) };
 			user.UpdateResource(new Resource { Name = result.SpinCost.Name, Count = -result.SpinCost.Count });
 			Stop(result, betAmount, user, options);
+			GrantBuffs(result, user);
+			AwardJackpots(result, betAmount, user);
 			foreach (Winning winning in result.Winnings)
 			{
 				user.UpdateResource(new Resource { Name = winning.Reward.Name, Count = winning.Reward.Count });
 			}
-			if (result.SpinCost.Name == "Credits")
+			if (result.SpinCost.Name == "Credits" && result.SpinCost.Count > 0)
 			{
-				user.Exp += user.GetExpRewardForSpin(betAmount, 1);
+				double exp = user.GetExpRewardForSpin(betAmount, 1);
+				user.Exp += exp;
+				if (Config.GrantMachineXP)
+				{
+					user.UpdateResource(new Resource { Name = GameConfig.MachineXPResource + Config.Name, Count = exp });
+				}
 			}
+			// The machine's mastery grows with the biggest win on it.
+			if (spin.GetCreditsAwarded() > user.GetResource(Config.Name + "_highscore").Count)
+			{
+				user.SetResource(Config.Name + "_highscore", spin.GetCreditsAwarded());
+			}
+			result.IsLockedReelsLastSpin = user.BuffManager.GetLockedReels(Config.Name, GetBetResourceName()).Any(b => b.TurnsRemaining == 0);
 			return spin;
+		}
+
+		// Under a respin pattern (MultiStickyRespin, ReelRespin), the spins while wilds stay stuck or reels locked are respins: free.
+		private bool RespinPending(User user)
+		{
+			return Config.StickyPattern != null && Config.StickyPattern.EndsWith("Respin") && user.BuffManager.GetValidActiveBuffs(Config.Name, GetBetResourceName()).Any(b => b.TurnsRemaining > 0);
+		}
+
+		// With a StickyPattern, the wilds that land stick for the turns that StickyClearPattern ("<kind>:<turns>[:<melting states>]")
+		// gives (kind Melting: they melt away over them); with ReelRespin, a reel that shows only wilds locks instead.
+		protected void GrantBuffs(SpinResult result, User user)
+		{
+			if (string.IsNullOrEmpty(Config.StickyPattern))
+			{
+				return;
+			}
+			string[] clear = (Config.StickyClearPattern ?? string.Empty).Split(':');
+			int turns;
+			turns = clear.Length > 1 && int.TryParse(clear[1], out turns) ? turns : 1;
+			List<Buff> held = user.BuffManager.GetValidActiveBuffs(Config.Name, GetBetResourceName());
+			MachineSymbols window = result.MachineSymbols;
+			for (int reel = 0; reel < window.Count; reel++)
+			{
+				if (Config.StickyPattern == "ReelRespin")
+				{
+					if (window[reel].All(s => s.IsWild()) && !held.OfType<LockedReelBuff>().Any(b => b.ReelIndex == reel))
+					{
+						user.BuffManager.AddBuff(Config.Name, GetBetResourceName(), new LockedReelBuff { ReelIndex = reel, Stop = result.FinalPositions[reel], TotalTurns = turns });
+					}
+					continue;
+				}
+				for (int row = 0; row < window[reel].Count; row++)
+				{
+					if (window[reel][row].IsWild() && !held.OfType<StickySymbolBuff>().Any(b => b.X == reel && b.Y == row))
+					{
+						StickySymbolBuff sticky = clear[0] == "Melting" ? new MeltingStickySymbolBuff() : new StickySymbolBuff();
+						sticky.StuckSymbol = window[reel][row];
+						sticky.X = reel;
+						sticky.Y = row;
+						sticky.TotalTurns = turns;
+						user.BuffManager.AddBuff(Config.Name, GetBetResourceName(), sticky);
+					}
+				}
+			}
+		}
+
+		// Each qualifying credit bet (at least the machine's MinBet) adds its share to every progressive tier; a pay table entry paying
+		// a tier (RewardType GrandJackpot...) then wins that jackpot's value in credits, and below MinBet pays nothing.
+		// The jackpot starts again (User.ResetJackpot) once the machine has shown the win.
+		protected void AwardJackpots(SpinResult result, double betAmount, User user)
+		{
+			ProgressiveJackpotConfig config = GameConfig.Instance == null ? null : GameConfig.Instance.GetProgressiveConfigForMachine(Config.Name);
+			if (config == null)
+			{
+				return;
+			}
+			bool qualifies = GetBetResourceName() == "Credits" && betAmount >= config.MinBet;
+			foreach (ProgressiveJackpotConfig.Tier tier in config.Jackpots)
+			{
+				double cap = config.Cap(tier.Name);
+				double value = user.GetJackpot(Config.Name, tier.Name, tier.StartValue) + (qualifies ? betAmount * tier.BetContribution : 0);
+				user.Jackpots[Config.Name + ":" + tier.Name] = cap > 0 ? Math.Min(value, cap) : value;
+			}
+			for (int i = result.Winnings.Count - 1; i >= 0; i--)
+			{
+				Payout paid = result.Winnings[i].Payout;
+				if (!config.Jackpots.Any(t => t.Name == paid.RewardType))
+				{
+					continue;
+				}
+				if (!qualifies)
+				{
+					result.Winnings.RemoveAt(i);
+					continue;
+				}
+				double jackpot = user.GetJackpot(Config.Name, paid.RewardType, 0);
+				Payout payout = new Payout { Symbol = paid.Symbol, Type = paid.Type, Count = paid.Count, Amount = jackpot, LineCount = paid.LineCount };
+				result.Winnings[i] = new WinningProgressiveJackpot { JackPotTier = paid.RewardType, Payout = payout, Reward = new Resource { Name = "Credits", Count = jackpot } };
+			}
 		}
 
 		// Draws the stops and lays out and evaluates the window.
@@ -81,10 +175,20 @@ namespace Engine
 			SetStops(result, DrawStops(Config.Layout, options), betAmount, user, options);
 		}
 
+		// Locked reels keep their stop and stuck symbols their place.
 		protected void SetStops(SpinResult result, List<int> stops, double betAmount, User user, SpinOptions options)
 		{
+			List<Buff> buffs = user.BuffManager.GetValidActiveBuffs(Config.Name, GetBetResourceName());
+			foreach (LockedReelBuff locked in buffs.OfType<LockedReelBuff>().Where(b => b.ReelIndex < stops.Count))
+			{
+				stops[locked.ReelIndex] = locked.Stop;
+			}
 			result.FinalPositions = stops;
 			result.MachineSymbols = GetWindow(stops);
+			foreach (StickySymbolBuff sticky in buffs.OfType<StickySymbolBuff>().Where(b => b.X < Config.ReelCount && b.Y < Config.VisibleSymbolsPerReel))
+			{
+				result.MachineSymbols[sticky.X][sticky.Y] = Config.Symbols.Find(s => s.Name == sticky.StuckSymbol.Name) ?? sticky.StuckSymbol;
+			}
 			result.Winnings = Evaluate(result.MachineSymbols, betAmount, user, options);
 			result.AnticipationResults = Anticipate(result.MachineSymbols);
 		}

@@ -79,6 +79,7 @@ namespace Engine
 		// The progressive jackpots by machine and tier ("<machine>:<tier>"), and when they last grew.
 		public Dictionary<string, double> Jackpots { get; set; } = new Dictionary<string, double>();
 		public DateTime JackpotsUpdated { get; set; }
+		public BuffManager BuffManager { get; set; } = new BuffManager();
 
 		[JsonIgnore]
 		public double Credits
@@ -546,6 +547,8 @@ namespace Engine
 			PotentiallyUnconsumedSkus = PotentiallyUnconsumedSkus ?? new Dictionary<string, LeftOverPurchase>();
 			TournamentCollection = TournamentCollection ?? new TournamentCollection();
 			Jackpots = Jackpots ?? new Dictionary<string, double>();
+			BuffManager = BuffManager ?? new BuffManager();
+			BuffManager.ActiveBuffs = BuffManager.ActiveBuffs ?? new List<Buff>();
 		}
 	}
 }
