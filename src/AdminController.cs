@@ -7,20 +7,20 @@ public class AdminController : MonoBehaviour
 
 	public AdminState State { get; set; }
 
+	private static AdminLogger logger;
 	private readonly Dictionary<AdminState, AdminPage> pages = new Dictionary<AdminState, AdminPage>();
 
 	void Awake()
 	{
-		AdminLogger logger = new AdminLogger();
+		if (logger == null)
+		{
+			logger = new AdminLogger();
+		}
 		pages[AdminState.HOME] = new AdminHomePage(this);
 		pages[AdminState.GAMEPLAY] = PlatformConstants.GetConfig<MissionAppConfig>() != null ? (AdminPage)new AdminMissionPage(this) : new AdminPickSymbolsPage(this);
 		pages[AdminState.INCENTIVE] = new AdminIncentivePage(this);
 		pages[AdminState.LOG] = new AdminLogPage(this, logger);
 		pages[AdminState.MISC] = new AdminMiscPage(this);
-		if (UI == null)
-		{
-			UI = FindObjectOfType<UILogic>();
-		}
 	}
 
 	void OnGUI()
@@ -28,6 +28,10 @@ public class AdminController : MonoBehaviour
 		if (State == AdminState.OFF)
 		{
 			return;
+		}
+		if (UI == null)
+		{
+			UI = FindObjectOfType<UILogic>();
 		}
 		if (!pages.ContainsKey(State))
 		{
