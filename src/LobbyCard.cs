@@ -928,7 +928,7 @@ public class LobbyCard : DownloadableLobbyCard
         }
     }
 
-    public void PlayUnlockAnimation(bool scroll)
+    public void PlayUnlockAnimation(bool scroll = true)
     {
         m_unlocking = true;
         if (IsFlipped)

@@ -717,10 +717,10 @@ public class UILogic : MonoBehaviour
 		return dialog;
     }
 
-    public GenericDialog ShowGenericDialog(string title, string text, System.Action actionCallback, bool showXButton = false, bool closeOnAction = true)
+    public GenericDialog ShowGenericDialog(string title, string text, System.Action actionCallback = null, bool allowCancel = false, bool closeOnAction = true)
     {
         var dialog = DialogManager.CreateDialog<GenericDialog>("GenericDialog", "DialogPrefabs/");
-        dialog.Init(title, text, actionCallback, showXButton, closeOnAction);
+        dialog.Init(title, text, actionCallback, allowCancel, closeOnAction);
         DialogManager.Queue(dialog);
         return dialog;
     }
