@@ -139,7 +139,7 @@ public class LobbyCarousel : MonoBehaviour
             bool passes_conditions = true;
             foreach (Condition condition in carouselItem.Conditions)
             {
-                if (!condition.PassesConditions())
+                if (!condition.IsValid())
                 {
                     passes_conditions = false;
                     break;

@@ -414,7 +414,7 @@ public class SlotMachineView : ScreenBehavior
 			matchedTimerEntries.Clear();
 		}
 
-		if (!DragModeEnabled || Config.DisableDragSpin || GameLogic.UI.Modal != UILogic.ModalType.None)
+		if (!DragModeEnabled || Config.DisableDragSpin || GameLogic.UI.Modal != ModalMode.Off)
 		{
 			return;
 		}
