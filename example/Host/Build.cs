@@ -18,6 +18,16 @@ public static partial class Scenes
 	// Types one scene holds once: a field of such a type is wired to the existing one, never given a new child.
 	static readonly string[] Shared = { "UILogic", "PersistedLogicManager", "GameLogic", "SimpleMachineRoot", "LobbyOrthoLogic", "SlotsAudioManager", "UnityRunner" };
 
+	// Components that the code looks up on a GameObject field's object (Class.Field: Component).
+	static readonly Dictionary<string, string> Needs = new Dictionary<string, string>
+	{
+		{ "UILogic.ModalBG", "tk2dSprite" }, { "UILogic.ModalPrefab", "tk2dSprite" }, { "UILogic.CoinDropEmitter", "UnityEngine.ParticleSystem" },
+		{ "UILogic.FreeSpinSummaryDialog", "tk2dTextMesh" }, { "VIPPurchaseDialog.CardContainer", "tk2dUIItem" },
+		{ "LobbyCarousel.InitialBanner", "UnityEngine.BoxCollider" }, { "AutoPaylineElement.LayoutRoot", "UnityEngine.MeshFilter" },
+		{ "RacingFeatureView.GoalProgressIcon", "tk2dSprite" }, { "RacingFeatureView.InTheLeadToaster", "CreditAmountTarget" },
+		{ "ReelView.SymbolPrefab", "SymbolView" }, { "ExpandingWildFeatureView.ReelPrefab", "SymbolAnimation" },
+	};
+
 	static void Scene(string name, Action build)
 	{
 		EngineLoop.RegisterScene(name, () =>
@@ -195,7 +205,13 @@ public static partial class Scenes
 			{
 				continue;
 			}
+			string need;
+			Needs.TryGetValue(f.DeclaringType.Name + "." + f.Name, out need);
 			object value = Default(f.FieldType, f.Name, owner, depth);
+			if (need != null && value is GameObject)
+			{
+				Add((GameObject)value, new[] { Game(need) ?? typeof(tk2dSprite).Assembly.GetType(need) });
+			}
 			if (value != null)
 			{
 				f.SetValue(target, value);

@@ -150,13 +150,6 @@ public static partial class Scenes
 		manager.UI = ui;
 		ui.Camera = Part<Camera>(ui.gameObject, "UICamera");
 		ui.FlipCamera = Part<Camera>(ui.gameObject, "FlipCamera");
-		ui.ModalBG = Child(ui.gameObject, "ModalBG", typeof(tk2dSprite));
-		ui.ModalBG.SetActive(false);
-		ui.ModalPrefab = EngineLoop.BuildAsset(() => Prefab("Modal", null, typeof(tk2dSprite)));
-		ui.CoinDropEmitter = Child(ui.gameObject, "CoinDropEmitter", typeof(ParticleSystem));
-		ui.FreeSpinSummaryDialog = Child(ui.gameObject, "FreeSpinSummaryDialog");
-		Text(ui.FreeSpinSummaryDialog, "Text");
-		ui.FreeSpinSummaryDialog.SetActive(false);
 		ui.NotifDisplay = Text(ui.gameObject, "Notif");
 		ui.LargeNotifDisplay = Text(ui.gameObject, "LargeNotif");
 		ui.BoardWinDisplay = Text(ui.gameObject, "BoardWin");
