@@ -121,7 +121,7 @@ public static partial class Scenes
 
 	static Type Game(string name)
 	{
-		return typeof(LoadingBar).Assembly.GetType(name);
+		return string.IsNullOrEmpty(name) ? null : typeof(LoadingBar).Assembly.GetType(name);
 	}
 
 	// The placeholder art: one collection for every sprite, holding a blank sprite of each name asked for.

@@ -50,6 +50,16 @@ public static partial class Scenes
 		{ "MachineEventWinDialog", "MachineEventWinDialog" }, { "ExpBadge", "ExpBadge" },
 	};
 
+	// Other prefabs loaded by path: path, then the game class on its root (none: a bare object).
+	static readonly string[,] Prefabs =
+	{
+		{ "BonusFeatureEvents/MatchThree/MatchThreeBonusEventUI", "BasicFeatureUI" },
+		{ "BonusFeatureEvents/Watermark/WatermarkBonusEventUI", "WatermarkFeatureUI" },
+		{ "BonusFeatureEvents/Watermark/Watermark", "" }, { "BonusFeatureEvents/Watermark/WatermarkWinAnim", "" },
+		{ "BonusFeatureEvents/Watermark/WatermarkLoseAnim", "" }, { "HighRollerTransition", "CameraTransitionType" },
+		{ "MachineEventBonusPrefabs/MachineEventBonusView", "MainMachineEventBonusMachine" },
+	};
+
 	static readonly string[] Sounds =
 	{
 		"CreditsRollUp", "PayoutSound", "LevelUp", "RewardSummaryDialog", "RewardAppear", "CreditRollSingle", "StickyImpact",
@@ -74,6 +84,10 @@ public static partial class Scenes
 		for (int i = 0; i < Dialogs.GetLength(0); i++)
 		{
 			Resource("DialogPrefabs/" + Dialogs[i, 0], null, Game(Dialogs[i, 1]));
+		}
+		for (int i = 0; i < Prefabs.GetLength(0); i++)
+		{
+			Resource(Prefabs[i, 0], null, Game(Prefabs[i, 1]));
 		}
 		Resource("DialogPrefabs/CrossPromoLobbyCard", null, typeof(tk2dSprite), typeof(tk2dUIItem));
 		foreach (string ui in MachineUIs)
