@@ -1,3 +1,47 @@
+using System.Collections;
+using System.Collections.Generic;
+using Holoville.HOTween;
+using UnityEngine;
+
 public class HourlyMachineSpecificUI : BaseMachineSpecificUI
 {
+	public CountdownTimer SessionTimer;
+	public tk2dUIItem UnlockBonusSessionButton;
+	public tk2dTextMesh UpgradeResource;
+	public List<tk2dSprite> FadeOutOverlays;
+	public float FadeOutTime = 0.5f;
+
+	public override string GetType()
+	{
+		return "Hourly";
+	}
+
+	public void UpdateResources()
+	{
+		if (UpgradeResource != null)
+		{
+			UpgradeResource.text = UserManager.Instance.User.GetResource("UpgradeTokens").Count.ToString();
+		}
+		UpdateCredits(UserManager.Instance.User.Credits, true, false);
+	}
+
+	public IEnumerator BeginFadeOut(float fadeOutTime)
+	{
+		if (FadeOutOverlays != null)
+		{
+			foreach (tk2dSprite overlay in FadeOutOverlays)
+			{
+				overlay.gameObject.SetActive(true);
+				HOTween.To(overlay, fadeOutTime, new TweenParms().Prop("color", Color.black).Ease(EaseType.Linear));
+			}
+		}
+		float startVolume = AudioListener.volume;
+		for (float t = 0f; t < fadeOutTime; t += Time.deltaTime)
+		{
+			AudioListener.volume = startVolume * (1f - t / fadeOutTime);
+			yield return null;
+		}
+		yield return new WaitForSeconds(0.1f);
+		AudioListener.volume = startVolume;
+	}
 }
