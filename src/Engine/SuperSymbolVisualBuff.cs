@@ -10,5 +10,7 @@ namespace Engine
 		public int Y { get; set; }
 		public int Size { get; set; }
 		public List<int> TeaseOffsets { get; set; } = new List<int>();
+		// A tease: the super symbol only passes by on the spinning reels and doesn't land.
+		public bool IsTeasedMiss { get; set; }
 	}
 }
