@@ -106,7 +106,10 @@ namespace Engine
 			}
 			string[] clear = (Config.StickyClearPattern ?? string.Empty).Split(':');
 			int turns;
-			turns = clear.Length > 1 && int.TryParse(clear[1], out turns) ? turns : 1;
+			if (clear.Length < 2 || !int.TryParse(clear[1], out turns))
+			{
+				turns = 1;
+			}
 			List<Buff> held = user.BuffManager.GetValidActiveBuffs(Config.Name, GetBetResourceName());
 			MachineSymbols window = result.MachineSymbols;
 			for (int reel = 0; reel < window.Count; reel++)
