@@ -164,7 +164,7 @@ public class GameEventManager
         return modifierPercent;
     }
 
-    public BaseBonusFeatureModifier GetActiveBonusMachineEvent(string machine, bool isPrimaryMachine)
+    public BaseBonusFeatureModifier GetActiveBonusMachineEvent(string machine, bool isPrimaryMachine = true)
     {
         List<PromotionEvent> events = ActivePromotionEvents();
         BaseBonusFeatureModifier featureMachineEvent = null;

@@ -285,6 +285,12 @@ public abstract class LobbyBaseBehaviour : MonoBehaviour
         TransitionToSlot(bundle.Name, bundle.LoadType, card, (card as LobbyCard).Level);
     }
 
+    public void TransitionToSlot(string name)
+    {
+        BundleDescription bundle = ConfigManager.Instance.Bundles.FirstOrDefault(b => b.Name == name);
+        LoadSlot(name, bundle != null ? bundle.LoadType : null, 0);
+    }
+
     public void TransitionToSlot(string name, string type, DownloadableLobbyCard card, int level)
     {
         if (name == "ComingSoon")

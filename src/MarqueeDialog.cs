@@ -273,13 +273,13 @@ public class MarqueeDialog : DialogView
         {
             UserManager.Instance.TrackInflow("marquee_register", config.LinkReward);
             UserManager.Instance.User.Credits += config.LinkReward;
-            UserManager.Instance.Save(needsSync: true);
+            UserManager.Instance.Save(true);
 
             // bottom overlay
             UILogic ui = FindObjectOfType<UILogic>();
             if (ui != null && ui.CurrentSlotMachineUI != null)
             {
-                ui.CurrentSlotMachineUI.UpdateCredits(credits: UserManager.Instance.User.Credits, showChange: false, saveToDisk: false);
+                ui.CurrentSlotMachineUI.UpdateCredits(UserManager.Instance.User.Credits, instant: true);
             }
 
             // lobby

@@ -104,13 +104,13 @@ public class MissionOnCompletionOperation : MachineOperation
                              spendTitle,
                              defaultMessage,
                              spendMessage,
-                             accept: () =>
+                             onUnlock: () =>
                              {
                                  ExtendMission(mission, data);
                                  PurchasedExtension = true;
                                  MissionUtil.IncrementCurrentEnergyCost();
                              },
-                             cancel: showEnergySpendDialog);
+                             onPurchaseComplete: showEnergySpendDialog);
                 dialogManager.Queue(spendDialog, false);
             }
         };

@@ -483,7 +483,7 @@ public class ReelView : MonoBehaviour
         
     }
 
-    public int CompleteSpinAt(int position, bool immediate, List<int> anticipationSymbols, SyncReelStopData syncData, 
+    public int CompleteSpinAt(int position, bool immediate = false, List<int> anticipationSymbols = null, SyncReelStopData syncData = null, 
         bool userStopped = false, AnticipationResults anticipationResults = null, bool respinStop = false,
         AnimationCurve respinStopCurve = null, float respinStopDuration = 1, GameObject respinLandingAnimation = null, AudioClip respinLandingAudio = null, int minLandingZone = 0) 
     {

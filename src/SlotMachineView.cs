@@ -351,7 +351,7 @@ public class SlotMachineView : ScreenBehavior
 				}
 				else
 				{
-					UI.CurrentSlotMachineUI.HideProgressiveToasters(reset:false);
+					UI.CurrentSlotMachineUI.HideProgressiveToasters(animate:false);
 				}
 			}
 		}

@@ -47,6 +47,18 @@ public class SlotsAudioManager : MonoBehaviour
 		return length;
 	}
 
+	public float Play(AudioSource source, float volume = 1f, float startOffset = 0f, float duration = -1f)
+	{
+		if (source == null || source.clip == null)
+		{
+			return 0f;
+		}
+		source.volume = volume;
+		source.Play();
+		source.time = startOffset;
+		return duration > 0f ? duration : Mathf.Max(source.clip.length - startOffset, 0f);
+	}
+
 	public AudioSource PlayNewSource(AudioClip clip)
 	{
 		return clip == null ? null : NewSource(clip, 1f, false, GetMixerGroup("SFX"));

@@ -20,7 +20,7 @@ public class SweepstakesMananger
 		return Sweepstakes.FirstOrDefault(s => s.IsActive(DateTime.Now));
 	}
 
-	public int GetSweepstakesEntriesForPrice(int price)
+	public int GetSweepstakesEntriesForPrice(double price)
 	{
 		SweepstakesEvent active = GetActiveSweepstakesOrNull();
 		return active != null ? (int)Math.Floor(price / 100d * active.EntriesPerDollar) : 0;
@@ -32,7 +32,7 @@ public class SweepstakesMananger
 		return active != null ? (int)UserManager.Instance.User.GetResource(EntriesResource(active)).Count : 0;
 	}
 
-	public void LogPurchase(int price)
+	public void LogPurchase(double price)
 	{
 		SweepstakesEvent active = GetActiveSweepstakesOrNull();
 		int entries = GetSweepstakesEntriesForPrice(price);

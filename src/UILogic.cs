@@ -709,10 +709,10 @@ public class UILogic : MonoBehaviour
             null, true, true, false);
     }
 
-	public GenericTextDialog ShowGenericTextDialog(string text, System.Action actionCallback, System.Action action2Callback = null, bool showHeader = true, bool playSound = true, bool showXButton = false)
+	public GenericTextDialog ShowGenericTextDialog(string text, System.Action actionCallback = null, System.Action action2Callback = null, bool showHeader = true, bool playSound = true, bool allowCancel = false)
     {
 		var dialog = DialogManager.CreateDialog<GenericTextDialog>("GenericTextDialog", "DialogPrefabs/");
-		dialog.Init(text, actionCallback, action2Callback, showHeader, playSound, showXButton);
+		dialog.Init(text, actionCallback, action2Callback, showHeader, playSound, allowCancel);
 		DialogManager.Queue(dialog);
 		return dialog;
     }

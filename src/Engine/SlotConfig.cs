@@ -43,7 +43,7 @@ namespace Engine
 		public bool FullStopOnSpinClick { get; set; }
 		public bool GrantMachineXP { get; set; }
 		public bool HasCustomInfoDialog { get; set; }
-		public string MachineRarity { get; set; }
+		public int MachineRarity { get; set; }
 		public double BigWinThreshold { get; set; } = 10;
 		public double MegaWinThreshold { get; set; } = 25;
 		public double UltraWinThreshold { get; set; } = 50;
@@ -51,14 +51,14 @@ namespace Engine
 		public double HelpDialogMultiplier { get; set; } = 1;
 		public int ModulusAlignedSwaps { get; set; }
 		public string PaylineLayout { get; set; }
-		public string PaytableLayout { get; set; }
+		public List<PaytableEntry> PaytableLayout { get; set; }
 		public float SpinningSpeed { get; set; } = 1;
 		public string StickyClearPattern { get; set; }
 		public float StopBounceDistance { get; set; }
 		public float StopBounceDownTime { get; set; }
 		public float StopBounceUpTime { get; set; }
 		public List<string> SymbolBG { get; set; } = new List<string>();
-		public List<double> SymbolUpgradeCosts { get; set; }
+		public List<int> SymbolUpgradeCosts { get; set; }
 		public List<List<float>> PaylineColorValues { get; set; }
 		public List<Bet> Bets { get; set; }
 		public float SpinTimeBeforeFirstStop { get; set; } = 0.5f;

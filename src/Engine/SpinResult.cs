@@ -21,7 +21,7 @@ namespace Engine
 		public MultiScatterJackpotResult MultiScatterJackpotResult { get; set; }
 		public HypeHint HypeHint { get; set; }
 		public string WinningAssetName { get; set; }
-		public int TotalPicks { get; set; }
+		public Queue<PickRandomResult> TotalPicks { get; set; } = new Queue<PickRandomResult>();
 		public int ReplayCount { get; set; }
 		public bool IsLockedReelsLastSpin { get; set; }
 

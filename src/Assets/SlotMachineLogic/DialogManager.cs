@@ -49,7 +49,7 @@ namespace Assets.SlotMachineLogic
 			return dialog;
 		}
 
-		public void Queue(DialogView dialog, bool blocking = false)
+		public void Queue<T>(T dialog, bool blocking = false) where T : DialogView
 		{
 			if (dialog == null || m_current.Contains(dialog) || m_queued.Contains(dialog))
 			{
@@ -69,15 +69,15 @@ namespace Assets.SlotMachineLogic
 			return new List<DialogView>(m_current);
 		}
 
-		public List<DialogView> GetQueuedDialogs()
+		public Queue<DialogView> GetQueuedDialogs()
 		{
 			m_queued.RemoveAll(d => d == null);
-			return new List<DialogView>(m_queued);
+			return new Queue<DialogView>(m_queued);
 		}
 
 		public bool HasDialogQueued(Type type)
 		{
-			return GetCurrentDialogs().Exists(d => type.IsInstanceOfType(d)) || GetQueuedDialogs().Exists(d => type.IsInstanceOfType(d));
+			return GetCurrentDialogs().Exists(d => type.IsInstanceOfType(d)) || m_queued.Exists(d => d != null && type.IsInstanceOfType(d));
 		}
 
 		public void SetParentFor(GameObject instance)
