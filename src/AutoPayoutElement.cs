@@ -19,7 +19,9 @@ public class AutoPayoutElement : MonoBehaviour
     public enum Layout
     {
         Vertical,
-        Horizontal
+        Horizontal,
+        NORMAL = Vertical,
+        LOW = Horizontal
     }
 
     public Vector3 SymbolPos

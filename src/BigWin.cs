@@ -6,10 +6,12 @@ using Holoville.HOTween;
 
 public enum BigWinType
 {
+	Not,
 	BigWin,
 	MegaWin,
 	EpicWin,
-	FiveOfAKind
+	FiveOfAKind,
+	DoubleExp
 }
 
 public class BigWin : MonoBehaviour

@@ -641,7 +641,7 @@ public class UILogic : MonoBehaviour
 	}
 
 
-	public void ShowBoardBigWin (float time, BigWinType type, Action actionOnHit)
+	public void ShowBoardBigWin (float time, BigWinType type, Action actionOnHit = null)
 	{
 		BigWin.gameObject.SetActive (true);
 		BigWin.FireBigWin (time, type, actionOnHit);
