@@ -1,3 +1,4 @@
 public static class ExperimentTestGroup
 {
+	public const int A = 0;
 }
