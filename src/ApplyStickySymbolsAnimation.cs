@@ -1,3 +1,13 @@
+using System.Collections.Generic;
+using Engine;
+
 public class ApplyStickySymbolsAnimation : SlotAnimation
 {
+	public ApplyStickySymbolsAnimation()
+	{
+		Mandatory = true;
+		Stickies = new List<StickySymbolBuff>();
+	}
+
+	public List<StickySymbolBuff> Stickies { get; set; }
 }

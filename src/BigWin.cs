@@ -6,6 +6,8 @@ using Holoville.HOTween;
 
 public enum BigWinType
 {
+	Not = -1,
+	DoubleExp = -2,
 	BigWin,
 	MegaWin,
 	EpicWin,

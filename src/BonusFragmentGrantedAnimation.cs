@@ -1,3 +1,8 @@
 public class BonusFragmentGrantedAnimation : SlotAnimation
 {
+	public BonusFragmentGrantedAnimation(float stepTime)
+	{
+		Duration = stepTime;
+		UILockTime = stepTime;
+	}
 }

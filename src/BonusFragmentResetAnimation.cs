@@ -1,3 +1,7 @@
 public class BonusFragmentResetAnimation : SlotAnimation
 {
+	public BonusFragmentResetAnimation()
+	{
+		Mandatory = true;
+	}
 }

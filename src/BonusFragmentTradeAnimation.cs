@@ -1,3 +1,8 @@
 public class BonusFragmentTradeAnimation : SlotAnimation
 {
+	public BonusFragmentTradeAnimation()
+	{
+		UILockTime = 1f;
+		Mandatory = true;
+	}
 }

@@ -1,3 +1,7 @@
 public class DoubleExpBannerAnimation : SlotAnimation
 {
+	public DoubleExpBannerAnimation()
+	{
+		Duration = 2f;
+	}
 }

@@ -1,3 +1,7 @@
 public class NoShiftReelsAnimation : SlotAnimation
 {
+	public NoShiftReelsAnimation()
+	{
+		Duration = 0f;
+	}
 }

@@ -1,3 +1,11 @@
+using Engine;
+
 public class ShowAchievementCompletedAnimation : SlotAnimation
 {
+	public ShowAchievementCompletedAnimation()
+	{
+		WaitForCompletion();
+	}
+
+	public Achievement Achievement { get; set; }
 }

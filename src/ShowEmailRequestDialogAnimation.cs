@@ -1,3 +1,7 @@
 public class ShowEmailRequestDialogAnimation : SlotAnimation
 {
+	public ShowEmailRequestDialogAnimation()
+	{
+		WaitForCompletion();
+	}
 }

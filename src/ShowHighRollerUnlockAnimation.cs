@@ -1,3 +1,11 @@
+using Engine;
+
 public class ShowHighRollerUnlockAnimation : SlotAnimation
 {
+	public ShowHighRollerUnlockAnimation()
+	{
+		WaitForCompletion();
+	}
+
+	public HighRollerConfig Config { get; set; }
 }

@@ -1,3 +1,7 @@
 public class ShowSaleDialogAnimation : SlotAnimation
 {
+	public ShowSaleDialogAnimation()
+	{
+		WaitForCompletion();
+	}
 }

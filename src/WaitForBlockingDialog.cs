@@ -1,3 +1,7 @@
 public class WaitForBlockingDialog : SlotAnimation
 {
+	public WaitForBlockingDialog()
+	{
+		WaitForCompletion();
+	}
 }

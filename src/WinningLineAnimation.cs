@@ -1,3 +1,11 @@
+using Engine;
+
 public class WinningLineAnimation : SlotAnimation
 {
+	public WinningLineAnimation()
+	{
+		CanLoop = true;
+	}
+
+	public WinningLine Line { get; set; }
 }

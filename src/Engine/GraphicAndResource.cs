@@ -1,6 +1,8 @@
 namespace Engine
 {
-	public class GraphicAndResource
+	// A prize and the sprite that shows it.
+	public class GraphicAndResource : Resource
 	{
+		public string Graphic { get; set; }
 	}
 }
