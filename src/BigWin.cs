@@ -11,8 +11,7 @@ public enum BigWinType
 	BigWin,
 	MegaWin,
 	EpicWin,
-	FiveOfAKind,
-	DoubleExp
+	FiveOfAKind
 }
 
 public class BigWin : MonoBehaviour
