@@ -80,6 +80,8 @@ namespace Engine
 		public List<RacingConfig> RacingConfigs { get; set; }
 		// The locked reels feature's own config, as written; the feature reads it.
 		public JToken LockedReelsConfigs { get; set; }
+		// The chains over the window's cells (BreakingChainsSlotFeature), as "ChainLayout": {"Grid": [[chains per row] per reel]}.
+		public ChainLayout ChainLayout { get; set; }
 		// Per symbol, the bonus multiplier of each upgrade level.
 		public Dictionary<string, List<double>> SymbolLevels { get; set; } = new Dictionary<string, List<double>>();
 		// How many of each symbol have landed so far in the current stop (for the landing sounds).

@@ -15,6 +15,7 @@ namespace Engine
 			Config = config;
 			m_results = results;
 			m_random = random;
+			Features.AddRange(ISlotFeature.For(config));
 		}
 
 		public SlotConfig Config { get; private set; }
@@ -66,6 +67,7 @@ namespace Engine
 			result.SpinCost = new Resource { Name = GetBetResourceName(), Count = respin ? 0 : GetSpinCost(betAmount) };
 			user.UpdateResource(new Resource { Name = result.SpinCost.Name, Count = -result.SpinCost.Count });
 			Stop(result, betAmount, user, options);
+			Features.OfType<ISlotFeature>().ToList().ForEach(f => f.OnSpin(this, spin, user));
 			GrantBuffs(result, user);
 			AwardJackpots(result, betAmount, user);
 			foreach (Winning winning in result.Winnings)
