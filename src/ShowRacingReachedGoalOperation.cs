@@ -1,3 +1,28 @@
+using System.Collections;
+using Engine;
+using UnityEngine;
+
 public class ShowRacingReachedGoalOperation : MachineViewOperation
 {
+	private const float FinishSeconds = 1f;
+
+	public ShowRacingReachedGoalOperation(SimpleMachineView view)
+		: base(view)
+	{
+		SkipBlock = true;
+	}
+
+	// A race that reached its goal plays out its finish, then the track is set up again and the machine's buttons come back.
+	protected override IEnumerator Process()
+	{
+		RacingFeatureView racing = View.GetComponent<RacingFeatureView>();
+		RacingFeature feature = View.Machine.GetFeature<RacingFeature>();
+		if (racing == null || feature == null || !feature.GoalReached)
+		{
+			yield break;
+		}
+		yield return new WaitForSeconds(Mathf.Max(FinishSeconds, racing.ToasterShowTime));
+		racing.ResetRaceGUI();
+		View.Root.EnableDisableUIButtons(true);
+	}
 }
