@@ -2,4 +2,5 @@ using System;
 
 public class BetChangedEventArgs : EventArgs
 {
+	public float BetValue { get; set; }
 }

@@ -2,4 +2,5 @@ using System;
 
 public class ReelTouchedEventArgs : EventArgs
 {
+	public int ReelIndex { get; set; }
 }

@@ -2,4 +2,5 @@ using System;
 
 public class SpinCompleteEventArgs : EventArgs
 {
+	public int ReelIndex { get; set; }
 }
