@@ -10,6 +10,7 @@ using UnityEngine;
 using System.Linq;
 using RTTournaments;
 using UnityEngine.Analytics;
+using Talvirio;
 
 public class PreLobbyLogic : MonoBehaviour
 {
