@@ -1,6 +1,53 @@
+using System;
+
 namespace Engine
 {
-	public class DealNoDealBonusMachine
+	// Makes offers between the config's bounds (times the bet); the player takes one, or passes while tries remain. The taken offer is paid.
+	public class DealNoDealBonusMachine : ISlotMachine
 	{
+		private Random m_random;
+		private User m_user;
+
+		public DealNoDealBonusMachine(DealNoDealConfig config)
+		{
+			Config = config;
+		}
+
+		public DealNoDealConfig Config { get; private set; }
+		public double Low { get; private set; }
+		public double High { get; private set; }
+		public double Offer { get; private set; }
+		public int Tries { get; private set; }
+
+		public string GetBetResourceName()
+		{
+			return Config.BetResource;
+		}
+
+		public void Start(User user, Random random)
+		{
+			m_user = user;
+			m_random = random;
+			Low = Config.MinOffer * user.BetAmount;
+			High = Config.MaxOffer * user.BetAmount;
+			Tries = Config.NumPicks;
+		}
+
+		// A new offer, whole credits between Low and High; the first is free, each next one uses a try.
+		public double NextOffer()
+		{
+			if (Offer > 0)
+			{
+				Tries--;
+			}
+			Offer = Math.Round(Low + m_random.NextDouble() * (High - Low));
+			return Offer;
+		}
+
+		public double Take()
+		{
+			m_user.UpdateResource(new Resource { Name = "Credits", Count = Offer });
+			return Offer;
+		}
 	}
 }

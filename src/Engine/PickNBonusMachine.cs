@@ -1,6 +1,31 @@
 namespace Engine
 {
+	// A turn takes one of the bet resource, draws one of the config's picks and grants it.
 	public class PickNBonusMachine : ISlotMachine
 	{
+		public PickNBonusMachine(PickNConfig config)
+		{
+			Config = config;
+		}
+
+		public PickNConfig Config { get; private set; }
+
+		public string GetBetResourceName()
+		{
+			return Config.BetResource;
+		}
+
+		public Spin Spin(double betAmount, User user, SpinOptions options)
+		{
+			options = options ?? new SpinOptions();
+			Spin spin = new Spin { BetAmount = betAmount, SpinOptions = options };
+			spin.Result.SpinCost = new Resource { Name = GetBetResourceName(), Count = 1 };
+			user.UpdateResource(new Resource { Name = spin.Result.SpinCost.Name, Count = -1 });
+			Resource pick = Config.Picks[options.Next(Config.Picks.Count)];
+			Resource won = new Resource { Name = pick.Name, Count = pick.Count };
+			spin.Result.WinningResources.Add(won);
+			user.UpdateResource(won);
+			return spin;
+		}
 	}
 }
