@@ -1,19 +1,17 @@
-using System;
-
 namespace Collapsing
 {
 	public class UpToMaxOperationLimiter : IGridOperationLimiter
 	{
-		private readonly int m_max;
-
 		public UpToMaxOperationLimiter(int max)
 		{
-			m_max = max;
+			Max = max;
 		}
 
-		public int GetMaxOperations(Random random)
+		public int Max { get; private set; }
+
+		public int GetOperationLimit(System.Random random)
 		{
-			return m_max;
+			return Max;
 		}
 	}
 }

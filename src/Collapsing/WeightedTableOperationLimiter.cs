@@ -1,29 +1,36 @@
-using System;
-using System.Linq;
-
 namespace Collapsing
 {
-	// Draws each play's limit of collapses from a weighted table.
 	public class WeightedTableOperationLimiter : IGridOperationLimiter
 	{
-		private readonly WeightedTableOperationLimiterConfig m_config;
-
 		public WeightedTableOperationLimiter(WeightedTableOperationLimiterConfig config)
 		{
-			m_config = config;
+			Config = config ?? new WeightedTableOperationLimiterConfig();
 		}
 
-		public int GetMaxOperations(Random random)
+		public WeightedTableOperationLimiterConfig Config { get; private set; }
+
+		// Draws a row with a chance proportional to its weight.
+		public int GetOperationLimit(System.Random random)
 		{
-			double pick = random.NextDouble() * m_config.Weights.Values.Sum();
-			foreach (var entry in m_config.Weights.OrderBy(w => w.Key))
+			int total = 0;
+			foreach (WeightedTableOperationLimiterConfig.Row row in Config.Table)
 			{
-				if ((pick -= entry.Value) < 0)
+				total += System.Math.Max(0, row.Weight);
+			}
+			if (total == 0)
+			{
+				return 0;
+			}
+			int pick = random.Next(total);
+			foreach (WeightedTableOperationLimiterConfig.Row row in Config.Table)
+			{
+				pick -= System.Math.Max(0, row.Weight);
+				if (pick < 0)
 				{
-					return entry.Key;
+					return row.Operations;
 				}
 			}
-			return m_config.Weights.Keys.DefaultIfEmpty(0).Max();
+			return 0;
 		}
 	}
 }

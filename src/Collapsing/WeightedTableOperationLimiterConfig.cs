@@ -2,9 +2,15 @@ using System.Collections.Generic;
 
 namespace Collapsing
 {
-	// The weight of each limit of collapses, by the limit: {"Weights": {"0": 50, "1": 30, "4": 5}}.
+	// { "Table": [ { "Operations": 3, "Weight": 10 }, ... ] }
 	public class WeightedTableOperationLimiterConfig
 	{
-		public Dictionary<int, double> Weights { get; set; } = new Dictionary<int, double>();
+		public List<Row> Table { get; set; } = new List<Row>();
+
+		public class Row
+		{
+			public int Operations { get; set; }
+			public int Weight { get; set; }
+		}
 	}
 }
