@@ -2,4 +2,6 @@ using UnityEngine;
 
 public class MultiScatterJackpotModule : MonoBehaviour
 {
+	public tk2dTextMesh RewardText;
+	public AudioClip Sound;
 }

@@ -1,6 +1,7 @@
 namespace Engine
 {
-	public class MultiMachineConfig
+	// The config of a game that plays several single-line machines together.
+	public class MultiMachineConfig : BonusBaseConfig
 	{
 	}
 }
