@@ -34,7 +34,7 @@ namespace Collapsing
 			CollapsingReelGameResult result = new CollapsingReelGameResult { BetResource = new Resource { Name = state.BetResource.Name, Count = state.BetResource.Count }, CreditResultScalar = state.CreditsBet };
 			user.UpdateResource(new Resource { Name = state.BetResource.Name, Count = -state.BetResource.Count });
 			user.UpdateResource(new Resource { Name = Config.Name + "_SpinCount", Count = 1 });
-			int max = m_limiter.GetMaxOperations(m_random);
+			int max = m_limiter.GetOperationLimit(m_random);
 			List<List<string>> grid = Enumerable.Range(0, Config.Width).Select(x => new List<string>()).ToList();
 			Fill(grid, max > 0);
 			result.StartingGrid = Copy(grid);

@@ -3,37 +3,30 @@ using System.Linq;
 
 namespace Engine
 {
-	// Chains lie over the window's cells; each winning symbol on a chained cell breaks one of its chains. Once every chain is
-	// broken, the next spin lays the starting chains again.
-	public class BreakingChainsSlotFeature : ISlotFeature
+	// Chains over the reels' cells: a win through a chained cell breaks one of its chains.
+	public class BreakingChainsSlotFeature
 	{
-		private readonly ChainLayout m_start;
-
-		public BreakingChainsSlotFeature(ChainLayout start)
+		public BreakingChainsSlotFeature(ChainLayout layout)
 		{
-			m_start = start;
-			ChainState = start.DeepCopy();
+			ChainState = layout;
 		}
 
-		public ChainLayout ChainState { get; private set; }
+		public ChainLayout ChainState { get; set; }
 
-		public void OnSpin(SlotMachine machine, Spin spin, User user)
+		// Breaks a chain on each of the winning cells that still has one, and adds what broke to the spin.
+		public ChainsDisplayMechanic BreakChains(SpinResult result, IEnumerable<Point2> winningCells)
 		{
-			if (ChainState.Grid.All(r => r.All(c => c <= 0)))
-			{
-				ChainState = m_start.DeepCopy();
-			}
 			ChainsDisplayMechanic display = new ChainsDisplayMechanic();
-			IEnumerable<SymbolWithPosition> winners = spin.Result.Winnings.SelectMany(w => w is WinningLine ? ((WinningLine)w).GetWinningPaylineSymbols(true) : w is WinningScatter ? ((WinningScatter)w).Symbols : new List<SymbolWithPosition>());
-			foreach (SymbolWithPosition cell in winners.GroupBy(s => s.x * 1000 + s.y).Select(g => g.First()))
+			foreach (Point2 cell in winningCells.GroupBy(c => c.x * 1000 + c.y).Select(g => g.First()))
 			{
-				if (cell.x < ChainState.Width && cell.y < ChainState.Grid[cell.x].Count && ChainState.Grid[cell.x][cell.y] > 0)
+				if (cell.x < ChainState.Width && cell.y < ChainState.Height && ChainState.Grid[cell.x][cell.y] > 0)
 				{
 					ChainState.Grid[cell.x][cell.y]--;
-					display.ChainsToBreak.Add(new Point2 { x = cell.x, y = cell.y });
+					display.ChainsToBreak.Add(cell);
 				}
 			}
-			spin.Result.DisplayMechanics.Add(display);
+			result.DisplayMechanics.Add(display);
+			return display;
 		}
 	}
 }

@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace Engine
 {
-	// The chains over the window: Grid[reel][row] chains on each cell.
+	// The chains on the reels: Grid[reel][row] holds how many chains still bind that cell.
 	public class ChainLayout
 	{
 		public List<List<int>> Grid { get; set; } = new List<List<int>>();
@@ -15,12 +15,12 @@ namespace Engine
 
 		public int Height
 		{
-			get { return Grid.Count == 0 ? 0 : Grid.Max(r => r.Count); }
+			get { return Grid.Count == 0 ? 0 : Grid[0].Count; }
 		}
 
 		public ChainLayout DeepCopy()
 		{
-			return new ChainLayout { Grid = Grid.Select(r => new List<int>(r)).ToList() };
+			return new ChainLayout { Grid = Grid.Select(reel => new List<int>(reel)).ToList() };
 		}
 	}
 }

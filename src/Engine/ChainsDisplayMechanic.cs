@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Engine
 {
-	// The cells whose chain a spin broke (one each).
+	// The chained cells that a spin breaks a chain of.
 	public class ChainsDisplayMechanic : DisplayMechanic
 	{
 		public List<Point2> ChainsToBreak { get; set; } = new List<Point2>();

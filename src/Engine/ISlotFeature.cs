@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 
 namespace Engine
 {
@@ -13,7 +16,8 @@ namespace Engine
 			List<object> features = new List<object>();
 			if (config.LockedReelsConfigs != null)
 			{
-				features.Add(new LockedReelsFeature(config));
+				JToken token = config.LockedReelsConfigs;
+				features.Add(new LockedReelsFeature((token is JArray ? token.First : token).ToObject<LockedReelsConfig>()));
 			}
 			if (config.RacingConfigs != null && config.RacingConfigs.Count > 0)
 			{
@@ -32,6 +36,47 @@ namespace Engine
 				features.Add(new MysterySymbolFeature());
 			}
 			return features;
+		}
+
+		// Plays the machine's features on a spin whose reels have stopped: the window changes first (mystery symbols, locked reels,
+		// then the wins found again), then the wins of locked spins are multiplied, and the features that follow the wins move on.
+		static void Play(SlotMachine machine, Spin spin, User user)
+		{
+			SpinResult result = spin.Result;
+			foreach (ISlotFeature feature in machine.Features.OfType<ISlotFeature>())
+			{
+				feature.OnSpin(machine, spin, user);
+			}
+			LockedReelsFeature locked = machine.GetFeature<LockedReelsFeature>();
+			if (locked != null && locked.Buffs.Any(b => b.TurnsRemaining > 0))
+			{
+				locked.Apply(result.MachineSymbols);
+				result.Winnings = machine.Evaluate(result.MachineSymbols, spin.BetAmount, user, spin.SpinOptions);
+				foreach (Winning winning in result.Winnings.Where(w => w.Reward != null && w.Reward.Name == "Credits"))
+				{
+					winning.Multiplier *= locked.CurrentMultiplier;
+					winning.Reward.Count *= locked.CurrentMultiplier;
+				}
+			}
+			if (locked != null)
+			{
+				locked.OnSpinEnd(result);
+			}
+			BreakingChainsSlotFeature chains = machine.GetFeature<BreakingChainsSlotFeature>();
+			if (chains != null)
+			{
+				chains.BreakChains(result, result.Winnings.SelectMany(WinningCells).Select(s => new Point2 { x = s.x, y = s.y }));
+			}
+			RacingFeature racing = machine.GetFeature<RacingFeature>();
+			if (racing != null)
+			{
+				racing.Race(spin, user, spin.SpinOptions.PRNG ?? new Random());
+			}
+		}
+
+		private static IEnumerable<SymbolWithPosition> WinningCells(Winning winning)
+		{
+			return winning is WinningLine ? ((WinningLine)winning).GetWinningPaylineSymbols(true) : winning is WinningScatter ? ((WinningScatter)winning).Symbols : Enumerable.Empty<SymbolWithPosition>();
 		}
 	}
 }

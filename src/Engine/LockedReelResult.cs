@@ -2,13 +2,10 @@ using System.Collections.Generic;
 
 namespace Engine
 {
-	// What the locked reels feature did on the last spin.
+	// What the last spin did to the locked reels: the reels locked now, and whether the feature ended with it.
 	public class LockedReelResult
 	{
-		// The spin locked the reels (the feature started).
-		public bool OnTrigger { get; set; }
-		// The spin was the feature's last respin.
-		public bool OnSpinEnd { get; set; }
 		public List<int> LockedReels { get; set; } = new List<int>();
+		public bool OnSpinEnd { get; set; }
 	}
 }

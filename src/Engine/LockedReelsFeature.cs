@@ -1,76 +1,69 @@
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 
 namespace Engine
 {
-	// Locks the reels that show the trigger symbol (LockedReelBuff: the machine holds their stops) while the others respin
-	// with a growing win multiplier (see LockedReelsConfig).
-	public class LockedReelsFeature : ISlotFeature
+	// Locks the reels that show the trigger symbol: while locked, each spin shows them unchanged (Apply, before the wins are found)
+	// and its wins are multiplied; after the spin (OnSpinEnd) new reels lock and the turns count down.
+	public class LockedReelsFeature
 	{
-		private readonly SlotConfig m_config;
-
-		public LockedReelsFeature(SlotConfig config)
+		public LockedReelsFeature(LockedReelsConfig config)
 		{
-			m_config = config;
-			JToken token = config.LockedReelsConfigs;
-			Configs = token is JArray ? token.ToObject<List<LockedReelsConfig>>() : new List<LockedReelsConfig> { token.ToObject<LockedReelsConfig>() };
-			LastLockedReelsConfig = Configs.FirstOrDefault() ?? new LockedReelsConfig();
+			LastLockedReelsConfig = config;
 		}
 
-		public List<LockedReelsConfig> Configs { get; private set; }
 		public LockedReelsConfig LastLockedReelsConfig { get; private set; }
-		public LockedReelResult LockedReelResult { get; private set; }
-		public double CurrentMultiplier { get; private set; } = 1;
+		public LockedReelResult LockedReelResult { get; private set; } = new LockedReelResult();
+		public List<LockedReelBuff> Buffs { get; private set; } = new List<LockedReelBuff>();
+		public int LockedSpins { get; private set; }
+
+		public int CurrentMultiplier
+		{
+			get
+			{
+				List<int> multipliers = LastLockedReelsConfig.Multipliers;
+				return multipliers.Count == 0 ? 1 : multipliers[System.Math.Min(LockedSpins, multipliers.Count - 1)];
+			}
+		}
 
 		public IList<LockedReelBuff> GetLockedReelBuffs(User user)
 		{
-			return user.BuffManager.GetLockedReels(m_config.Name, m_config.BetResource ?? "Credits");
+			return Buffs;
 		}
 
-		public void OnSpin(SlotMachine machine, Spin spin, User user)
+		public void Apply(MachineSymbols window)
 		{
-			SpinResult result = spin.Result;
-			IList<LockedReelBuff> locked = GetLockedReelBuffs(user);
-			LockedReelResult = new LockedReelResult { LockedReels = locked.Select(b => b.ReelIndex).ToList() };
-			if (locked.Count > 0)
+			foreach (LockedReelBuff buff in Buffs.Where(b => b.TurnsRemaining > 0 && b.ReelIndex < window.Count))
 			{
-				LockedReelBuff first = locked[0];
-				List<double> multipliers = LastLockedReelsConfig.Multipliers;
-				CurrentMultiplier = multipliers.Count == 0 ? 1 : multipliers[System.Math.Min(first.TotalTurns - first.TurnsRemaining - 1, multipliers.Count - 1)];
-				foreach (Winning winning in result.Winnings.Where(w => w.Reward != null && w.Reward.Name == "Credits"))
-				{
-					winning.Multiplier *= CurrentMultiplier;
-					winning.Reward.Count *= CurrentMultiplier;
-				}
-				if (LastLockedReelsConfig.EndCondition == "untillose")
-				{
-					foreach (LockedReelBuff buff in locked)
-					{
-						buff.TurnsRemaining = result.Winnings.Count == 0 ? 0 : System.Math.Max(buff.TurnsRemaining, 1);
-					}
-				}
-				LockedReelResult.OnSpinEnd = locked.All(b => b.TurnsRemaining == 0);
-				return;
+				window[buff.ReelIndex] = new List<Symbol>(buff.Symbols);
 			}
-			CurrentMultiplier = 1;
-			foreach (LockedReelsConfig config in Configs)
+		}
+
+		public LockedReelResult OnSpinEnd(SpinResult result)
+		{
+			Buffs.RemoveAll(b => b.TurnsRemaining <= 0);
+			bool locked = Buffs.Count > 0;
+			bool won = result.Winnings.Count > 0;
+			if (locked)
 			{
-				List<int> reels = Enumerable.Range(0, result.MachineSymbols.Count).Where(r => result.MachineSymbols[r].Any(s => s.Name == config.TriggerSymbol)).ToList();
-				if (result.MachineSymbols.Sum(r => r.Count(s => s.Name == config.TriggerSymbol)) < config.TriggerCount)
-				{
-					continue;
-				}
-				LastLockedReelsConfig = config;
-				foreach (int reel in reels)
-				{
-					user.BuffManager.AddBuff(m_config.Name, m_config.BetResource ?? "Credits", new LockedReelBuff { ReelIndex = reel, Stop = result.FinalPositions[reel], TotalTurns = config.Turns });
-				}
-				LockedReelResult.OnTrigger = true;
-				LockedReelResult.LockedReels = reels;
-				CurrentMultiplier = config.Multipliers.FirstOrDefault();
-				return;
+				LockedSpins++;
+				Buffs.ForEach(b => b.TurnsRemaining = LastLockedReelsConfig.EndCondition == "untillose" && !won ? 0 : b.TurnsRemaining - 1);
 			}
+			for (int reel = 0; reel < result.MachineSymbols.Count; reel++)
+			{
+				if (!Buffs.Any(b => b.ReelIndex == reel) && result.MachineSymbols[reel].Any(s => s.Name == LastLockedReelsConfig.TriggerSymbol))
+				{
+					Buffs.Add(new LockedReelBuff { ReelIndex = reel, Symbols = new List<Symbol>(result.MachineSymbols[reel]), TotalTurns = LastLockedReelsConfig.Turns, TurnsRemaining = LastLockedReelsConfig.Turns });
+				}
+			}
+			bool ended = locked && Buffs.All(b => b.TurnsRemaining == 0);
+			if (ended)
+			{
+				LockedSpins = 0;
+			}
+			LockedReelResult = new LockedReelResult { LockedReels = Buffs.Where(b => b.TurnsRemaining > 0).Select(b => b.ReelIndex).ToList(), OnSpinEnd = ended };
+			result.IsLockedReelsLastSpin = ended;
+			return LockedReelResult;
 		}
 	}
 }

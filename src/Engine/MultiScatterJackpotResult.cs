@@ -1,8 +1,8 @@
 namespace Engine
 {
+	// The multi-scatter jackpot a spin won: how many scatters it showed and what they paid.
 	public class MultiScatterJackpotResult
 	{
-		// The jackpot's count of scatter symbols (one of the config's MatchCounts).
 		public int MatchCount { get; set; }
 		public Resource Reward { get; set; }
 	}

@@ -1,19 +1,16 @@
-using System.Collections.Generic;
-
 namespace Engine
 {
-	// One stage of the race: each contender runs MovePerSymbol for each of its symbol (ContenderSymbols[i]) that lands; every
-	// SmallRewardFrequency (MediumRewardFrequency) part of FinishLineDistance the leader passes pays SmallReward (MediumReward)
-	// times the bet when the player's contender leads, and reaching the finish line pays GoalReward times the bet.
+	// A racing stage (SlotConfig "RacingConfig"): the finish line, the contenders' move per spin, and the small and medium rewards
+	// (bet multipliers) met every SmallRewardFrequency / MediumRewardFrequency of the distance.
 	public class RacingConfig
 	{
-		public float FinishLineDistance { get; set; } = 100;
+		public float FinishLineDistance { get; set; } = 100f;
+		public int Contenders { get; set; } = 4;
+		public float MinMove { get; set; } = 1f;
+		public float MaxMove { get; set; } = 5f;
 		public float SmallRewardFrequency { get; set; } = 0.1f;
-		public float MediumRewardFrequency { get; set; } = 0.5f;
+		public float MediumRewardFrequency { get; set; } = 0.25f;
 		public double SmallReward { get; set; } = 1;
 		public double MediumReward { get; set; } = 5;
-		public double GoalReward { get; set; } = 20;
-		public float MovePerSymbol { get; set; } = 1;
-		public List<string> ContenderSymbols { get; set; } = new List<string>();
 	}
 }
