@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Engine
@@ -17,7 +18,7 @@ namespace Engine
 			if (config.LockedReelsConfigs != null)
 			{
 				JToken token = config.LockedReelsConfigs;
-				features.Add(new LockedReelsFeature((token is JArray ? token.First : token).ToObject<LockedReelsConfig>()));
+				features.Add(new LockedReelsFeature((token is JArray ? token.First : token).ToObject<LockedReelsConfig>(new JsonSerializer { ObjectCreationHandling = ObjectCreationHandling.Replace })));
 			}
 			if (config.RacingConfigs != null && config.RacingConfigs.Count > 0)
 			{

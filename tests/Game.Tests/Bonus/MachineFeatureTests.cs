@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Collapsing;
+using Engine;
+using Xunit;
+
+namespace Game.Tests.Bonus
+{
+	[Collection("Engine")]
+	public class MachineFeatureTests
+	{
+		// One payline (the middle row): three A pay 10 times the bet.
+		private const string Symbols = "[{'Name':'A','Type':'Standard'},{'Name':'B','Type':'Standard'},{'Name':'M','Type':'Standard'}]";
+
+		private static string Reel(int stop, params string[] strip)
+		{
+			return "[" + string.Join(",", strip.Select((s, i) => "{'Symbol':'" + s + "','Weight':" + (i == stop ? 1 : 0) + "}")) + "]";
+		}
+
+		private static SlotMachine Machine(string extra, params string[] reels)
+		{
+			string json = "{'Name':'Test','Symbols':" + Symbols + ",'Payouts':[{'Symbol':'A','Type':'OrderedLine','Count':3,'Amount':10}],'Paylines':[[1,1,1]],'Reels':[" + string.Join(",", reels) + "]" + extra + "}";
+			return new SlotMachine(new SlotConfig(new MemoryStream(Encoding.UTF8.GetBytes(json.Replace('\'', '"')))), null, new System.Random(1));
+		}
+
+		private static Engine.User Player()
+		{
+			GameConfig.Instance = new GameConfig();
+			GameConfig.Instance.LevelVariants.Add(new List<Level> { new Level { LevelNum = 1, RequiredExp = 0, ExpSpinMultiplier = 1 } });
+			return new Engine.User { Credits = 1000 };
+		}
+
+		private static void StopAt(SlotMachine machine, int reel, int stop)
+		{
+			for (int i = 0; i < machine.Config.Layout[reel].Count; i++)
+			{
+				machine.Config.Layout[reel][i].Weight = i == stop ? 1 : 0;
+			}
+		}
+
+		[Fact]
+		public void AReelShowingTheTriggerLocksForTheNextSpinWhoseWinIsMultiplied()
+		{
+			var user = Player();
+			var machine = Machine(",'LockedReelsConfigs':{'TriggerSymbol':'A','Turns':2,'Multipliers':[2,3]}", Reel(0, "B", "A", "B", "B", "B", "B"), Reel(0, "B", "B", "B", "A", "A", "A"), Reel(0, "B", "A", "B"));
+			Assert.Equal(0, machine.Spin(10, user, null).GetCreditsAwarded());
+
+			StopAt(machine, 0, 3);
+			StopAt(machine, 1, 3);
+			var spin = machine.Spin(10, user, null);
+			Assert.Equal("A", spin.Result.MachineSymbols[0][1].Name);
+			Assert.Equal(200, spin.GetCreditsAwarded());
+		}
+
+		[Fact]
+		public void AWinningSymbolOnAChainedCellBreaksOneOfItsChains()
+		{
+			var user = Player();
+			var machine = Machine(",'ChainLayout':{'Grid':[[0,2,0],[0,1,1],[0,0,0]]}", Reel(0, "B", "A", "B"), Reel(0, "B", "A", "B"), Reel(0, "B", "A", "B"));
+			var spin = machine.Spin(10, user, null);
+			Assert.Equal(new[] { new[] { 0, 1, 0 }, new[] { 0, 0, 1 }, new[] { 0, 0, 0 } }, machine.GetFeature<BreakingChainsSlotFeature>().ChainState.Grid.Select(r => r.ToArray()).ToArray());
+			Assert.Equal(2, spin.Result.DisplayMechanics.OfType<ChainsDisplayMechanic>().Single().ChainsToBreak.Count);
+		}
+
+		[Fact]
+		public void EachSpinMovesTheRace()
+		{
+			var user = Player();
+			var machine = Machine(",'RacingConfigs':[{'FinishLineDistance':1000,'Contenders':3,'MinMove':1,'MaxMove':5}]", Reel(0, "B", "A", "B"), Reel(0, "B", "B", "B"), Reel(0, "B", "A", "B"));
+			machine.Spin(10, user, null);
+			float first = machine.GetFeature<RacingFeature>().GetLeadingContender().CurrentDistance;
+			var spin = machine.Spin(10, user, null);
+			Assert.True(machine.GetFeature<RacingFeature>().GetLeadingContender().CurrentDistance > first);
+			Assert.Single(spin.Result.DisplayMechanics.OfType<RacingDisplayMechanic>());
+		}
+
+		[Fact]
+		public void TheScatterCountOfAJackpotPaysItTimesTheBet()
+		{
+			var user = Player();
+			var machine = Machine(",'MultiScatterJackpotConfig':{'Symbol':'B','MatchCounts':[3,5],'Jackpots':[10,50],'MinBet':1}", Reel(0, "B", "M", "M"), Reel(0, "M", "B", "M"), Reel(0, "M", "M", "B"));
+			var spin = machine.Spin(10, user, null);
+			Assert.Equal(3, spin.Result.MultiScatterJackpotResult.MatchCount);
+			Assert.Equal(100, spin.GetCreditsAwarded());
+			Assert.Equal(1090, user.Credits);
+		}
+
+		[Fact]
+		public void MysterySymbolsTurnIntoOneSubstituteAndTheWindowPaysWhatItShows()
+		{
+			var user = Player();
+			var machine = Machine(",'MysterySymbolConfigs':[{'SymbolName':'M','Substitutes':['A']}]", Reel(0, "B", "A", "B"), Reel(0, "M", "M", "M"), Reel(0, "B", "A", "B"));
+			var spin = machine.Spin(10, user, null);
+			Assert.All(spin.Result.MachineSymbols[1], s => Assert.Equal("A", s.Name));
+			Assert.Equal("A", spin.Result.MysteryReveal.ActualResults[1].Name);
+			Assert.Equal(100, spin.GetCreditsAwarded());
+		}
+
+		private static PayPerSymbolConfig Tiers()
+		{
+			return new PayPerSymbolConfig { BasePay = 1, PayHierarchy = new[] { new PayPerSymbolConfig.PayConfig { Matches = 2, Score = 1 }, new PayPerSymbolConfig.PayConfig { Matches = 10, Score = 3 } } };
+		}
+
+		[Fact]
+		public void ACollapseTakesTheMatchOutDropsTheSymbolsAboveAndFillsFromTheTop()
+		{
+			var config = new CollapsingReelConfig { Width = 3, Height = 3, SymbolWeights = new Dictionary<string, double> { { "D", 1 } } };
+			var game = new CollapsingReelGame(config, new PayPerSymbolPayoutScalar(Tiers()), new UpToMaxOperationLimiter(8));
+			var grid = new List<List<string>> { new List<string> { "A", "B", "C" }, new List<string> { "A", "C", "B" }, new List<string> { "A", "B", "C" } };
+			GridOperationWithResults collapse = game.Collapse(grid, 0, 0, true);
+			Assert.Equal(new[] { "B", "C", "D", "C", "B", "D", "B", "C", "D" }, collapse.Grid.SelectMany(c => c));
+			Assert.Equal(3, collapse.Matches.Count);
+		}
+
+		[Fact]
+		public void EachMatchedSymbolPaysAtTheTierOfTheSymbolsMatchedBeforeIt()
+		{
+			Assert.Equal(7, new PayPerSymbolPayoutScalar(Tiers()).GetPayouts(new List<string> { "A", "A", "A" }, 1, 0).Single().Count);
+		}
+
+		[Fact]
+		public void APlayRunsNoMoreCollapsesThanItsLimitAndPaysThemTimesTheCreditBet()
+		{
+			var user = Player();
+			var config = new CollapsingReelConfig { Name = "Drop", Width = 4, Height = 4, SymbolWeights = new Dictionary<string, double> { { "A", 1 }, { "B", 1 } } };
+			var game = new CollapsingReelGame(config, new PayPerSymbolPayoutScalar(Tiers()), new UpToMaxOperationLimiter(2), new System.Random(3));
+			var state = new MachineState { BetResource = new Resource { Name = "Credits", Count = 10 }, CreditsBet = 10 };
+			CollapsingReelGameResult result = game.Execute(state, user);
+			Assert.InRange(result.Operations.Count, 1, 2);
+			double won = result.Operations.Sum(o => o.Payouts.Sum(p => p.Count));
+			Assert.Equal(1000 - 10 + won * 10, user.Credits, 6);
+		}
+	}
+}
