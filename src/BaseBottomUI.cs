@@ -1,7 +1,30 @@
+using System;
 using UnityEngine;
 
+// A machine's own bottom bar, laid over the machine UI: it shows the bet, win, info text, spin button art and challenge progress that the machine UI hands it.
 public abstract class BaseBottomUI : MonoBehaviour
 {
+	public tk2dTextMesh BetDisplay;
+	public tk2dTextMesh WinDisplay;
+	public tk2dTextMesh InfoText;
+	public tk2dSprite SpinButtonIconArt;
+	public tk2dSprite SpinButtonIconArtAutospin;
+
+	public GameObject ChallengeUI;
+	public tk2dSlicedSprite ChallengeProgressBar;
+	public tk2dSlicedSprite ChallengeProgressGlow;
+	public tk2dTextMesh ChallengeProgressText;
+	public tk2dTextMesh ChallengeMinBetText;
+	public GameObject DailyChallengeContainer;
+	public tk2dTextMesh DailyChallengeText;
+	public tk2dTextMesh DailyChallengeMinBet;
+
+	public string m_defaultInfoDesc;
+
+	private Vector2 challengeBarSize;
+
+	public BaseMachineSpecificUI BaseUI { get; protected set; }
+
 	public virtual void ResetLastWinBox()
 	{
 	}
@@ -22,8 +45,28 @@ public abstract class BaseBottomUI : MonoBehaviour
 	{
 	}
 
+	// Free spins show their count where the bet is; the other states show the bet.
 	public virtual void SetSpinButtonState(string state, string freeSpinText = "", double bet = 0)
 	{
+		if (SpinButtonIconArt != null)
+		{
+			SpinButtonIconArt.gameObject.SetActive(state != BaseMachineSpecificUI.SPIN_BUTTON_STATE_AUTOSPIN);
+		}
+		if (SpinButtonIconArtAutospin != null)
+		{
+			SpinButtonIconArtAutospin.gameObject.SetActive(state == BaseMachineSpecificUI.SPIN_BUTTON_STATE_AUTOSPIN);
+		}
+		if (state == BaseMachineSpecificUI.SPIN_BUTTON_STATE_FREESPIN)
+		{
+			if (BetDisplay != null)
+			{
+				BetDisplay.text = freeSpinText;
+			}
+		}
+		else
+		{
+			UpdateBetDisplay(Util.CreditFormat(bet, false, false));
+		}
 	}
 
 	public virtual void StartUpdateCreditsAnimations(double amount, bool isSecondaryMachine)
@@ -32,21 +75,18 @@ public abstract class BaseBottomUI : MonoBehaviour
 
 	public virtual void InitOverrideUI(BaseMachineSpecificUI baseUI, string infoText, GenericMachineBuilder builder = null)
 	{
+		BaseUI = baseUI;
+		m_defaultInfoDesc = infoText;
+		UpdateInfoText(infoText);
+		if (ChallengeProgressBar != null)
+		{
+			challengeBarSize = ChallengeProgressBar.dimensions;
+		}
+		ShowChallengeUI(false);
+		HideDailyChallenges();
 	}
 
 	public virtual void StopUpdateCreditsAnimations()
-	{
-	}
-
-	public virtual void AddWinAnimationToQueue(SimpleMachineView view, MachineOperationQueue queue, float pauseTime)
-	{
-	}
-
-	public virtual void UpdateBetDisplay(string text)
-	{
-	}
-
-	public virtual void UpdateWinDisplay(string text)
 	{
 	}
 
@@ -57,4 +97,103 @@ public abstract class BaseBottomUI : MonoBehaviour
 	public abstract Vector3 GetSpecificMachinePosition(SimpleMachineRoot.ScaleOptions scales);
 
 	public abstract bool HasSpecificWinAnimation();
+
+	public virtual void AddWinAnimationToQueue(SimpleMachineView view, MachineOperationQueue queue, float pauseTime)
+	{
+	}
+
+	public virtual void UpdateBetDisplay(string text)
+	{
+		SetText(BetDisplay, text);
+	}
+
+	public virtual void UpdateWinDisplay(string text)
+	{
+		SetText(WinDisplay, text);
+	}
+
+	public void UpdateInfoText(string text)
+	{
+		SetText(InfoText, text);
+	}
+
+	public void ShowChallengeUI(bool show)
+	{
+		if (ChallengeUI != null)
+		{
+			ChallengeUI.SetActive(show);
+		}
+	}
+
+	// An eligible bet shows the progress bar; otherwise the minimum bet it takes.
+	public void ShowChallengeProgress(bool eligible, double minBet)
+	{
+		if (ChallengeProgressBar != null)
+		{
+			ChallengeProgressBar.gameObject.SetActive(eligible);
+		}
+		if (ChallengeProgressText != null)
+		{
+			ChallengeProgressText.gameObject.SetActive(eligible);
+		}
+		if (ChallengeMinBetText != null)
+		{
+			ChallengeMinBetText.gameObject.SetActive(!eligible);
+			ChallengeMinBetText.text = eligible ? string.Empty : string.Format("MIN BET: {0:N0}", minBet);
+		}
+	}
+
+	public void SetChallengeProgress(float percent)
+	{
+		percent = Mathf.Clamp01(percent);
+		if (ChallengeProgressBar != null && challengeBarSize.x > 0f)
+		{
+			ChallengeProgressBar.dimensions = new Vector2(challengeBarSize.x * percent, challengeBarSize.y);
+			if (ChallengeProgressGlow != null)
+			{
+				ChallengeProgressGlow.dimensions = ChallengeProgressBar.dimensions;
+			}
+		}
+		SetText(ChallengeProgressText, string.Format("{0:N0}%", Math.Floor(percent * 100f)));
+	}
+
+	public void SetChallengeGlowAlpha(float alpha)
+	{
+		if (ChallengeProgressGlow != null)
+		{
+			Color c = ChallengeProgressGlow.color;
+			ChallengeProgressGlow.color = new Color(c.r, c.g, c.b, alpha);
+		}
+	}
+
+	public void UpdateDailyChallenges(int completed, int total)
+	{
+		if (DailyChallengeContainer != null)
+		{
+			DailyChallengeContainer.SetActive(true);
+		}
+		SetText(DailyChallengeText, completed + "/" + total);
+	}
+
+	public void HideDailyChallenges()
+	{
+		if (DailyChallengeContainer != null)
+		{
+			DailyChallengeContainer.SetActive(false);
+		}
+	}
+
+	public void UpdateDailyMinBetText(string text)
+	{
+		SetText(DailyChallengeMinBet, text);
+	}
+
+	private static void SetText(tk2dTextMesh mesh, string text)
+	{
+		if (mesh != null)
+		{
+			mesh.text = text;
+			mesh.Commit();
+		}
+	}
 }
