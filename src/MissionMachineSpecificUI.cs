@@ -3,66 +3,58 @@ using System.Collections.Generic;
 using Holoville.HOTween;
 using UnityEngine;
 
-// The machine UI of a mission: the player's energy, the spin button blocker, and the mission's success and failure effects.
+// The machine UI of a mission: the player's energy beside the credits, a blocker over the spin button,
+// the effects of a completed or failed mission, and the fade back out to the mission lobby.
 public class MissionMachineSpecificUI : BaseMachineSpecificUI
 {
+	public tk2dTextMesh SecondaryResource;
 	public GameObject SpinButtonBlocker;
-	public tk2dTextMesh EnergyText;
 	public GameObject MissionCompletionVFX;
 	public GameObject MissionFailureVFX;
 	public GameObject KeepSpinningText;
-	public float KeepSpinningTextTime = 3f;
 	public List<tk2dSprite> FadeOutOverlays;
 	public float FadeOutTime = 0.5f;
 
-	public override string GetType()
-	{
-		return "Mission";
-	}
-
 	public void UpdateSecondaryResource()
 	{
-		if (EnergyText != null)
+		if (SecondaryResource != null)
 		{
-			EnergyText.text = string.Format("{0:N0}", UserManager.Instance.User.GetResource("Energy").Count);
+			SecondaryResource.text = UserManager.Instance.User.GetResource("Energy").Count.ToString();
+			SecondaryResource.Commit();
 		}
 		UpdateCredits(UserManager.Instance.User.Credits, true, false);
 	}
 
+	// The mission is decided but free spins are left: they are played out first.
+	public void ShowMissionKeepSpinningText()
+	{
+		if (KeepSpinningText != null)
+		{
+			KeepSpinningText.SetActive(true);
+		}
+	}
+
 	public void FireMissionCompletionVFX()
 	{
-		if (MissionCompletionVFX != null)
-		{
-			Util.InstantiateOnParent(MissionCompletionVFX, transform);
-		}
+		Fire(MissionCompletionVFX);
 	}
 
 	public void FireMissionFailureVFX()
 	{
-		if (MissionFailureVFX != null)
-		{
-			Util.InstantiateOnParent(MissionFailureVFX, transform);
-		}
+		Fire(MissionFailureVFX);
 	}
 
-	// Shown while the free spins that end the mission play out.
-	public void ShowMissionKeepSpinningText()
+	private void Fire(GameObject vfx)
 	{
-		if (KeepSpinningText == null)
+		if (KeepSpinningText != null)
 		{
-			return;
+			KeepSpinningText.SetActive(false);
 		}
-		KeepSpinningText.SetActive(true);
-		Sequence seq = new Sequence();
-		seq.AppendInterval(KeepSpinningTextTime);
-		seq.AppendCallback(() =>
+		if (vfx != null)
 		{
-			if (KeepSpinningText != null)
-			{
-				KeepSpinningText.SetActive(false);
-			}
-		});
-		seq.Play();
+			vfx.SetActive(false);
+			vfx.SetActive(true);
+		}
 	}
 
 	public IEnumerator BeginFadeOut(float fadeOutTime)
@@ -75,13 +67,6 @@ public class MissionMachineSpecificUI : BaseMachineSpecificUI
 				HOTween.To(overlay, fadeOutTime, new TweenParms().Prop("color", Color.black).Ease(EaseType.Linear));
 			}
 		}
-		float startVolume = AudioListener.volume;
-		for (float t = 0f; t < fadeOutTime; t += Time.deltaTime)
-		{
-			AudioListener.volume = startVolume * (1f - t / fadeOutTime);
-			yield return null;
-		}
-		yield return new WaitForSeconds(0.1f);
-		AudioListener.volume = startVolume;
+		yield return new WaitForSeconds(fadeOutTime);
 	}
 }

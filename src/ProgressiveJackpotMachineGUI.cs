@@ -1,23 +1,21 @@
 using System;
+using Engine;
 using Holoville.HOTween;
 using UnityEngine;
 
-// The progressive jackpot panel of a machine: the jackpot amount, and the win celebration shown for a while when it is hit.
+// The machine's grand jackpot counter, and the banner that pops up when the jackpot is won.
 public class ProgressiveJackpotMachineGUI : MonoBehaviour
 {
 	public tk2dTextMesh JackpotAmount;
-	public GameObject JackpotWin;
-	public float WinShowTime = 3f;
+	public GameObject WinBanner;
 
-	public Engine.SlotConfig Config { get; private set; }
-
-	public void Init(Engine.SlotConfig config)
+	public void Init(SlotConfig config)
 	{
-		Config = config;
-		if (JackpotWin != null)
+		if (WinBanner != null)
 		{
-			JackpotWin.SetActive(false);
+			WinBanner.SetActive(false);
 		}
+		UpdateJackpot(UserManager.Instance.User.GetJackpot(config.Name, "GrandJackpot", 0));
 	}
 
 	public void SetActive(bool active)
@@ -36,31 +34,35 @@ public class ProgressiveJackpotMachineGUI : MonoBehaviour
 
 	public void ShowProgressiveJackpotWin(Action onComplete)
 	{
-		if (JackpotWin != null)
-		{
-			JackpotWin.SetActive(true);
-		}
-		Sequence seq = new Sequence();
-		seq.AppendInterval(WinShowTime);
-		seq.AppendCallback(() =>
+		ScaleBanner(true, onComplete);
+	}
+
+	public void HideProgressiveJackpotWin(Action onComplete)
+	{
+		ScaleBanner(false, onComplete);
+	}
+
+	private void ScaleBanner(bool show, Action onComplete)
+	{
+		if (WinBanner == null)
 		{
 			if (onComplete != null)
 			{
 				onComplete();
 			}
-		});
-		seq.Play();
-	}
-
-	public void HideProgressiveJackpotWin(Action onComplete)
-	{
-		if (JackpotWin != null)
-		{
-			JackpotWin.SetActive(false);
+			return;
 		}
-		if (onComplete != null)
-		{
-			onComplete();
-		}
+		WinBanner.SetActive(true);
+		WinBanner.transform.localScale = show ? new Vector3(0.1f, 0.1f, 1f) : Vector3.one;
+		HOTween.To(WinBanner.transform, 0.5f, new TweenParms().Prop("localScale", show ? Vector3.one : new Vector3(0.1f, 0.1f, 1f))
+			.Ease(show ? EaseType.EaseOutBack : EaseType.EaseInBack)
+			.OnComplete(() =>
+			{
+				WinBanner.SetActive(show);
+				if (onComplete != null)
+				{
+					onComplete();
+				}
+			}));
 	}
 }

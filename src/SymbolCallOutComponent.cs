@@ -2,15 +2,14 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
 
-// Calls out the winning symbols before the paylines show: a sound, and the machine's call-out effect over each symbol.
+// Calls out the machine's featured symbol when it lands in a win: a sound, and an effect over each of its symbols.
 public class SymbolCallOutComponent : MonoBehaviour
 {
-	public const string VFXAssetName = "VFX_SymbolCallOut";
-
 	public AudioClip SFX;
 	public AudioMixerGroup MixerGroup;
+	public GameObject VFXPrefab;
 
-	private readonly List<GameObject> spawned = new List<GameObject>();
+	private readonly List<GameObject> m_vfxs = new List<GameObject>();
 
 	public void PlaySymbolCallOutAudio()
 	{
@@ -22,28 +21,27 @@ public class SymbolCallOutComponent : MonoBehaviour
 
 	public void TrySpawnVFX(SimpleMachineView view, List<SimpleSymbol> symbols)
 	{
-		GameObject prefab = view.LoadAsset<GameObject>(VFXAssetName);
-		if (prefab == null)
+		if (VFXPrefab == null)
 		{
 			return;
 		}
 		foreach (SimpleSymbol symbol in symbols)
 		{
-			GameObject vfx = Util.InstantiateOnParent(prefab, symbol.transform.parent);
-			vfx.transform.position = symbol.transform.position;
-			spawned.Add(vfx);
+			GameObject vfx = Instantiate(VFXPrefab, symbol.transform.position, Quaternion.identity) as GameObject;
+			view.PutGameObjectInSymbolSortOrder(vfx);
+			m_vfxs.Add(vfx);
 		}
 	}
 
 	public void DestroyVFXs()
 	{
-		foreach (GameObject vfx in spawned)
+		foreach (GameObject vfx in m_vfxs)
 		{
 			if (vfx != null)
 			{
 				Destroy(vfx);
 			}
 		}
-		spawned.Clear();
+		m_vfxs.Clear();
 	}
 }

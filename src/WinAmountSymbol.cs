@@ -1,30 +1,32 @@
-using Holoville.HOTween;
 using UnityEngine;
 
-// The win amount that pops out of the win box and flies to the credits.
+// The win amount that pops over the win box and flies into the credits; in turbo spins its pop plays twice as fast.
 public class WinAmountSymbol : MonoBehaviour
 {
 	public tk2dTextMesh TextField;
 
 	public tk2dTextMesh GetTextField()
 	{
-		return TextField != null ? TextField : GetComponentInChildren<tk2dTextMesh>(true);
+		if (TextField == null)
+		{
+			TextField = GetComponentInChildren<tk2dTextMesh>(true);
+		}
+		return TextField;
 	}
 
-	// Fades the amount in, twice as fast on turbo spins.
-	public void Init(bool turbo)
+	public void Init(bool turboSpin)
 	{
 		tk2dTextMesh text = GetTextField();
-		if (text == null)
+		if (text != null)
 		{
-			return;
+			text.gameObject.SetActive(true);
+			text.color = new Color(text.color.r, text.color.g, text.color.b, 1f);
 		}
-		Color c = text.color;
-		text.color = new Color(c.r, c.g, c.b, 0f);
-		Color c2 = text.color2;
-		text.color2 = new Color(c2.r, c2.g, c2.b, 0f);
-		float time = turbo ? 0.1f : 0.2f;
-		HOTween.To(text, time, new TweenParms().Prop("color", new Color(c.r, c.g, c.b, 1f)));
-		HOTween.To(text, time, new TweenParms().Prop("color2", new Color(c2.r, c2.g, c2.b, 1f)));
+		tk2dSpriteAnimator pop = GetComponentInChildren<tk2dSpriteAnimator>(true);
+		if (pop != null && pop.Library != null && pop.Library.clips.Length > 0)
+		{
+			tk2dSpriteAnimationClip clip = pop.Library.clips[0];
+			pop.Play(clip, 0f, clip.fps * (turboSpin ? 2f : 1f));
+		}
 	}
 }
