@@ -14,6 +14,8 @@ public class SymbolView : MonoBehaviour
 	public tk2dBaseSprite ResourceIcon;
 	public tk2dTextMesh ResourceText;
 	public tk2dSpriteAnimation Animations;
+	public GameObject FlairPrefab;
+	public float FlairTime = 1.5f;
 
 	private static readonly Color DimColor = new Color(0.4f, 0.4f, 0.4f, 1f);
 
@@ -227,6 +229,19 @@ public class SymbolView : MonoBehaviour
 		{
 			HOTween.To(SymbolImage.transform, 0.25f, new TweenParms().Prop("localScale", new Vector3(1.15f, 1.15f, 1f)).Loops(4, LoopType.Yoyo).Ease(EaseType.EaseOutQuad));
 		}
+	}
+
+	// A burst over the symbol, as an item it held flies out.
+	public void ShowFlair()
+	{
+		if (FlairPrefab == null)
+		{
+			AnticipationAnimate();
+			return;
+		}
+		GameObject flair = Instantiate(FlairPrefab, transform);
+		flair.transform.localPosition = new Vector3(Size.x / 2f, -Size.y / 2f, -0.1f);
+		Destroy(flair, FlairTime);
 	}
 
 	public void Flash()
