@@ -45,7 +45,7 @@ public abstract class BaseBottomUI : MonoBehaviour
 	{
 	}
 
-	// Free spins show their count where the bet is; the other states show the bet.
+	// The spin button shows its autospin art while autospinning; the bar keeps showing the bet the machine UI passes.
 	public virtual void SetSpinButtonState(string state, string freeSpinText = "", double bet = 0)
 	{
 		if (SpinButtonIconArt != null)
@@ -56,17 +56,7 @@ public abstract class BaseBottomUI : MonoBehaviour
 		{
 			SpinButtonIconArtAutospin.gameObject.SetActive(state == BaseMachineSpecificUI.SPIN_BUTTON_STATE_AUTOSPIN);
 		}
-		if (state == BaseMachineSpecificUI.SPIN_BUTTON_STATE_FREESPIN)
-		{
-			if (BetDisplay != null)
-			{
-				BetDisplay.text = freeSpinText;
-			}
-		}
-		else
-		{
-			UpdateBetDisplay(Util.CreditFormat(bet, false, false));
-		}
+		UpdateBetDisplay(Util.CreditFormat(bet, false, false));
 	}
 
 	public virtual void StartUpdateCreditsAnimations(double amount, bool isSecondaryMachine)
