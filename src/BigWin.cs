@@ -6,12 +6,12 @@ using Holoville.HOTween;
 
 public enum BigWinType
 {
-	Not = -1,
-	DoubleExp = -2,
 	BigWin,
 	MegaWin,
 	EpicWin,
-	FiveOfAKind
+	FiveOfAKind,
+	Not = -1,
+	DoubleExp = -2
 }
 
 public class BigWin : MonoBehaviour
