@@ -1,6 +1,14 @@
+using System;
+using System.Collections.Generic;
+using Talvirio.Api.Responses;
+
 namespace Talvirio.Api.Requests
 {
 	public class GetTournamentPlayerRequest : ITalvirioRequest
 	{
+		public static readonly Dictionary<int, Type> Responses = new Dictionary<int, Type>
+		{
+			{ 200, typeof(GetTournamentPlayerResponse) }
+		};
 	}
 }

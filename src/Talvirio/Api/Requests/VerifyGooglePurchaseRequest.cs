@@ -1,6 +1,17 @@
+using System;
+using System.Collections.Generic;
+
 namespace Talvirio.Api.Requests
 {
+	// The server answers a verified purchase with an empty 2xx and refuses any other with an ErrorResponse.
 	public class VerifyGooglePurchaseRequest : ITalvirioRequest
 	{
+		public static readonly Dictionary<int, Type> Responses = new Dictionary<int, Type>();
+
+		public string ProductId { get; set; }
+		public string Receipt { get; set; }
+		public string Signature { get; set; }
+		public decimal Price { get; set; }
+		public string MarqueePlayerId { get; set; }
 	}
 }
