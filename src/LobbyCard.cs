@@ -21,6 +21,9 @@ public class LobbyCard : DownloadableLobbyCard
         Featured,
         FeaturedPointer,
         VIP,
+        Default = Standard,
+        ShowAsVIP = NewVIP,
+        CanClaimVIP = VIP,
         NewVIP
     }
     #endregion
@@ -925,7 +928,7 @@ public class LobbyCard : DownloadableLobbyCard
         }
     }
 
-    public void PlayUnlockAnimation(bool scroll)
+    public void PlayUnlockAnimation(bool scroll = true)
     {
         m_unlocking = true;
         if (IsFlipped)
