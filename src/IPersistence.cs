@@ -2,6 +2,6 @@ using System;
 
 public interface IPersistence
 {
-	void SaveUser(Engine.User user, Action onComplete);
+	void SaveUser(Engine.User user, Action onComplete = null);
 	void LoadUser(Action<Engine.User> onComplete);
 }

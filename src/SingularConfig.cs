@@ -1,3 +1,9 @@
 public class SingularConfig : MetricConfig
 {
+	public string ApiKey { get; private set; }
+
+	public SingularConfig(string apiKey)
+	{
+		ApiKey = apiKey;
+	}
 }

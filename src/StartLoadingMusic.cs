@@ -1,3 +1,4 @@
+using System;
 using Holoville.HOTween;
 using UnityEngine;
 
@@ -8,6 +9,17 @@ public class StartLoadingMusic : IInitStep
 	public static bool HasLoadingMusic { get; private set; }
 
 	private AudioSource music;
+
+	public string Name
+	{
+		get { return "StartLoadingMusic"; }
+	}
+
+	public void Execute(Action onComplete, Action<Exception> onFailed)
+	{
+		Play();
+		onComplete();
+	}
 
 	private void Play()
 	{

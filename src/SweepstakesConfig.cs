@@ -1,3 +1,4 @@
 public class SweepstakesConfig
 {
+	public int EmailCollectionReward { get; set; }
 }

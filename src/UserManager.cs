@@ -15,6 +15,11 @@ using System.Collections;
 using System.Collections.Generic;
 
 public class UserManager {
+    // The values of the "BigHit_Tournaments", "TournamentsV2" and "BetMultiplierUI" experiments.
+    public enum TournamentsScale { Default, BigHit }
+    public enum TournamentsVersion { V1, V2 }
+    public enum MultiplierUIScale { Default, Multipliers }
+
     public static string FAN_PAGE_ID = "YOUR_FAN_PAGE_ID";
 
     public bool LoadFailed;
