@@ -5,7 +5,6 @@ using Assets.SlotMachineLogic;
 using Engine;
 using Facebook.Unity;
 using UnityEngine.SceneManagement;
-using Talvirio;
 using Talvirio.Api;
 using UnityEngine;
 using System.Linq;
