@@ -15,6 +15,7 @@ namespace Engine
 			Config = config;
 			m_results = results;
 			m_random = random;
+			Features.AddRange(ISlotFeature.For(config));
 		}
 
 		public SlotConfig Config { get; private set; }
@@ -66,6 +67,7 @@ namespace Engine
 			result.SpinCost = new Resource { Name = GetBetResourceName(), Count = respin ? 0 : GetSpinCost(betAmount) };
 			user.UpdateResource(new Resource { Name = result.SpinCost.Name, Count = -result.SpinCost.Count });
 			Stop(result, betAmount, user, options);
+			ISlotFeature.Play(this, spin, user);
 			GrantBuffs(result, user);
 			AwardJackpots(result, betAmount, user);
 			foreach (Winning winning in result.Winnings)
@@ -86,7 +88,7 @@ namespace Engine
 			{
 				user.SetResource(Config.Name + "_highscore", spin.GetCreditsAwarded());
 			}
-			result.IsLockedReelsLastSpin = user.BuffManager.GetLockedReels(Config.Name, GetBetResourceName()).Any(b => b.TurnsRemaining == 0);
+			result.IsLockedReelsLastSpin = result.IsLockedReelsLastSpin || user.BuffManager.GetLockedReels(Config.Name, GetBetResourceName()).Any(b => b.TurnsRemaining == 0);
 			return spin;
 		}
 
