@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Engine;
+using Xunit;
+
+namespace Game.Tests.Bonus
+{
+	[Collection("Engine")]
+	public class FeatureTests
+	{
+		private static List<Symbol> Column(params string[] names)
+		{
+			return names.Select(n => new Symbol { Name = n }).ToList();
+		}
+
+		private static SpinResult Result(bool won, params List<Symbol>[] reels)
+		{
+			SpinResult result = new SpinResult();
+			result.MachineSymbols.AddRange(reels);
+			if (won)
+			{
+				result.Winnings.Add(new Winning());
+			}
+			return result;
+		}
+
+		[Fact]
+		public void ALockedReelKeepsItsSymbolsForItsTurnsThenTheFeatureEnds()
+		{
+			var feature = new LockedReelsFeature(new LockedReelsConfig { TriggerSymbol = "L", Turns = 2, Multipliers = new List<int> { 1, 2, 3 } });
+			feature.OnSpinEnd(Result(false, Column("A", "L", "B"), Column("A", "B", "C")));
+			Assert.Equal(new[] { 0 }, feature.LockedReelResult.LockedReels);
+			for (int turn = 0; turn < 2; turn++)
+			{
+				MachineSymbols window = new MachineSymbols { Column("X", "X", "X"), Column("Y", "Y", "Y") };
+				feature.Apply(window);
+				Assert.Equal(new[] { "A", "L", "B" }, window[0].Select(s => s.Name));
+				Assert.Equal("Y", window[1][0].Name);
+				Assert.Equal(turn + 1, feature.CurrentMultiplier);
+				feature.OnSpinEnd(Result(true, window[0], window[1]));
+				Assert.Equal(turn == 1, feature.LockedReelResult.OnSpinEnd);
+			}
+			MachineSymbols after = new MachineSymbols { Column("X", "X", "X") };
+			feature.OnSpinEnd(Result(false, after[0]));
+			feature.Apply(after);
+			Assert.Equal("X", after[0][0].Name);
+		}
+
+		[Fact]
+		public void ARacingRewardIsPaidOnlyWhenThePlayersContenderLeads()
+		{
+			var config = new RacingConfig { Contenders = 2, MinMove = 1, MaxMove = 10, FinishLineDistance = 1000, SmallRewardFrequency = 0.01f, MediumRewardFrequency = 0.5f, SmallReward = 1 };
+			var feature = new RacingFeature(new List<RacingConfig> { config });
+			var user = new User { Credits = 0 };
+			var random = new Random(9);
+			double paid = 0;
+			for (int i = 0; i < 40; i++)
+			{
+				RacingDisplayMechanic display = feature.Race(new Spin { BetAmount = 10 }, user, random);
+				bool leads = feature.GetLeadingContender() == feature.RacingContenders[0];
+				Assert.False(display.ShowSmallRewardAnimation && !leads);
+				Assert.False(display.ShowSmallRewardAnimationLoss && leads);
+				paid += display.ShowSmallRewardAnimation ? 10 : 0;
+			}
+			Assert.True(paid > 0);
+			Assert.Equal(paid, user.Credits);
+		}
+
+		[Fact]
+		public void MatchXPicksShowTheWinningAssetTheRequiredTimesAndNoOtherAsMany()
+		{
+			var results = new List<object>
+			{
+				new Dictionary<string, object> { { "Asset", "gem" }, { "Multiplier", 5 } },
+				new Dictionary<string, object> { { "Asset", "coin" }, { "Multiplier", 2 } },
+				new Dictionary<string, object> { { "Asset", "bar" }, { "Multiplier", 1 } }
+			};
+			var feature = new MatchXPickFeature(new PickMatchThreeBonusConfig(3, results));
+			var user = new User { Credits = 0 };
+			Spin spin = feature.Spin(10, user, new Random(10));
+			Dictionary<string, int> shown = feature.Picks.GroupBy(p => p.Asset).ToDictionary(g => g.Key, g => g.Count());
+			Assert.Equal(3, shown[spin.Result.WinningAssetName]);
+			Assert.All(shown.Where(s => s.Key != spin.Result.WinningAssetName), s => Assert.True(s.Value < 3));
+			Assert.Equal(spin.Result.WinningAssetName, feature.Picks.Last().Asset);
+			Assert.Equal(feature.Config.PossibleResults.First(r => r.Asset == spin.Result.WinningAssetName).Multiplier * 10, user.Credits);
+		}
+
+		[Fact]
+		public void ScattersPayTheJackpotOfTheirCountWhenTheBetQualifies()
+		{
+			var config = new MultiScatterJackpotConfig { Symbol = "S", MinBet = 5, MatchCounts = new List<int> { 3, 4 }, Jackpots = new List<double> { 50, 500 } };
+			var user = new User { Credits = 0 };
+			SpinResult result = Result(false, Column("S", "A", "S"), Column("S", "S", "B"));
+			Assert.Null(config.GetResult(result, 1, user));
+			Assert.Equal(4, config.GetResult(result, 10, user).MatchCount);
+			Assert.Equal(5000, user.Credits);
+		}
+
+		[Fact]
+		public void AWinThroughAChainedCellBreaksOneOfItsChains()
+		{
+			var feature = new BreakingChainsSlotFeature(new ChainLayout { Grid = new List<List<int>> { new List<int> { 2, 0 }, new List<int> { 1, 1 } } });
+			ChainsDisplayMechanic display = feature.BreakChains(new SpinResult(), new[] { new Point2 { x = 0, y = 0 }, new Point2 { x = 0, y = 1 }, new Point2 { x = 1, y = 0 } });
+			Assert.Equal(2, display.ChainsToBreak.Count);
+			Assert.Equal(new[] { 1, 0, 0, 1 }, feature.ChainState.Grid.SelectMany(r => r));
+		}
+	}
+}
