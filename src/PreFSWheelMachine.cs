@@ -1,3 +1,65 @@
+using Engine;
+using UnityEngine;
+
+// The wheel before the free spins: a memory wheel whose turn is introduced by PreFSWheelBonusOperation (the full sequence at a
+// round's first turn, the quick one after).
 public class PreFSWheelMachine : SimpleMachineFeature
 {
+	public GameObject StartGUI;
+	public GameObject RemainingGUI;
+	public GameObject QuickGUI;
+	public GameObject SelectionRemainingGUI;
+	public GameObject StartTitle;
+	public GameObject StartPart1;
+	public GameObject StartPart2;
+
+	private bool m_removeOnQueueEmpty;
+
+	public SimpleMemoryWheelConfig Config
+	{
+		get { return ((SimpleMemoryWheelBonusMachine)Machine).Config; }
+	}
+
+	public SimpleMemoryWheelResult BonusResult { get; private set; }
+	public int CurrentBonusSymbolsNum { get; private set; }
+
+	public void InitOrDisableGUISection(string section, bool enable)
+	{
+		GameObject target = section == "StartGUI" ? StartGUI : section == "RemainingGUI" ? RemainingGUI : section == "QuickGUI" ? QuickGUI : null;
+		if (target != null)
+		{
+			target.SetActive(enable);
+		}
+	}
+
+	public void RemoveOnQueueEmpty()
+	{
+		m_removeOnQueueEmpty = true;
+	}
+
+	protected override void OnQueueEmpty()
+	{
+		if (m_removeOnQueueEmpty)
+		{
+			m_removeOnQueueEmpty = false;
+			gameObject.SetActive(false);
+		}
+		if (OnIdle != null)
+		{
+			OnIdle();
+		}
+	}
+
+	public override void DoSpin(FeatureActionResult spin)
+	{
+		gameObject.SetActive(true);
+		BonusResult = ((SimpleMemoryWheelBonusMachine)Machine).LastResult;
+		bool first = BonusResult.PreviouslyEliminated.Count == 0;
+		if (first)
+		{
+			CurrentBonusSymbolsNum = (int)UserManager.Instance.User.GetResource(Machine.GetBetResourceName()).Count + 1;
+		}
+		OperationQueue.Push(new PreFSWheelBonusOperation(this, !first));
+		base.DoSpin(spin);
+	}
 }
