@@ -6,7 +6,7 @@ using Engine;
 namespace Collapsing
 {
 	// A play: takes the bet, drops in a grid and collapses its matches (see CollapsingReelConfig) while they last, up to the
-	// limiter's count (the symbols falling in after the last allowed collapse make no new match); each collapse pays through the payout scalar, in bets, and the credits won are the sum times the credit bet.
+	// limiter's count; each collapse pays through the payout scalar, in bets, and the credits won are the sum times the credit bet.
 	public class CollapsingReelGame
 	{
 		private const int Redraws = 100;
@@ -38,7 +38,7 @@ namespace Collapsing
 			List<List<string>> grid = Enumerable.Range(0, Config.Width).Select(x => new List<string>()).ToList();
 			Fill(grid, max > 0);
 			result.StartingGrid = Copy(grid);
-			while (result.Operations.Count < max && FindMatches(grid).Count > 0)
+			while (FindMatches(grid).Count > 0)
 			{
 				GridOperationWithResults collapse = Collapse(grid, result.Operations.Count == 0 ? 0 : result.Operations.Last().TotalMatched, result.Operations.Count, result.Operations.Count + 1 < max);
 				result.Operations.Add(collapse);

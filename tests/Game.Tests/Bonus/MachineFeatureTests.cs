@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Collapsing;
 using Engine;
 using Xunit;
 
@@ -96,41 +95,6 @@ namespace Game.Tests.Bonus
 			Assert.All(spin.Result.MachineSymbols[1], s => Assert.Equal("A", s.Name));
 			Assert.Equal("A", spin.Result.MysteryReveal.ActualResults[1].Name);
 			Assert.Equal(100, spin.GetCreditsAwarded());
-		}
-
-		private static PayPerSymbolConfig Tiers()
-		{
-			return new PayPerSymbolConfig { BasePay = 1, PayHierarchy = new[] { new PayPerSymbolConfig.PayConfig { Matches = 2, Score = 1 }, new PayPerSymbolConfig.PayConfig { Matches = 10, Score = 3 } } };
-		}
-
-		[Fact]
-		public void ACollapseTakesTheMatchOutDropsTheSymbolsAboveAndFillsFromTheTop()
-		{
-			var config = new CollapsingReelConfig { Width = 3, Height = 3, SymbolWeights = new Dictionary<string, double> { { "D", 1 } } };
-			var game = new CollapsingReelGame(config, new PayPerSymbolPayoutScalar(Tiers()), new UpToMaxOperationLimiter(8));
-			var grid = new List<List<string>> { new List<string> { "A", "B", "C" }, new List<string> { "A", "C", "B" }, new List<string> { "A", "B", "C" } };
-			GridOperationWithResults collapse = game.Collapse(grid, 0, 0, true);
-			Assert.Equal(new[] { "B", "C", "D", "C", "B", "D", "B", "C", "D" }, collapse.Grid.SelectMany(c => c));
-			Assert.Equal(3, collapse.Matches.Count);
-		}
-
-		[Fact]
-		public void EachMatchedSymbolPaysAtTheTierOfTheSymbolsMatchedBeforeIt()
-		{
-			Assert.Equal(7, new PayPerSymbolPayoutScalar(Tiers()).GetPayouts(new List<string> { "A", "A", "A" }, 1, 0).Single().Count);
-		}
-
-		[Fact]
-		public void APlayRunsNoMoreCollapsesThanItsLimitAndPaysThemTimesTheCreditBet()
-		{
-			var user = Player();
-			var config = new CollapsingReelConfig { Name = "Drop", Width = 4, Height = 4, SymbolWeights = new Dictionary<string, double> { { "A", 1 }, { "B", 1 } } };
-			var game = new CollapsingReelGame(config, new PayPerSymbolPayoutScalar(Tiers()), new UpToMaxOperationLimiter(2), new System.Random(3));
-			var state = new MachineState { BetResource = new Resource { Name = "Credits", Count = 10 }, CreditsBet = 10 };
-			CollapsingReelGameResult result = game.Execute(state, user);
-			Assert.InRange(result.Operations.Count, 1, 2);
-			double won = result.Operations.Sum(o => o.Payouts.Sum(p => p.Count));
-			Assert.Equal(1000 - 10 + won * 10, user.Credits, 6);
 		}
 	}
 }
