@@ -36,6 +36,14 @@ namespace Engine
 			{
 				features.Add(new MysterySymbolFeature());
 			}
+			if (config.MechanicWeights != null && config.MechanicWeights.Count > 0 && config.Layout.Any(reel => reel.Any(s => s.Symbol.Name == SuperStackFeature.StackName)))
+			{
+				features.Add(new SuperStackFeature());
+			}
+			if (config.WildBurstOptionsVariants != null)
+			{
+				features.Add(new WildBurstFeature());
+			}
 			return features;
 		}
 

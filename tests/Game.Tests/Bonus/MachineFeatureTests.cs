@@ -11,7 +11,7 @@ namespace Game.Tests.Bonus
 	public class MachineFeatureTests
 	{
 		// One payline (the middle row): three A pay 10 times the bet.
-		private const string Symbols = "[{'Name':'A','Type':'Standard'},{'Name':'B','Type':'Standard'},{'Name':'M','Type':'Standard'}]";
+		private const string Symbols = "[{'Name':'A','Type':'Standard'},{'Name':'B','Type':'Standard'},{'Name':'M','Type':'Standard'},{'Name':'W','Type':'Wild'},{'Name':'SuperStack','Type':'Standard'}]";
 
 		private static string Reel(int stop, params string[] strip)
 		{
@@ -94,6 +94,28 @@ namespace Game.Tests.Bonus
 			var spin = machine.Spin(10, user, null);
 			Assert.All(spin.Result.MachineSymbols[1], s => Assert.Equal("A", s.Name));
 			Assert.Equal("A", spin.Result.MysteryReveal.ActualResults[1].Name);
+			Assert.Equal(100, spin.GetCreditsAwarded());
+		}
+
+		[Fact]
+		public void AllSuperStacksOfASpinShowOneDrawnSymbolAndPayIt()
+		{
+			var user = Player();
+			var machine = Machine(",'MechanicWeights':[['A']]", Reel(0, "B", "A", "B"), Reel(0, "SuperStack", "SuperStack", "SuperStack"), Reel(0, "B", "A", "B"));
+			var spin = machine.Spin(10, user, null);
+			Assert.All(spin.Result.MachineSymbols[1], s => Assert.Equal("A", s.Name));
+			Assert.Equal("A", spin.Result.DisplayMechanics.OfType<SuperStackDisplayMechanic>().Single().Symbol.Name);
+			Assert.Equal(100, spin.GetCreditsAwarded());
+		}
+
+		[Fact]
+		public void AWildBurstTurnsItsShapeAroundTheDrawnCentreWildAndPaysIt()
+		{
+			var user = Player();
+			string burst = ",'WildBurstOptions':{'Chance':1,'Symbol':'W'},'WildBurstShape':[[0,0],[1,0]],'WildBurstPositionWeights':[[0,0,0],[0,1,0],[0,0,0]]";
+			var spin = Machine(burst, Reel(0, "B", "A", "B"), Reel(0, "B", "B", "B"), Reel(0, "B", "B", "B")).Spin(10, user, null);
+			Assert.Equal(new[] { 1, 2 }, spin.Result.DisplayMechanics.OfType<WildBurstDisplayMechanic>().Single().Points.Select(p => p.x));
+			Assert.Equal(new[] { "A", "W", "W" }, spin.Result.MachineSymbols.Select(r => r[1].Name));
 			Assert.Equal(100, spin.GetCreditsAwarded());
 		}
 	}
