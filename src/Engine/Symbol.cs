@@ -8,6 +8,9 @@ namespace Engine
 		public string Type { get; set; }
 		public string ArtAsset { get; set; }
 		public string HitSound { get; set; }
+		// The clip a winning symbol plays, and who plays it ("reel": the reel animates it).
+		public string MatchAnimation { get; set; }
+		public string MatchAnimationType { get; set; }
 		// The symbol a stuck copy of this one turns into when it clears.
 		public string RespinAnimation { get; set; }
 		public bool ConnectedSymbol { get; set; }
