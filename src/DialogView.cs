@@ -7,6 +7,7 @@ public class DialogView : MonoBehaviour
 	public bool animateIn = true;
 	public bool blockingDialog;
 
+	public event Action OnDialogOpen;
 	public event Action OnDialogClosed;
 
 	private bool m_closed;
@@ -19,6 +20,10 @@ public class DialogView : MonoBehaviour
 			Vector3 scale = transform.localScale;
 			transform.localScale = Vector3.zero;
 			HOTween.To(transform, 0.3f, new TweenParms().Prop("localScale", scale).Ease(EaseType.EaseOutBack));
+		}
+		if (OnDialogOpen != null)
+		{
+			OnDialogOpen();
 		}
 	}
 

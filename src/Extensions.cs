@@ -26,4 +26,15 @@ public static class Extensions
 	{
 		return resources.Select(r => new Resource { Name = r.Name, Count = r.Count }).ToList();
 	}
+
+	public static void Shuffle<T>(this IList<T> list, System.Random random = null)
+	{
+		for (int i = list.Count - 1; i > 0; i--)
+		{
+			int j = random != null ? random.Next(i + 1) : UnityEngine.Random.Range(0, i + 1);
+			T swap = list[i];
+			list[i] = list[j];
+			list[j] = swap;
+		}
+	}
 }
