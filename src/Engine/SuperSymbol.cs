@@ -1,9 +1,8 @@
 namespace Engine
 {
-	// A symbol that lands as one block of Size reels by Size rows ("SuperSymbols": [{"Symbol", "Size"}]).
+	// A symbol that can land as one block of Size x Size cells (SlotConfig.SuperSymbols).
 	public class SuperSymbol
 	{
-		public string Symbol { get; set; }
-		public int Size { get; set; } = 2;
+		public int Size { get; set; }
 	}
 }
