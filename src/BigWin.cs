@@ -9,7 +9,9 @@ public enum BigWinType
 	BigWin,
 	MegaWin,
 	EpicWin,
-	FiveOfAKind
+	FiveOfAKind,
+	Not = -1,
+	DoubleExp = -2
 }
 
 public class BigWin : MonoBehaviour

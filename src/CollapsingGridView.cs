@@ -5,7 +5,7 @@ using System.Linq;
 using Collapsing;
 using UnityEngine;
 
-// Shows a collapsing spin: the grid of each collapse in turn, what it paid, and the grid it ends on.
+// Shows a collapsing play: the grid dropped in, then the grid after each collapse in turn and what the collapse paid.
 public class CollapsingGridView : MonoBehaviour
 {
 	public float CollapseSeconds = 0.5f;
@@ -40,12 +40,11 @@ public class CollapsingGridView : MonoBehaviour
 		{
 			AllMatchesPlayingEvent(result.Operations);
 		}
-		int matched = 0;
+		Grid = result.StartingGrid;
 		for (int i = 0; i < result.Operations.Count; i++)
 		{
 			GridOperationWithResults operation = result.Operations[i];
 			Grid = operation.Grid;
-			matched += operation.Matches.Count;
 			PayText = m_formatter != null ? m_formatter(operation.Payouts.Where(p => p.Name == "Credits").Sum(p => p.Count)) : string.Empty;
 			if (CollapseEvent != null)
 			{
@@ -57,11 +56,10 @@ public class CollapsingGridView : MonoBehaviour
 			}
 			if (PayoutScalarView != null)
 			{
-				PayoutScalarView.AnimateToState(matched);
+				PayoutScalarView.AnimateToState(operation.TotalMatched);
 			}
 			yield return new WaitForSeconds(CollapseSeconds);
 		}
-		Grid = result.FinalGrid;
 		if (PayoutScalarView != null)
 		{
 			PayoutScalarView.AnimateToState(0);

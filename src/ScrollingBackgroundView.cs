@@ -1,51 +1,69 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Scrolls the race's backgrounds side by side, wrapping each one round behind the others so the scroll never ends.
+// A background that scrolls sideways without a seam: two copies side by side, the one that leaves on one side coming back on the other.
 public class ScrollingBackgroundView : MonoBehaviour
 {
-	public List<Transform> Backgrounds = new List<Transform>();
-	public float BackgroundWidth = 100f;
-	public float ScrollSpeed = 10f;
-	public bool IsEnabledScrolling;
-	public bool IsScrollingBackwards;
+	public GameObject BackgroundPrefab;
+	public float BackgroundWidth = 20f;
+	public float ScrollSpeed = 5f;
 
-	private readonly List<Vector3> m_starts = new List<Vector3>();
+	private readonly List<Transform> tiles = new List<Transform>();
+
+	public bool IsEnabledScrolling { get; set; }
+	public bool IsScrollingBackwards { get; set; }
 
 	public void InitSeamlessBackground(Transform parent)
 	{
-		m_starts.Clear();
-		for (int i = 0; i < Backgrounds.Count; i++)
+		foreach (Transform tile in tiles)
 		{
-			Backgrounds[i].parent = parent;
-			Backgrounds[i].localPosition = new Vector3(i * BackgroundWidth, Backgrounds[i].localPosition.y, Backgrounds[i].localPosition.z);
-			m_starts.Add(Backgrounds[i].localPosition);
+			if (tile != null)
+			{
+				Destroy(tile.gameObject);
+			}
 		}
+		tiles.Clear();
+		if (BackgroundPrefab == null)
+		{
+			return;
+		}
+		for (int i = 0; i < 2; i++)
+		{
+			tiles.Add(Instantiate(BackgroundPrefab, parent).transform);
+		}
+		ResetScrollingBackgroundView();
 	}
 
 	public void ResetScrollingBackgroundView()
 	{
-		IsEnabledScrolling = false;
-		IsScrollingBackwards = false;
-		for (int i = 0; i < m_starts.Count; i++)
+		for (int i = 0; i < tiles.Count; i++)
 		{
-			Backgrounds[i].localPosition = m_starts[i];
+			Vector3 pos = tiles[i].localPosition;
+			tiles[i].localPosition = new Vector3(i * BackgroundWidth, pos.y, pos.z);
 		}
 	}
 
-	private void Update()
+	void Update()
 	{
-		if (!IsEnabledScrolling || Backgrounds.Count == 0)
+		if (!IsEnabledScrolling || BackgroundWidth <= 0f)
 		{
 			return;
 		}
-		float span = BackgroundWidth * Backgrounds.Count;
 		float step = ScrollSpeed * Time.deltaTime * (IsScrollingBackwards ? 1f : -1f);
-		foreach (Transform background in Backgrounds)
+		float span = BackgroundWidth * tiles.Count;
+		foreach (Transform tile in tiles)
 		{
-			Vector3 position = background.localPosition + new Vector3(step, 0f, 0f);
-			position.x = position.x < -BackgroundWidth ? position.x + span : position.x > span - BackgroundWidth ? position.x - span : position.x;
-			background.localPosition = position;
+			Vector3 pos = tile.localPosition;
+			pos.x += step;
+			if (pos.x <= -BackgroundWidth)
+			{
+				pos.x += span;
+			}
+			else if (pos.x > span - BackgroundWidth)
+			{
+				pos.x -= span;
+			}
+			tile.localPosition = pos;
 		}
 	}
 }

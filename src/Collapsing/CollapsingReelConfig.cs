@@ -2,8 +2,8 @@ using System.Collections.Generic;
 
 namespace Collapsing
 {
-	// A collapsing reel game, from JSON: the grid's size, the symbols that fill it, the run length that matches, each symbol's pay
-	// (bet multiple per matched cell), and the payout scalar and operation limiter classes to use (none: PayPerSymbol, UpToMax 8).
+	// A collapsing reel game: a Width x Height grid of symbols drawn with SymbolWeights; MinMatch or more of a symbol in a row or
+	// column match, collapse (the symbols above drop, new ones fall in from the top) and pay through the payout scalar.
 	public class CollapsingReelConfig
 	{
 		public string Name { get; set; }
@@ -11,9 +11,10 @@ namespace Collapsing
 		public int Width { get; set; } = 5;
 		public int Height { get; set; } = 5;
 		public int MinMatch { get; set; } = 3;
-		public List<string> Symbols { get; set; } = new List<string>();
-		public Dictionary<string, double> SymbolPays { get; set; } = new Dictionary<string, double>();
+		public Dictionary<string, double> SymbolWeights { get; set; } = new Dictionary<string, double>();
+		// PayPerCollapseSymbolPayoutScalar, ScalePerSymbolScalar; none: PayPerSymbolPayoutScalar.
 		public string PayoutScalarClass { get; set; }
+		// WeightedTableOperationLimiter; none: UpToMaxOperationLimiter (8).
 		public string OperationLimiterClass { get; set; }
 	}
 }

@@ -5,74 +5,45 @@ using Engine;
 
 namespace Collapsing
 {
-	// A spin fills the grid at random; every run of MinMatch or more equal symbols in a column or row is matched, pays its cells
-	// (symbol pay times the payout scalar, in bet multiples), and is removed: the cells above fall and new symbols fill from the top.
-	// This repeats until nothing matches or the limiter's count of collapses is reached.
+	// A play: takes the bet, drops in a grid and collapses its matches (see CollapsingReelConfig) while they last, up to the
+	// limiter's count; each collapse pays through the payout scalar, in bets, and the credits won are the sum times the credit bet.
 	public class CollapsingReelGame
 	{
+		private const int Redraws = 100;
+		private readonly IGridOperationLimiter m_limiter;
 		private readonly Random m_random;
 
 		public CollapsingReelGame(CollapsingReelConfig config, IPayoutScalar payoutScalar, IGridOperationLimiter limiter, Random random = null)
 		{
 			Config = config;
 			PayoutScalar = payoutScalar;
-			Limiter = limiter;
+			m_limiter = limiter;
 			m_random = random ?? new Random();
 		}
 
 		public CollapsingReelConfig Config { get; private set; }
 		public IPayoutScalar PayoutScalar { get; private set; }
-		public IGridOperationLimiter Limiter { get; private set; }
 
 		public bool CanExecute(MachineState state, User user)
 		{
 			return state.BetResource != null && state.BetResource.Count > 0 && user.GetResource(state.BetResource.Name).Count >= state.BetResource.Count;
 		}
 
-		// A grid without any match, for the screen before the first spin.
-		public List<List<string>> CreateJunkBoard()
+		public CollapsingReelGameResult Execute(MachineState state, User user)
 		{
-			List<List<string>> grid = Enumerable.Range(0, Config.Width).Select(x => new List<string>()).ToList();
-			for (int x = 0; x < Config.Width; x++)
-			{
-				for (int y = 0; y < Config.Height; y++)
-				{
-					List<string> open = Config.Symbols.Where(s => !Ends(grid, x, y, s)).ToList();
-					grid[x].Add((open.Count > 0 ? open : Config.Symbols)[m_random.Next(open.Count > 0 ? open.Count : Config.Symbols.Count)]);
-				}
-			}
-			return grid;
-		}
-
-		public object Execute(MachineState state, User user)
-		{
+			CollapsingReelGameResult result = new CollapsingReelGameResult { BetResource = new Resource { Name = state.BetResource.Name, Count = state.BetResource.Count }, CreditResultScalar = state.CreditsBet };
 			user.UpdateResource(new Resource { Name = state.BetResource.Name, Count = -state.BetResource.Count });
-			CollapsingReelGameResult result = new CollapsingReelGameResult { BetResource = state.BetResource, CreditResultScalar = state.CreditsBet };
-			List<List<string>> grid = Enumerable.Range(0, Config.Width).Select(x => Enumerable.Range(0, Config.Height).Select(y => Draw()).ToList()).ToList();
-			int limit = Limiter.GetMaxOperations(m_random);
-			int matchedBefore = 0;
-			List<Point2> matches;
-			while (result.Operations.Count < limit && (matches = FindMatches(grid)).Count > 0)
+			user.UpdateResource(new Resource { Name = Config.Name + "_SpinCount", Count = 1 });
+			int max = m_limiter.GetOperationLimit(m_random);
+			List<List<string>> grid = Enumerable.Range(0, Config.Width).Select(x => new List<string>()).ToList();
+			Fill(grid, max > 0);
+			result.StartingGrid = Copy(grid);
+			while (FindMatches(grid).Count > 0)
 			{
-				double scalar = PayoutScalar.GetScalar(result.Operations.Count, matches.Count, matchedBefore);
-				double pay = matches.Sum(m => Config.SymbolPays.TryGetValue(grid[m.x][m.y], out double p) ? p : 0) * scalar;
-				GridOperationWithResults operation = new GridOperationWithResults { Grid = grid.Select(c => new List<string>(c)).ToList(), Matches = matches };
-				operation.Payouts.Add(new Resource { Name = "Credits", Count = pay });
-				result.Operations.Add(operation);
-				matchedBefore += matches.Count;
-				foreach (IGrouping<int, Point2> column in matches.GroupBy(m => m.x))
-				{
-					foreach (int y in column.Select(m => m.y).OrderByDescending(y => y))
-					{
-						grid[column.Key].RemoveAt(y);
-					}
-					while (grid[column.Key].Count < Config.Height)
-					{
-						grid[column.Key].Add(Draw());
-					}
-				}
+				GridOperationWithResults collapse = Collapse(grid, result.Operations.Count == 0 ? 0 : result.Operations.Last().TotalMatched, result.Operations.Count, result.Operations.Count + 1 < max);
+				result.Operations.Add(collapse);
+				grid = collapse.Grid;
 			}
-			result.FinalGrid = grid;
 			result.ResourceGranted = result.Operations.SelectMany(o => o.Payouts).GroupBy(r => r.Name).Select(g => new Resource { Name = g.Key, Count = g.Sum(r => r.Count) }).ToList();
 			foreach (Resource granted in result.ResourceGranted)
 			{
@@ -81,47 +52,91 @@ namespace Collapsing
 			return result;
 		}
 
-		// Every cell in a column or row run of MinMatch or more equal symbols.
+		// A grid without matches, to show before the first play.
+		public List<List<string>> CreateJunkBoard()
+		{
+			List<List<string>> grid = Enumerable.Range(0, Config.Width).Select(x => new List<string>()).ToList();
+			Fill(grid, false);
+			return grid;
+		}
+
+		// The cells in a run of MinMatch or more of a symbol along a row or a column.
 		public List<Point2> FindMatches(List<List<string>> grid)
 		{
 			HashSet<int> cells = new HashSet<int>();
-			for (int x = 0; x < Config.Width; x++)
+			for (int x = 0; x < grid.Count; x++)
 			{
-				for (int y = 0; y < Config.Height; y++)
+				for (int y = 0; y < grid[x].Count; y++)
 				{
-					int up = 0;
-					while (y + up < Config.Height && grid[x][y + up] == grid[x][y])
+					foreach (int[] step in new[] { new[] { 1, 0 }, new[] { 0, 1 } })
 					{
-						up++;
-					}
-					int right = 0;
-					while (x + right < Config.Width && grid[x + right][y] == grid[x][y])
-					{
-						right++;
-					}
-					for (int i = 0; up >= Config.MinMatch && i < up; i++)
-					{
-						cells.Add((x << 16) | (y + i));
-					}
-					for (int i = 0; right >= Config.MinMatch && i < right; i++)
-					{
-						cells.Add(((x + i) << 16) | y);
+						int run = 0;
+						while (At(grid, x + step[0] * run, y + step[1] * run) == grid[x][y])
+						{
+							run++;
+						}
+						for (int i = 0; run >= Config.MinMatch && i < run; i++)
+						{
+							cells.Add((x + step[0] * i) * 10000 + y + step[1] * i);
+						}
 					}
 				}
 			}
-			return cells.Select(c => new Point2 { x = c >> 16, y = c & 0xFFFF }).ToList();
+			return cells.OrderBy(c => c).Select(c => new Point2 { x = c / 10000, y = c % 10000 }).ToList();
+		}
+
+		// Takes the matched symbols out, drops the ones above them and fills each column from the top; with allowMatches false,
+		// the new symbols are drawn again until they make no match.
+		public GridOperationWithResults Collapse(List<List<string>> grid, int matchedBefore, int collapsesBefore, bool allowMatches)
+		{
+			List<Point2> matches = FindMatches(grid);
+			List<string> symbols = matches.Select(p => grid[p.x][p.y]).ToList();
+			List<List<string>> next = grid.Select((column, x) => column.Where((s, y) => !matches.Any(p => p.x == x && p.y == y)).ToList()).ToList();
+			Fill(next, allowMatches);
+			return new GridOperationWithResults { Matches = matches, MatchedSymbols = symbols, Payouts = PayoutScalar.GetPayouts(symbols, matchedBefore, collapsesBefore), TotalMatched = matchedBefore + symbols.Count, Grid = next };
+		}
+
+		private void Fill(List<List<string>> grid, bool allowMatches)
+		{
+			List<int> kept = grid.Select(c => c.Count).ToList();
+			for (int draw = 0; draw < Redraws; draw++)
+			{
+				for (int x = 0; x < grid.Count; x++)
+				{
+					grid[x].RemoveRange(kept[x], grid[x].Count - kept[x]);
+					while (grid[x].Count < Config.Height)
+					{
+						grid[x].Add(Draw());
+					}
+				}
+				if (allowMatches || FindMatches(grid).Count == 0)
+				{
+					return;
+				}
+			}
 		}
 
 		private string Draw()
 		{
-			return Config.Symbols[m_random.Next(Config.Symbols.Count)];
+			double pick = m_random.NextDouble() * Config.SymbolWeights.Values.Sum();
+			foreach (var entry in Config.SymbolWeights)
+			{
+				if ((pick -= entry.Value) < 0)
+				{
+					return entry.Key;
+				}
+			}
+			return Config.SymbolWeights.Keys.Last();
 		}
 
-		// Whether s at (x, y) would end a run of MinMatch downwards or leftwards.
-		private bool Ends(List<List<string>> grid, int x, int y, string s)
+		private static string At(List<List<string>> grid, int x, int y)
 		{
-			int n = Config.MinMatch - 1;
-			return (y >= n && Enumerable.Range(1, n).All(i => grid[x][y - i] == s)) || (x >= n && Enumerable.Range(1, n).All(i => grid[x - i][y] == s));
+			return x < grid.Count && y < grid[x].Count ? grid[x][y] : null;
+		}
+
+		private static List<List<string>> Copy(List<List<string>> grid)
+		{
+			return grid.Select(c => new List<string>(c)).ToList();
 		}
 	}
 }

@@ -3,13 +3,13 @@ using Engine;
 
 namespace Collapsing
 {
-	// A spin of the collapsing game: what it cost, its collapses, what they granted (credits as bet multiples) and the credits per multiple.
+	// A play: the grid dropped in, its collapses, the bet taken and what was granted (credits counted in bets; times CreditResultScalar in credits).
 	public class CollapsingReelGameResult
 	{
+		public List<List<string>> StartingGrid { get; set; }
+		public List<GridOperationWithResults> Operations { get; set; } = new List<GridOperationWithResults>();
 		public Resource BetResource { get; set; }
 		public double CreditResultScalar { get; set; }
-		public List<GridOperationWithResults> Operations { get; set; } = new List<GridOperationWithResults>();
 		public List<Resource> ResourceGranted { get; set; } = new List<Resource>();
-		public List<List<string>> FinalGrid { get; set; }
 	}
 }

@@ -1,10 +1,8 @@
-using System;
-
 namespace Collapsing
 {
-	// How many collapses a spin may play.
 	public interface IGridOperationLimiter
 	{
-		int GetMaxOperations(Random random);
+		// How many grid operations (collapses) one spin may run.
+		int GetOperationLimit(System.Random random);
 	}
 }

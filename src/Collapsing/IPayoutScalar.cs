@@ -1,8 +1,11 @@
+using System.Collections.Generic;
+using Engine;
+
 namespace Collapsing
 {
-	// What a collapse's pay is multiplied by: given the collapse's number in the spin, its matched cells, and the cells matched before it.
+	// What a collapse pays (credits in bets), given the symbols it matched, those matched before it in the play and the collapses before it.
 	public interface IPayoutScalar
 	{
-		double GetScalar(int collapse, int matched, int matchedBefore);
+		List<Resource> GetPayouts(List<string> matched, int matchedBefore, int collapsesBefore);
 	}
 }

@@ -1,6 +1,9 @@
+using System.Collections.Generic;
+using Engine;
+
 namespace Collapsing
 {
-	// Scales by the tier of the collapse's number in the spin (cascade level).
+	// Each matched symbol pays at the tier of the collapses before its own in the play.
 	public class PayPerCollapseSymbolPayoutScalar : IPayoutScalar
 	{
 		public PayPerCollapseSymbolPayoutScalar(PayPerSymbolConfig config)
@@ -10,9 +13,9 @@ namespace Collapsing
 
 		public PayPerSymbolConfig Config { get; private set; }
 
-		public double GetScalar(int collapse, int matched, int matchedBefore)
+		public List<Resource> GetPayouts(List<string> matched, int matchedBefore, int collapsesBefore)
 		{
-			return Config.GetScoreForMatches(collapse);
+			return new List<Resource> { new Resource { Name = "Credits", Count = matched.Count * Config.BasePay * Config.GetScoreForMatches(collapsesBefore) } };
 		}
 	}
 }

@@ -1,42 +1,35 @@
-using System;
+using System.Linq;
 
 namespace Collapsing
 {
-	// Pay tiers by symbols matched so far: below PayHierarchy[i].Matches the score is PayHierarchy[i].Score; the last tier holds above.
+	// The pay of a matched symbol: BasePay bets times the Score of the first tier of PayHierarchy whose Matches is above
+	// the count so far (the last tier past them all).
 	public class PayPerSymbolConfig
 	{
+		public class PayConfig
+		{
+			public int Matches { get; set; }
+			public double Score { get; set; }
+		}
+
+		public double BasePay { get; set; } = 0.1;
 		public PayConfig[] PayHierarchy { get; set; } = new PayConfig[0];
 
 		public double GetScoreForMatches(int matches)
 		{
-			return Tier(matches).Score;
+			return PayHierarchy.Length == 0 ? 1 : (PayHierarchy.FirstOrDefault(p => p.Matches > matches) ?? PayHierarchy[PayHierarchy.Length - 1]).Score;
 		}
 
-		// How far matches has come through its tier, 0 to 1.
+		// How far the count is through its tier, 0 to 1 (1 past the last).
 		public float GetPercentThroughConfig(int matches)
 		{
-			int index = Array.IndexOf(PayHierarchy, Tier(matches));
-			int from = index > 0 ? PayHierarchy[index - 1].Matches : 0;
-			int to = PayHierarchy.Length == 0 ? 1 : PayHierarchy[index].Matches;
-			return to <= from ? 1f : Math.Min(1f, (float)(matches - from) / (to - from));
-		}
-
-		private PayConfig Tier(int matches)
-		{
-			foreach (PayConfig config in PayHierarchy)
+			int tier = System.Array.FindIndex(PayHierarchy, p => p.Matches > matches);
+			if (tier < 0)
 			{
-				if (config.Matches > matches)
-				{
-					return config;
-				}
+				return 1;
 			}
-			return PayHierarchy.Length > 0 ? PayHierarchy[PayHierarchy.Length - 1] : new PayConfig { Score = 1 };
-		}
-
-		public class PayConfig
-		{
-			public int Matches { get; set; }
-			public double Score { get; set; } = 1;
+			int start = tier == 0 ? 0 : PayHierarchy[tier - 1].Matches;
+			return (float)(matches - start) / (PayHierarchy[tier].Matches - start);
 		}
 	}
 }

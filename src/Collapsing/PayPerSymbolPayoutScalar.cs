@@ -1,6 +1,10 @@
+using System.Collections.Generic;
+using System.Linq;
+using Engine;
+
 namespace Collapsing
 {
-	// Scales by the tier of all the cells matched so far in the spin.
+	// Each matched symbol pays at the tier of the symbols matched before it in the play.
 	public class PayPerSymbolPayoutScalar : IPayoutScalar
 	{
 		public PayPerSymbolPayoutScalar(PayPerSymbolConfig config)
@@ -10,9 +14,9 @@ namespace Collapsing
 
 		public PayPerSymbolConfig Config { get; private set; }
 
-		public double GetScalar(int collapse, int matched, int matchedBefore)
+		public List<Resource> GetPayouts(List<string> matched, int matchedBefore, int collapsesBefore)
 		{
-			return Config.GetScoreForMatches(matchedBefore + matched);
+			return new List<Resource> { new Resource { Name = "Credits", Count = Enumerable.Range(matchedBefore, matched.Count).Sum(n => Config.BasePay * Config.GetScoreForMatches(n)) } };
 		}
 	}
 }

@@ -1,6 +1,10 @@
+using System.Collections.Generic;
+using System.Linq;
+using Engine;
+
 namespace Collapsing
 {
-	// Scales by the tier of the cells matched in this collapse alone.
+	// Each match of a symbol pays its symbols at the tier of its own size: bigger matches pay more a symbol.
 	public class ScalePerSymbolScalar : IPayoutScalar
 	{
 		public ScalePerSymbolScalar(PayPerSymbolConfig config)
@@ -10,9 +14,9 @@ namespace Collapsing
 
 		public PayPerSymbolConfig Config { get; private set; }
 
-		public double GetScalar(int collapse, int matched, int matchedBefore)
+		public List<Resource> GetPayouts(List<string> matched, int matchedBefore, int collapsesBefore)
 		{
-			return Config.GetScoreForMatches(matched);
+			return new List<Resource> { new Resource { Name = "Credits", Count = matched.GroupBy(s => s).Sum(g => g.Count() * Config.BasePay * Config.GetScoreForMatches(g.Count() - 1)) } };
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace Collapsing
 {
 	public class UpToMaxOperationLimiter : IGridOperationLimiter
@@ -11,7 +9,7 @@ namespace Collapsing
 
 		public int Max { get; private set; }
 
-		public int GetMaxOperations(Random random)
+		public int GetOperationLimit(System.Random random)
 		{
 			return Max;
 		}

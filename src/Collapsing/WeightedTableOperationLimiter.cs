@@ -1,30 +1,36 @@
-using System;
-using System.Linq;
-
 namespace Collapsing
 {
-	// Draws each spin's collapse limit from the weighted table.
 	public class WeightedTableOperationLimiter : IGridOperationLimiter
 	{
 		public WeightedTableOperationLimiter(WeightedTableOperationLimiterConfig config)
 		{
-			Config = config;
+			Config = config ?? new WeightedTableOperationLimiterConfig();
 		}
 
 		public WeightedTableOperationLimiterConfig Config { get; private set; }
 
-		public int GetMaxOperations(Random random)
+		// Draws a row with a chance proportional to its weight.
+		public int GetOperationLimit(System.Random random)
 		{
-			double draw = random.NextDouble() * Config.Entries.Sum(e => e.Weight);
-			foreach (WeightedTableOperationLimiterConfig.Entry entry in Config.Entries)
+			int total = 0;
+			foreach (WeightedTableOperationLimiterConfig.Row row in Config.Table)
 			{
-				draw -= entry.Weight;
-				if (draw < 0)
+				total += System.Math.Max(0, row.Weight);
+			}
+			if (total == 0)
+			{
+				return 0;
+			}
+			int pick = random.Next(total);
+			foreach (WeightedTableOperationLimiterConfig.Row row in Config.Table)
+			{
+				pick -= System.Math.Max(0, row.Weight);
+				if (pick < 0)
 				{
-					return entry.Max;
+					return row.Operations;
 				}
 			}
-			return Config.Entries.Count > 0 ? Config.Entries[Config.Entries.Count - 1].Max : 0;
+			return 0;
 		}
 	}
 }

@@ -2,15 +2,15 @@ using System.Collections.Generic;
 
 namespace Collapsing
 {
-	// The collapse limits a spin may draw, each with its weight: {"Entries": [{"Max", "Weight"}]}.
+	// { "Table": [ { "Operations": 3, "Weight": 10 }, ... ] }
 	public class WeightedTableOperationLimiterConfig
 	{
-		public List<Entry> Entries { get; set; } = new List<Entry>();
+		public List<Row> Table { get; set; } = new List<Row>();
 
-		public class Entry
+		public class Row
 		{
-			public int Max { get; set; }
-			public double Weight { get; set; }
+			public int Operations { get; set; }
+			public int Weight { get; set; }
 		}
 	}
 }

@@ -1,10 +1,8 @@
 namespace Engine
 {
-	// A find-pair tile: the resource it is worth and the sprite that shows it.
-	public class GraphicAndResource
+	// A prize and the sprite that shows it.
+	public class GraphicAndResource : Resource
 	{
-		public string Name { get; set; }
-		public double Count { get; set; }
 		public string Graphic { get; set; }
 	}
 }

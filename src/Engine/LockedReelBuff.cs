@@ -6,6 +6,8 @@ namespace Engine
 	public class LockedReelBuff : Buff
 	{
 		public int ReelIndex { get; set; }
+		// The strip index on its top row while it is held (SlotMachine).
+		public int Stop { get; set; }
 		public List<Symbol> Symbols { get; set; } = new List<Symbol>();
 	}
 }

@@ -35,7 +35,7 @@ namespace Engine
 			Resource reward = new Resource { Name = "Credits", Count = winner.Multiplier * betAmount };
 			spin.Result.WinningResources.Add(reward);
 			spin.Result.WinningAssetName = winner.Asset;
-			spin.Result.TotalPicks = Picks.Count;
+			spin.Result.TotalPicks = new Queue<PickRandomResult>(Picks);
 			user.UpdateResource(reward);
 			return spin;
 		}
