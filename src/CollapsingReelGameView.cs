@@ -82,7 +82,7 @@ public class CollapsingReelGameView : CollapsingGameView
 	private string CreditPerCellFormatter(double creditMultiplier)
 	{
 		var totalAmount = LastResult.CreditResultScalar * creditMultiplier;
-		return Util.CreditFormat(totalAmount, bold: false, showSymbol: false, decimalFormat: Util.DecimalFormat.NoDecimals);
+		return Util.CreditFormat(totalAmount, false, false, Util.DecimalFormat.NoDecimals);
 	}
 
 	private void OnMatchesPlaying(List<GridOperationWithResults> results)
