@@ -122,6 +122,8 @@ public static partial class Scenes
 		PreLobbyLogic logic = Root("PreLobby", typeof(PreLobbyLogic)).GetComponent<PreLobbyLogic>();
 		logic.LoadCam = MainCamera();
 		logic.ProgressBar = Bar();
+		Root("PushHandler", typeof(PushHandler));
+		Root(DynamicParseInitializeBehaviour.PARSE_OBJECT_NAME, typeof(DynamicParseInitializeBehaviour));
 	}
 
 	static Camera MainCamera()
