@@ -99,7 +99,25 @@ public static partial class Scenes
 		{
 			EngineLoop.RegisterResource("Audio/" + sound, Clip(sound));
 		}
+		RegisterLobby();
+		RegisterMachines();
+		RegisterBonus();
+		RegisterFeatures();
+		RegisterEconomy();
+		RegisterProgression();
+		RegisterEvents();
+		RegisterSocial();
 	}
+
+	// What each part of the game adds to the builders above (Scenes.<Part>.cs).
+	static partial void RegisterLobby();
+	static partial void RegisterMachines();
+	static partial void RegisterBonus();
+	static partial void RegisterFeatures();
+	static partial void RegisterEconomy();
+	static partial void RegisterProgression();
+	static partial void RegisterEvents();
+	static partial void RegisterSocial();
 
 	// The data files shipped in src/Resources (copied beside the host): each a TextAsset at its path, with and without extension.
 	static void LoadData()
