@@ -12,17 +12,7 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
-		if (string.IsNullOrEmpty(url))
-		{
-			url = "http://127.0.0.1:5080";
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
-		}
-		StartServerIfNeeded(new Uri(url));
-		Scenes.Register();
-		UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.First);
-		EngineLoop.Step();
-
+		Start();
 		string line;
 		while ((line = Console.ReadLine()) != null && !EngineLoop.QuitRequested)
 		{
@@ -41,7 +31,22 @@ public static class Program
 		return 0;
 	}
 
-	static void Click(string name)
+	// Starts the game as the player's device would: the server stand-in, the scene builders, the first scene.
+	public static void Start()
+	{
+		string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+		if (string.IsNullOrEmpty(url))
+		{
+			url = "http://127.0.0.1:5080";
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+		}
+		StartServerIfNeeded(new Uri(url));
+		Scenes.Register();
+		UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.First);
+		EngineLoop.Step();
+	}
+
+	public static void Click(string name)
 	{
 		tk2dUIItem item = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().FirstOrDefault(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
 		if (item == null)

@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+
+namespace Game.Tests.Start
+{
+	// The game run from its start as example/Host runs it: a new player (empty save folder), the server stand-in on a free
+	// port of this machine, the host's scene builders, and the frame loop driven by the test.
+	public static class GameRun
+	{
+		public static void Start(bool newPlayer = true)
+		{
+			EngineLoop.Reset();
+			if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
+			{
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+				Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
+				Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "GameTests-" + port));
+			}
+			if (newPlayer && Directory.Exists(Application.persistentDataPath))
+			{
+				foreach (string file in Directory.GetFiles(Application.persistentDataPath))
+				{
+					File.Delete(file);
+				}
+			}
+			Program.Start();
+		}
+
+		// Runs frames until the condition holds, at most the given game seconds; tells whether it held.
+		public static bool RunUntil(Func<bool> condition, float seconds = 30f)
+		{
+			for (float t = 0; t < seconds; t += EngineLoop.FixedStep)
+			{
+				if (condition())
+				{
+					return true;
+				}
+				EngineLoop.Step();
+			}
+			return condition();
+		}
+	}
+}
