@@ -66,8 +66,8 @@ namespace Engine
 		public Spin Spin(double betAmount, User user, SpinOptions options)
 		{
 			Spin spin = new Spin { BetAmount = betAmount, SpinOptions = options };
-			spin.Result.SpinCost = new Resource { Name = GetBetResourceName(), Count = 1 };
-			user.UpdateResource(new Resource { Name = spin.Result.SpinCost.Name, Count = -1 });
+			spin.Result.SpinCost = new Resource { Name = GetBetResourceName(), Count = -1 };
+			user.UpdateResource(spin.Result.SpinCost);
 			return spin;
 		}
 	}

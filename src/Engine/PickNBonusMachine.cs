@@ -19,8 +19,8 @@ namespace Engine
 		{
 			options = options ?? new SpinOptions();
 			Spin spin = new Spin { BetAmount = betAmount, SpinOptions = options };
-			spin.Result.SpinCost = new Resource { Name = GetBetResourceName(), Count = 1 };
-			user.UpdateResource(new Resource { Name = spin.Result.SpinCost.Name, Count = -1 });
+			spin.Result.SpinCost = new Resource { Name = GetBetResourceName(), Count = -1 };
+			user.UpdateResource(spin.Result.SpinCost);
 			Resource pick = Config.Picks[options.Next(Config.Picks.Count)];
 			Resource won = new Resource { Name = pick.Name, Count = pick.Count };
 			spin.Result.WinningResources.Add(won);

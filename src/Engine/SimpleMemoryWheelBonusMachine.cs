@@ -31,8 +31,8 @@ namespace Engine
 		{
 			options = options ?? new SpinOptions();
 			Spin spin = new Spin { BetAmount = betAmount, SpinOptions = options };
-			spin.Result.SpinCost = new Resource { Name = GetBetResourceName(), Count = 1 };
-			user.UpdateResource(new Resource { Name = spin.Result.SpinCost.Name, Count = -1 });
+			spin.Result.SpinCost = new Resource { Name = GetBetResourceName(), Count = -1 };
+			user.UpdateResource(spin.Result.SpinCost);
 			if (Eliminated.Count >= Config.Payouts.Count)
 			{
 				Eliminated.Clear();

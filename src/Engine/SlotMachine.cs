@@ -64,8 +64,9 @@ namespace Engine
 			SpinResult result = spin.Result;
 			bool respin = RespinPending(user);
 			user.BuffManager.Tick(Config.Name, GetBetResourceName());
-			result.SpinCost = new Resource { Name = GetBetResourceName(), Count = respin ? 0 : GetSpinCost(betAmount) };
-			user.UpdateResource(new Resource { Name = result.SpinCost.Name, Count = -result.SpinCost.Count });
+			// The spin's cost as the change it makes to the bet resource (negative), as the machine root adds it to the credits.
+			result.SpinCost = new Resource { Name = GetBetResourceName(), Count = respin ? 0 : -GetSpinCost(betAmount) };
+			user.UpdateResource(result.SpinCost);
 			Stop(result, betAmount, user, options);
 			ISlotFeature.Play(this, spin, user);
 			GrantBuffs(result, user);
@@ -74,7 +75,7 @@ namespace Engine
 			{
 				user.UpdateResource(new Resource { Name = winning.Reward.Name, Count = winning.Reward.Count });
 			}
-			if (result.SpinCost.Name == "Credits" && result.SpinCost.Count > 0)
+			if (result.SpinCost.Name == "Credits" && result.SpinCost.Count < 0)
 			{
 				double exp = user.GetExpRewardForSpin(betAmount, 1);
 				user.Exp += exp;

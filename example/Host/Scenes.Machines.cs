@@ -1,0 +1,118 @@
+// The machines' part of the start: each machine's scene built fuller than the plain builder does (the payline
+// renderer with its mesh renderer, the prefab and audio references), registered again when the Slot/SimpleSlot
+// loader scene opens; and the machine UI prefabs with their buttons (item, sprite and image button), counters and level bar.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DigitalRuby.FastLineRenderer;
+using Engine;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static partial void RegisterMachines()
+	{
+		Scene("Slot", () => { Loader(typeof(SlotLoader)); FullMachines(); });
+		Scene("SimpleSlot", () => { Loader(typeof(SlotLoader)); FullMachines(); });
+		foreach (string ui in new[] { "Default", "Classic" })
+		{
+			Resource("MachineUI/" + ui + "MachineSpecificUI", ClassicUI, typeof(ClassicMachineSpecificUI));
+		}
+	}
+
+	static void FullMachines()
+	{
+		foreach (BundleDescription bundle in ConfigManager.Instance.Bundles ?? new List<BundleDescription>())
+		{
+			string name = bundle.Name;
+			if (name != null)
+			{
+				Scene(name, () => FullMachine(name));
+			}
+		}
+	}
+
+	static void FullMachine(string name)
+	{
+		Machine(name);
+		SimpleMachineRoot root = s_Roots.Select(r => r.GetComponent<SimpleMachineRoot>()).First(r => r != null);
+		root.PrefabReferences = Part<PrefabReferences>(root.gameObject, "PrefabReferences");
+		SimpleMachineView view = root.MainMachineView;
+		// A symbol is 2 units high: at 30 frames a second, a speed of 1 moves the reel 1.7 units a frame (25 symbols a
+		// second), under one symbol, as the reel's wrap-around needs.
+		view.SpinReelsSpeed = 1f;
+		view.SpinAcceleration = 4f;
+		view.AutomaticPaylineRenderer = Part<FastLineRenderer>(view.gameObject, "PaylineRenderer");
+		view.AutomaticPaylineRenderer.gameObject.AddComponent<MeshRenderer>();
+		foreach (SimpleReelView reel in view.Reels)
+		{
+			if (reel.SymbolViewPrefab.GetComponent<SymbolObjectName>() == null)
+			{
+				reel.SymbolViewPrefab.gameObject.AddComponent<SymbolObjectName>();
+			}
+		}
+		if (root.PhysicalConfigAsset != null)
+		{
+			using (MemoryStream stream = new MemoryStream(root.PhysicalConfigAsset.bytes))
+			{
+				foreach (Symbol symbol in new SlotConfig(stream).Symbols)
+				{
+					WinAnimation(name + "/Animations/VFX_Win_" + symbol.ArtAsset.Replace("symbol_", ""));
+				}
+			}
+		}
+	}
+
+	// A symbol's win animation (loaded by its machine and art name): its static and animated parts.
+	static void WinAnimation(string path)
+	{
+		Resource(path, go =>
+		{
+			SymbolAnimation anim = go.GetComponent<SymbolAnimation>();
+			anim._staticGameObject = Child(go, "Static", typeof(tk2dSprite));
+			anim._animatedGameObject = Child(go, "Animated", typeof(tk2dSprite));
+		}, typeof(SymbolAnimation));
+	}
+
+	// The classic machine UI: bet -/+/max, spin, lobby, info, menu and buy buttons, credit/bet/win counters, the level bar.
+	static void ClassicUI(GameObject go)
+	{
+		ClassicMachineSpecificUI ui = go.GetComponent<ClassicMachineSpecificUI>();
+		ui.BetAddButton = MachineButton(go, "BetAddButton");
+		ui.BetSubtractButton = MachineButton(go, "BetSubtractButton");
+		ui.BetMaxButton = MachineButton(go, "BetMaxButton");
+		ui.SpinButton = MachineButton(go, "SpinButton");
+		ui.LobbyButton = MachineButton(go, "BackButton");
+		ui.InfoButton = MachineButton(go, "InfoButton");
+		ui.MenuButton = MachineButton(go, "MenuButton");
+		ui.AddCreditesButton = MachineButton(go, "AddCreditsButton");
+		ui.CreditDisplay = Text(go, "CreditDisplay");
+		ui.BetDisplay = Text(go, "BetDisplay");
+		ui.WinDisplay = Text(go, "WinDisplay");
+		ui.LevelUI = Part<LevelUI>(go, "LevelUI");
+		Child(ui.LevelUI.gameObject, "XPAttach");
+	}
+
+	static tk2dUIItem MachineButton(GameObject parent, string name)
+	{
+		GameObject go = Child(parent, name, typeof(tk2dUIItem), typeof(ImageButton));
+		ImageButton image = go.GetComponent<ImageButton>();
+		image.ButtonObject = go.GetComponent<tk2dUIItem>();
+		image.ImageSprite = Part<tk2dSprite>(go, "Image");
+		image.DefaultImage = image.OnDownImage = "blank";
+		return image.ButtonObject;
+	}
+}
+
+// Names a reel's symbol object after the symbol it shows ("Symbol_<name>"), so that the host's `screen` shows the reels.
+public class SymbolObjectName : MonoBehaviour
+{
+	void LateUpdate()
+	{
+		SimpleSymbol symbol = GetComponent<SimpleSymbol>();
+		if (symbol != null && !string.IsNullOrEmpty(symbol.SymbolName))
+		{
+			gameObject.name = "Symbol_" + symbol.SymbolName;
+		}
+	}
+}
