@@ -3,10 +3,12 @@ using Newtonsoft.Json;
 
 namespace Engine
 {
-	// What every bonus game's config has; each config reads its JSON ({"Name", "BetResource", ...}) into itself.
+	// What every bonus game's config has; each config reads its JSON ({"Name", "BetResource", "AutoSpin", ...}) into itself.
 	public class BonusBaseConfig : MachineConfig
 	{
 		public string Name { get; set; }
+		// Whether the machine hands on to the next one by itself after its turn (another bonus, or back to the reels).
+		public bool AutoSpin { get; set; }
 
 		protected void Load(Stream stream)
 		{

@@ -17,7 +17,12 @@ namespace Engine
 
 		public string GetBetResourceName()
 		{
-			return ((object)Config as MachineConfig)?.BetResource ?? "Credits";
+			return Config.BetResource;
+		}
+
+		public bool ShouldAutoSpinInTransition()
+		{
+			return Config.AutoSpin;
 		}
 
 		public static int DrawIndex(IEnumerable<SpinningWheelSlice> slices, Random random)

@@ -5,13 +5,12 @@ using Newtonsoft.Json;
 
 namespace Engine
 {
-	// A mega wheel bonus, read from JSON: {"Name", "Payouts": [{"Text", "TextColor", "WedgeColor", "SliceSize", "BetMultiplier", "JackpotType"}]}.
-	public class MegaWheelConfig
+	// A mega wheel bonus, read from JSON: {"Name", "BetResource", "AutoSpin", "Payouts": [{"Text", "TextColor", "WedgeColor", "SliceSize", "BetMultiplier", "JackpotType"}]}.
+	public class MegaWheelConfig : BonusBaseConfig
 	{
 		public const string WHEEL_MULTIPLIER_RESOURCE_NAME = "MegaWheelMultiplier";
 		public const string WHEEL_TOTAL_SPIN_RESOURCE_NAME = "MegaWheelTotalSpins";
 
-		public string Name { get; set; }
 		public List<MegaWheelPayout> Payouts { get; set; } = new List<MegaWheelPayout>();
 
 		public static MegaWheelConfig FromFile(Stream stream)

@@ -15,6 +15,11 @@ namespace Engine
 			return Config.BetResource;
 		}
 
+		public bool ShouldAutoSpinInTransition()
+		{
+			return Config.AutoSpin;
+		}
+
 		public Spin Spin(double betAmount, User user, SpinOptions options)
 		{
 			options = options ?? new SpinOptions();
