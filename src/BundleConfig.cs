@@ -4,7 +4,7 @@ using Engine;
 using Newtonsoft.Json;
 
 // The lobby side of the game's content (Bundles.bytes, JSON): its lobbies, high-roller machines, gifts and card colours.
-public partial class BundleConfig
+public class BundleConfig
 {
 	public static Platform CurrentPlatform { get; set; }
 
@@ -45,5 +45,26 @@ public partial class BundleConfig
 	public LobbyConfig GetLobbyConfig(int lobby)
 	{
 		return lobby >= 0 && lobby < Lobbies.Count ? Lobbies[lobby] : null;
+	}
+
+	// The first lobby's scene says which lobby the game shows.
+	public bool IsFullLobby()
+	{
+		return IsFirstLobby("LobbyFull");
+	}
+
+	public bool IsOrthoLobby()
+	{
+		return IsFirstLobby("LobbyOrtho");
+	}
+
+	public bool IsOrthoLobbyBigCards()
+	{
+		return IsFirstLobby("LobbyOrthoBigCards");
+	}
+
+	private bool IsFirstLobby(string filename)
+	{
+		return Lobbies.Count > 0 && string.Equals(Lobbies[0].Filename, filename, System.StringComparison.OrdinalIgnoreCase);
 	}
 }

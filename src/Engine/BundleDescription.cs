@@ -1,6 +1,6 @@
 namespace Engine
 {
-	public partial class BundleDescription
+	public class BundleDescription
 	{
 		public string Name { get; set; }
 		public string Description { get; set; }
@@ -8,5 +8,13 @@ namespace Engine
 		public string LoadType { get; set; }
 		public int Lobby { get; set; }
 		public ViewType ViewType { get; set; }
-	}
+	
+
+		// The machine's asset bundle on the content server, e.g. <base>/Content/1.10.1/Android/<Name>.
+		public string GetURL(string platform, string version)
+		{
+			return PlatformConstants.REMOTE_GAME_BASE + "/Content/" + version + platform + Name;
+		}
+	
+}
 }

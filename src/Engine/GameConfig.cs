@@ -8,7 +8,7 @@ namespace Engine
 {
 	// The game's economy (Game.bytes, JSON): levels, progressive jackpots, tournaments, achievements and the managed settings,
 	// several of them in variants that experiments choose between.
-	public partial class GameConfig
+	public class GameConfig
 	{
 		public class VIPPointGrant
 		{
@@ -181,5 +181,21 @@ namespace Engine
 			TournamentConfig config;
 			return machineName != null && TournamentConfigs.TryGetValue(machineName, out config) ? config : null;
 		}
-	}
+	
+
+		public ConfigVariants<List<Achievement>> AchievementVariants { get; set; } = new ConfigVariants<List<Achievement>>();
+
+		[JsonIgnore]
+		public List<Achievement> Achievements
+		{
+			get { return AchievementVariants.Current ?? new List<Achievement>(); }
+		}
+
+		// The achievements of a group that the user has still to complete.
+		public List<Achievement> GetActiveAchievements(User user, int group)
+		{
+			return Achievements.FindAll(a => a.Group == group && !a.IsComplete(user));
+		}
+	
+}
 }
