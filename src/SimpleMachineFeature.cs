@@ -26,7 +26,7 @@ public class SimpleMachineFeature : MonoBehaviour
 
 	public SimpleMachineRoot Root { get; protected set; }
 
-	public MachineOperationQueue OperationQueue { get; private set; }
+	public MachineOperationQueue OperationQueue { get; private set; } = new MachineOperationQueue();
 
 	public bool ShouldExit { get; set; }
 
@@ -42,9 +42,8 @@ public class SimpleMachineFeature : MonoBehaviour
 	{
 		Machine = machine;
 		Root = root;
-		if (OperationQueue == null)
+		if (OperationQueue.OnQueueEmpty == null)
 		{
-			OperationQueue = new MachineOperationQueue();
 			OperationQueue.OnQueueEmpty += OnQueueEmpty;
 		}
 	}

@@ -3,13 +3,14 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using DigitalRuby.FastLineRenderer;
 
 public static partial class Scenes
 {
 	// Machine name, then its bonus games: config suffix (the file <machine>_<suffix>), the view's builder.
 	static readonly Dictionary<string, (string Suffix, Func<GameObject, SimpleMachineFeature> View)[]> BonusMachines = new Dictionary<string, (string, Func<GameObject, SimpleMachineFeature>)[]>
 	{
-		{ "PickAWheel", new[] { ("PickN", (Func<GameObject, SimpleMachineFeature>)PickNView), ("MegaWheel", MegaWheelView) } },
+		{ "PickAWheel", new[] { ("PickN", (Func<GameObject, SimpleMachineFeature>)PickNView), ("MegaWheel", MegaWheelView), ("PreFSWheel", PreFSWheelView) } },
 	};
 
 	static partial void RegisterBonus()
@@ -29,6 +30,11 @@ public static partial class Scenes
 	{
 		Machine(name);
 		SimpleMachineRoot root = s_Roots.Find(r => r.name == name).GetComponent<SimpleMachineRoot>();
+		if (root.MainMachineView.AutomaticPaylineRenderer == null)
+		{
+			root.MainMachineView.AutomaticPaylineRenderer = Part<FastLineRenderer>(root.MainMachineView.gameObject, "AutomaticPaylineRenderer");
+			root.MainMachineView.AutomaticPaylineRenderer.gameObject.AddComponent<MeshRenderer>();
+		}
 		root.SecondaryMachines = new List<SimpleMachineRoot.SecondaryMachine>();
 		List<SimpleTransition> transitions = new List<SimpleTransition>();
 		foreach (var bonus in bonuses)
@@ -38,7 +44,7 @@ public static partial class Scenes
 			root.SecondaryMachines.Add(new SimpleMachineRoot.SecondaryMachine { ConfigSuffix = "_" + bonus.Suffix, ConfigAsset = Data(name + "_" + bonus.Suffix), View = view, MachineFeatures = new List<GenericFeatureSetupScript>() });
 		}
 		// Entering a bonus is named after its machine's class (from the reels) or its bet resource (from another bonus); leaving after its bet resource.
-		foreach (string t in new[] { "EnterPickNBonusMachine", "EnterPickN", "EnterMegaWheelBonusMachine", "EnterMegaWheel", "ExitMegaWheel", "ExitPickN" })
+		foreach (string t in new[] { "EnterPickNBonusMachine", "EnterPickN", "EnterMegaWheelBonusMachine", "EnterMegaWheel", "ExitMegaWheel", "ExitPickN", "EnterSimpleMemoryWheelBonusMachine", "EnterPreFSWheel", "ExitPreFSWheel" })
 		{
 			SimpleTransition transition = Part<SimpleTransition>(root.gameObject, t);
 			transition.Root = root;
@@ -86,5 +92,11 @@ public static partial class Scenes
 		view.BetMultiplierText = Text(view.RegularWinLayer, "BetMultiplierText");
 		view.Multiplier = Text(view.gameObject, "Multiplier");
 		return view;
+	}
+
+	// The wheel before the free spins: its start, remaining and quick panels (children named after its fields, filled as the editor would).
+	static SimpleMachineFeature PreFSWheelView(GameObject root)
+	{
+		return Part<PreFSWheelMachine>(root, "PreFSWheelView");
 	}
 }

@@ -21,6 +21,11 @@ namespace Engine
 			return Config.BetResource;
 		}
 
+		public bool ShouldAutoSpinInTransition()
+		{
+			return Config.AutoSpin;
+		}
+
 		public List<double> GetPayouts(double betAmount)
 		{
 			return Config.Payouts.Select(p => p.BetMultiplier * betAmount).ToList();
