@@ -81,7 +81,7 @@ public static partial class Scenes
 		view.WheelObj.WheelSprite = Part<tk2dSprite>(view.WheelObj.gameObject, "WheelSprite");
 		view.WheelObj.TextLayer = Child(view.WheelObj.gameObject, "TextLayer");
 		view.WheelObj.FontScale = 1f;
-		view.SpinButton = Button(view.gameObject, "SpinButton");
+		view.SpinButton = Button(view.gameObject, "WheelSpinButton");
 		view.ButtonText = Text(view.SpinButton.gameObject, "SpinText", "SPIN");
 		view.WinDialog = Child(view.gameObject, "WinDialog");
 		view.WinDialog.SetActive(false);

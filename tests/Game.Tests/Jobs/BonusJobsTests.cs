@@ -1,44 +1,66 @@
 using System;
+using System.Linq;
 using Game.Tests.Start;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests.Jobs
 {
 	[Collection("Engine")]
 	public class BonusJobsTests
 	{
-		private readonly ITestOutputHelper m_out;
-
-		public BonusJobsTests(ITestOutputHelper output)
+		private static Engine.User User
 		{
-			m_out = output;
+			get { return UserManager.Instance.User; }
+		}
+
+		private static T Find<T>() where T : UnityEngine.Object
+		{
+			return UnityEngine.Object.FindObjectOfType<T>();
+		}
+
+		// From the lobby into the machine, as the player goes: the machine's card.
+		private static SimpleMachineRoot Enter(string machine)
+		{
+			GameRun.Start();
+			Assert.True(GameRun.RunUntil(() => Find<LobbyOrthoLogic>() != null));
+			GameRun.RunUntil(() => false, 2f);
+			Program.Click("Card_" + machine);
+			Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>() != null && Find<SimpleMachineRoot>().Logic != null, 30f));
+			GameRun.RunUntil(() => false, 2f);
+			return Find<SimpleMachineRoot>();
+		}
+
+		// Spins the reels until the machine hands over to a bonus game.
+		private static void SpinUntilBonus(SimpleMachineRoot root)
+		{
+			for (int i = 0; i < 40 && root.Logic.CurrentMachine == root.Logic.PrimaryMachine; i++)
+			{
+				Program.Click("SpinButton");
+				GameRun.RunUntil(() => root.Logic.CurrentMachine != root.Logic.PrimaryMachine, 8f);
+			}
+			Assert.NotEqual(root.Logic.PrimaryMachine, root.Logic.CurrentMachine);
 		}
 
 		[Fact]
-		public void Explore()
+		public void PickNPicksTheMegaWheelWhoseSpinPaysItsSliceTimesTheBet()
 		{
-			GameRun.Start();
-			Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<LobbyOrthoLogic>() != null));
-			GameRun.RunUntil(() => false, 3f);
-			LoadTarget target = UnityEngine.Object.FindObjectOfType<LoadTarget>();
-			target.MachineName = "PickAWheel";
-			target.LoadType = "Local";
-			Util.LoadSlotLevel("PickAWheel");
-			bool loaded = GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>() != null && UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>().Logic != null, 20f);
-			GameRun.RunUntil(() => false, 3f);
-			m_out.WriteLine("loaded " + loaded);
-			SimpleMachineRoot root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>();
-			m_out.WriteLine("credits " + UserManager.Instance.User.Credits);
-			m_out.WriteLine(string.Join(",", Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<tk2dUIItem>(), i => i.name)));
-			for (int i = 0; i < 3; i++)
-			{
-				Program.Click("SpinButton");
-				GameRun.RunUntil(() => false, 6f);
-				m_out.WriteLine("machine " + root.Logic.CurrentMachine + " credits " + UserManager.Instance.User.Credits + " pickn " + UserManager.Instance.User.GetResource("PickN").Count + " wheel " + UserManager.Instance.User.GetResource("MegaWheel").Count);
-			}
-			m_out.WriteLine(Program.Screen());
+			SimpleMachineRoot root = Enter("PickAWheel");
+			SpinUntilBonus(root);
+			SimplePickNMachineView pickN = root.SecondaryMachines.Select(m => m.View).OfType<SimplePickNMachineView>().Single();
+			SimpleMegaWheelMachine wheel = root.SecondaryMachines.Select(m => m.View).OfType<SimpleMegaWheelMachine>().Single();
+			// The reels' Bonus scatters start Pick-N, whose selection lands on the mega wheel.
+			Assert.True(GameRun.RunUntil(() => root.Logic.CurrentMachine is Engine.MegaWheelBonusMachine, 60f));
+			double credits = User.Credits;
+			Assert.True(GameRun.RunUntil(() => wheel.gameObject.activeInHierarchy && wheel.SpinButton.gameObject.activeInHierarchy, 60f));
+			Assert.True(pickN.BonusPrefabs.Single(p => p.ResourceName == "MegaWheel").IsSelected);
+			Program.Click("WheelSpinButton");
+			Assert.True(GameRun.RunUntil(() => root.Logic.CurrentMachine == root.Logic.PrimaryMachine && !wheel.gameObject.activeSelf, 60f));
+			double won = User.Credits - credits;
+			Assert.True(won > 0);
+			Engine.MegaWheelConfig config = ((Engine.MegaWheelBonusMachine)wheel.Machine).Config;
+			Assert.Contains(config.Payouts, p => p.BetMultiplier * User.BetAmount == won);
+			Assert.Equal(Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), wheel.WinText.text);
 		}
 	}
 }
