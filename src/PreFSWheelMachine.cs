@@ -60,6 +60,12 @@ public class PreFSWheelMachine : SimpleMachineFeature
 			CurrentBonusSymbolsNum = (int)UserManager.Instance.User.GetResource(Machine.GetBetResourceName()).Count + 1;
 		}
 		OperationQueue.Push(new PreFSWheelBonusOperation(this, !first));
+		if (UserManager.Instance.User.GetResource(Machine.GetBetResourceName()).Count <= 0)
+		{
+			// The round's last turn: the view leaves for the reels once its queue is done.
+			RemoveOnQueueEmpty();
+			OperationQueue.Push(new ShowTransitionOperation(Root.FindTransition("Exit" + Machine.GetBetResourceName(), false), this, true));
+		}
 		base.DoSpin(spin);
 	}
 }

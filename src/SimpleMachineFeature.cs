@@ -136,12 +136,12 @@ public class SimpleMachineFeature : MonoBehaviour
 
 	public void TrackEnterBonus(ISlotMachine machine)
 	{
-		StatsManager.Instance.LogEvent("Machine_EnterBonus", new Dictionary<string, object> { { "machine", Machine.Config.Name }, { "bonus", machine.GetMachineIdentifier() } });
+		StatsManager.Instance.LogEvent("Machine_EnterBonus", new Dictionary<string, object> { { "machine", Root.GetMachineName() }, { "bonus", machine.GetMachineIdentifier() } });
 	}
 
 	public void FinalizeExitBonus(double total, bool bonusGame)
 	{
-		StatsManager.Instance.LogEvent("Machine_ExitBonus", new Dictionary<string, object> { { "machine", Machine.Config.Name }, { "total", total }, { "bonusGame", bonusGame } }, false, 0, false, total);
+		StatsManager.Instance.LogEvent("Machine_ExitBonus", new Dictionary<string, object> { { "machine", Root.GetMachineName() }, { "total", total }, { "bonusGame", bonusGame } }, false, 0, false, total);
 	}
 
 	private IEnumerator PlayDelayed(AudioClip clip, float delay)

@@ -1,63 +1,78 @@
-// The bonus games' machines: each a reel machine (the host's Machine builder) whose secondary machines are the bonus games
-// its config triggers, with the views, their buttons and the transitions between them that the editor would have wired.
+// The bonus games of the machines that have them: each bonus machine's scene (whoever builds it) gets, before it starts, its
+// secondary machines (the bonus games its config triggers) with their views and buttons, and the transitions between them.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using DigitalRuby.FastLineRenderer;
+using System.Linq;
+using UnityEngine.SceneManagement;
 
 public static partial class Scenes
 {
 	// Machine name, then its bonus games: config suffix (the file <machine>_<suffix>), the view's builder.
 	static readonly Dictionary<string, (string Suffix, Func<GameObject, SimpleMachineFeature> View)[]> BonusMachines = new Dictionary<string, (string, Func<GameObject, SimpleMachineFeature>)[]>
 	{
-		{ "PickAWheel", new[] { ("PickN", (Func<GameObject, SimpleMachineFeature>)PickNView), ("MegaWheel", MegaWheelView), ("PreFSWheel", PreFSWheelView) } },
+		{ "PickAWheel", new[] { ("PickN", (Func<GameObject, SimpleMachineFeature>)PickNView), ("MegaWheel", MegaWheelView) } },
+		{ "PrizeWheel", new[] { ("PreFSWheel", (Func<GameObject, SimpleMachineFeature>)PreFSWheelView) } },
 	};
 
 	static partial void RegisterBonus()
 	{
 		Needs["SimpleMegaWheelMachine.WheelResult"] = "WheelDisplayObject";
 		Needs["SimpleMegaWheelMachine.WheelWedge"] = "WheelWedge";
-		foreach (var machine in BonusMachines)
-		{
-			string name = machine.Key;
-			s_Machines.Add(name);
-			Scene(name, () => BonusMachine(name, machine.Value));
-			EngineLoop.RegisterAssetBundle(name, new AssetBundle(name, Prefab(name + "Machine", null), Prefab(name + "Small", null, typeof(tk2dSprite))));
-		}
+		// A new start (the engine reset) registers every machine's scene and bundle again, the bonus machines' too.
+		s_Machines.Clear();
+		SceneManager.sceneLoaded -= AddBonusGames;
+		SceneManager.sceneLoaded += AddBonusGames;
 	}
 
-	static void BonusMachine(string name, (string Suffix, Func<GameObject, SimpleMachineFeature> View)[] bonuses)
+	// Whoever builds a bonus machine's scene, its root gets its bonus games before it starts (the scene is built, not yet started).
+	static void AddBonusGames(Scene scene, LoadSceneMode mode)
 	{
-		Machine(name);
-		SimpleMachineRoot root = s_Roots.Find(r => r.name == name).GetComponent<SimpleMachineRoot>();
-		if (root.MainMachineView.AutomaticPaylineRenderer == null)
+		(string Suffix, Func<GameObject, SimpleMachineFeature> View)[] bonuses;
+		SimpleMachineRoot root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>();
+		if (root == null || !BonusMachines.TryGetValue(scene.name ?? "", out bonuses) || root.name != scene.name)
 		{
-			root.MainMachineView.AutomaticPaylineRenderer = Part<FastLineRenderer>(root.MainMachineView.gameObject, "AutomaticPaylineRenderer");
-			root.MainMachineView.AutomaticPaylineRenderer.gameObject.AddComponent<MeshRenderer>();
+			return;
 		}
+		string name = scene.name;
 		root.SecondaryMachines = new List<SimpleMachineRoot.SecondaryMachine>();
 		List<SimpleTransition> transitions = new List<SimpleTransition>();
 		foreach (var bonus in bonuses)
 		{
-			SimpleMachineFeature view = bonus.View(root.gameObject);
-			view.gameObject.SetActive(false);
+			SimpleMachineFeature view = bonus.View(Hidden(root.gameObject, bonus.Suffix + "View"));
+			FillAll(view.gameObject);
 			root.SecondaryMachines.Add(new SimpleMachineRoot.SecondaryMachine { ConfigSuffix = "_" + bonus.Suffix, ConfigAsset = Data(name + "_" + bonus.Suffix), View = view, MachineFeatures = new List<GenericFeatureSetupScript>() });
 		}
 		// Entering a bonus is named after its machine's class (from the reels) or its bet resource (from another bonus); leaving after its bet resource.
-		foreach (string t in new[] { "EnterPickNBonusMachine", "EnterPickN", "EnterMegaWheelBonusMachine", "EnterMegaWheel", "ExitMegaWheel", "ExitPickN", "EnterSimpleMemoryWheelBonusMachine", "EnterPreFSWheel", "ExitPreFSWheel" })
+		foreach (string t in Transitions)
 		{
-			SimpleTransition transition = Part<SimpleTransition>(root.gameObject, t);
+			SimpleTransition transition = Hidden(root.gameObject, t).AddComponent<SimpleTransition>();
 			transition.Root = root;
 			transition.Steps = new List<SimpleTransition.TransitionStep> { new SimpleTransition.TransitionStep { DurationSeconds = 0.5f, PrefabToSpawn = new GameObject[0] } };
 			transitions.Add(transition);
 		}
-		root.Transitions = transitions.ToArray();
+		root.Transitions = (root.Transitions ?? new SimpleTransition[0]).Concat(transitions).ToArray();
+	}
+
+	static readonly string[] Transitions =
+	{
+		"EnterPickNBonusMachine", "EnterPickN", "ExitPickN", "EnterMegaWheelBonusMachine", "EnterMegaWheel", "ExitMegaWheel",
+		"EnterSimpleMemoryWheelBonusMachine", "EnterPreFSWheel", "ExitPreFSWheel",
+	};
+
+	// An object added to a running scene: inactive, so that nothing of it wakes before its fields are wired.
+	static GameObject Hidden(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		go.transform.SetParent(parent.transform, false);
+		return go;
 	}
 
 	// Pick-N: the bonus games to pick from, lit in turn until the selection lands on the drawn one.
-	static SimpleMachineFeature PickNView(GameObject root)
+	static SimpleMachineFeature PickNView(GameObject go)
 	{
-		SimplePickNMachineView view = Part<SimplePickNMachineView>(root, "PickNView");
+		SimplePickNMachineView view = go.AddComponent<SimplePickNMachineView>();
 		string[] items = { "MegaWheel", "FreeSpin", "MegaWheelMultiplier" };
 		view.BonusPrefabs = new PickNBonusItem[items.Length];
 		for (int i = 0; i < items.Length; i++)
@@ -74,9 +89,9 @@ public static partial class Scenes
 	}
 
 	// The mega wheel: the wheel, its spin button (the player's click), and the win dialog with its texts.
-	static SimpleMachineFeature MegaWheelView(GameObject root)
+	static SimpleMachineFeature MegaWheelView(GameObject go)
 	{
-		SimpleMegaWheelMachine view = Part<SimpleMegaWheelMachine>(root, "MegaWheelView");
+		SimpleMegaWheelMachine view = go.AddComponent<SimpleMegaWheelMachine>();
 		view.WheelObj = Part<SpinningWheel>(view.gameObject, "Wheel");
 		view.WheelObj.WheelSprite = Part<tk2dSprite>(view.WheelObj.gameObject, "WheelSprite");
 		view.WheelObj.TextLayer = Child(view.WheelObj.gameObject, "TextLayer");
@@ -91,12 +106,13 @@ public static partial class Scenes
 		view.WheelMultiplierText = Text(view.RegularWinLayer, "WheelMultiplierText");
 		view.BetMultiplierText = Text(view.RegularWinLayer, "BetMultiplierText");
 		view.Multiplier = Text(view.gameObject, "Multiplier");
+		view.WedgeArt = Part<tk2dSprite>(view.RegularWinLayer, "WedgeArt");
 		return view;
 	}
 
 	// The wheel before the free spins: its start, remaining and quick panels (children named after its fields, filled as the editor would).
-	static SimpleMachineFeature PreFSWheelView(GameObject root)
+	static SimpleMachineFeature PreFSWheelView(GameObject go)
 	{
-		return Part<PreFSWheelMachine>(root, "PreFSWheelView");
+		return go.AddComponent<PreFSWheelMachine>();
 	}
 }

@@ -54,13 +54,35 @@ namespace Game.Tests.Jobs
 			double credits = User.Credits;
 			Assert.True(GameRun.RunUntil(() => wheel.gameObject.activeInHierarchy && wheel.SpinButton.gameObject.activeInHierarchy, 60f));
 			Assert.True(pickN.BonusPrefabs.Single(p => p.ResourceName == "MegaWheel").IsSelected);
-			Program.Click("WheelSpinButton");
+			// The button takes the player's click once the wheel has come in.
+			for (int i = 0; i < 10 && !wheel.WheelObj.IsWheelSpinning(); i++)
+			{
+				Program.Click("WheelSpinButton");
+				GameRun.RunUntil(() => wheel.WheelObj.IsWheelSpinning(), 1f);
+			}
 			Assert.True(GameRun.RunUntil(() => root.Logic.CurrentMachine == root.Logic.PrimaryMachine && !wheel.gameObject.activeSelf, 60f));
 			double won = User.Credits - credits;
 			Assert.True(won > 0);
 			Engine.MegaWheelConfig config = ((Engine.MegaWheelBonusMachine)wheel.Machine).Config;
 			Assert.Contains(config.Payouts, p => p.BetMultiplier * User.BetAmount == won);
 			Assert.Equal(Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), wheel.WinText.text);
+		}
+
+		[Fact]
+		public void ThePreFreeSpinWheelTurnsOncePerTriggerAndPaysEachSliceOnce()
+		{
+			SimpleMachineRoot root = Enter("PrizeWheel");
+			SpinUntilBonus(root);
+			PreFSWheelMachine wheel = (PreFSWheelMachine)root.SecondaryMachines.Single().View;
+			Assert.IsType<Engine.SimpleMemoryWheelBonusMachine>(root.Logic.CurrentMachine);
+			double credits = User.Credits;
+			Assert.True(GameRun.RunUntil(() => wheel.gameObject.activeSelf, 30f));
+			Assert.True(GameRun.RunUntil(() => root.Logic.CurrentMachine == root.Logic.PrimaryMachine && !wheel.gameObject.activeSelf, 60f));
+			// Two turns (the trigger's count), two different slices: the memory wheel eliminates what it has paid.
+			double[] pays = wheel.Config.Payouts.Select(p => p.BetMultiplier * User.BetAmount).ToArray();
+			double won = User.Credits - credits;
+			Assert.Contains(won, from a in Enumerable.Range(0, pays.Length) from b in Enumerable.Range(0, pays.Length) where a < b select pays[a] + pays[b]);
+			Assert.Equal(0, User.GetResource("PreFSWheel").Count);
 		}
 	}
 }
