@@ -8,7 +8,7 @@ public class DownloadableLobbyCard : MonoBehaviour
 
 	public LoadingBar DownloadProgressBar;
 
-	public string MachineName { get; set; }
+	public string MachineName { get; set; } = "";
 
 	protected AssetBundleLoader loader;
 

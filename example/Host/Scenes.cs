@@ -228,6 +228,7 @@ public static partial class Scenes
 		card.Image = Part<tk2dSprite>(card.gameObject, "Image");
 		card.DescriptionText = Text(card.gameObject, "Description");
 		card.FavoritesButton = null;
+		FillAll(card.gameObject);
 		return card;
 	}
 
