@@ -44,6 +44,14 @@ namespace Engine
 			{
 				features.Add(new WildBurstFeature());
 			}
+			if (!string.IsNullOrEmpty(config.ExpandingWild))
+			{
+				features.Add(new ExpandingWildFeature());
+			}
+			if (config.RandomWildMultipliers != null && config.RandomWildMultipliers.Count > 0)
+			{
+				features.Add(new RandomWildMultiplierFeature());
+			}
 			return features;
 		}
 

@@ -71,6 +71,7 @@ namespace Engine
 		public float UltraWinDurationOverride { get; set; }
 		public bool DisableDimming { get; set; }
 		public string ExpandingWild { get; set; }
+		public List<int> RandomWildMultipliers { get; set; }
 		public string StickyPattern { get; set; }
 		public bool StickyWinningReset { get; set; }
 		public bool ShowRespinCounter { get; set; }

@@ -196,6 +196,7 @@ namespace Engine
 			}
 			result.Winnings = Evaluate(result.MachineSymbols, betAmount, user, options);
 			result.AnticipationResults = Anticipate(result.MachineSymbols);
+			result.HypeHint = Config.HypeVariant == null ? null : Config.HypeVariant.Current;
 		}
 
 		// Each reel stops at a strip index drawn with the weights of the symbols on the strip.

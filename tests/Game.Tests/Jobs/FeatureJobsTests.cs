@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Engine;
+using Game.Tests.Start;
+using Xunit;
+
+namespace Game.Tests.Jobs
+{
+	// The machine features, each on the shipped machine whose config has it: the game started as the host starts it, the
+	// player's spins played by the game's SlotLogic on that machine's config, with the engine's random source seeded.
+	[Collection("Engine")]
+	public class FeatureJobsTests
+	{
+		private static SlotLogic Machine(string name)
+		{
+			GameRun.Start();
+			Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<LobbyOrthoLogic>() != null));
+			Assert.Contains(ConfigManager.Instance.Bundles, b => b.Name == name);
+			UnityEngine.Random.InitState(7);
+			UserManager.Instance.User.BetAmount = 100;
+			using (FileStream stream = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Resources", name + ".txt")))
+			{
+				return new SlotLogic(null, new SlotConfig(stream), new List<MachineConfig>());
+			}
+		}
+
+		// Spins until the condition holds on a spin; checks that each spin took the bet and paid its wins into the credits.
+		private static Spin SpinUntil(SlotLogic logic, Func<Spin, bool> landed, int spins = 300)
+		{
+			Engine.User user = UserManager.Instance.User;
+			for (int i = 0; i < spins; i++)
+			{
+				user.Credits = Math.Max(user.Credits, 100000);
+				double before = user.Credits;
+				Spin spin = logic.Spin().Spin;
+				Assert.Equal(before - spin.Result.SpinCost.Count + spin.GetCreditsAwarded(), user.Credits, 3);
+				if (landed(spin))
+				{
+					return spin;
+				}
+			}
+			throw new Xunit.Sdk.XunitException("the feature never landed");
+		}
+
+		private static MachineSymbols Window(Spin spin)
+		{
+			return spin.Result.MachineSymbols;
+		}
+
+		[Fact]
+		public void ExpandingWildsFillTheirReelAndPayTheLinesThroughIt()
+		{
+			SlotLogic logic = Machine("ExpandingWilds");
+			Spin spin = SpinUntil(logic, s => Window(s).Any(r => r.Any(x => x.Name == "Wild")) && s.GetCreditsAwarded() > 0);
+			Assert.All(Window(spin).Where(r => r.Any(x => x.Name == "Wild")), r => Assert.All(r, x => Assert.Equal("Wild", x.Name)));
+			Assert.Contains(spin.Result.Winnings.OfType<WinningLine>(), w => w.Symbols.Any(s => s.Symbol.Name == "Wild"));
+		}
+
+		[Fact]
+		public void AStickyWildStaysOnItsCellForTheNextSpins()
+		{
+			SlotLogic logic = Machine("StickyWilds");
+			Spin first = SpinUntil(logic, s => Window(s).Any(r => r.Any(x => x.IsWild())));
+			int reel = Window(first).FindIndex(r => r.Any(x => x.IsWild()));
+			int row = Window(first)[reel].FindIndex(x => x.IsWild());
+			Assert.Equal("Wild", logic.Spin().Spin.Result.MachineSymbols[reel][row].Name);
+			Assert.Equal("Wild", logic.Spin().Spin.Result.MachineSymbols[reel][row].Name);
+		}
+
+		[Fact]
+		public void ALockSymbolLocksItsReelAndTheLockedSpinsWinsAreMultiplied()
+		{
+			SlotLogic logic = Machine("LockedReels");
+			LockedReelsFeature feature = ((SlotMachine)logic.PrimaryMachine).GetFeature<LockedReelsFeature>();
+			Spin trigger = SpinUntil(logic, s => feature.Buffs.Any(b => b.TurnsRemaining > 0));
+			List<string> locked = Window(trigger)[feature.Buffs[0].ReelIndex].Select(x => x.Name).ToList();
+			Spin next = SpinUntil(logic, s => true);
+			Assert.Equal(locked, Window(next)[feature.Buffs[0].ReelIndex].Select(x => x.Name));
+			Spin win = SpinUntil(logic, s => feature.CurrentMultiplier > 1 && s.GetCreditsAwarded() > 0);
+			Assert.All(win.Result.Winnings, w => Assert.Equal(w.Payout.Amount * 100 / 5 * w.Multiplier, w.Reward.Count, 3));
+		}
+
+		[Fact]
+		public void AWinThroughAChainedCellBreaksAChain()
+		{
+			SlotLogic logic = Machine("BreakingChains");
+			BreakingChainsSlotFeature feature = ((SlotMachine)logic.PrimaryMachine).GetFeature<BreakingChainsSlotFeature>();
+			int chains = feature.ChainState.Grid.Sum(r => r.Sum());
+			Spin spin = SpinUntil(logic, s => s.Result.DisplayMechanics.OfType<ChainsDisplayMechanic>().Any(d => d.ChainsToBreak.Count > 0));
+			Assert.Equal(chains - spin.Result.DisplayMechanics.OfType<ChainsDisplayMechanic>().Sum(d => d.ChainsToBreak.Count), feature.ChainState.Grid.Sum(r => r.Sum()));
+		}
+
+		[Fact]
+		public void WinsThroughAWildAreMultipliedByTheDrawnMultiplier()
+		{
+			SlotLogic logic = Machine("RandomWildMultiplier");
+			Spin spin = SpinUntil(logic, s => s.Result.DisplayMechanics.OfType<RandomWildMultiplierDisplayMechanic>().Single().IsActiveInSpin);
+			int multiplier = spin.Result.DisplayMechanics.OfType<RandomWildMultiplierDisplayMechanic>().Single().Multiplier;
+			Assert.Contains(multiplier, new[] { 2, 3, 5 });
+			WinningLine wild = spin.Result.Winnings.OfType<WinningLine>().First(w => w.Symbols.Any(s => s.Symbol.IsWild()));
+			Assert.Equal(wild.Payout.Amount * 100 / 5 * multiplier, wild.Reward.Count, 3);
+		}
+
+		[Fact]
+		public void EnoughCoinsAnywhereWinTheirJackpotTimesTheBet()
+		{
+			SlotLogic logic = Machine("MultiScatterJackpot");
+			Spin spin = SpinUntil(logic, s => s.Result.MultiScatterJackpotResult != null);
+			int coins = Window(spin).Sum(r => r.Count(x => x.Name == "Coin"));
+			Assert.Equal(coins, spin.Result.MultiScatterJackpotResult.MatchCount);
+			Assert.Equal(new Dictionary<int, double> { { 3, 5 }, { 4, 20 }, { 5, 100 }, { 6, 500 } }[coins] * 100, spin.Result.MultiScatterJackpotResult.Reward.Count);
+		}
+
+		[Fact]
+		public void BelowTheJackpotsMinimumBetCoinsWinNoJackpot()
+		{
+			SlotLogic logic = Machine("MultiScatterJackpot");
+			UserManager.Instance.User.BetAmount = 50;
+			Spin spin = SpinUntil(logic, s => Window(s).Sum(r => r.Count(x => x.Name == "Coin")) >= 3);
+			Assert.Null(spin.Result.MultiScatterJackpotResult);
+		}
+
+		[Fact]
+		public void AWildBurstTurnsItsCellsWildAndTheWindowPaysThem()
+		{
+			SlotLogic logic = Machine("WildBurst");
+			Spin spin = SpinUntil(logic, s => s.Result.DisplayMechanics.OfType<WildBurstDisplayMechanic>().Any());
+			Assert.All(spin.Result.DisplayMechanics.OfType<WildBurstDisplayMechanic>().Single().Points, p => Assert.Equal("Wild", Window(spin)[p.x][p.y].Name));
+		}
+
+		[Fact]
+		public void SuperStacksAllShowTheOneDrawnSymbol()
+		{
+			SlotLogic logic = Machine("SuperSymbols");
+			Spin spin = SpinUntil(logic, s => s.Result.DisplayMechanics.OfType<SuperStackDisplayMechanic>().Any() && s.GetCreditsAwarded() > 0);
+			Assert.DoesNotContain(Window(spin).SelectMany(r => r), x => x.Name == "SuperStack");
+		}
+
+		[Fact]
+		public void MysterySymbolsRevealOneSymbolAndPayWhatTheyShow()
+		{
+			SlotLogic logic = Machine("MysteryReveal");
+			Spin spin = SpinUntil(logic, s => s.Result.MysteryReveal != null);
+			Assert.DoesNotContain(Window(spin).SelectMany(r => r), x => x.Name == "Mystery");
+			Assert.Contains(spin.Result.MysteryReveal.RevealedSymbol.Name, new[] { "Seven", "Bell", "Cherry", "Bar" });
+		}
+
+		[Fact]
+		public void TwoScattersMakeTheLaterReelsAnticipateAndTheConfigsHypeIsRolled()
+		{
+			SlotLogic logic = Machine("HypeAndAnticipation");
+			Spin spin = SpinUntil(logic, s => s.Result.AnticipationResults.Reels.Count > 0);
+			int second = Enumerable.Range(0, 5).First(r => Window(spin).Take(r + 1).Sum(c => c.Count(x => x.Name == "Scatter")) >= 2);
+			Assert.Equal(Enumerable.Range(second + 1, 4 - second), spin.Result.AnticipationResults.Reels);
+			Assert.Equal(0.2, spin.Result.HypeHint.ChanceMap[HypeType.ANTICIPATION]);
+			HypeManager hype = new HypeManager();
+			List<SimpleHypeEffect> rolled = Enumerable.Range(0, 200).Select(i => hype.CreateHypeForSpinResults(spin.Result, (SimpleMachineView)null)).ToList();
+			Assert.Contains(rolled, h => h != null && h.Type == HypeType.ANTICIPATION && h.Result == spin.Result);
+			Assert.Contains(rolled, h => h == null);
+		}
+	}
+}
