@@ -1,0 +1,147 @@
+// The machine features' builders: each feature machine (its config in src/Resources) is the host's machine made a generic
+// machine (GenericMachineRoot and GenericMachine, as the feature machines' prefabs are), with the feature setup scripts
+// and feature views and the prefabs, transitions and sounds that they look up on the root.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static readonly string[] FeatureMachines =
+	{
+		"ExpandingWilds", "StickyWilds", "LockedReels", "BreakingChains", "RandomWildMultiplier", "MultiScatterJackpot",
+		"WildBurst", "SymbolCallOut", "SuperSymbols", "MysteryReveal", "HypeAndAnticipation",
+	};
+
+	static partial void RegisterFeatures()
+	{
+		Art("wild", "lock", "coin", "mystery", "scatter", "superstack", "seven", "bell", "cherry", "bar");
+		foreach (string name in FeatureMachines)
+		{
+			s_Machines.Add(name);
+			Scene(name, () => FeatureMachine(name));
+			EngineLoop.RegisterAssetBundle(name, new AssetBundle(name, Prefab(name + "Machine", null), Prefab(name + "Small", null, typeof(tk2dSprite))));
+		}
+	}
+
+	static void FeatureMachine(string name)
+	{
+		Machine(name);
+		SimpleMachineRoot simple = s_Roots.Select(r => r.GetComponent<SimpleMachineRoot>()).First(r => r != null);
+		GenericMachineRoot root = Upgrade<GenericMachineRoot>(simple);
+		GenericMachine view = Upgrade<GenericMachine>(root.MainMachineView);
+		view.ReelContainer = view.gameObject;
+		root.MachineFeatures = new List<GenericFeatureSetupScript>();
+		root.PrefabReferences = Part<PrefabReferences>(root.gameObject, "PrefabReferences");
+		root.PrefabReferences.Prefabs = new List<GameObject>();
+		root.AudioReferences = Part<AudioClipReferences>(root.gameObject, "AudioReferences");
+		root.AudioReferences.AudioClips = new List<AudioClip>();
+		GameObject features = Child(root.gameObject, "Features");
+		switch (name)
+		{
+			case "ExpandingWilds":
+				ExpandingWildFeatureSetupScript expanding = Setup<ExpandingWildFeatureSetupScript>(root, features);
+				expanding.ReelPrefab = Prefab("ExpandingWildReel", go =>
+				{
+					SymbolAnimation animation = go.AddComponent<SymbolAnimation>();
+					animation._staticGameObject = Child(go, "Static", typeof(tk2dSprite));
+					animation._animatedGameObject = Child(go, "Animated", typeof(tk2dSprite));
+				});
+				expanding.ZoomPrefab = Prefab("ExpandingWildZoom", null, typeof(tk2dSlicedSprite));
+				break;
+			case "StickyWilds":
+				root.PrefabReferences.Prefabs.Add(Prefab("StickyWildReelOverlay", null, typeof(tk2dSprite)));
+				root.PrefabReferences.Prefabs.Add(Prefab("StickyWildSymbol", null, typeof(tk2dSprite)));
+				Setup<StickyWildSetupScript>(root, features);
+				break;
+			case "LockedReels":
+				view.gameObject.AddComponent<LockedReelsFeatureView>();
+				break;
+			case "BreakingChains":
+				ChainsMachineFeatureView chains = view.gameObject.AddComponent<ChainsMachineFeatureView>();
+				chains.ChainLevelPrefabs = Enumerable.Range(1, 3).Select(i => Prefab("ChainLevel" + i, null, typeof(tk2dSprite))).ToArray();
+				chains.SharedViews = new ChainsMachineFeatureView[0];
+				break;
+			case "RandomWildMultiplier":
+				view.gameObject.AddComponent<RandomWildMultiplierFeatureView>();
+				break;
+			case "MultiScatterJackpot":
+				root.PrefabReferences.Prefabs.Add(Prefab("MultiScatterJackpotUI", go =>
+				{
+					MultiScatterJackpotUI ui = go.AddComponent<MultiScatterJackpotUI>();
+					ui.JackpotModules = new List<MultiScatterJackpotModule>();
+					FillAll(go);
+				}));
+				Setup<MultiScatterJackpotFeatureSetupScript>(root, features);
+				break;
+			case "WildBurst":
+				root.Transitions = new[] { Part<SimpleTransition>(root.gameObject, "WildBurst") };
+				Setup<WildBurstFeatureSetupScript>(root, features);
+				break;
+			case "SymbolCallOut":
+				root.AudioReferences.AudioClips.Add(Clip("symbolCallOut_uc"));
+				Setup<SymbolCallOutFeatureSetupScript>(root, features);
+				break;
+		}
+	}
+
+	static T Setup<T>(GenericMachineRoot root, GameObject features) where T : GenericFeatureSetupScript
+	{
+		T script = Part<T>(features, typeof(T).Name);
+		script.m_root = root;
+		script.m_machine = (GenericMachine)root.MainMachineView;
+		root.MachineFeatures.Add(script);
+		return script;
+	}
+
+	// What the editor does when a component's script is swapped for a subclass: the new component keeps the old one's
+	// fields, and every reference to the old one in the scene points at the new one. Done while the root is still inactive.
+	static T Upgrade<T>(Component old) where T : Component
+	{
+		T made = old.gameObject.AddComponent<T>();
+		foreach (FieldInfo f in GameFields(old.GetType()))
+		{
+			f.SetValue(made, f.GetValue(old));
+		}
+		foreach (GameObject root in s_Roots)
+		{
+			foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
+			{
+				foreach (FieldInfo f in GameFields(mb.GetType()))
+				{
+					object value = f.GetValue(mb);
+					if (ReferenceEquals(value, old))
+					{
+						f.SetValue(mb, made);
+					}
+					else if (value is IList list && !(value is Array))
+					{
+						for (int i = 0; i < list.Count; i++)
+						{
+							if (ReferenceEquals(list[i], old))
+							{
+								list[i] = made;
+							}
+						}
+					}
+				}
+			}
+		}
+		UnityEngine.Object.DestroyImmediate(old);
+		return made;
+	}
+
+	static IEnumerable<FieldInfo> GameFields(Type type)
+	{
+		for (Type t = type; t != null && t.Assembly == typeof(LoadingBar).Assembly; t = t.BaseType)
+		{
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				yield return f;
+			}
+		}
+	}
+}
