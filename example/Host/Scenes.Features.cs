@@ -13,12 +13,12 @@ public static partial class Scenes
 	static readonly string[] FeatureMachines =
 	{
 		"ExpandingWilds", "StickyWilds", "LockedReels", "BreakingChains", "RandomWildMultiplier", "MultiScatterJackpot",
-		"WildBurst", "SymbolCallOut", "SuperSymbols", "MysteryReveal", "HypeAndAnticipation",
+		"WildBurst", "SymbolCallOut", "SuperSymbols", "MysteryReveal", "HypeAndAnticipation", "HourlyBonus",
 	};
 
 	static partial void RegisterFeatures()
 	{
-		Art("wild", "lock", "coin", "mystery", "scatter", "superstack", "seven", "bell", "cherry", "bar");
+		Art("wild", "lock", "coin", "mystery", "scatter", "superstack", "seven", "bell", "cherry", "bar", "token", "blank", "seven_1", "bell_1", "cherry_1", "token_1");
 		foreach (string name in FeatureMachines)
 		{
 			s_Machines.Add(name);
@@ -31,6 +31,13 @@ public static partial class Scenes
 	{
 		Machine(name);
 		SimpleMachineRoot simple = s_Roots.Select(r => r.GetComponent<SimpleMachineRoot>()).First(r => r != null);
+		if (name == "HourlyBonus")
+		{
+			// The hourly machine: its own root (bonus sessions, symbol upgrades) and reels whose symbols show their upgrade level.
+			HourlyBonusMachineRoot hourly = Upgrade<HourlyBonusMachineRoot>(simple);
+			hourly.MainMachineView.Reels = hourly.MainMachineView.Reels.Select(r => (SimpleReelView)Upgrade<UpgradeableReelView>(r)).ToList();
+			return;
+		}
 		GenericMachineRoot root = Upgrade<GenericMachineRoot>(simple);
 		GenericMachine view = Upgrade<GenericMachine>(root.MainMachineView);
 		view.ReelContainer = view.gameObject;

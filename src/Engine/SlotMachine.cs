@@ -283,9 +283,27 @@ namespace Engine
 
 		protected Winning Win(Winning winning, Payout payout, double betAmount, User user, SpinOptions options)
 		{
+			double level = SymbolLevelMultiplier(payout.Symbol, user);
 			winning.Payout = payout;
+			winning.Multiplier *= level;
 			winning.Reward = payout.GetScaledPayout(betAmount, user, winning.Multiplier, options);
+			if (!payout.IsCredits)
+			{
+				winning.Reward.Count *= level;
+			}
 			return winning;
+		}
+
+		// An upgradeable symbol (SymbolLevels) pays its level's multiplier: the level is the player's resource "<machine><symbol>".
+		private double SymbolLevelMultiplier(Symbol symbol, User user)
+		{
+			List<double> levels;
+			if (symbol == null || Config.SymbolLevels == null || !Config.SymbolLevels.TryGetValue(symbol.Name, out levels) || levels.Count == 0)
+			{
+				return 1;
+			}
+			int level = (int)user.GetResource(Config.Name + symbol.Name).Count;
+			return levels[Math.Min(Math.Max(level, 0), levels.Count - 1)];
 		}
 
 		// Reels spin longer once the reels before them show all but one of the symbols a trigger needs.

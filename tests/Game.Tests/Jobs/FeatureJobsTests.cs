@@ -160,5 +160,33 @@ namespace Game.Tests.Jobs
 			Assert.Contains(rolled, h => h != null && h.Type == HypeType.ANTICIPATION && h.Result == spin.Result);
 			Assert.Contains(rolled, h => h == null);
 		}
+	
+		[Fact]
+		public void AnUpgradedSymbolOfTheHourlyMachinePaysItsLevelsMultiplier()
+		{
+			SlotLogic logic = Machine("HourlyBonus");
+			Engine.User user = UserManager.Instance.User;
+			user.SetResource("UpgradeTokens", 35);
+			Symbol cherry = logic.Config.Symbols.First(s => s.Name == "Cherry");
+			UserManager.Instance.UpgradeSymbol(cherry, logic.Config, "SymbolUpgradeDialog");
+			UserManager.Instance.UpgradeSymbol(cherry, logic.Config, "SymbolUpgradeDialog");
+			Assert.Equal(2, user.GetResource("HourlyBonusCherry").Count);
+			Assert.Equal(5, user.GetResource("UpgradeTokens").Count);
+			Spin spin = SpinUntil(logic, s => s.Result.Winnings.Any(w => w.Payout.Symbol.Name == "Cherry"), 3000);
+			Assert.Equal(10 * 100 * 3, spin.Result.Winnings.Single().Reward.Count);
+		}
+
+		[Fact]
+		public void WithTooFewTokensASymbolStaysAtItsLevel()
+		{
+			SlotLogic logic = Machine("HourlyBonus");
+			Engine.User user = UserManager.Instance.User;
+			user.SetResource("UpgradeTokens", 9);
+			Symbol seven = logic.Config.Symbols.First(s => s.Name == "Seven");
+			Assert.False(UserManager.Instance.CanUpgradeSymbol(seven, logic.Config, true));
+			UserManager.Instance.UpgradeSymbol(seven, logic.Config, "SymbolUpgradeDialog");
+			Assert.Equal(0, user.GetResource("HourlyBonusSeven").Count);
+			Assert.Equal(9, user.GetResource("UpgradeTokens").Count);
+		}
 	}
 }
