@@ -13,7 +13,7 @@ public static partial class Scenes
 	static readonly string[] FeatureMachines =
 	{
 		"ExpandingWilds", "StickyWilds", "LockedReels", "BreakingChains", "RandomWildMultiplier", "MultiScatterJackpot",
-		"WildBurst", "SymbolCallOut", "SuperSymbols", "MysteryReveal", "HypeAndAnticipation", "HourlyBonus",
+		"WildBurst", "SymbolCallOut", "SuperSymbols", "MysteryReveal", "HypeAndAnticipation", "HourlyBonus", "CollapsingGems",
 	};
 
 	static partial void RegisterFeatures()
@@ -22,7 +22,7 @@ public static partial class Scenes
 		foreach (string name in FeatureMachines)
 		{
 			s_Machines.Add(name);
-			Scene(name, () => FeatureMachine(name));
+			Scene(name, () => { if (name == "CollapsingGems") CollapsingMachine(name); else FeatureMachine(name); });
 			EngineLoop.RegisterAssetBundle(name, new AssetBundle(name, Prefab(name + "Machine", null), Prefab(name + "Small", null, typeof(tk2dSprite))));
 		}
 	}
@@ -93,6 +93,38 @@ public static partial class Scenes
 				Setup<SymbolCallOutFeatureSetupScript>(root, features);
 				break;
 		}
+	}
+
+	// The collapsing machine (its config <name>.json and <name>_scalar.json): its root, the reel game's view with its grid, and
+	// its own UI (spin, lobby, credit, win and bet views) with the pay-per-symbol meter on the right anchor.
+	static void CollapsingMachine(string name)
+	{
+		MainCamera().orthographic = true;
+		CollapsingRootView root = Root(name, typeof(CollapsingRootView)).GetComponent<CollapsingRootView>();
+		root.PrimaryView = EngineLoop.BuildAsset(() =>
+		{
+			CollapsingReelGameView view = Prefab("CollapsingReelGameView", null, typeof(CollapsingReelGameView)).GetComponent<CollapsingReelGameView>();
+			view.GridView = Part<CollapsingGridView>(view.gameObject, "GridView");
+			view.GridView.CollapseSeconds = 0.5f;
+			FillAll(view.gameObject);
+			return view;
+		});
+		root.UI = EngineLoop.BuildAsset(() =>
+		{
+			CollapsingMachineUI ui = Prefab("CollapsingMachineUI", null, typeof(CollapsingMachineUI)).GetComponent<CollapsingMachineUI>();
+			ui.SpinButton = Button(ui.gameObject, "SpinButton");
+			ui.LobbyButton = Button(ui.gameObject, "LobbyButton");
+			ui.CreditCounter = Part<CreditAmountTarget>(ui.gameObject, "CreditCounter");
+			ui.WinCounter = Part<CreditAmountTarget>(ui.gameObject, "WinCounter");
+			ui.BetView = Part<BetAmountView>(ui.gameObject, "BetView");
+			ui.BetView.BetAmountTextMesh = Text(ui.BetView.gameObject, "BetAmount");
+			GameObject right = Child(ui.gameObject, "RightAnchor", typeof(tk2dCameraAnchor));
+			right.GetComponent<tk2dCameraAnchor>().AnchorPoint = tk2dBaseSprite.Anchor.MiddleRight;
+			PayPerSymbolView meter = Part<PayPerSymbolView>(right, "PayPerSymbol");
+			meter.TextTarget = Text(meter.gameObject, "PayPerSymbolText");
+			FillAll(ui.gameObject);
+			return ui;
+		});
 	}
 
 	static T Setup<T>(GenericMachineRoot root, GameObject features) where T : GenericFeatureSetupScript

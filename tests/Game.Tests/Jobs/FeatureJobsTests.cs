@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Collapsing;
 using Engine;
 using Game.Tests.Start;
 using Xunit;
@@ -187,6 +188,51 @@ namespace Game.Tests.Jobs
 			UserManager.Instance.UpgradeSymbol(seven, logic.Config, "SymbolUpgradeDialog");
 			Assert.Equal(0, user.GetResource("HourlyBonusSeven").Count);
 			Assert.Equal(9, user.GetResource("UpgradeTokens").Count);
+		}
+	
+		// Into the collapsing machine as its lobby card sends the player (the lobby's load target, then the Slot scene).
+		private static CollapsingRootView EnterCollapsing()
+		{
+			GameRun.Start();
+			Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<LobbyOrthoLogic>() != null));
+			LoadTarget target = UnityEngine.Object.FindObjectOfType<LoadTarget>();
+			target.MachineName = "CollapsingGems";
+			target.LoadType = ConfigManager.Instance.Bundles.Single(b => b.Name == "CollapsingGems").LoadType;
+			UnityEngine.SceneManagement.SceneManager.LoadScene("Slot");
+			Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<CollapsingRootView>()?.PrimaryView?.ReelGame != null));
+			GameRun.RunUntil(() => false, 1f);
+			return UnityEngine.Object.FindObjectOfType<CollapsingRootView>();
+		}
+
+		[Fact]
+		public void ACollapsingPlayPaysEachMatchedSymbolAtItsTierOfThePayPerSymbolMeterTimesTheBet()
+		{
+			CollapsingRootView root = EnterCollapsing();
+			Engine.User user = UserManager.Instance.User;
+			PayPerSymbolConfig scalar = ((PayPerSymbolPayoutScalar)root.PrimaryView.ReelGame.PayoutScalar).Config;
+			List<Collapsing.GridOperationWithResults> operations = null;
+			root.PrimaryView.GridView.AllMatchesPlayingEvent += o => operations = o;
+			for (int i = 0; i < 20 && operations == null; i++)
+			{
+				double before = user.Credits;
+				Program.Click("SpinButton");
+				GameRun.RunUntil(() => false, 8f);
+				Assert.Equal(before - 100 + (operations == null ? 0 : 100 * operations.Select((o, k) => Enumerable.Range(k == 0 ? 0 : operations[k - 1].TotalMatched, o.Matches.Count).Sum(n => scalar.BasePay * scalar.GetScoreForMatches(n))).Sum()), user.Credits, 3);
+			}
+			Assert.NotNull(operations);
+			Assert.Equal(user.Credits.ToString("N0"), root.UI.CreditCounter.GetComponentInChildren<tk2dTextMesh>().text);
+		}
+
+		[Fact]
+		public void WithTooLittleCreditTheCollapsingMachineDoesNotPlay()
+		{
+			CollapsingRootView root = EnterCollapsing();
+			Engine.User user = UserManager.Instance.User;
+			user.Credits = 50;
+			root.MachineState.BetResource = new Resource { Name = "Credits", Count = root.UI.BetView.GetCurrentBetAmount() };
+			Assert.False(root.PrimaryView.ReelGame.CanExecute(root.MachineState, user));
+			user.Credits = 100;
+			Assert.True(root.PrimaryView.ReelGame.CanExecute(root.MachineState, user));
 		}
 	}
 }
