@@ -16,20 +16,66 @@ public static partial class Scenes
 		"WildBurst", "SymbolCallOut", "SuperSymbols", "MysteryReveal", "HypeAndAnticipation", "HourlyBonus", "CollapsingGems",
 	};
 
+	static bool s_FeatureScenesHooked;
+
 	static partial void RegisterFeatures()
 	{
 		Art("wild", "lock", "coin", "mystery", "scatter", "superstack", "seven", "bell", "cherry", "bar", "token", "blank", "seven_1", "bell_1", "cherry_1", "token_1");
 		foreach (string name in FeatureMachines)
 		{
 			s_Machines.Add(name);
-			Scene(name, () => { if (name == "CollapsingGems") CollapsingMachine(name); else FeatureMachine(name); });
 			EngineLoop.RegisterAssetBundle(name, new AssetBundle(name, Prefab(name + "Machine", null), Prefab(name + "Small", null, typeof(tk2dSprite))));
+		}
+		FeatureScenes();
+		// The machines' loader scene may register every machine's scene again: the feature machines keep their own builders.
+		if (!s_FeatureScenesHooked)
+		{
+			s_FeatureScenesHooked = true;
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.name == "Slot" || scene.name == "SimpleSlot")
+				{
+					FeatureScenes();
+				}
+			};
+		}
+	}
+
+	static void FeatureScenes()
+	{
+		foreach (string name in FeatureMachines)
+		{
+			Scene(name, () =>
+			{
+				if (name == "CollapsingGems")
+				{
+					CollapsingMachine(name);
+				}
+				else
+				{
+					FeatureMachine(name);
+				}
+			});
+		}
+	}
+
+	// The machine as the machines' part builds it (its fuller builder when there is one), then made a feature machine.
+	static void BaseMachine(string name)
+	{
+		MethodInfo full = typeof(Scenes).GetMethod("FullMachine", BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(string) }, null);
+		if (full != null)
+		{
+			full.Invoke(null, new object[] { name });
+		}
+		else
+		{
+			Machine(name);
 		}
 	}
 
 	static void FeatureMachine(string name)
 	{
-		Machine(name);
+		BaseMachine(name);
 		SimpleMachineRoot simple = s_Roots.Select(r => r.GetComponent<SimpleMachineRoot>()).First(r => r != null);
 		if (name == "HourlyBonus")
 		{
@@ -42,10 +88,10 @@ public static partial class Scenes
 		GenericMachine view = Upgrade<GenericMachine>(root.MainMachineView);
 		view.ReelContainer = view.gameObject;
 		root.MachineFeatures = new List<GenericFeatureSetupScript>();
-		root.PrefabReferences = Part<PrefabReferences>(root.gameObject, "PrefabReferences");
-		root.PrefabReferences.Prefabs = new List<GameObject>();
-		root.AudioReferences = Part<AudioClipReferences>(root.gameObject, "AudioReferences");
-		root.AudioReferences.AudioClips = new List<AudioClip>();
+		root.PrefabReferences = root.PrefabReferences ?? Part<PrefabReferences>(root.gameObject, "PrefabReferences");
+		root.PrefabReferences.Prefabs = root.PrefabReferences.Prefabs ?? new List<GameObject>();
+		root.AudioReferences = root.AudioReferences ?? Part<AudioClipReferences>(root.gameObject, "AudioReferences");
+		root.AudioReferences.AudioClips = root.AudioReferences.AudioClips ?? new List<AudioClip>();
 		GameObject features = Child(root.gameObject, "Features");
 		switch (name)
 		{
