@@ -36,7 +36,7 @@ namespace Game.Tests.Jobs
 				user.Credits = Math.Max(user.Credits, 100000);
 				double before = user.Credits;
 				Spin spin = logic.Spin().Spin;
-				Assert.Equal(before - spin.Result.SpinCost.Count + spin.GetCreditsAwarded(), user.Credits, 3);
+				Assert.Equal(before + spin.Result.SpinCost.Count + spin.GetCreditsAwarded(), user.Credits, 3);
 				if (landed(spin))
 				{
 					return spin;
