@@ -14,6 +14,8 @@ public static partial class Scenes
 	{
 		Scene("Slot", () => { Loader(typeof(SlotLoader)); FullMachines(); });
 		Scene("SimpleSlot", () => { Loader(typeof(SlotLoader)); FullMachines(); });
+		Resource("DialogPrefabs/OutOfCreditsDialogV2", OutOfCredits, typeof(OutOfCreditsDialogV2));
+		Resource("DialogPrefabs/OutOfCreditsDialogXPromo", OutOfCredits, typeof(OutOfCreditsDialogXPromo));
 		foreach (string ui in new[] { "Default", "Classic" })
 		{
 			Resource("MachineUI/" + ui + "MachineSpecificUI", ClassicUI, typeof(ClassicMachineSpecificUI));
@@ -55,12 +57,24 @@ public static partial class Scenes
 		{
 			using (MemoryStream stream = new MemoryStream(root.PhysicalConfigAsset.bytes))
 			{
-				foreach (Symbol symbol in new SlotConfig(stream).Symbols)
+				SlotConfig config = new SlotConfig(stream);
+				foreach (Symbol symbol in config.Symbols)
 				{
 					WinAnimation(name + "/Animations/VFX_Win_" + symbol.ArtAsset.Replace("symbol_", ""));
 				}
+				root.InfoAndPaylinesPrefab = InfoPanel(name, config);
 			}
 		}
+	}
+
+	// The machine's info page: its play button and a text for each payout of the pay table (named after the payout's key).
+	static GameObject InfoPanel(string name, SlotConfig config)
+	{
+		return Prefab(name + "_reward_physical", go =>
+		{
+			Button(go, "InfoPlayButton");
+			go.GetComponent<IndividualMachineInfoPanel>().PayoutTextMeshes = config.Payouts.Select(p => new IndividualMachineInfoPanel.PayoutEntry { Key = p.Key, TextMeshes = Text(go, "Pays " + p.Key) }).ToArray();
+		}, typeof(IndividualMachineInfoPanel));
 	}
 
 	// A symbol's win animation (loaded by its machine and art name): its static and animated parts.
@@ -72,6 +86,18 @@ public static partial class Scenes
 			anim._staticGameObject = Child(go, "Static", typeof(tk2dSprite));
 			anim._animatedGameObject = Child(go, "Animated", typeof(tk2dSprite));
 		}, typeof(SymbolAnimation));
+	}
+
+	// The out-of-credits dialog: its two offers' buttons, each with its price text, and its more and close buttons.
+	static void OutOfCredits(GameObject go)
+	{
+		OutOfCreditsDialogV2 dialog = go.GetComponent<OutOfCreditsDialogV2>();
+		dialog.Slot1Button = Button(go, "Offer1Button");
+		Text(dialog.Slot1Button.gameObject, "Price1");
+		dialog.Slot2Button = Button(go, "Offer2Button");
+		Text(dialog.Slot2Button.gameObject, "Price2");
+		dialog.SeeMoreButton = Button(go, "SeeMoreButton");
+		dialog.XButton = Button(go, "OutOfCreditsCloseButton");
 	}
 
 	// The classic machine UI: bet -/+/max, spin, lobby, info, menu and buy buttons, credit/bet/win counters, the level bar.

@@ -34,7 +34,6 @@ namespace Assets.SlotMachineLogic
 				UnityEngine.Object.Destroy(instance);
 				return null;
 			}
-			instance.SetActive(false);
 			dialog.OnDialogClosed += () => Dialog_OnClosed(dialog);
 			return dialog;
 		}
@@ -61,6 +60,11 @@ namespace Assets.SlotMachineLogic
 			}
 			m_queued.Add(dialog);
 			ShowNext();
+			// A dialog made active (as a prefab instance is) waits hidden until its turn.
+			if (m_queued.Contains(dialog))
+			{
+				dialog.gameObject.SetActive(false);
+			}
 		}
 
 		public List<DialogView> GetCurrentDialogs()

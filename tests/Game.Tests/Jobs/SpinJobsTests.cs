@@ -59,5 +59,59 @@ namespace Game.Tests.Jobs
 			Program.Click("BackButton");
 			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<LobbyOrthoLogic>() != null && Object.FindObjectOfType<SimpleMachineRoot>() == null));
 		}
+	
+		[Fact]
+		public void TheBetButtonsStepTheBetThroughTheLevelsBetsAndTheBetCounterShowsIt()
+		{
+			SimpleMachineRoot root = OpenMachine("Classic7s");
+			User user = UserManager.Instance.User;
+			double first = user.BetAmount;
+			Program.Click("BetAddButton");
+			Assert.True(user.BetAmount > first);
+			Program.Click("BetMaxButton");
+			double max = user.BetAmount;
+			Program.Click("BetAddButton");
+			Assert.Equal(max, user.BetAmount);
+			Program.Click("BetSubtractButton");
+			Assert.True(user.BetAmount < max);
+			Assert.Equal(user.BetAmount.ToString("N0"), root.UI.CurrentSlotMachineUI.BetDisplay.text);
+			SpinOnce(root);
+		}
+
+		[Fact]
+		public void TheFirstSpinsXpPassesLevelOneAndTheLevelUpDialogShowsItsReward()
+		{
+			SimpleMachineRoot root = OpenMachine("Classic7s");
+			SpinOnce(root);
+			User user = UserManager.Instance.User;
+			Assert.Equal(2, user.Level.LevelNum);
+			LevelUpV3Dialog dialog = Object.FindObjectOfType<LevelUpV3Dialog>();
+			Assert.True(GameRun.RunUntil(() => dialog.RewardTextMiddle.text == user.Level.CreditGrant.ToString()));
+			Assert.Equal("2", root.UI.CurrentSlotMachineUI.LevelUI.GetComponentsInChildren<tk2dTextMesh>().First(t => t.name == "LevelText").text);
+		}
+
+		[Fact]
+		public void TooLittleCreditForTheBetOpensTheOutOfCreditsDialogAndTakesNothing()
+		{
+			SimpleMachineRoot root = OpenMachine("Classic7s");
+			User user = UserManager.Instance.User;
+			user.Credits = user.BetAmount - 1;
+			Program.Click("SpinButton");
+			Assert.Equal(user.BetAmount - 1, user.Credits);
+			Assert.Contains(root.UI.DialogManager.GetCurrentDialogs(), d => d is OutOfCreditsDialogV2);
+			Assert.Equal(0, root.SpinCount);
+		}
+
+		[Fact]
+		public void TheInfoButtonShowsThePayTableAndItsPlayButtonClosesIt()
+		{
+			SimpleMachineRoot root = OpenMachine("Classic7s");
+			Program.Click("InfoButton");
+			IndividualMachineInfoDialog dialog = root.UI.DialogManager.GetCurrentDialogs().OfType<IndividualMachineInfoDialog>().Single();
+			Payout seven = root.Logic.PrimaryMachine.Config.Payouts.First(p => p.Symbol.Name == "Seven");
+			Assert.Equal(seven.Amount.CreditFormat(), dialog.GetComponentsInChildren<tk2dTextMesh>(true).First(t => t.name == "Pays " + seven.Key).text);
+			Program.Click("InfoPlayButton");
+			Assert.True(GameRun.RunUntil(() => dialog == null));
+		}
 	}
 }
