@@ -143,9 +143,13 @@ public static partial class Scenes
 		return s_Art;
 	}
 
-	// What the editor gives a fresh component: sprites their art, toggles their item.
+	// What the editor gives a fresh component: sprites and texts their mesh renderer, sprites their art, toggles their item.
 	static void Dress(Component c)
 	{
+		if (c is tk2dBaseSprite || c is tk2dTextMesh)
+		{
+			Add(c.gameObject, new[] { typeof(MeshFilter), typeof(MeshRenderer) });
+		}
 		if (c is tk2dBaseSprite)
 		{
 			((tk2dBaseSprite)c).SetSprite(Art(), 0);

@@ -54,7 +54,14 @@ public static class Program
 			Console.WriteLine("nothing to click named " + name);
 			return;
 		}
-		item.SimulateClick();
+		try
+		{
+			item.SimulateClick();
+		}
+		catch (Exception e)
+		{
+			Debug.LogException(e);
+		}
 		EngineLoop.Step();
 	}
 
