@@ -6,6 +6,14 @@ public class SimpleFishingMachine : SimpleMachineFeature
 {
 	public List<int> AllChosenFish { get; private set; } = new List<int>();
 
+	protected override void OnQueueEmpty()
+	{
+		if (OnIdle != null)
+		{
+			OnIdle();
+		}
+	}
+
 	public override void DoSpin(FeatureActionResult spin)
 	{
 		SimpleMemoryWheelBonusMachine wheel = Machine as SimpleMemoryWheelBonusMachine;
@@ -14,6 +22,13 @@ public class SimpleFishingMachine : SimpleMachineFeature
 			AllChosenFish.Clear();
 		}
 		AllChosenFish.AddRange(spin.Spin.Result.FinalPositions);
+		// The catch is shown for a moment before the next cast.
+		OperationQueue.Push(new WaitOperation(1f, true));
+		if (UserManager.Instance.User.GetResource(Machine.GetBetResourceName()).Count <= 0)
+		{
+			// The round's last catch: back to the reels.
+			OperationQueue.Push(new ShowTransitionOperation(Root.FindTransition("Exit" + Machine.GetBetResourceName(), false), this, true));
+		}
 		base.DoSpin(spin);
 	}
 }

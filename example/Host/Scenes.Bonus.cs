@@ -12,6 +12,7 @@ public static partial class Scenes
 	static readonly Dictionary<string, (string Suffix, Func<GameObject, SimpleMachineFeature> View)[]> BonusMachines = new Dictionary<string, (string, Func<GameObject, SimpleMachineFeature>)[]>
 	{
 		{ "PickAWheel", new[] { ("PickN", (Func<GameObject, SimpleMachineFeature>)PickNView), ("MegaWheel", MegaWheelView) } },
+		{ "GoneFishing", new[] { ("Fishing", (Func<GameObject, SimpleMachineFeature>)(go => go.AddComponent<SimpleFishingMachine>())) } },
 		{ "PrizeWheel", new[] { ("PreFSWheel", (Func<GameObject, SimpleMachineFeature>)PreFSWheelView) } },
 	};
 
@@ -52,12 +53,16 @@ public static partial class Scenes
 			transitions.Add(transition);
 		}
 		root.Transitions = (root.Transitions ?? new SimpleTransition[0]).Concat(transitions).ToArray();
+		if (bonuses.Any(b => b.Suffix == "Fishing"))
+		{
+			Fish(root.MainMachineView.gameObject, 8);
+		}
 	}
 
 	static readonly string[] Transitions =
 	{
 		"EnterPickNBonusMachine", "EnterPickN", "ExitPickN", "EnterMegaWheelBonusMachine", "EnterMegaWheel", "ExitMegaWheel",
-		"EnterSimpleMemoryWheelBonusMachine", "EnterPreFSWheel", "ExitPreFSWheel",
+		"EnterSimpleMemoryWheelBonusMachine", "EnterPreFSWheel", "ExitPreFSWheel", "EnterFishing", "ExitFishing",
 	};
 
 	// An object added to a running scene: inactive, so that nothing of it wakes before its fields are wired.
@@ -114,5 +119,21 @@ public static partial class Scenes
 	static SimpleMachineFeature PreFSWheelView(GameObject go)
 	{
 		return go.AddComponent<PreFSWheelMachine>();
+	}
+
+	// The fishing machine's reels show the fish to catch, each with its value (a slice of the fishing bonus times the bet).
+	static void Fish(GameObject machineView, int count)
+	{
+		GameObject pond = Hidden(machineView, "Fish");
+		FishingFeatureView view = pond.transform.parent.gameObject.AddComponent<FishingFeatureView>();
+		view.FishValueContainers = new List<FishValueContainer>();
+		for (int i = 0; i < count; i++)
+		{
+			FishValueContainer fish = Part<FishValueContainer>(pond, "Fish" + (i + 1));
+			fish.Container = Part<tk2dSlicedSprite>(fish.gameObject, "Container");
+			fish.Value = Text(fish.gameObject, "Value");
+			view.FishValueContainers.Add(fish);
+		}
+		pond.SetActive(true);
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Game.Tests.Start;
 using UnityEngine;
@@ -25,6 +26,11 @@ namespace Game.Tests.Jobs
 			GameRun.Start();
 			Assert.True(GameRun.RunUntil(() => Find<LobbyOrthoLogic>() != null));
 			GameRun.RunUntil(() => false, 2f);
+			for (int page = 0; page < 5 && !UnityEngine.Object.FindObjectsOfType<LobbyCard>().Any(c => c.name == "Card_" + machine && c.gameObject.activeInHierarchy); page++)
+			{
+				Program.Click("NextPageButton");
+				GameRun.RunUntil(() => false, 1f);
+			}
 			Program.Click("Card_" + machine);
 			Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>() != null && Find<SimpleMachineRoot>().Logic != null, 30f));
 			GameRun.RunUntil(() => false, 2f);
@@ -42,6 +48,20 @@ namespace Game.Tests.Jobs
 			Assert.NotEqual(root.Logic.PrimaryMachine, root.Logic.CurrentMachine);
 		}
 
+		// The bonus paid its win into the credits (with a level-up's reward on top when the bonus's XP reached a new level).
+		private static void Paid(double won, double creditsBefore, int levelBefore)
+		{
+			Assert.True(won > 0);
+			if (User.Level.LevelNum == levelBefore)
+			{
+				Assert.Equal(creditsBefore + won, User.Credits);
+			}
+			else
+			{
+				Assert.True(User.Credits >= creditsBefore + won);
+			}
+		}
+
 		[Fact]
 		public void PickNPicksTheMegaWheelWhoseSpinPaysItsSliceTimesTheBet()
 		{
@@ -52,6 +72,7 @@ namespace Game.Tests.Jobs
 			// The reels' Bonus scatters start Pick-N, whose selection lands on the mega wheel.
 			Assert.True(GameRun.RunUntil(() => root.Logic.CurrentMachine is Engine.MegaWheelBonusMachine, 60f));
 			double credits = User.Credits;
+			int level = User.Level.LevelNum;
 			Assert.True(GameRun.RunUntil(() => wheel.gameObject.activeInHierarchy && wheel.SpinButton.gameObject.activeInHierarchy, 60f));
 			Assert.True(pickN.BonusPrefabs.Single(p => p.ResourceName == "MegaWheel").IsSelected);
 			// The button takes the player's click once the wheel has come in.
@@ -61,11 +82,10 @@ namespace Game.Tests.Jobs
 				GameRun.RunUntil(() => wheel.WheelObj.IsWheelSpinning(), 1f);
 			}
 			Assert.True(GameRun.RunUntil(() => root.Logic.CurrentMachine == root.Logic.PrimaryMachine && !wheel.gameObject.activeSelf, 60f));
-			double won = User.Credits - credits;
-			Assert.True(won > 0);
+			// The win dialog shows the slice's bet multiple, and the credits have it.
 			Engine.MegaWheelConfig config = ((Engine.MegaWheelBonusMachine)wheel.Machine).Config;
-			Assert.Contains(config.Payouts, p => p.BetMultiplier * User.BetAmount == won);
-			Assert.Equal(Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), wheel.WinText.text);
+			double won = config.Payouts.Select(p => p.BetMultiplier * User.BetAmount).Single(v => Util.CreditFormat(v, false, false, Util.DecimalFormat.NoDecimals) == wheel.WinText.text);
+			Paid(won, credits, level);
 		}
 
 		[Fact]
@@ -76,13 +96,31 @@ namespace Game.Tests.Jobs
 			PreFSWheelMachine wheel = (PreFSWheelMachine)root.SecondaryMachines.Single().View;
 			Assert.IsType<Engine.SimpleMemoryWheelBonusMachine>(root.Logic.CurrentMachine);
 			double credits = User.Credits;
+			int level = User.Level.LevelNum;
 			Assert.True(GameRun.RunUntil(() => wheel.gameObject.activeSelf, 30f));
 			Assert.True(GameRun.RunUntil(() => root.Logic.CurrentMachine == root.Logic.PrimaryMachine && !wheel.gameObject.activeSelf, 60f));
 			// Two turns (the trigger's count), two different slices: the memory wheel eliminates what it has paid.
-			double[] pays = wheel.Config.Payouts.Select(p => p.BetMultiplier * User.BetAmount).ToArray();
-			double won = User.Credits - credits;
-			Assert.Contains(won, from a in Enumerable.Range(0, pays.Length) from b in Enumerable.Range(0, pays.Length) where a < b select pays[a] + pays[b]);
+			Engine.SimpleMemoryWheelResult last = ((Engine.SimpleMemoryWheelBonusMachine)wheel.Machine).LastResult;
+			List<int> slices = last.PreviouslyEliminated.Concat(last.Selected).ToList();
+			Assert.Equal(2, slices.Distinct().Count());
+			Paid(slices.Sum(i => wheel.Config.Payouts[i].BetMultiplier * User.BetAmount), credits, level);
 			Assert.Equal(0, User.GetResource("PreFSWheel").Count);
+		}
+	
+		[Fact]
+		public void FishingShowsEachFishsValueAndCatchesThreeDifferentOnes()
+		{
+			SimpleMachineRoot root = Enter("GoneFishing");
+			FishingFeatureView pond = root.MainMachineView.GetComponent<FishingFeatureView>();
+			Engine.SimpleMemoryWheelBonusMachine fishing = (Engine.SimpleMemoryWheelBonusMachine)root.Logic.SecondaryMachines.Single();
+			Assert.Equal(fishing.GetPayouts(User.BetAmount).Select(v => Util.CreditFormat(v, false)), pond.FishValueContainers.Select(f => f.Value.text));
+			SpinUntilBonus(root);
+			double credits = User.Credits;
+			int level = User.Level.LevelNum;
+			SimpleFishingMachine view = (SimpleFishingMachine)root.SecondaryMachines.Single().View;
+			Assert.True(GameRun.RunUntil(() => root.Logic.CurrentMachine == root.Logic.PrimaryMachine && !view.gameObject.activeSelf, 60f));
+			Assert.Equal(3, view.AllChosenFish.Distinct().Count());
+			Paid(view.AllChosenFish.Sum(i => fishing.Config.Payouts[i].BetMultiplier * User.BetAmount), credits, level);
 		}
 	}
 }
