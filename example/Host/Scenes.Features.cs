@@ -13,8 +13,10 @@ public static partial class Scenes
 	static readonly string[] FeatureMachines =
 	{
 		"ExpandingWilds", "StickyWilds", "LockedReels", "BreakingChains", "RandomWildMultiplier", "MultiScatterJackpot",
-		"WildBurst", "SymbolCallOut", "SuperSymbols", "MysteryReveal", "HypeAndAnticipation", "HourlyBonus",
+		"WildBurst", "SymbolCallOut", "SuperSymbols", "MysteryReveal", "HypeAndAnticipation", "HourlyBonus", "CollapsingGems",
 	};
+
+	static bool s_FeatureScenesHooked;
 
 	static partial void RegisterFeatures()
 	{
@@ -22,14 +24,58 @@ public static partial class Scenes
 		foreach (string name in FeatureMachines)
 		{
 			s_Machines.Add(name);
-			Scene(name, () => FeatureMachine(name));
 			EngineLoop.RegisterAssetBundle(name, new AssetBundle(name, Prefab(name + "Machine", null), Prefab(name + "Small", null, typeof(tk2dSprite))));
+		}
+		FeatureScenes();
+		// The machines' loader scene may register every machine's scene again: the feature machines keep their own builders.
+		if (!s_FeatureScenesHooked)
+		{
+			s_FeatureScenesHooked = true;
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.name == "Slot" || scene.name == "SimpleSlot")
+				{
+					FeatureScenes();
+				}
+			};
+		}
+	}
+
+	static void FeatureScenes()
+	{
+		foreach (string name in FeatureMachines)
+		{
+			Scene(name, () =>
+			{
+				if (name == "CollapsingGems")
+				{
+					CollapsingMachine(name);
+				}
+				else
+				{
+					FeatureMachine(name);
+				}
+			});
+		}
+	}
+
+	// The machine as the machines' part builds it (its fuller builder when there is one), then made a feature machine.
+	static void BaseMachine(string name)
+	{
+		MethodInfo full = typeof(Scenes).GetMethod("FullMachine", BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(string) }, null);
+		if (full != null)
+		{
+			full.Invoke(null, new object[] { name });
+		}
+		else
+		{
+			Machine(name);
 		}
 	}
 
 	static void FeatureMachine(string name)
 	{
-		Machine(name);
+		BaseMachine(name);
 		SimpleMachineRoot simple = s_Roots.Select(r => r.GetComponent<SimpleMachineRoot>()).First(r => r != null);
 		if (name == "HourlyBonus")
 		{
@@ -42,10 +88,10 @@ public static partial class Scenes
 		GenericMachine view = Upgrade<GenericMachine>(root.MainMachineView);
 		view.ReelContainer = view.gameObject;
 		root.MachineFeatures = new List<GenericFeatureSetupScript>();
-		root.PrefabReferences = Part<PrefabReferences>(root.gameObject, "PrefabReferences");
-		root.PrefabReferences.Prefabs = new List<GameObject>();
-		root.AudioReferences = Part<AudioClipReferences>(root.gameObject, "AudioReferences");
-		root.AudioReferences.AudioClips = new List<AudioClip>();
+		root.PrefabReferences = root.PrefabReferences ?? Part<PrefabReferences>(root.gameObject, "PrefabReferences");
+		root.PrefabReferences.Prefabs = root.PrefabReferences.Prefabs ?? new List<GameObject>();
+		root.AudioReferences = root.AudioReferences ?? Part<AudioClipReferences>(root.gameObject, "AudioReferences");
+		root.AudioReferences.AudioClips = root.AudioReferences.AudioClips ?? new List<AudioClip>();
 		GameObject features = Child(root.gameObject, "Features");
 		switch (name)
 		{
@@ -93,6 +139,38 @@ public static partial class Scenes
 				Setup<SymbolCallOutFeatureSetupScript>(root, features);
 				break;
 		}
+	}
+
+	// The collapsing machine (its config <name>.json and <name>_scalar.json): its root, the reel game's view with its grid, and
+	// its own UI (spin, lobby, credit, win and bet views) with the pay-per-symbol meter on the right anchor.
+	static void CollapsingMachine(string name)
+	{
+		MainCamera().orthographic = true;
+		CollapsingRootView root = Root(name, typeof(CollapsingRootView)).GetComponent<CollapsingRootView>();
+		root.PrimaryView = EngineLoop.BuildAsset(() =>
+		{
+			CollapsingReelGameView view = Prefab("CollapsingReelGameView", null, typeof(CollapsingReelGameView)).GetComponent<CollapsingReelGameView>();
+			view.GridView = Part<CollapsingGridView>(view.gameObject, "GridView");
+			view.GridView.CollapseSeconds = 0.5f;
+			FillAll(view.gameObject);
+			return view;
+		});
+		root.UI = EngineLoop.BuildAsset(() =>
+		{
+			CollapsingMachineUI ui = Prefab("CollapsingMachineUI", null, typeof(CollapsingMachineUI)).GetComponent<CollapsingMachineUI>();
+			ui.SpinButton = Button(ui.gameObject, "SpinButton");
+			ui.LobbyButton = Button(ui.gameObject, "LobbyButton");
+			ui.CreditCounter = Part<CreditAmountTarget>(ui.gameObject, "CreditCounter");
+			ui.WinCounter = Part<CreditAmountTarget>(ui.gameObject, "WinCounter");
+			ui.BetView = Part<BetAmountView>(ui.gameObject, "BetView");
+			ui.BetView.BetAmountTextMesh = Text(ui.BetView.gameObject, "BetAmount");
+			GameObject right = Child(ui.gameObject, "RightAnchor", typeof(tk2dCameraAnchor));
+			right.GetComponent<tk2dCameraAnchor>().AnchorPoint = tk2dBaseSprite.Anchor.MiddleRight;
+			PayPerSymbolView meter = Part<PayPerSymbolView>(right, "PayPerSymbol");
+			meter.TextTarget = Text(meter.gameObject, "PayPerSymbolText");
+			FillAll(ui.gameObject);
+			return ui;
+		});
 	}
 
 	static T Setup<T>(GenericMachineRoot root, GameObject features) where T : GenericFeatureSetupScript
