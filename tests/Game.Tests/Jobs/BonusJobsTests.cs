@@ -26,11 +26,9 @@ namespace Game.Tests.Jobs
 			GameRun.Start();
 			Assert.True(GameRun.RunUntil(() => Find<LobbyOrthoLogic>() != null));
 			GameRun.RunUntil(() => false, 2f);
-			for (int page = 0; page < 5 && !UnityEngine.Object.FindObjectsOfType<LobbyCard>().Any(c => c.name == "Card_" + machine && c.gameObject.activeInHierarchy); page++)
-			{
-				Program.Click("NextPageButton");
-				GameRun.RunUntil(() => false, 1f);
-			}
+			// The bonus machines are three-reel classics: the Classic tab shows their cards.
+			Program.Click("LobbyTab_Classic");
+			GameRun.RunUntil(() => false, 1f);
 			Program.Click("Card_" + machine);
 			Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>() != null && Find<SimpleMachineRoot>().Logic != null, 30f));
 			GameRun.RunUntil(() => false, 2f);
