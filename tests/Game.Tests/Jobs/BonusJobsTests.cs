@@ -120,5 +120,15 @@ namespace Game.Tests.Jobs
 			Assert.Equal(3, view.AllChosenFish.Distinct().Count());
 			Paid(view.AllChosenFish.Sum(i => fishing.Config.Payouts[i].BetMultiplier * User.BetAmount), credits, level);
 		}
+	
+		// A bonus view given another game's machine (a config of the wrong type) refuses it.
+		[Fact]
+		public void APickNViewRefusesAMachineThatIsNotPickN()
+		{
+			EngineLoop.Reset();
+			SimplePickNMachineView view = new GameObject("PickN").AddComponent<SimplePickNMachineView>();
+			Exception refused = Assert.Throws<InvalidOperationException>(() => view.Init(new Engine.MegaWheelBonusMachine(new Engine.MegaWheelConfig()), null));
+			Assert.Contains("Is the config correct?", refused.Message);
+		}
 	}
 }
