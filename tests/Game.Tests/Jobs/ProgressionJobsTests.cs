@@ -1,0 +1,69 @@
+using System.Linq;
+using Game.Tests.Start;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Jobs
+{
+	[Collection("Engine")]
+	public class ProgressionJobsTests
+	{
+		private static Engine.User User
+		{
+			get { return UserManager.Instance.User; }
+		}
+
+		private static T Find<T>() where T : UnityEngine.Object
+		{
+			return Object.FindObjectOfType<T>();
+		}
+
+		private static bool Shown(string name)
+		{
+			return Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
+		}
+
+		// A new player in the lobby, the first day's streak dialog collected.
+		private static LobbyOrthoLogic Lobby()
+		{
+			GameRun.Start();
+			Assert.True(GameRun.RunUntil(() => Find<LobbyOrthoLogic>() != null));
+			Assert.True(GameRun.RunUntil(() => Shown("CollectButton"), 30f));
+			Program.Click("CollectButton");
+			GameRun.RunUntil(() => false, 1f);
+			return Find<LobbyOrthoLogic>();
+		}
+
+		[Fact]
+		public void TheFirstDaysStreakDialogGrantsItsTotalOnCollect()
+		{
+			GameRun.Start();
+			Assert.True(GameRun.RunUntil(() => Shown("CollectButton"), 40f));
+			DailyBonusDialog dialog = Find<DailyBonusDialog>();
+			double credits = User.Credits;
+			Assert.Equal("Today", dialog.DayText[0].text);
+			Assert.Equal("Tomorrow", dialog.DayText[1].text);
+			Program.Click("CollectButton");
+			Assert.Equal(credits + PlatformConstants.GetConfig<DailyBonusConfig>().StreakMultiplier, User.Credits);
+			Assert.Equal(1, User.GetResource("ConsecutiveDailyBonus").Count);
+			Assert.NotNull(User.GetDate("ConsecutiveDailyBonusLocal"));
+		}
+
+		[Fact]
+		public void TheHourlyBonusPaysTheLevelsBonusOnceThenWaitsAnHour()
+		{
+			LobbyOrthoLogic lobby = Lobby();
+			Assert.True(lobby.CanCollectDailyBonus());
+			Assert.Equal("Ready", lobby.DailyBonusText.text);
+			double credits = User.Credits;
+			Program.Click("DailyBonusButton");
+			Assert.Equal(credits + User.Level.DailyBonus, User.Credits);
+			Assert.False(lobby.CanCollectDailyBonus());
+			GameRun.RunUntil(() => false, 1.5f);
+			Assert.StartsWith("59:", lobby.DailyBonusText.text);
+			// Clicked again before the hour is up: nothing more.
+			Program.Click("DailyBonusButton");
+			Assert.Equal(credits + User.Level.DailyBonus, User.Credits);
+		}
+	}
+}
