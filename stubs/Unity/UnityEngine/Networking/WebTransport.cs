@@ -36,9 +36,33 @@ namespace UnityEngine.Networking
 			return target.Scheme + "://" + target.Authority + original.PathAndQuery;
 		}
 
+		static readonly List<Task> s_InFlight = new List<Task>();
+
 		public static Task<WebResponse> Send(string url, string method, byte[] body, string contentType, IDictionary<string, string> headers, CancellationToken cancel)
 		{
-			return Task.Run(() => SendAsync(url, method, body, contentType, headers, cancel));
+			Task<WebResponse> task = Task.Run(() => SendAsync(url, method, body, contentType, headers, cancel));
+			lock (s_InFlight)
+			{
+				s_InFlight.Add(task);
+			}
+			return task;
+		}
+
+		// A frame of a real player lasts long enough for a request to this machine to come back: before each frame the
+		// loop waits (a few seconds at most) for the requests in flight, so the game sees answers after as many frames
+		// whatever the speed of the machine.
+		public static void WaitInFlight(int milliseconds)
+		{
+			Task[] tasks;
+			lock (s_InFlight)
+			{
+				s_InFlight.RemoveAll(t => t.IsCompleted);
+				tasks = s_InFlight.ToArray();
+			}
+			if (tasks.Length > 0)
+			{
+				Task.WaitAll(tasks, milliseconds);
+			}
 		}
 
 		static async Task<WebResponse> SendAsync(string url, string method, byte[] body, string contentType, IDictionary<string, string> headers, CancellationToken cancel)
