@@ -14,7 +14,7 @@ public static class Program
 	{
 		Start();
 		string line;
-		while ((line = Console.ReadLine()) != null && !EngineLoop.QuitRequested)
+		while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
 		{
 			string[] words = line.Trim().Split(new[] { ' ' }, 2);
 			string arg = words.Length > 1 ? words[1].Trim() : "";
@@ -24,10 +24,12 @@ public static class Program
 				case "wait": EngineLoop.RunFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 				case "click": Click(arg); break;
 				case "screen": Console.Write(Screen()); break;
-				case "quit": return 0;
+				case "quit": Application.Quit(); break;
 				default: Console.WriteLine("unknown command: " + words[0]); break;
 			}
 		}
+		// The game's own threads (time, jobs, the server stand-in) end with the player.
+		Environment.Exit(0);
 		return 0;
 	}
 
