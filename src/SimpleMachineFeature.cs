@@ -26,7 +26,7 @@ public class SimpleMachineFeature : MonoBehaviour
 
 	public SimpleMachineRoot Root { get; protected set; }
 
-	public MachineOperationQueue OperationQueue { get; private set; }
+	public MachineOperationQueue OperationQueue { get; private set; } = new MachineOperationQueue();
 
 	public bool ShouldExit { get; set; }
 
@@ -42,9 +42,8 @@ public class SimpleMachineFeature : MonoBehaviour
 	{
 		Machine = machine;
 		Root = root;
-		if (OperationQueue == null)
+		if (OperationQueue.OnQueueEmpty == null)
 		{
-			OperationQueue = new MachineOperationQueue();
 			OperationQueue.OnQueueEmpty += OnQueueEmpty;
 		}
 	}
@@ -137,12 +136,12 @@ public class SimpleMachineFeature : MonoBehaviour
 
 	public void TrackEnterBonus(ISlotMachine machine)
 	{
-		StatsManager.Instance.LogEvent("Machine_EnterBonus", new Dictionary<string, object> { { "machine", Machine.Config.Name }, { "bonus", machine.GetMachineIdentifier() } });
+		StatsManager.Instance.LogEvent("Machine_EnterBonus", new Dictionary<string, object> { { "machine", Root.GetMachineName() }, { "bonus", machine.GetMachineIdentifier() } });
 	}
 
 	public void FinalizeExitBonus(double total, bool bonusGame)
 	{
-		StatsManager.Instance.LogEvent("Machine_ExitBonus", new Dictionary<string, object> { { "machine", Machine.Config.Name }, { "total", total }, { "bonusGame", bonusGame } }, false, 0, false, total);
+		StatsManager.Instance.LogEvent("Machine_ExitBonus", new Dictionary<string, object> { { "machine", Root.GetMachineName() }, { "total", total }, { "bonusGame", bonusGame } }, false, 0, false, total);
 	}
 
 	private IEnumerator PlayDelayed(AudioClip clip, float delay)

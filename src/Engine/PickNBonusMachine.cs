@@ -15,12 +15,17 @@ namespace Engine
 			return Config.BetResource;
 		}
 
+		public bool ShouldAutoSpinInTransition()
+		{
+			return Config.AutoSpin;
+		}
+
 		public Spin Spin(double betAmount, User user, SpinOptions options)
 		{
 			options = options ?? new SpinOptions();
 			Spin spin = new Spin { BetAmount = betAmount, SpinOptions = options };
-			spin.Result.SpinCost = new Resource { Name = GetBetResourceName(), Count = 1 };
-			user.UpdateResource(new Resource { Name = spin.Result.SpinCost.Name, Count = -1 });
+			spin.Result.SpinCost = new Resource { Name = GetBetResourceName(), Count = -1 };
+			user.UpdateResource(spin.Result.SpinCost);
 			Resource pick = Config.Picks[options.Next(Config.Picks.Count)];
 			Resource won = new Resource { Name = pick.Name, Count = pick.Count };
 			spin.Result.WinningResources.Add(won);

@@ -64,8 +64,9 @@ namespace Engine
 			SpinResult result = spin.Result;
 			bool respin = RespinPending(user);
 			user.BuffManager.Tick(Config.Name, GetBetResourceName());
-			result.SpinCost = new Resource { Name = GetBetResourceName(), Count = respin ? 0 : GetSpinCost(betAmount) };
-			user.UpdateResource(new Resource { Name = result.SpinCost.Name, Count = -result.SpinCost.Count });
+			// The spin's cost as the change it makes to the bet resource (negative), as the machine root adds it to the credits.
+			result.SpinCost = new Resource { Name = GetBetResourceName(), Count = respin ? 0 : -GetSpinCost(betAmount) };
+			user.UpdateResource(result.SpinCost);
 			Stop(result, betAmount, user, options);
 			ISlotFeature.Play(this, spin, user);
 			GrantBuffs(result, user);
@@ -74,7 +75,7 @@ namespace Engine
 			{
 				user.UpdateResource(new Resource { Name = winning.Reward.Name, Count = winning.Reward.Count });
 			}
-			if (result.SpinCost.Name == "Credits" && result.SpinCost.Count > 0)
+			if (result.SpinCost.Name == "Credits" && result.SpinCost.Count < 0)
 			{
 				double exp = user.GetExpRewardForSpin(betAmount, 1);
 				user.Exp += exp;
@@ -196,6 +197,7 @@ namespace Engine
 			}
 			result.Winnings = Evaluate(result.MachineSymbols, betAmount, user, options);
 			result.AnticipationResults = Anticipate(result.MachineSymbols);
+			result.HypeHint = Config.HypeVariant == null ? null : Config.HypeVariant.Current;
 		}
 
 		// Each reel stops at a strip index drawn with the weights of the symbols on the strip.
@@ -282,9 +284,27 @@ namespace Engine
 
 		protected Winning Win(Winning winning, Payout payout, double betAmount, User user, SpinOptions options)
 		{
+			double level = SymbolLevelMultiplier(payout.Symbol, user);
 			winning.Payout = payout;
+			winning.Multiplier *= level;
 			winning.Reward = payout.GetScaledPayout(betAmount, user, winning.Multiplier, options);
+			if (!payout.IsCredits)
+			{
+				winning.Reward.Count *= level;
+			}
 			return winning;
+		}
+
+		// An upgradeable symbol (SymbolLevels) pays its level's multiplier: the level is the player's resource "<machine><symbol>".
+		private double SymbolLevelMultiplier(Symbol symbol, User user)
+		{
+			List<double> levels;
+			if (symbol == null || Config.SymbolLevels == null || !Config.SymbolLevels.TryGetValue(symbol.Name, out levels) || levels.Count == 0)
+			{
+				return 1;
+			}
+			int level = (int)user.GetResource(Config.Name + symbol.Name).Count;
+			return levels[Math.Min(Math.Max(level, 0), levels.Count - 1)];
 		}
 
 		// Reels spin longer once the reels before them show all but one of the symbols a trigger needs.
