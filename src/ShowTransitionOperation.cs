@@ -70,5 +70,13 @@ public class ShowTransitionOperation : MachineOperation
 		{
 			next.gameObject.SetActive(true);
 		}
+		// One bonus game on screen at a time: a bonus that hands on to another one leaves.
+		foreach (SimpleMachineRoot.SecondaryMachine other in root.SecondaryMachines)
+		{
+			if (next != null && next != root.MainMachineView && other.View != null && other.View != next && other.View.gameObject.activeSelf)
+			{
+				other.View.gameObject.SetActive(false);
+			}
+		}
 	}
 }

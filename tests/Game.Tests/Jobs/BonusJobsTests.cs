@@ -73,6 +73,7 @@ namespace Game.Tests.Jobs
 			int level = User.Level.LevelNum;
 			Assert.True(GameRun.RunUntil(() => wheel.gameObject.activeInHierarchy && wheel.SpinButton.gameObject.activeInHierarchy, 60f));
 			Assert.True(pickN.BonusPrefabs.Single(p => p.ResourceName == "MegaWheel").IsSelected);
+			Assert.False(pickN.gameObject.activeSelf);
 			// The button takes the player's click once the wheel has come in.
 			for (int i = 0; i < 10 && !wheel.WheelObj.IsWheelSpinning(); i++)
 			{
