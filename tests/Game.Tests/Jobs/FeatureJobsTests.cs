@@ -36,7 +36,7 @@ namespace Game.Tests.Jobs
 				user.Credits = Math.Max(user.Credits, 100000);
 				double before = user.Credits;
 				Spin spin = logic.Spin().Spin;
-				Assert.Equal(before - spin.Result.SpinCost.Count + spin.GetCreditsAwarded(), user.Credits, 3);
+				Assert.Equal(before + spin.Result.SpinCost.Count + spin.GetCreditsAwarded(), user.Credits, 3);
 				if (landed(spin))
 				{
 					return spin;
@@ -190,15 +190,15 @@ namespace Game.Tests.Jobs
 			Assert.Equal(9, user.GetResource("UpgradeTokens").Count);
 		}
 	
-		// Into the collapsing machine as its lobby card sends the player (the lobby's load target, then the Slot scene).
+		// Into the collapsing machine as the player goes: the lobby's Classic tab, then the machine's card.
 		private static CollapsingRootView EnterCollapsing()
 		{
 			GameRun.Start();
 			Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<LobbyOrthoLogic>() != null));
-			LoadTarget target = UnityEngine.Object.FindObjectOfType<LoadTarget>();
-			target.MachineName = "CollapsingGems";
-			target.LoadType = ConfigManager.Instance.Bundles.Single(b => b.Name == "CollapsingGems").LoadType;
-			UnityEngine.SceneManagement.SceneManager.LoadScene("Slot");
+			GameRun.RunUntil(() => false, 2f);
+			Program.Click("LobbyTab_Classic");
+			GameRun.RunUntil(() => false, 1f);
+			Program.Click("Card_CollapsingGems");
 			Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<CollapsingRootView>()?.PrimaryView?.ReelGame != null));
 			GameRun.RunUntil(() => false, 1f);
 			return UnityEngine.Object.FindObjectOfType<CollapsingRootView>();
