@@ -4,6 +4,10 @@ using Engine;
 
 public class PromotionEventStartIncentive : EventStartIncentive
 {
+	public PromotionEventStartIncentive()
+	{
+	}
+
 	public PromotionEventStartIncentive(PromotionEvent promotionEvent)
 	{
 		PromotionEventKey = promotionEvent.Key;
@@ -12,7 +16,13 @@ public class PromotionEventStartIncentive : EventStartIncentive
 
 	public string PromotionEventKey;
 
-	private readonly PromotionEvent Event;
+	private PromotionEvent m_event;
+
+	private PromotionEvent Event
+	{
+		get { return m_event ?? GameEventManager.Instance.PromotionEvents.FirstOrDefault(e => e.Key == PromotionEventKey); }
+		set { m_event = value; }
+	}
 
 	public override Incentive Init()
 	{

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Engine;
 using Game.Tests.Start;
 using UnityEngine;
 using Xunit;
@@ -32,9 +33,11 @@ namespace Game.Tests.Jobs
 		public void GameEventOfTheRemoteConfigOpensItsDialogInTheLobby()
 		{
 			ToLobbyPastDailyBonus();
-			Assert.True(GameRun.RunUntil(() => Active<GameEventDialog>() != null, 10f));
-			GameEventDialog dialog = Active<GameEventDialog>();
 			GameEvent ev = GameEventManager.Instance.ActiveEvent;
+			Assert.True(GameRun.RunUntil(() => Active<GameEventDialog>() != null, 10f));
+			Program.Click("EventCloseButton");
+			Assert.True(GameRun.RunUntil(() => Active<GameEventDialog>() != null && Active<GameEventDialog>().ComingSoon.text == ev.ComingSoon, 10f));
+			GameEventDialog dialog = Active<GameEventDialog>();
 			Assert.Equal("HappyHour", ev.Key);
 			Assert.Equal(ev.ComingSoon, dialog.ComingSoon.text);
 			Assert.EndsWith("Days Remaining", dialog.TimeRemaining.text);
@@ -51,6 +54,26 @@ namespace Game.Tests.Jobs
 			ev.Conditions.OfType<DateRangeCondition>().First().EndDate = DateTime.Now.AddMinutes(-1);
 			Assert.Null(GameEventManager.Instance.ActiveEvent);
 			Assert.Equal("N/A", GameEventManager.Instance.FormatRemainingTime(ev));
+		}
+	
+		[Fact]
+		public void PromotionQueueRunsItsFirstEventAndShowsItsDialogBeforeTheGameEvent()
+		{
+			ToLobbyPastDailyBonus();
+			PromotionEvent first = GameEventManager.Instance.ActivePromotionEvents().Single();
+			Assert.Equal("StoreWeek", first.Key);
+			Assert.True(GameRun.RunUntil(() => Active<GameEventDialog>() != null, 10f));
+			Assert.Equal(first.ComingSoon, Active<GameEventDialog>().ComingSoon.text);
+			Assert.True(UserManager.Instance.User.Dates.ContainsKey(first.GetDialogSeenKey()));
+		}
+
+		[Fact]
+		public void PromotionQueueSkipsAnEventThePlayerHasSeen()
+		{
+			ToLobbyPastDailyBonus();
+			UserManager.Instance.User.ActivePromotionalEvents.Clear();
+			UserManager.Instance.User.SeenPromotionalEvents.Add("StoreWeek");
+			Assert.Equal("StoreWeekend", GameEventManager.Instance.ActivePromotionEvents(false).Single().Key);
 		}
 	}
 }
