@@ -1,0 +1,117 @@
+using System.Linq;
+using Engine;
+using Game.Tests.Start;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Jobs
+{
+	[Collection("Engine")]
+	public class SpinJobsTests
+	{
+		// From the start: the lobby, the machine's card, the machine scene with its UI.
+		static SimpleMachineRoot OpenMachine(string machine)
+		{
+			GameRun.Start();
+			Assert.True(GameRun.RunUntil(() => Object.FindObjectsOfType<LobbyCard>().Any(c => c.name == "Card_" + machine)));
+			Program.Click("Card_" + machine);
+			SimpleMachineRoot root = null;
+			Assert.True(GameRun.RunUntil(() => (root = Object.FindObjectOfType<SimpleMachineRoot>()) != null && root.Logic != null && root.UI.CurrentSlotMachineUI != null));
+			GameRun.RunUntil(() => false, 2f);
+			return root;
+		}
+
+		static bool Idle(SimpleMachineRoot root)
+		{
+			return !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions();
+		}
+
+		// One spin through the spin button: the spin the machine computed, and the credits it left (with the grants of the
+		// levels its XP passed).
+		static Spin SpinOnce(SimpleMachineRoot root)
+		{
+			User user = UserManager.Instance.User;
+			double before = user.Credits;
+			int level = user.Level.LevelNum;
+			Program.Click("SpinButton");
+			Spin spin = root.LastSpinResult.Spin;
+			Assert.True(GameRun.RunUntil(() => Idle(root), 60f));
+			double grants = GameConfig.Instance.Levels.Where(l => l.LevelNum > level && l.LevelNum <= user.Level.LevelNum).Sum(l => l.CreditGrant);
+			Assert.Equal(before - spin.BetAmount + spin.GetCreditsAwarded() + grants, user.Credits);
+			return spin;
+		}
+
+		[Fact]
+		public void ACardOpensItsMachineWhoseSpinPaysItsWinIntoTheCreditsAndTheBackButtonReturnsToTheLobby()
+		{
+			SimpleMachineRoot root = OpenMachine("Classic7s");
+			SpinOnce(root);
+			Spin spin = SpinOnce(root);
+			for (int reel = 0; reel < root.MainMachineView.Reels.Count; reel++)
+			{
+				for (int row = 0; row < 3; row++)
+				{
+					Assert.Equal(spin.Result.MachineSymbols[reel][row].Name, root.MainMachineView.Reels[reel].GetSymbolAtIndex(row).SymbolName);
+				}
+			}
+			string credits = UserManager.Instance.User.Credits.ToString("N0");
+			Assert.True(GameRun.RunUntil(() => root.UI.CurrentSlotMachineUI.CreditDisplay.text == credits));
+			Program.Click("BackButton");
+			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<LobbyOrthoLogic>() != null && Object.FindObjectOfType<SimpleMachineRoot>() == null));
+		}
+	
+		[Fact]
+		public void TheBetButtonsStepTheBetThroughTheLevelsBetsAndTheBetCounterShowsIt()
+		{
+			SimpleMachineRoot root = OpenMachine("Classic7s");
+			User user = UserManager.Instance.User;
+			double first = user.BetAmount;
+			Program.Click("BetAddButton");
+			Assert.True(user.BetAmount > first);
+			Program.Click("BetMaxButton");
+			double max = user.BetAmount;
+			Program.Click("BetAddButton");
+			Assert.Equal(max, user.BetAmount);
+			Program.Click("BetSubtractButton");
+			Assert.True(user.BetAmount < max);
+			Assert.Equal(user.BetAmount.ToString("N0"), root.UI.CurrentSlotMachineUI.BetDisplay.text);
+			SpinOnce(root);
+		}
+
+		[Fact]
+		public void TheFirstSpinsXpPassesLevelOneAndTheLevelUpDialogShowsItsReward()
+		{
+			SimpleMachineRoot root = OpenMachine("Classic7s");
+			SpinOnce(root);
+			User user = UserManager.Instance.User;
+			Assert.Equal(2, user.Level.LevelNum);
+			LevelUpV3Dialog dialog = Object.FindObjectOfType<LevelUpV3Dialog>();
+			Assert.True(GameRun.RunUntil(() => dialog.RewardTextMiddle.text == user.Level.CreditGrant.ToString()));
+			Assert.Equal("2", root.UI.CurrentSlotMachineUI.LevelUI.GetComponentsInChildren<tk2dTextMesh>().First(t => t.name == "LevelText").text);
+		}
+
+		[Fact]
+		public void TooLittleCreditForTheBetOpensTheOutOfCreditsDialogAndTakesNothing()
+		{
+			SimpleMachineRoot root = OpenMachine("Classic7s");
+			User user = UserManager.Instance.User;
+			user.Credits = user.BetAmount - 1;
+			Program.Click("SpinButton");
+			Assert.Equal(user.BetAmount - 1, user.Credits);
+			Assert.Contains(root.UI.DialogManager.GetCurrentDialogs(), d => d is OutOfCreditsDialogV2);
+			Assert.Equal(0, root.SpinCount);
+		}
+
+		[Fact]
+		public void TheInfoButtonShowsThePayTableAndItsPlayButtonClosesIt()
+		{
+			SimpleMachineRoot root = OpenMachine("Classic7s");
+			Program.Click("InfoButton");
+			IndividualMachineInfoDialog dialog = root.UI.DialogManager.GetCurrentDialogs().OfType<IndividualMachineInfoDialog>().Single();
+			Payout seven = root.Logic.PrimaryMachine.Config.Payouts.First(p => p.Symbol.Name == "Seven");
+			Assert.Equal(seven.Amount.CreditFormat(), dialog.GetComponentsInChildren<tk2dTextMesh>(true).First(t => t.name == "Pays " + seven.Key).text);
+			Program.Click("InfoPlayButton");
+			Assert.True(GameRun.RunUntil(() => dialog == null));
+		}
+	}
+}
