@@ -21,11 +21,27 @@ namespace Game.Tests.Jobs
 			return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
 		}
 
+		// Runs frames until the condition holds, giving the web requests (real time) their time: at most the given real seconds.
+		static bool Until(Func<bool> condition, double seconds = 20)
+		{
+			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+			while (!condition())
+			{
+				if (watch.Elapsed.TotalSeconds > seconds)
+				{
+					return false;
+				}
+				EngineLoop.Step();
+				System.Threading.Thread.Sleep(1);
+			}
+			return true;
+		}
+
 		// A new player: the lobby opens with the daily bonus first, collected; the dialogs queued behind it follow.
 		static void ToLobbyPastDailyBonus()
 		{
 			GameRun.Start();
-			Assert.True(GameRun.RunUntil(() => Shown("CollectButton"), 60f));
+			Assert.True(Until(() => Shown("CollectButton")));
 			Program.Click("CollectButton");
 		}
 
@@ -34,16 +50,16 @@ namespace Game.Tests.Jobs
 		{
 			ToLobbyPastDailyBonus();
 			GameEvent ev = GameEventManager.Instance.ActiveEvent;
-			Assert.True(GameRun.RunUntil(() => Active<GameEventDialog>() != null, 10f));
+			Assert.True(Until(() => Active<GameEventDialog>() != null));
 			Program.Click("EventCloseButton");
-			Assert.True(GameRun.RunUntil(() => Active<GameEventDialog>() != null && Active<GameEventDialog>().ComingSoon.text == ev.ComingSoon, 10f));
+			Assert.True(Until(() => Active<GameEventDialog>() != null && Active<GameEventDialog>().ComingSoon.text == ev.ComingSoon));
 			GameEventDialog dialog = Active<GameEventDialog>();
 			Assert.Equal("HappyHour", ev.Key);
 			Assert.Equal(ev.ComingSoon, dialog.ComingSoon.text);
 			Assert.EndsWith("Days Remaining", dialog.TimeRemaining.text);
 			Assert.True(UserManager.Instance.User.Dates.ContainsKey(ev.GetDialogSeenKey()));
 			Program.Click("EventCloseButton");
-			Assert.True(GameRun.RunUntil(() => Active<GameEventDialog>() == null, 3f));
+			Assert.True(Until(() => Active<GameEventDialog>() == null));
 		}
 
 		[Fact]
@@ -62,7 +78,7 @@ namespace Game.Tests.Jobs
 			ToLobbyPastDailyBonus();
 			PromotionEvent first = GameEventManager.Instance.ActivePromotionEvents().Single();
 			Assert.Equal("StoreWeek", first.Key);
-			Assert.True(GameRun.RunUntil(() => Active<GameEventDialog>() != null, 10f));
+			Assert.True(Until(() => Active<GameEventDialog>() != null));
 			Assert.Equal(first.ComingSoon, Active<GameEventDialog>().ComingSoon.text);
 			Assert.True(UserManager.Instance.User.Dates.ContainsKey(first.GetDialogSeenKey()));
 		}
@@ -74,6 +90,39 @@ namespace Game.Tests.Jobs
 			UserManager.Instance.User.ActivePromotionalEvents.Clear();
 			UserManager.Instance.User.SeenPromotionalEvents.Add("StoreWeek");
 			Assert.Equal("StoreWeekend", GameEventManager.Instance.ActivePromotionEvents(false).Single().Key);
+		}
+	
+		// Job 70: no code of the game opens NetworkIssuesDialog; with the server out of reach (the host's auto-start skipped)
+		// the game's answer is to play on from what it ships: the lobby opens on the app's own config, and a game event
+		// whose picture can't be downloaded shows no dialog.
+		[Fact]
+		public void ServerOutOfReachTheGamePlaysOnFromItsShippedConfig()
+		{
+			string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL"), data = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+			System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			EngineLoop.Reset();
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GameTests-down-" + port));
+			try
+			{
+				Scenes.Register();
+				UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.First);
+				Assert.True(Until(() => Shown("CollectButton")));
+				Assert.Equal("App", RemoteConfig.CONFIG_LOADED_FROM);
+				Assert.Equal("HappyHour", GameEventManager.Instance.ActiveEvent.Key);
+				Program.Click("CollectButton");
+				Until(() => false, 3);
+				Assert.Null(Active<GameEventDialog>());
+				Assert.Null(Active<NetworkIssuesDialog>());
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+				Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+			}
 		}
 	}
 }
