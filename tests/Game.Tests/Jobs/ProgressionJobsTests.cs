@@ -65,5 +65,19 @@ namespace Game.Tests.Jobs
 			Program.Click("DailyBonusButton");
 			Assert.Equal(credits + User.Level.DailyBonus, User.Credits);
 		}
-	}
+			[Fact]
+		public void TheShippedSpinChallengeIsActiveAndItsButtonOpensItsDialog()
+		{
+			LobbyOrthoLogic lobby = Lobby();
+			Assert.Equal("Spin25", ChallengeManager.Instance.ActiveChallenge.Key);
+			Assert.True(lobby.ChallengeButton.gameObject.activeInHierarchy);
+			// The dialogs that the lobby queued first are closed as the player would.
+			foreach (DialogView shown in Object.FindObjectsOfType<DialogView>().Where(d => d.gameObject.activeInHierarchy).ToList())
+			{
+				shown.Close();
+			}
+			Program.Click("ChallengeButton");
+			Assert.True(GameRun.RunUntil(() => Find<TimedChallengeDialog>() != null && Find<TimedChallengeDialog>().gameObject.activeInHierarchy, 10f));
+		}
+}
 }
