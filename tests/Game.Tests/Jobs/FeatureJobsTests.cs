@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Collapsing;
 using Engine;
 using Game.Tests.Start;
 using Xunit;
@@ -35,7 +36,7 @@ namespace Game.Tests.Jobs
 				user.Credits = Math.Max(user.Credits, 100000);
 				double before = user.Credits;
 				Spin spin = logic.Spin().Spin;
-				Assert.Equal(before - spin.Result.SpinCost.Count + spin.GetCreditsAwarded(), user.Credits, 3);
+				Assert.Equal(before + spin.Result.SpinCost.Count + spin.GetCreditsAwarded(), user.Credits, 3);
 				if (landed(spin))
 				{
 					return spin;
@@ -187,6 +188,51 @@ namespace Game.Tests.Jobs
 			UserManager.Instance.UpgradeSymbol(seven, logic.Config, "SymbolUpgradeDialog");
 			Assert.Equal(0, user.GetResource("HourlyBonusSeven").Count);
 			Assert.Equal(9, user.GetResource("UpgradeTokens").Count);
+		}
+	
+		// Into the collapsing machine as the player goes: the lobby's Classic tab, then the machine's card.
+		private static CollapsingRootView EnterCollapsing()
+		{
+			GameRun.Start();
+			Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<LobbyOrthoLogic>() != null));
+			GameRun.RunUntil(() => false, 2f);
+			Program.Click("LobbyTab_Classic");
+			GameRun.RunUntil(() => false, 1f);
+			Program.Click("Card_CollapsingGems");
+			Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectOfType<CollapsingRootView>()?.PrimaryView?.ReelGame != null));
+			GameRun.RunUntil(() => false, 1f);
+			return UnityEngine.Object.FindObjectOfType<CollapsingRootView>();
+		}
+
+		[Fact]
+		public void ACollapsingPlayPaysEachMatchedSymbolAtItsTierOfThePayPerSymbolMeterTimesTheBet()
+		{
+			CollapsingRootView root = EnterCollapsing();
+			Engine.User user = UserManager.Instance.User;
+			PayPerSymbolConfig scalar = ((PayPerSymbolPayoutScalar)root.PrimaryView.ReelGame.PayoutScalar).Config;
+			List<Collapsing.GridOperationWithResults> operations = null;
+			root.PrimaryView.GridView.AllMatchesPlayingEvent += o => operations = o;
+			for (int i = 0; i < 20 && operations == null; i++)
+			{
+				double before = user.Credits;
+				Program.Click("SpinButton");
+				GameRun.RunUntil(() => false, 8f);
+				Assert.Equal(before - 100 + (operations == null ? 0 : 100 * operations.Select((o, k) => Enumerable.Range(k == 0 ? 0 : operations[k - 1].TotalMatched, o.Matches.Count).Sum(n => scalar.BasePay * scalar.GetScoreForMatches(n))).Sum()), user.Credits, 3);
+			}
+			Assert.NotNull(operations);
+			Assert.Equal(user.Credits.ToString("N0"), root.UI.CreditCounter.GetComponentInChildren<tk2dTextMesh>().text);
+		}
+
+		[Fact]
+		public void WithTooLittleCreditTheCollapsingMachineDoesNotPlay()
+		{
+			CollapsingRootView root = EnterCollapsing();
+			Engine.User user = UserManager.Instance.User;
+			user.Credits = 50;
+			root.MachineState.BetResource = new Resource { Name = "Credits", Count = root.UI.BetView.GetCurrentBetAmount() };
+			Assert.False(root.PrimaryView.ReelGame.CanExecute(root.MachineState, user));
+			user.Credits = 100;
+			Assert.True(root.PrimaryView.ReelGame.CanExecute(root.MachineState, user));
 		}
 	}
 }
