@@ -12,12 +12,13 @@ namespace Game.Tests.Jobs
 		// From the start: the lobby, the machine's card, the machine scene with its UI.
 		static SimpleMachineRoot OpenMachine(string machine)
 		{
-			GameRun.Start();
+			GameRun.ToLobby();
 			Assert.True(GameRun.RunUntil(() => Object.FindObjectsOfType<LobbyCard>().Any(c => c.name == "Card_" + machine)));
 			Program.Click("Card_" + machine);
 			SimpleMachineRoot root = null;
 			Assert.True(GameRun.RunUntil(() => (root = Object.FindObjectOfType<SimpleMachineRoot>()) != null && root.Logic != null && root.UI.CurrentSlotMachineUI != null));
 			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
 			return root;
 		}
 

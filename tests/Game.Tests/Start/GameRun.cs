@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests.Start
 {
@@ -30,6 +32,31 @@ namespace Game.Tests.Start
 				}
 			}
 			Program.Start();
+		}
+
+		// A new player in the lobby: the first day's bonus collected, and the dialogs queued behind it (events, offers) closed.
+		public static void ToLobby()
+		{
+			Start();
+			if (RunUntil(() => Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.name == "CollectButton" && i.gameObject.activeInHierarchy)))
+			{
+				Program.Click("CollectButton");
+			}
+			CloseDialogs();
+		}
+
+		// Closes the dialogs shown and those queued behind them, as the player would close them.
+		public static void CloseDialogs()
+		{
+			RunUntil(() =>
+			{
+				DialogView[] shown = Object.FindObjectsOfType<DialogView>().Where(d => d.gameObject.activeInHierarchy).ToArray();
+				foreach (DialogView dialog in shown)
+				{
+					dialog.Close();
+				}
+				return shown.Length == 0;
+			}, 10f);
 		}
 
 		// Runs frames until the condition holds, at most the given game seconds; tells whether it held.
