@@ -18,15 +18,25 @@ namespace Game.Tests.Jobs
 			return Object.FindObjectOfType<T>();
 		}
 
+		private static string DataFile([System.Runtime.CompilerServices.CallerFilePath] string here = "")
+		{
+			return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "Data", "CrossVersionChallengesConfig.txt");
+		}
+
 		private static bool Shown(string name)
 		{
 			return Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
 		}
 
 		// A new player in the lobby, the first day's streak dialog collected.
-		private static LobbyOrthoLogic Lobby()
+		private static LobbyOrthoLogic Lobby(bool challenges = false)
 		{
 			GameRun.Start();
+			if (challenges)
+			{
+				// The challenges' config as the game would ship it (Resources/CrossVersionChallengesConfig).
+				EngineLoop.RegisterResource("CrossVersionChallengesConfig", new TextAsset(System.IO.File.ReadAllBytes(DataFile())));
+			}
 			Assert.True(GameRun.RunUntil(() => Find<LobbyOrthoLogic>() != null));
 			Assert.True(GameRun.RunUntil(() => Shown("CollectButton"), 30f));
 			Program.Click("CollectButton");
@@ -65,19 +75,42 @@ namespace Game.Tests.Jobs
 			Program.Click("DailyBonusButton");
 			Assert.Equal(credits + User.Level.DailyBonus, User.Credits);
 		}
-			[Fact]
+
+		[Fact]
 		public void TheShippedSpinChallengeIsActiveAndItsButtonOpensItsDialog()
 		{
-			LobbyOrthoLogic lobby = Lobby();
+			LobbyOrthoLogic lobby = Lobby(true);
 			Assert.Equal("Spin25", ChallengeManager.Instance.ActiveChallenge.Key);
 			Assert.True(lobby.ChallengeButton.gameObject.activeInHierarchy);
-			// The dialogs that the lobby queued first are closed as the player would.
-			foreach (DialogView shown in Object.FindObjectsOfType<DialogView>().Where(d => d.gameObject.activeInHierarchy).ToList())
-			{
-				shown.Close();
-			}
 			Program.Click("ChallengeButton");
+			// The dialogs that the lobby queued before it are closed as the player would.
+			Assert.True(GameRun.RunUntil(() =>
+			{
+				foreach (DialogView shown in Object.FindObjectsOfType<DialogView>().Where(d => d.gameObject.activeInHierarchy && !(d is TimedChallengeDialog)).ToList())
+				{
+					shown.Close();
+				}
+				return Find<TimedChallengeDialog>() != null && Find<TimedChallengeDialog>().gameObject.activeInHierarchy;
+			}, 10f));
+			Assert.Equal("Spin 25 times", Find<TimedChallengeDialog>().TargetText.text);
+		}
+
+		[Fact]
+		public void EachSpinInAMachineCountsTowardTheSpinChallenge()
+		{
+			Lobby(true);
+			Program.Click("Card_Classic7s");
+			Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>() != null && Find<SimpleMachineRoot>().Logic != null, 30f));
 			Assert.True(GameRun.RunUntil(() => Find<TimedChallengeDialog>() != null && Find<TimedChallengeDialog>().gameObject.activeInHierarchy, 10f));
+			Assert.Equal("0 / 25", Find<TimedChallengeDialog>().ProgressText.text);
+			Find<TimedChallengeDialog>().Close();
+			GameRun.RunUntil(() => false, 1f);
+			for (int i = 0; i < 3; i++)
+			{
+				Program.Click("SpinButton");
+				GameRun.RunUntil(() => false, 5f);
+			}
+			Assert.Equal(3, User.Challenges["Spin25"].Progress);
 		}
 }
 }
