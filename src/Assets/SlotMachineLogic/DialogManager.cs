@@ -54,9 +54,13 @@ namespace Assets.SlotMachineLogic
 			{
 				return;
 			}
+			// A blocking dialog skips the queue: it opens at once over the current ones (the purchase over its buy page).
 			if (blocking)
 			{
 				dialog.blockingDialog = true;
+				m_current.Add(dialog);
+				dialog.Open();
+				return;
 			}
 			m_queued.Add(dialog);
 			ShowNext();
