@@ -124,5 +124,28 @@ namespace Game.Tests.Jobs
 				Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
 			}
 		}
+	
+		// Job 71: the push plugin hands its token, then a push arrives while the game runs: PushHandler (hooked by the
+		// pipeline's InitPushHandler step) records it with the device's token.
+		[Fact]
+		public void PushReceivedWhileActiveIsRecordedWithTheDeviceToken()
+		{
+			GameRun.Start();
+			Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<LobbyOrthoLogic>() != null));
+			System.Collections.Generic.Dictionary<string, object> logged = null;
+			StatsManager.Instance.LogEventHook += (name, args) =>
+			{
+				if (name == "pushReceivedWhileActive")
+				{
+					logged = args;
+				}
+			};
+			GameObject parse = GameObject.Find(DynamicParseInitializeBehaviour.PARSE_OBJECT_NAME);
+			parse.SendMessage("OnGcmRegistrationReceived", "device-token-1");
+			parse.SendMessage("OnPushNotificationReceived", "{\"alert\":\"Free credits!\"}");
+			Assert.Equal("device-token-1", PushHandler.Instance.DeviceToken);
+			Assert.NotNull(logged);
+			Assert.Equal("device-token-1", logged["token"]);
+		}
 	}
 }
