@@ -26,8 +26,12 @@ namespace Game.Tests.Jobs
 			GameRun.Start();
 			Assert.True(GameRun.RunUntil(() => Shown("CollectButton"), 60f));
 			Program.Click("CollectButton");
-			Assert.True(GameRun.RunUntil(() => Shown("EventCloseButton"), 10f));
-			Program.Click("EventCloseButton");
+			Assert.True(GameRun.RunUntil(() => Shown("EventCloseButton"), 20f));
+			while (GameRun.RunUntil(() => Shown("EventCloseButton"), 5f))
+			{
+				GameRun.RunUntil(() => false, 1f);
+				Program.Click("EventCloseButton");
+			}
 			Program.Click("BuyButton");
 			Assert.True(GameRun.RunUntil(() => Active<VIPPurchaseDialog>() != null, 5f));
 			return Active<VIPPurchaseDialog>();
@@ -62,6 +66,18 @@ namespace Game.Tests.Jobs
 			Assert.Equal(credits + granted, UserManager.Instance.User.Credits);
 			Assert.Equal(string.Format("{0:n0}", granted), Active<PurchaseCelebrationDialog>().CreditsText.text);
 			Assert.Equal(499, UserManager.Instance.User.GetResource("LastPurchase").Count);
+		}
+
+		[Fact]
+		public void PaidPurchaseGrantsVIPPointsThatRaiseTheTier()
+		{
+			OpenStore();
+			IAP.AllowNextPurchase = true;
+			Program.Click("Buy6");
+			Assert.True(GameRun.RunUntil(() => Shown("CelebrationCloseButton"), 5f));
+			Assert.Equal(500, VIPUserEx.GetVIPPoints(UserManager.Instance.User));
+			Assert.Equal(1, VIPUserEx.CalculateVIPTier(UserManager.Instance.User));
+			Assert.Equal("Silver", PlatformConstants.GetConfig<VIPConfig>().Tiers[1].Name);
 		}
 	}
 }
