@@ -119,6 +119,7 @@ namespace Game.Tests.Jobs
 			Program.Click("Card_Classic7s");
 			Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>() != null && Find<SimpleMachineRoot>().Logic != null, 30f));
 			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
 			SimpleMachineRoot root = Find<SimpleMachineRoot>();
 			double best = 0;
 			for (int i = 0; i < 5; i++)

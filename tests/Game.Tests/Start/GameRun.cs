@@ -31,6 +31,7 @@ namespace Game.Tests.Start
 					File.Delete(file);
 				}
 			}
+			UnityEngine.Random.InitState(1);
 			Program.Start();
 		}
 
