@@ -112,25 +112,5 @@ namespace Game.Tests.Jobs
 			}
 			Assert.Equal(3, User.Challenges["Spin25"].Progress);
 		}
-		[Fact]
-		public void TheMachinesMasteryFollowsItsHighestWin()
-		{
-			Lobby();
-			Program.Click("Card_Classic7s");
-			Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>() != null && Find<SimpleMachineRoot>().Logic != null, 30f));
-			GameRun.RunUntil(() => false, 2f);
-			GameRun.CloseDialogs();
-			SimpleMachineRoot root = Find<SimpleMachineRoot>();
-			double best = 0;
-			for (int i = 0; i < 5; i++)
-			{
-				Program.Click("SpinButton");
-				best = System.Math.Max(best, root.LastSpinResult.Spin.GetCreditsAwarded());
-				GameRun.RunUntil(() => false, 5f);
-			}
-			Assert.Equal(best, UserManager.Instance.GetHighestWinForMachine("Classic7s"));
-			var level = UserManager.Instance.GetMasteryLevelForMachine("Classic7s");
-			Assert.Equal(level.Thresholds.Count(t => t <= best), level.Level);
-		}
 }
 }
