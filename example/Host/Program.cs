@@ -99,19 +99,32 @@ public static class Program
 
 	static void StartServerIfNeeded(Uri url)
 	{
+		if (Listening(url))
+		{
+			return;
+		}
+		Thread server = new Thread(() => GameServer.Program.Main(new[] { url.Port.ToString() })) { IsBackground = true };
+		server.Start();
+		// The server is up when it takes a connection: at most ten seconds on a slow machine.
+		for (int i = 0; i < 100 && !Listening(url); i++)
+		{
+			Thread.Sleep(100);
+		}
+	}
+
+	static bool Listening(Uri url)
+	{
 		try
 		{
 			using (TcpClient client = new TcpClient())
 			{
 				client.Connect(url.Host, url.Port);
-				return;
+				return true;
 			}
 		}
 		catch (SocketException)
 		{
+			return false;
 		}
-		Thread server = new Thread(() => GameServer.Program.Main(new[] { url.Port.ToString() })) { IsBackground = true };
-		server.Start();
-		Thread.Sleep(300);
 	}
 }

@@ -107,6 +107,7 @@ public static partial class Scenes
 		RegisterProgression();
 		RegisterEvents();
 		RegisterSocial();
+		RegisterBoot();
 	}
 
 	// What each part of the game adds to the builders above (Scenes.<Part>.cs).
@@ -118,6 +119,7 @@ public static partial class Scenes
 	static partial void RegisterProgression();
 	static partial void RegisterEvents();
 	static partial void RegisterSocial();
+	static partial void RegisterBoot();
 
 	// The data files shipped in src/Resources (copied beside the host): each a TextAsset at its path, with and without extension.
 	static void LoadData()

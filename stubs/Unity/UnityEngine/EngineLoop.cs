@@ -60,7 +60,7 @@ namespace UnityEngine
 			Time.s_Time = (float)s_Time;
 			Time.s_UnscaledTime = (float)s_UnscaledTime;
 
-			Networking.WebTransport.WaitInFlight(3000);
+			Networking.WebTransport.WaitInFlight(10000);
 			RunPosted();
 			ProcessSceneLoads();
 
