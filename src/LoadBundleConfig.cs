@@ -3,15 +3,13 @@ using System.IO;
 using UnityEngine;
 
 // The lobby's content: the newest of Bundles.bytes as shipped in Resources, the copy saved from the web and the user's
-// own; then a newer one is looked for on the web while the game goes on loading.
+// own. The lobby looks for a newer one on the web (Util.TryDownloadBundle), once the persisted elements show where it came from.
 public class LoadBundleConfig : IInitStep
 {
-	private readonly UnityRunner m_runner;
 	private readonly string m_fileName;
 
 	public LoadBundleConfig(UnityRunner runner, string fileName)
 	{
-		m_runner = runner;
 		m_fileName = fileName;
 	}
 
@@ -52,7 +50,6 @@ public class LoadBundleConfig : IInitStep
 			onFailed(new FileNotFoundException("No bundle config", m_fileName));
 			return;
 		}
-		m_runner.StartCoroutine(Util.TryDownloadBundle());
 		onComplete();
 	}
 }

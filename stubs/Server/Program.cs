@@ -5,6 +5,8 @@
 //   FILES: second argument, else env GAME_SERVER_FILES, else the "files" folder beside the program (stubs/Server/files is
 //          copied there on build). A GET answers the file at the request's path (query ignored), e.g. the CDN's
 //          /SlotsSlotsSlots/Content/1.10.1/Config.txt or /CrossGameConfig/1/CrossGameConfig.txt; a missing file answers 404.
+//          Its Content/1.10.1/Bundles.bytes is src/Resources/Bundles.bytes with the next ConfigVersion (the newer lobby
+//          config that the lobby downloads and keeps): keep the rest of the two the same.
 //          The same folder holds what the server knows but the game never saves: incentives/LINKID.json (a deep-link reward,
 //          the ClaimIncentiveResponse fields) and marquee/PLAYERID.json (a Marquee Rewards member, with its "birthday").
 // Everything the game saves lives in memory only (see Api.cs). Errors answer { "code": STATUS, "error": "..." }.

@@ -1,6 +1,10 @@
+using System;
+using System.IO;
 using System.Linq;
+using Facebook.Unity;
 using Game.Tests.Start;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Game.Tests.Jobs
@@ -9,9 +13,14 @@ namespace Game.Tests.Jobs
 	[Collection("Engine")]
 	public class StartJobsTests
 	{
-		// A start is a new process: the game's state machine (a plain static) begins empty, as it does on a device.
+		// A start is a new process: the game's state machine (a plain static) begins empty, as it does on a device, and the
+		// last process's save is on disk (LocalFilePersistence's thread writes it a second of real time after it is asked).
 		static void Start(bool newPlayer = true)
 		{
+			var local = (LocalFilePersistence)PlatformConstants.Persistence[0];
+			var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			var thread = (System.Threading.Thread)typeof(LocalFilePersistence).GetField("SaveThread", flags).GetValue(local);
+			System.Threading.SpinWait.SpinUntil(() => typeof(LocalFilePersistence).GetField("UserToSave", flags).GetValue(local) == null && (thread == null || thread.ThreadState == System.Threading.ThreadState.WaitSleepJoin), 5000);
 			typeof(GameStateMachine).GetField("s_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 			GameRun.Start(newPlayer);
 		}
@@ -77,6 +86,70 @@ namespace Game.Tests.Jobs
 			Program.Click(card.gameObject.name);
 			EngineLoop.RunFor(1f);
 			Assert.False(loaded);
+		}
+
+		// Remote files: the lobby finds a newer bundle config on the server stand-in, keeps it in the save folder and its label
+		// tells it came from the web; the next start loads the kept one.
+		[Fact]
+		public void TheLobbyDownloadsANewerBundleConfigThatTheNextStartLoadsFromDisk()
+		{
+			OpenLobby();
+			GUIText tracker = null;
+			Assert.True(GameRun.RunUntil(() => (tracker = GameObject.Find("BundleTracker").GetComponent<GUIText>()).text.Contains("Web")));
+			Assert.Equal("Using Bundle Web version 2", tracker.text);
+			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, PreLobbyLogic.DISK_BUNDLE_BYTES_NAME)));
+
+			OpenLobby(false);
+			EngineLoop.RunFor(1f);
+			Assert.Equal("Using Bundle Disk version 2", GameObject.Find("BundleTracker").GetComponent<GUIText>().text);
+			Assert.Equal(2, UserManager.Instance.User.LastBundleConfig.ConfigVersion);
+		}
+
+		// A Facebook player's save on the server (TalvirioPersistence, as the lobby's Facebook connect adds it): the XP of a spin
+		// goes to the server stand-in, and another device (a new player) that connects the same Facebook user gets it back.
+		[Fact]
+		public void AFacebookPlayersXpIsSavedOnTheServerAndComesBackOnAnotherDevice()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "fb-" + Guid.NewGuid().ToString("N") + ".json");
+			File.WriteAllText(file, "{ \"id\": \"" + Guid.NewGuid().ToString("N") + "\", \"name\": \"Pat Player\" }");
+			Environment.SetEnvironmentVariable("GAME_FB_USER", file);
+			try
+			{
+				UserManager.Instance.AddPersistence(Connect());
+				Program.Click("Card_Classic7s");
+				SimpleMachineRoot root = null;
+				Assert.True(GameRun.RunUntil(() => (root = Object.FindObjectOfType<SimpleMachineRoot>()) != null && root.UI.CurrentSlotMachineUI != null));
+				GameRun.CloseDialogs();
+				Program.Click("SpinButton");
+				Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning), 60f));
+				double exp = UserManager.Instance.User.Exp;
+				Assert.True(exp > 0);
+				EngineLoop.RunFor(2f);
+
+				Connect();
+				Assert.Equal(exp, UserManager.Instance.User.Exp);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_FB_USER", null);
+				UserManager.Persistence = PlatformConstants.Persistence;
+				typeof(AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
+				File.Delete(file);
+			}
+		}
+
+		// A new player (a new process: its persistence and Facebook user not yet set) connects Facebook in the lobby: the
+		// server's user for it, loaded or created (TalvirioPersistence).
+		static IPersistence Connect()
+		{
+			UserManager.Persistence = PlatformConstants.Persistence;
+			OpenLobby();
+			typeof(FacebookManager).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			FB.LogInWithReadPermissions();
+			IPersistence remote = null;
+			TalvirioPersistence.GetOrCreateFacebookUser((p, u) => remote = p, () => { });
+			Assert.True(GameRun.RunUntil(() => remote != null));
+			return remote;
 		}
 	}
 }
