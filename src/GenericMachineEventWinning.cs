@@ -5,6 +5,7 @@ public class GenericMachineEventWinning : Winning
 {
 	public GenericMachineEventWinning(string resourceName, double amount, string eventName)
 	{
+		Payout = new Payout { RewardType = resourceName, Amount = amount };
 		Reward = new Resource { Name = resourceName, Count = amount };
 		EventName = eventName;
 	}

@@ -128,7 +128,21 @@ public class MachineEventManager
 			return false;
 		}
 		MachineEventPreBonusDialog dialog = UI.DialogManager.CreateDialog<MachineEventPreBonusDialog>(MachineEventPreBonusDialog.PREFAB_NAME, "DialogPrefabs/");
-		dialog.Init(machineEvent, () => UI.Game.TransitionMachineEvent());
+		dialog.Init(machineEvent, () =>
+		{
+			// A simple machine has no GameLogic to slide the bonus in: the bonus game plays over the machine and goes when it ends.
+			if (UI.Game != null)
+			{
+				UI.Game.TransitionMachineEvent();
+				return;
+			}
+			MainMachineEventBonusMachine bonus = null;
+			bonus = CreateMachineEventBonusGame(machineName, () =>
+			{
+				UnityEngine.Object.Destroy(bonus.gameObject);
+				UI.CurrentSlotMachineUI.UpdateCredits((User ?? UserManager.Instance.User).Credits, true);
+			});
+		});
 		UI.DialogManager.Queue(dialog);
 		return true;
 	}
@@ -147,12 +161,18 @@ public class MachineEventManager
 
 	public List<double> GetPossibleBetsForCurrentMachine()
 	{
-		return UI.Game.GetPossibleBets().Select(bet => bet.BetAmount).ToList();
+		List<Bet> bets = UI.Game != null ? UI.Game.GetPossibleBets() : UI.SimpleRoot.Logic.GetValidBets();
+		return bets.Select(bet => bet.BetAmount).ToList();
 	}
 
 	public void UpdateBetForCurrentMachine(double bet)
 	{
-		UI.Game.UISetBet(bet);
+		if (UI.Game != null)
+		{
+			UI.Game.UISetBet(bet);
+			return;
+		}
+		UI.SimpleRoot.Logic.AdjustBet(0, bet, false, true);
 	}
 
 	public MainMachineEventBonusMachine CreateMachineEventBonusGame(string machineName, Action onComplete)

@@ -11,6 +11,7 @@ public static partial class Scenes
 		Resource("DialogPrefabs/GameEventDialog", GameEventDialog, typeof(GameEventDialog));
 		Resource("DialogPrefabs/GameEventDialog_1", GameEventDialog, typeof(GameEventDialog));
 		Scene("PreLobby", PreLobbyWithPush);
+		Resource("DialogPrefabs/CRMDialog", InterventionDialog, typeof(InterventionDialog));
 	}
 
 	// The loading screen, its push plugin's object kept under the push handler, which lives on through every scene (as
@@ -34,5 +35,13 @@ public static partial class Scenes
 		dialog.EventImage = Part<tk2dSprite>(go, "EventImage");
 		dialog.TimeRemaining = Text(go, "EventTimeRemaining");
 		dialog.ComingSoon = Text(go, "EventText");
+	}
+
+	// The intervention (CRM) dialog: its OK button, a labelled item.
+	static void InterventionDialog(GameObject go)
+	{
+		InterventionDialog dialog = go.GetComponent<InterventionDialog>();
+		dialog.OKButton = Child(go, "InterventionOkButton", typeof(GenericButton), typeof(tk2dUIItem)).GetComponent<GenericButton>();
+		Text(dialog.OKButton.gameObject, "Label");
 	}
 }

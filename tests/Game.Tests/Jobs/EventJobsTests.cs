@@ -92,6 +92,35 @@ namespace Game.Tests.Jobs
 			Assert.Equal("StoreWeekend", GameEventManager.Instance.ActivePromotionEvents(false).Single().Key);
 		}
 	
+		// Job 61: the raffle of the remote config's machine event on Classic7s. Its info dialog offers the qualifying bet,
+		// a spin at that bet drops a ticket, the ticket wins the raffle: the pre-bonus dialog, the bonus game, and the win
+		// dialog paying the multiplier times the average bet into the credits.
+		[Fact]
+		public void MachineEventRaffleTicketOfAQualifyingSpinWinsItsBonus()
+		{
+			GameRun.ToLobby();
+			Assert.True(Until(() => Shown("Card_Classic7s")));
+			Program.Click("Card_Classic7s");
+			Assert.True(Until(() => Shown("MachineEventTop") && Shown("SpinButton")));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			Program.Click("MachineEventTop");
+			Assert.True(Until(() => Active<MachineEventInfoDialog>() != null));
+			Assert.Equal("1,000", Active<MachineEventInfoDialog>().Bet2Text.text);
+			Program.Click("BetButton2");
+			Assert.Equal(1000, UserManager.Instance.User.BetAmount);
+			Program.Click("SpinButton");
+			Assert.True(Until(() => Active<MachineEventPreBonusDialog>() != null));
+			Assert.Equal("1", Active<MachineEventPreBonusDialog>().CollectedText.text);
+			double credits = UserManager.Instance.User.Credits;
+			Program.Click("OkButton");
+			Assert.True(Until(() => Active<MachineEventWinDialog>() != null));
+			Assert.Equal("2,000", Active<MachineEventWinDialog>().WinText.text);
+			Assert.Equal(credits + 2000, UserManager.Instance.User.Credits);
+			Program.Click("OkButton");
+			Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<MainMachineEventBonusMachine>() == null));
+		}
+
 		// Job 70: no code of the game opens NetworkIssuesDialog; with the server out of reach (the host's auto-start skipped)
 		// the game's answer is to play on from what it ships: the lobby opens on the app's own config, and a game event
 		// whose picture can't be downloaded shows no dialog.
