@@ -93,8 +93,8 @@ namespace Game.Tests.Jobs
 		}
 	
 		// Job 61: the raffle of the remote config's machine event on Classic7s. Its info dialog offers the qualifying bet,
-		// a spin at that bet drops a ticket, the ticket wins the raffle: the pre-bonus dialog, the bonus game, and the win
-		// dialog paying the multiplier times the average bet into the credits.
+		// each spin at that bet drops a ticket, the third ticket wins the raffle: the pre-bonus dialog, the bonus game, and
+		// the win dialog paying the multiplier times the average bet into the credits.
 		[Fact]
 		public void MachineEventRaffleTicketOfAQualifyingSpinWinsItsBonus()
 		{
@@ -109,9 +109,15 @@ namespace Game.Tests.Jobs
 			Assert.Equal("1,000", Active<MachineEventInfoDialog>().Bet2Text.text);
 			Program.Click("BetButton2");
 			Assert.Equal(1000, UserManager.Instance.User.BetAmount);
-			Program.Click("SpinButton");
+			SimpleMachineRoot root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>();
+			for (int spin = 0; spin < 3; spin++)
+			{
+				Assert.Null(Active<MachineEventPreBonusDialog>());
+				Program.Click("SpinButton");
+				Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 60f));
+			}
 			Assert.True(Until(() => Active<MachineEventPreBonusDialog>() != null));
-			Assert.Equal("1", Active<MachineEventPreBonusDialog>().CollectedText.text);
+			Assert.Equal("3", Active<MachineEventPreBonusDialog>().CollectedText.text);
 			double credits = UserManager.Instance.User.Credits;
 			Program.Click("OkButton");
 			Assert.True(Until(() => Active<MachineEventWinDialog>() != null));
@@ -119,6 +125,31 @@ namespace Game.Tests.Jobs
 			Assert.Equal(credits + 2000, UserManager.Instance.User.Credits);
 			Program.Click("OkButton");
 			Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<MainMachineEventBonusMachine>() == null));
+		}
+
+		// Job 63: the remote config's intervention for the players past level 1 (its cohort): a new player's first spin
+		// passes the level, and back in the lobby the intervention's dialog offers its bonus credits, paid on OK.
+		[Fact]
+		public void InterventionOfThePlayersCohortShowsInTheLobbyAndPaysItsBonusCredits()
+		{
+			GameRun.ToLobby();
+			Assert.Null(ConfigManager.Instance.GetActiveIntervention());
+			Assert.True(Until(() => Shown("Card_Classic7s")));
+			Program.Click("Card_Classic7s");
+			SimpleMachineRoot root = null;
+			Assert.True(Until(() => (root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>()) != null && Shown("SpinButton")));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			Program.Click("SpinButton");
+			Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 60f));
+			Assert.True(UserManager.Instance.User.Level.LevelNum >= 2);
+			Program.Click("BackButton");
+			Assert.True(Until(() => Active<InterventionDialog>() != null));
+			Assert.Equal("25,000", Active<InterventionDialog>().BonusText.text);
+			double credits = UserManager.Instance.User.Credits;
+			Program.Click("InterventionOkButton");
+			Assert.Equal(credits + 25000, UserManager.Instance.User.Credits);
+			Assert.Null(Active<InterventionDialog>());
 		}
 
 		// Job 70: no code of the game opens NetworkIssuesDialog; with the server out of reach (the host's auto-start skipped)
