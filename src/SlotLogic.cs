@@ -120,6 +120,8 @@ public class SlotLogic
 		SpinOptions options = new SpinOptions();
 		PrespinSetup(Config, options);
 		Spin spin = machine.Spin(User.BetAmount, User, options);
+		// The spin counts in the running tournament of its bet's bracket.
+		User.RecordSpin(TournamentManager.GenerateTournamentName(), spin.BetAmount, spin.GetCreditsAwarded(), spin.GetCreditsAwarded() >= Config.BigWinThreshold * spin.BetAmount);
 		PostSpinSetup(Config, options);
 		if (FreeSpin && spin.Result.SpinCost != null)
 		{

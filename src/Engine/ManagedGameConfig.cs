@@ -8,7 +8,8 @@ namespace Engine
 		public string MachineUIType { get; set; }
 		public double CreditRollupExponent { get; set; }
 		public int DailyChallengeRequiredNum { get; set; }
-		public double NPSSurveyReward { get; set; }
+		// Negative: not configured, the survey pays its own default.
+		public double NPSSurveyReward { get; set; } = -1;
 		public bool NoExpOnSpin { get; set; }
 		public bool ShowDiamondTooltip { get; set; }
 		public double ManagedGraceDays { get; set; }

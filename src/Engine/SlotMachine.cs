@@ -67,6 +67,7 @@ namespace Engine
 			// The spin's cost as the change it makes to the bet resource (negative), as the machine root adds it to the credits.
 			result.SpinCost = new Resource { Name = GetBetResourceName(), Count = respin ? 0 : -GetSpinCost(betAmount) };
 			user.UpdateResource(result.SpinCost);
+			user.UpdateResource(new Resource { Name = Config.Name + "_SpinCount", Count = 1 });
 			Stop(result, betAmount, user, options);
 			ISlotFeature.Play(this, spin, user);
 			GrantBuffs(result, user);

@@ -61,6 +61,55 @@ namespace Game.Tests.Events
 		}
 
 		[Fact]
+		public void ConditionsOfTheConfigJudgeThePlayersLevelPaymentsTenureAndVIPTier()
+		{
+			var config = new GameConfig();
+			config.LevelVariants.Add(new List<Level> { new Level { LevelNum = 1, RequiredExp = 0 }, new Level { LevelNum = 2, RequiredExp = 100 } });
+			GameConfig.Instance = config;
+			var user = new Engine.User { Exp = 150 };
+			user.Stats.InstallDate = DateTime.UtcNow.AddDays(-3);
+			UserManager.Instance.User = user;
+			Func<string, bool> verdict = json => Condition.AreConditionsValid(Condition.ParseConditions((List<object>)MiniJSON.Json.Deserialize(json)));
+
+			Assert.True(verdict("[{\"Type\":\"PlayerLevel\",\"MinLevel\":2}]"));
+			Assert.False(verdict("[{\"Type\":\"PlayerLevel\",\"MinLevel\":1,\"MaxLevel\":1}]"));
+			Assert.True(verdict("[{\"Type\":\"IsPayer\",\"Value\":false}]"));
+			Assert.False(verdict("[{\"Type\":\"IsPayer\"}]"));
+			Assert.True(verdict("[{\"Type\":\"Tenure\",\"MinDays\":2,\"MaxDays\":5}]"));
+			Assert.False(verdict("[{\"Type\":\"Tenure\",\"MinDays\":7}]"));
+			Assert.True(verdict("[{\"Type\":\"VIPTier\",\"Tier\":\"0\"}]"));
+			Assert.False(verdict("[{\"Type\":\"VIPTier\",\"Tier\":\"1\"}]"));
+			Assert.False(verdict("[{\"Type\":\"PlayerLevel\",\"MinLevel\":2},{\"Type\":\"IsPayer\"}]"));
+			user.Stats.PayerStatus = true;
+			Assert.True(verdict("[{\"Type\":\"PlayerLevel\",\"MinLevel\":2},{\"Type\":\"IsPayer\"}]"));
+		}
+
+		// The incentives are collected when the game comes back to the foreground.
+		[Fact]
+		public void AnIncentivePaysOnlyBetweenItsTargetAndItsExpiryAndAnExpiredOneIsDropped()
+		{
+			Game.Tests.Start.GameRun.Start();
+			Assert.True(Game.Tests.Start.GameRun.RunUntil(() => PersistedLogicManager.Instance != null && UserManager.Instance.User != null));
+			Engine.User user = UserManager.Instance.User;
+			Func<double, double, Incentive> incentive = (target, expire) => new NotifIncentive
+			{
+				TargetTime = DateTime.UtcNow.AddHours(target),
+				ExpireTime = DateTime.UtcNow.AddHours(expire),
+				Reward = new List<Resource> { new Resource { Name = "Credits", Count = 500 } }
+			};
+			Incentive due = incentive(-1, 23), later = incentive(1, 25), expired = incentive(-25, -1);
+			user.PendingIncentives = new List<Incentive> { due, later, expired };
+			double credits = user.Credits;
+
+			PersistedLogicManager.Instance.gameObject.SendMessage("OnApplicationPause", false);
+
+			Assert.Equal(credits + 500, user.Credits);
+			Assert.Contains(later, user.PendingIncentives);
+			Assert.DoesNotContain(due, user.PendingIncentives);
+			Assert.DoesNotContain(expired, user.PendingIncentives);
+		}
+
+		[Fact]
 		public void SweepstakesRunsFromItsStartUntilItsEnd()
 		{
 			SweepstakesEvent sweepstakes = SweepstakesEvent.BuildFromConfig(new Dictionary<string, object>

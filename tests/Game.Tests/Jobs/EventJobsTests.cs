@@ -37,6 +37,22 @@ namespace Game.Tests.Jobs
 			return true;
 		}
 
+		// Runs until a dialog of the type shows, closing the other dialogs that show before it (level-ups, offers) as the player would.
+		static T Next<T>() where T : DialogView
+		{
+			Assert.True(Until(() =>
+			{
+				foreach (DialogView other in UnityEngine.Object.FindObjectsOfType<DialogView>().Where(d => d.gameObject.activeInHierarchy && !(d is T)).ToList())
+				{
+					other.Close();
+				}
+				return Active<T>() != null;
+			}));
+			// Its Start runs before the next frame's Update.
+			EngineLoop.Step();
+			return Active<T>();
+		}
+
 		// A new player: the lobby opens with the daily bonus first, collected; the dialogs queued behind it follow.
 		static void ToLobbyPastDailyBonus()
 		{
@@ -116,12 +132,10 @@ namespace Game.Tests.Jobs
 				Program.Click("SpinButton");
 				Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 60f));
 			}
-			Assert.True(Until(() => Active<MachineEventPreBonusDialog>() != null));
-			Assert.Equal("3", Active<MachineEventPreBonusDialog>().CollectedText.text);
+			Assert.Equal("3", Next<MachineEventPreBonusDialog>().CollectedText.text);
 			double credits = UserManager.Instance.User.Credits;
 			Program.Click("OkButton");
-			Assert.True(Until(() => Active<MachineEventWinDialog>() != null));
-			Assert.Equal("2,000", Active<MachineEventWinDialog>().WinText.text);
+			Assert.Equal("2,000", Next<MachineEventWinDialog>().WinText.text);
 			Assert.Equal(credits + 2000, UserManager.Instance.User.Credits);
 			Program.Click("OkButton");
 			Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<MainMachineEventBonusMachine>() == null));
@@ -150,6 +164,123 @@ namespace Game.Tests.Jobs
 			Program.Click("InterventionOkButton");
 			Assert.Equal(credits + 25000, UserManager.Instance.User.Credits);
 			Assert.Null(Active<InterventionDialog>());
+		}
+
+		// Job 64: Classic7s has a tournament (game config, TournamentsV2): its window joins the bracket of the player's bet
+		// from the server, and a spin counts its bet and win into the player's score and the prize pool that the window shows.
+		[Fact]
+		public void TournamentWindowOfTheMachineCountsTheSpinIntoTheScoreAndThePrizePool()
+		{
+			GameRun.ToLobby();
+			Assert.True(Until(() => Shown("Card_Classic7s")));
+			Program.Click("Card_Classic7s");
+			User user = UserManager.Instance.User;
+			Assert.True(Until(() => Active<TournamentWindow>() != null && user.HasTournamentStarted("Global500") && Shown("SpinButton")));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			SimpleMachineRoot root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>();
+			Program.Click("SpinButton");
+			Spin spin = root.LastSpinResult.Spin;
+			Tournament tournament = user.GetTournamentForMachine("Global500");
+			Assert.Equal(1, tournament.UserSpinCount);
+			Assert.Equal(spin.BetAmount, tournament.UserTotalBet);
+			Assert.Equal(spin.GetCreditsAwarded(), tournament.UserCurrentScore);
+			Assert.True(Until(() => Active<TournamentWindow>().PrizePoolValue.text == spin.BetAmount.ToString("N0")));
+		}
+
+		// Job 67: a sweepstakes running (the remote config's Sweepstakes entry, here set while the player plays): the lobby shows
+		// its intro once, whose Enter button opens the store; a paid package gives its entries for each dollar.
+		[Fact]
+		public void SweepstakesIntroLeadsToTheStoreWhosePurchaseGivesEntriesForEachDollar()
+		{
+			GameRun.ToLobby();
+			SweepstakesMananger.Instance.Sweepstakes = new System.Collections.Generic.List<SweepstakesEvent>
+			{
+				SweepstakesEvent.BuildFromConfig(new System.Collections.Generic.Dictionary<string, object>
+				{
+					{ "Key", "Spring" }, { "Start", DateTime.Now.AddDays(-1).ToString("s") }, { "End", DateTime.Now.AddDays(7).ToString("s") }, { "EntriesPerDollar", 10 }
+				})
+			};
+			try
+			{
+				Assert.True(Until(() => Shown("Card_Classic7s")));
+				Program.Click("Card_Classic7s");
+				Assert.True(Until(() => Shown("SpinButton")));
+				GameRun.RunUntil(() => false, 2f);
+				GameRun.CloseDialogs();
+				Program.Click("BackButton");
+				Next<SweepstakesIntroDialog>();
+				Assert.False(SweepstakesMananger.Instance.ShouldShowIntoDialog());
+				Program.Click("EnterButton");
+				Next<VIPPurchaseDialog>();
+				IAP.AllowNextPurchase = true;
+				Program.Click("Buy6");
+				Assert.True(Until(() => Shown("CelebrationCloseButton")));
+				Assert.Equal(49, SweepstakesMananger.Instance.GetActiveSweepstakesCount());
+			}
+			finally
+			{
+				SweepstakesMananger.Instance.Sweepstakes = new System.Collections.Generic.List<SweepstakesEvent>();
+			}
+		}
+
+		// Job 68: a player who has spun a machine more than 100 times is asked, on leaving it, to rate it (NPS). The submit
+		// button answers only once a rating is picked, and then pays the survey's reward.
+		[Fact]
+		public void NPSSurveyOnLeavingAMachineOfMoreThanAHundredSpinsPaysForARating()
+		{
+			GameRun.ToLobby();
+			Assert.True(Until(() => Shown("Card_Classic7s")));
+			Program.Click("Card_Classic7s");
+			SimpleMachineRoot root = null;
+			Assert.True(Until(() => (root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>()) != null && Shown("SpinButton")));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			User user = UserManager.Instance.User;
+			user.SetResource("Classic7s_SpinCount", 100);
+			Program.Click("SpinButton");
+			Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 60f));
+			Assert.Equal(101, user.GetResource("Classic7s_SpinCount").Count);
+			Program.Click("BackButton");
+			NPSDialog survey = Next<NPSDialog>();
+			double credits = user.Credits;
+			Program.Click("NPSSubmitButton");
+			Assert.Equal(credits, user.Credits);
+			Program.Click("Rating4");
+			Program.Click("NPSSubmitButton");
+			Assert.Equal(credits + 3000, user.Credits);
+			Assert.Equal(1, user.GetResource("Classic7s_NPSRated").Count);
+			Assert.Null(Active<NPSDialog>());
+		}
+
+		// Job 69: a level-up past level 5 in a machine asks for the player's email address. A malformed address is not sent;
+		// a good one is saved with the player, sent to the server and paid with the sign-up reward.
+		[Fact]
+		public void EmailRequestAfterALevelUpPaysItsRewardForAGoodAddressOnly()
+		{
+			GameRun.ToLobby();
+			Assert.True(Until(() => Shown("Card_Classic7s")));
+			Program.Click("Card_Classic7s");
+			Assert.True(Until(() => Shown("SpinButton")));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			Program.Click("BetMaxButton");
+			Program.Click("SpinButton");
+			EmailRequest dialog = Next<EmailRequest>();
+			User user = UserManager.Instance.User;
+			Assert.True(user.Level.LevelNum >= 5);
+			Assert.Equal("200,000 credits for your email address!", dialog.RewardText.text);
+			double credits = user.Credits;
+			dialog.EmailInputBox.Text = "player@example";
+			Program.Click("EmailSubmitButton");
+			Assert.Equal(credits, user.Credits);
+			Assert.Same(dialog, Active<EmailRequest>());
+			dialog.EmailInputBox.Text = "player@example.com";
+			Program.Click("EmailSubmitButton");
+			Assert.Equal(credits + 200000, user.Credits);
+			Assert.Equal("player@example.com", user.Stats.RegisteredEmail);
+			Assert.True(Until(() => Talvirio.RocketNetwork.EmailAddresses.Contains("player@example.com")));
+			Assert.Null(Active<EmailRequest>());
 		}
 
 		// Job 70: no code of the game opens NetworkIssuesDialog; with the server out of reach (the host's auto-start skipped)
