@@ -112,5 +112,58 @@ namespace Game.Tests.Jobs
 			}
 			Assert.Equal(3, User.Challenges["Spin25"].Progress);
 		}
-}
+
+		[Fact]
+		public void TheMachinesMasteryFollowsItsHighestWin()
+		{
+			GameRun.ToLobby();
+			Program.Click("Card_Classic7s");
+			Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>() != null && Find<SimpleMachineRoot>().Logic != null, 30f));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			SimpleMachineRoot root = Find<SimpleMachineRoot>();
+			double best = 0;
+			for (int i = 0; i < 5; i++)
+			{
+				// Each click spins once the machine is idle again.
+				Assert.True(GameRun.RunUntil(() => root.MainMachineView.CanSpin(), 20f));
+				FeatureActionResult before = root.LastSpinResult;
+				Program.Click("SpinButton");
+				Assert.NotSame(before, root.LastSpinResult);
+				best = System.Math.Max(best, root.LastSpinResult.Spin.GetCreditsAwarded());
+			}
+			Assert.True(GameRun.RunUntil(() => root.MainMachineView.CanSpin(), 20f));
+			Assert.Equal(best, UserManager.Instance.GetHighestWinForMachine("Classic7s"));
+			MachineMasteryUIWidget widget = Find<MachineMasteryUIWidget>();
+			Assert.Equal("Bronze", widget.LevelName.text);
+			Assert.Equal(new[] { 10000, 50000, 100000 }.Count(t => t <= best) + "/3", widget.Progress.text);
+		}
+
+		[Fact]
+		public void ASpinAtLevelEightDropsAPackThatCompletesTheAlbumAndPaysItsBonuses()
+		{
+			GameRun.ToLobby();
+			Program.Click("Card_Classic7s");
+			Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>() != null && Find<SimpleMachineRoot>().Logic != null, 30f));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			// The player's next spin reaches level 8, where the rocket cards begin.
+			User.Exp = Engine.GameConfig.Instance.Levels.First(l => l.LevelNum == 8).RequiredExp - 1;
+			Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>().MainMachineView.CanSpin(), 20f));
+			Program.Click("SpinButton");
+			Assert.True(GameRun.RunUntil(() => Shown("GrantOpenButton"), 20f));
+			Program.Click("GrantOpenButton");
+			RocketCardGrantDialog grant = Find<RocketCardGrantDialog>();
+			Assert.Equal(new[] { "Blue Rocket", "Gold Rocket", "Red Rocket" }, new[] { grant.RocketCard1, grant.RocketCard2, grant.RocketCard3 }.Select(c => c.Title.text).OrderBy(t => t));
+			Program.Click("GrantAlbumButton");
+			// The collection's bonus, then the album's, each counted up, then the album at the collection.
+			foreach (string bonus in new[] { "+100,000", "+500,000" })
+			{
+				Assert.True(GameRun.RunUntil(() => Shown("CompleteCloseButton") && Find<RocketCardCompletionDialog>().CreditsText.text == bonus, 10f));
+				Program.Click("CompleteCloseButton");
+			}
+			Assert.True(GameRun.RunUntil(() => Shown("AlbumCompletedTag"), 5f));
+			Assert.StartsWith("Complete this set to earn 100,000 BONUS CREDITS!", Find<RocketCardAlbumDialog>().CollectionText.text);
+		}
+	}
 }
