@@ -165,5 +165,50 @@ namespace Game.Tests.Jobs
 			Assert.True(GameRun.RunUntil(() => Shown("AlbumCompletedTag"), 5f));
 			Assert.StartsWith("Complete this set to earn 100,000 BONUS CREDITS!", Find<RocketCardAlbumDialog>().CollectionText.text);
 		}
+
+		// The mission app's campaign (the "Campaign" of its remote config): a spin mission on Classic7s, then a stage to come.
+		const string Campaign = @"[
+			{ ""ID"": 1, ""Title"": ""First Flight"", ""Description"": ""Spin 3 times"", ""Type"": ""Basic"", ""PathData"": [ { ""Coords"": [ 10, 5 ], ""IsCard"": true } ],
+			  ""Rewards"": [ { ""Name"": ""Credits"", ""Count"": 5000 }, { ""Name"": ""Energy"", ""Count"": 5 } ], ""Missions"": [ { ""Type"": ""Spin"", ""Machine"": ""Classic7s"", ""Goal"": 3 } ] },
+			{ ""ID"": 2, ""Title"": ""Big Win"", ""Description"": ""Win 1,000"", ""Type"": ""Hard"", ""PathData"": [ { ""Coords"": [ 30, 5 ], ""IsCard"": true } ],
+			  ""Missions"": [ { ""Type"": ""WinCredits"", ""Machine"": ""Classic7s"", ""Goal"": 1000 } ] } ]";
+
+		[Fact]
+		public void ASpinMissionCountsItsMachinesSpinsUpToItsGoalAndItsCompletionCompletesTheStage()
+		{
+			GameRun.ToLobby();
+			StageManager.Instance.SetStages(Stage.ParseStages((System.Collections.Generic.List<object>)MiniJSON.Json.Deserialize(Campaign)));
+			Stage first = StageManager.Instance.GetActiveStage();
+			Mission mission = first.GetEligibleMissions().Single();
+			// As the mission lobby starts the stage's mission before it loads the mission's machine.
+			MissionManager.Instance.StartMission(mission);
+			try
+			{
+				Program.Click("Card_Classic7s");
+				Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>() != null && Find<SimpleMachineRoot>().Logic != null, 30f));
+				GameRun.RunUntil(() => false, 2f);
+				GameRun.CloseDialogs();
+				for (int i = 0; i < 4; i++)
+				{
+					Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>().MainMachineView.CanSpin(), 20f));
+					Assert.Equal(i < 3, !MissionManager.Instance.IsReadyToComplete(User, mission));
+					Program.Click("SpinButton");
+				}
+				// The fourth spin counts no further than the goal.
+				Assert.Equal(3, MissionManager.Instance.GetProgress(User, mission));
+				Assert.Equal(4, MissionManager.Instance.GetMissionData(User, mission).SpinsCompleted);
+				double credits = User.Credits;
+				MissionManager.Instance.CompleteActiveMission();
+				Assert.True(MissionManager.Instance.IsCompleted(User, mission));
+				Assert.Equal(Stage.StageState.Completed, StageManager.Instance.GetCurrentState(first));
+				Assert.Equal(2, StageManager.Instance.GetActiveStage().ID);
+				Assert.Equal(credits + 5000, User.Credits);
+				Assert.Equal(5, User.GetResource("Energy").Count);
+			}
+			finally
+			{
+				MissionManager.Instance.PauseActiveMission();
+			}
+		}
 	}
 }
