@@ -1,4 +1,5 @@
-// Stand-in for the Facebook SDK: FB.Init succeeds; a login succeeds only for the GAME_FB_USER user; graph calls and app requests answer from that user's data.
+// Stand-in for the Facebook SDK: FB.Init succeeds; a login succeeds only for the GAME_FB_USER user, and lasts while the
+// setting names that user; graph calls and app requests answer from that user's data.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +13,7 @@ namespace Facebook.Unity
 
 		public static bool IsLoggedIn
 		{
-			get { return AccessToken.CurrentAccessToken != null && AccessToken.CurrentAccessToken.ExpirationTime > DateTime.UtcNow; }
+			get { return FacebookGraph.HasSession(); }
 		}
 
 		public static void Init(string appId, bool cookie = true, bool logging = true, bool status = true, bool xfbml = false, bool frictionlessRequests = true, string authResponse = null, string javascriptSDKLocale = "en_US", HideUnityDelegate onHideUnity = null, InitDelegate onInitComplete = null)

@@ -39,6 +39,14 @@ namespace Facebook.Unity
 			}
 		}
 
+		// A valid token of the user that the setting still names.
+		internal static bool HasSession()
+		{
+			AccessToken token = AccessToken.CurrentAccessToken;
+			JObject named = token != null && token.ExpirationTime > DateTime.UtcNow ? ReadUserFile() : null;
+			return named != null && (string)named["id"] == token.UserId;
+		}
+
 		internal static void SignIn(JObject data, IEnumerable<string> granted)
 		{
 			if (user == null || (string)user["id"] != (string)data["id"])
@@ -59,7 +67,7 @@ namespace Facebook.Unity
 		internal static FacebookResult Call(string query, HttpMethod method)
 		{
 			AccessToken token = AccessToken.CurrentAccessToken;
-			if (user == null || token == null || token.ExpirationTime <= DateTime.UtcNow)
+			if (user == null || !HasSession())
 			{
 				return FacebookResult.Failure(2500, "An active access token must be used to query information about the current user.");
 			}
@@ -136,7 +144,7 @@ namespace Facebook.Unity
 
 		internal static FacebookResult SendRequest(string message, IEnumerable<string> to)
 		{
-			if (user == null || AccessToken.CurrentAccessToken == null)
+			if (user == null || !HasSession())
 			{
 				return FacebookResult.Failure(2500, "An active access token must be used to send app requests.");
 			}

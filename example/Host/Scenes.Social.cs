@@ -1,0 +1,103 @@
+// The social part of the start: the lobby's Facebook object (connect, gift and inbox buttons, gift badge), the Facebook
+// login prompt and gift dialog with their friend and gift cells, and in the persisted elements the bundle tracker label
+// and the admin page's controller (its pages draw with OnGUI once its state leaves OFF).
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static partial class Scenes
+{
+	static partial void RegisterSocial()
+	{
+		Resource("DialogPrefabs/FacebookLoginPrompt", go => go.GetComponent<FBLoginPrompt>().LoginButton = Button(go, "LoginButton"), typeof(FBLoginPrompt));
+		Resource("DialogPrefabs/FacebookGiftDialog", GiftDialog, typeof(FBGiftDialog));
+		SceneManager.sceneLoaded -= AddSocial;
+		SceneManager.sceneLoaded += AddSocial;
+	}
+
+	static void AddSocial(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
+	{
+		if (Lobbies.Contains(scene.name))
+		{
+			GameObject facebook = Root("FacebookLobby", typeof(FacebookLobbyLogic));
+			FillAll(facebook);
+			s_Roots.Remove(facebook);
+			facebook.SetActive(true);
+		}
+		PersistedLogicManager manager = scene.name == "PersistedElements" ? Object.FindObjectOfType<PersistedLogicManager>() : null;
+		if (manager != null)
+		{
+			// Found by name (Util, AdminMiscPage); its label starts hidden.
+			Child(manager.gameObject, "BundleTracker", typeof(GUIText), typeof(BundleTracker));
+			Child(manager.gameObject, "Admin", typeof(AdminController)).GetComponent<AdminController>().UI = manager.UI;
+			// The UI's own text dialog waits hidden (the game shows its dialogs from prefabs): its buttons' names are the gift dialogs'.
+			manager.UI.GenericTextDialog.gameObject.SetActive(false);
+		}
+	}
+
+	// The gift dialog: the friends page (a cell per friend, the send-to-checked button) and the inbox (a cell per gift),
+	// each cell with the button that the editor's prefab wires to it, and the dialog's close button.
+	static void GiftDialog(GameObject go)
+	{
+		FBGiftDialog dialog = go.GetComponent<FBGiftDialog>();
+		dialog.Mfs = Part<MFSDialog>(go, "Mfs");
+		dialog.Mfs.CellPrefab = Prefab("FriendCell", cell =>
+		{
+			FBFriendCell c = cell.GetComponent<FBFriendCell>();
+			c.Image = Picture(cell);
+			c.Name = Text(cell, "Name");
+			c.ButtonText = Text(Child(cell, "SendGift", typeof(tk2dUIItem), typeof(SocialButton)), "ButtonText");
+			c.Checkbox = Part<tk2dUIToggleButton>(cell, "Checkbox");
+		}, typeof(FBFriendCell)).GetComponent<FBFriendCell>();
+		dialog.Inbox = Part<FBGiftInbox>(go, "Inbox");
+		dialog.Inbox.CellPrefab = Prefab("GiftCell", cell =>
+		{
+			FBGiftCell c = cell.GetComponent<FBGiftCell>();
+			c.Image = Picture(cell);
+			c.Name = Text(cell, "Name");
+			c.Reward = Text(cell, "Reward");
+			Child(cell, "Accept", typeof(tk2dUIItem), typeof(SocialButton));
+		}, typeof(FBGiftCell)).GetComponent<FBGiftCell>();
+		Child(go, "GiftCloseButton", typeof(tk2dUIItem), typeof(SocialButton));
+	}
+
+	// A profile picture: a sprite whose quad (four corners) takes the downloaded texture.
+	static tk2dSprite Picture(GameObject cell)
+	{
+		tk2dSprite image = Part<tk2dSprite>(cell, "Image");
+		image.GetComponent<MeshFilter>().sharedMesh = new Mesh { uv = new Vector2[4] };
+		return image;
+	}
+}
+
+// A button of the gift dialog, wired as the prefab's tk2d send-message does: on a friend cell it sends the gift, else it
+// closes the dialog. A cell's button is named after the friend or gift that it shows, so that `click` finds it.
+public class SocialButton : MonoBehaviour
+{
+	void Start()
+	{
+		FBFriendCell friend = GetComponentInParent<FBFriendCell>();
+		if (friend != null)
+		{
+			GetComponent<tk2dUIItem>().OnClick += friend.SendGift;
+		}
+		else if (GetComponentInParent<FBGiftCell>() == null)
+		{
+			GetComponent<tk2dUIItem>().OnClick += GetComponentInParent<DialogView>().Close;
+		}
+	}
+
+	void LateUpdate()
+	{
+		FBFriendCell friend = GetComponentInParent<FBFriendCell>();
+		FBGiftCell gift = GetComponentInParent<FBGiftCell>();
+		if (friend != null && friend.User != null)
+		{
+			name = "SendGift_" + friend.User.Id;
+		}
+		else if (gift != null)
+		{
+			name = "Accept_" + (gift.Request != null ? gift.Request.Id : "Rocket");
+		}
+	}
+}

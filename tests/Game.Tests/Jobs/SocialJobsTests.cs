@@ -1,0 +1,164 @@
+using System;
+using System.IO;
+using System.Linq;
+using Game.Tests.Start;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Jobs
+{
+	// The social jobs (72-74) from the start, as example/Host runs them: the Facebook stand-in logs in the user that the
+	// GAME_FB_USER file names (two app friends, one friend to invite, one gift waiting from a friend).
+	[Collection("Engine")]
+	public class SocialJobsTests
+	{
+		const string User = "{ \"id\": \"100\", \"name\": \"Ann Player\", \"friends\": [ "
+			+ "{ \"id\": \"101\", \"name\": \"Bob Stone\", \"picture\": { \"data\": { \"url\": \"https://cdn.example/SlotsSlotsSlots/Events/HappyHour.png\" } } }, "
+			+ "{ \"id\": \"102\", \"name\": \"Cat Reed\" }, { \"id\": \"103\", \"name\": \"Dan Ford\", \"installed\": false } ], "
+			+ "\"requests\": [ { \"id\": \"5001\", \"from\": { \"id\": \"101\", \"name\": \"Bob Stone\" }, \"message\": \"Free credits!\" } ] }";
+
+		static bool Shown(string name)
+		{
+			return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
+		}
+
+		// The game saves on a thread of its own a second after the save call: each test waits for the saves before and after
+		// it, so that a start's new player isn't the one of the test before.
+		static void SaveSettles()
+		{
+			System.Threading.Thread.Sleep(1500);
+		}
+
+		static void ToLobby(string userFile)
+		{
+			SaveSettles();
+			Environment.SetEnvironmentVariable("GAME_FB_USER", userFile);
+			GameRun.ToLobby();
+		}
+
+		static T Active<T>() where T : Component
+		{
+			return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+		}
+
+		// A new player in the lobby (Facebook's user named or not) connects from the lobby's Facebook button; the credits before.
+		static double Connect(bool named)
+		{
+			string file = Path.Combine(Path.GetTempPath(), "GameTests-fb-user.json");
+			File.WriteAllText(file, User);
+			ToLobby(named ? file : null);
+			double credits = UserManager.Instance.User.Credits;
+			Program.Click("FacebookButton");
+			Assert.True(GameRun.RunUntil(() => Shown("LoginButton"), 5f));
+			Program.Click("LoginButton");
+			GameRun.RunUntil(() => false, 2f);
+			return credits;
+		}
+
+		[Fact]
+		public void FacebookLoginGrantsTheBonusAndLoadsTheFriendsWithTheirPictures()
+		{
+			try
+			{
+				double credits = Connect(true);
+				Assert.True(GameRun.RunUntil(() => Active<GenericDialog>() != null, 5f));
+				Assert.StartsWith("You've successfully connected!", Active<GenericDialog>().BodyText.text);
+				Assert.Equal(credits + 100000, UserManager.Instance.User.Credits);
+				Assert.True(UserManager.Instance.User.IsFBUser);
+				Assert.Equal(1, UserManager.Instance.User.GetResource("FBLoginBonus").Count);
+				Assert.Equal(new[] { "Bob Stone", "Cat Reed", "Dan Ford" }, FacebookManager.Instance.LocalUser.Friends.Select(f => f.Name));
+				int invitable = 0;
+				FacebookManager.Instance.GetNonAppFriends(f => invitable = f.Count);
+				Assert.Equal(1, invitable);
+				GameRun.CloseDialogs();
+				Program.Click("GiftButton");
+				Assert.True(GameRun.RunUntil(() => Shown("SendGift_103"), 5f));
+				FBFriendCell[] cells = UnityEngine.Object.FindObjectsOfType<FBFriendCell>();
+				Assert.Equal("SEND INVITE", cells.Single(c => c.User.Id == "103").ButtonText.text);
+				Assert.Equal("SEND GIFT", cells.Single(c => c.User.Id == "101").ButtonText.text);
+				Assert.True(GameRun.RunUntil(() => cells.Single(c => c.User.Id == "101").Image.GetComponent<Renderer>().material.mainTexture != null, 5f));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_FB_USER", null);
+				SaveSettles();
+			}
+		}
+
+		[Fact]
+		public void AGiftSentToAFriendWaitsADayAndAFriendsGiftIsClaimedForItsCredits()
+		{
+			try
+			{
+				Connect(true);
+				GameRun.CloseDialogs();
+				Program.Click("GiftButton");
+				Assert.True(GameRun.RunUntil(() => Shown("SendGift_102"), 5f));
+				Program.Click("SendGift_102");
+				Assert.True(GameRun.RunUntil(() => !Shown("SendGift_102") && Shown("SendGift_101"), 2f));
+				Assert.Contains("102", UserManager.Instance.User.PendingGiftSends.Keys);
+				Program.Click("GiftCloseButton");
+				Program.Click("InboxButton");
+				Assert.True(GameRun.RunUntil(() => Shown("Accept_5001"), 5f));
+				FBGiftCell gift = UnityEngine.Object.FindObjectsOfType<FBGiftCell>().Single(c => c.Request != null);
+				Assert.Equal("Bob Stone", gift.Name.text);
+				Assert.Equal("+10,000", gift.Reward.text);
+				double credits = UserManager.Instance.User.Credits;
+				Program.Click("Accept_5001");
+				Assert.True(GameRun.RunUntil(() => !Shown("Accept_5001"), 2f));
+				Assert.Equal(credits + 10000, UserManager.Instance.User.Credits);
+				System.Collections.Generic.List<FBRequest> left = null;
+				FacebookManager.Instance.GetRequests(r => left = r, false);
+				Assert.True(GameRun.RunUntil(() => left != null, 2f));
+				Assert.Empty(left);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_FB_USER", null);
+				SaveSettles();
+			}
+		}
+
+		[Fact]
+		public void GiftsWithoutFacebookAskToLogInAndACancelledLoginGrantsNothing()
+		{
+			ToLobby(null);
+			double credits = UserManager.Instance.User.Credits;
+			Program.Click("GiftButton");
+			Assert.True(GameRun.RunUntil(() => Active<GenericDialog>() != null, 3f));
+			Assert.Equal("You need to be logged into Facebook to send and receive gifts.", Active<GenericDialog>().BodyText.text);
+			Program.Click("ActionButton");
+			Assert.True(GameRun.RunUntil(() => Shown("LoginButton"), 3f));
+			Program.Click("LoginButton");
+			GameRun.RunUntil(() => false, 2f);
+			Assert.False(UserManager.Instance.User.IsFBUser);
+			Assert.Equal(credits, UserManager.Instance.User.Credits);
+			Assert.True(Shown("FacebookButton"));
+			SaveSettles();
+		}
+
+		// Nothing in the game opens the admin page: the test opens it as a debug build's trigger would, and clicks its buttons.
+		[Fact]
+		public void TheAdminPagesIncentiveCheatMovesTheLastPlayBackSixHours()
+		{
+			ToLobby(null);
+			AdminController admin = UnityEngine.Object.FindObjectOfType<AdminController>();
+			admin.State = AdminState.HOME;
+			GUI.Click("Incentives");
+			EngineLoop.Step();
+			Assert.Equal(AdminState.INCENTIVE, admin.State);
+			Engine.User user = UserManager.Instance.User;
+			DateTime played = user.Stats.LastPlayed.Value;
+			GUI.Click("Shift last played by 6 hours");
+			EngineLoop.Step();
+			Assert.Equal(played.AddHours(-6), user.Stats.LastPlayed.Value);
+			GUI.Click("Back");
+			EngineLoop.Step();
+			Assert.Equal(AdminState.HOME, admin.State);
+			GUI.Click("X");
+			EngineLoop.Step();
+			Assert.Equal(AdminState.OFF, admin.State);
+			SaveSettles();
+		}
+	}
+}
