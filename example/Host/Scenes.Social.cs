@@ -47,7 +47,7 @@ public static partial class Scenes
 			c.Image = Picture(cell);
 			c.Name = Text(cell, "Name");
 			c.ButtonText = Text(Child(cell, "SendGift", typeof(tk2dUIItem), typeof(SocialButton)), "ButtonText");
-			c.Checkbox = Part<tk2dUIToggleButton>(cell, "Checkbox");
+			c.Checkbox = Child(cell, "Checkbox", typeof(tk2dUIToggleButton), typeof(SocialButton)).GetComponent<tk2dUIToggleButton>();
 		}, typeof(FBFriendCell)).GetComponent<FBFriendCell>();
 		dialog.Inbox = Part<FBGiftInbox>(go, "Inbox");
 		dialog.Inbox.CellPrefab = Prefab("GiftCell", cell =>
@@ -70,13 +70,18 @@ public static partial class Scenes
 	}
 }
 
-// A button of the gift dialog, wired as the prefab's tk2d send-message does: on a friend cell it sends the gift, else it
-// closes the dialog. A cell's button is named after the friend or gift that it shows, so that `click` finds it.
+// A button of the gift dialog, wired as the prefab's tk2d send-message does: on a friend cell it sends the gift (its
+// checkbox only toggles), else it closes the dialog. A cell's buttons are named after the friend or gift that it shows
+// ("SendGift_<id>", "Check_<id>", "Accept_<request id>"), so that `click` finds them.
 public class SocialButton : MonoBehaviour
 {
 	void Start()
 	{
 		FBFriendCell friend = GetComponentInParent<FBFriendCell>();
+		if (GetComponent<tk2dUIToggleButton>() != null)
+		{
+			return;
+		}
 		if (friend != null)
 		{
 			GetComponent<tk2dUIItem>().OnClick += friend.SendGift;
@@ -93,7 +98,7 @@ public class SocialButton : MonoBehaviour
 		FBGiftCell gift = GetComponentInParent<FBGiftCell>();
 		if (friend != null && friend.User != null)
 		{
-			name = "SendGift_" + friend.User.Id;
+			name = (GetComponent<tk2dUIToggleButton>() != null ? "Check_" : "SendGift_") + friend.User.Id;
 		}
 		else if (gift != null)
 		{
