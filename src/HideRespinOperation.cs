@@ -11,7 +11,10 @@ public class HideRespinOperation : MachineViewOperation
 	{
 		if (!View.Root.Logic.IsInFreeSpin() && string.IsNullOrEmpty(View.Root.ButtonStateOverride) && !View.IsSecondaryMachine())
 		{
-			View.Root.UI.CurrentSlotMachineUI.SetSpinButtonState(View.Root.AutoSpinning ? "autospin" : "default");
+			// The auto spins go on while the button shows them (the machine root turns them off for each spin and on again after it).
+			ClassicMachineSpecificUI classic = View.Root.UI.CurrentSlotMachineUI as ClassicMachineSpecificUI;
+			bool autospin = View.Root.AutoSpinning || classic != null && classic.SpinImageButton != null && classic.SpinImageButton.State == (int)ClassicSpinButtonUI.States.Autospin;
+			View.Root.UI.CurrentSlotMachineUI.SetSpinButtonState(autospin ? "autospin" : "default");
 		}
 		yield break;
 	}

@@ -53,6 +53,17 @@ public static partial class Scenes
 				reel.SymbolViewPrefab.gameObject.AddComponent<SymbolObjectName>();
 			}
 		}
+		root.BigWinAnimation = WinCelebration("BigWin", 0f);
+		root.MegaWinAnimation = WinCelebration("MegaWin", 6f);
+		root.UltraWinAnimation = WinCelebration("EpicWin", 8f);
+		SimpleTransition bigWin = Transition(root, "EnterBigWin", null);
+		bigWin.Steps[0].Swappable = true;
+		root.Transitions = (root.Transitions ?? new SimpleTransition[0]).Append(bigWin).ToArray();
+		TextAsset freeSpins = Data(name + "_FreeSpin");
+		if (freeSpins != null)
+		{
+			FreeSpins(root, freeSpins);
+		}
 		if (root.PhysicalConfigAsset != null)
 		{
 			using (MemoryStream stream = new MemoryStream(root.PhysicalConfigAsset.bytes))
@@ -75,6 +86,45 @@ public static partial class Scenes
 			Button(go, "InfoPlayButton");
 			go.GetComponent<IndividualMachineInfoPanel>().PayoutTextMeshes = config.Payouts.Select(p => new IndividualMachineInfoPanel.PayoutEntry { Key = p.Key, TextMeshes = Text(go, "Pays " + p.Key) }).ToArray();
 		}, typeof(IndividualMachineInfoPanel));
+	}
+
+	// A machine with free spins (its config <name>_FreeSpin): their reels (a copy of the machine's view, shown while they last),
+	// the transitions into them and out of them with the summary of their win, and the machine's own minimal bottom bar.
+	static void FreeSpins(SimpleMachineRoot root, TextAsset config)
+	{
+		GameObject view = (GameObject)Object.Instantiate(root.MainMachineView.gameObject, root.transform);
+		view.name = "FreeSpinView";
+		root.SecondaryMachines = new List<SimpleMachineRoot.SecondaryMachine> { new SimpleMachineRoot.SecondaryMachine { ConfigSuffix = "_FreeSpin", ConfigAsset = config, View = view.GetComponent<SimpleMachineView>(), MachineFeatures = new List<GenericFeatureSetupScript>() } };
+		GameObject intro = Prefab("FreeSpinsIntro", go => Text(go, "FreeSpinsIntroText", "FREE SPINS"));
+		GameObject summary = Prefab("FreeSpinsSummary", go => go.GetComponent<CreditAmountTarget>().TextField = Text(go, "FreeSpinsWinText"), typeof(CreditAmountTarget));
+		root.Transitions = root.Transitions.Append(Transition(root, "EnterFreeSpin", intro)).Append(Transition(root, "ExitFreeSpin", summary)).ToArray();
+		root.BottomUIOverride = EngineLoop.BuildAsset(() =>
+		{
+			GameObject go = Prefab("MinimalBottomUI", null, typeof(MinimalBottomUI));
+			go.GetComponent<MinimalBottomUI>().WinAnimationSymbol = Prefab("WinAnimationSymbol", symbol => Text(symbol, "WinAmountText"), typeof(WinAmountSymbol));
+			FillAll(go);
+			return go.GetComponent<MinimalBottomUI>();
+		});
+		root.BottomUIText = "3 BONUS PAY 5 FREE SPINS";
+	}
+
+	static SimpleTransition Transition(SimpleMachineRoot root, string name, GameObject shown)
+	{
+		SimpleTransition transition = Part<SimpleTransition>(root.gameObject, name);
+		transition.Root = root;
+		transition.Steps = new List<SimpleTransition.TransitionStep> { new SimpleTransition.TransitionStep { DurationSeconds = 2f, PrefabToSpawn = shown == null ? new GameObject[0] : new[] { shown } } };
+		return transition;
+	}
+
+	// A big, mega or epic win's celebration (shown by the EnterBigWin transition): its banner and the counted-up win amount.
+	static SimpleMachineRoot.WinAnimation WinCelebration(string name, float duration)
+	{
+		return new SimpleMachineRoot.WinAnimation { Duration = duration, Prefab = Prefab(name, go =>
+		{
+			Child(go, "Banner", typeof(tk2dSprite));
+			CreditAmountTarget amount = Part<CreditAmountTarget>(go, "WinAmount");
+			amount.TextField = Text(amount.gameObject, "WinAmountText");
+		}) };
 	}
 
 	// A symbol's win animation (loaded by its machine and art name): its static and animated parts.

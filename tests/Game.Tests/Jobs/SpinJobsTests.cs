@@ -114,5 +114,73 @@ namespace Game.Tests.Jobs
 			Program.Click("InfoPlayButton");
 			Assert.True(GameRun.RunUntil(() => dialog == null));
 		}
+
+		[Fact]
+		public void AWinOfOverTwentyFiveBetsIsCelebratedAsAMegaWinCountingUpTheAmount()
+		{
+			SimpleMachineRoot root = OpenMachine("Classic7s");
+			UnityEngine.Random.InitState(1813);
+			Program.Click("SpinButton");
+			double won = root.LastSpinResult.Spin.GetCreditsAwarded();
+			Assert.True(won >= 25 * root.LastSpinResult.Spin.BetAmount);
+			CreditAmountTarget amount = null;
+			Assert.True(GameRun.RunUntil(() => (amount = root.MainMachineView.GetComponentsInChildren<CreditAmountTarget>().FirstOrDefault(a => a.transform.parent.name.StartsWith("MegaWin"))) != null));
+			Assert.True(GameRun.RunUntil(() => amount.TextField.text == won.ToString("N0")));
+			Assert.True(GameRun.RunUntil(() => amount == null && Idle(root), 60f));
+		}
+
+		// The spin button held for a second starts the auto spins (the host's click presses and releases at once, so the test
+		// presses and releases through the UI that the button calls); a press of the button stops them.
+		[Fact]
+		public void TheSpinButtonHeldForASecondSpinsOnByItselfUntilItIsPressedAgain()
+		{
+			SimpleMachineRoot root = OpenMachine("Classic7s");
+			root.UI.UISpin_Down();
+			GameRun.RunUntil(() => false, 1.2f);
+			root.UI.UISpin_Up();
+			MultiStateImageButton button = ((ClassicMachineSpecificUI)root.UI.CurrentSlotMachineUI).SpinImageButton;
+			Assert.True(GameRun.RunUntil(() => root.SpinCount >= 4, 60f));
+			Assert.Equal((int)ClassicSpinButtonUI.States.Autospin, button.State);
+			Assert.Equal(root.SpinCount - 1, UserManager.Instance.User.GetResource("Classic7s_AutoSpinCountSession").Count);
+			Program.Click("SpinButton");
+			Assert.False(root.AutoSpinning);
+			Assert.Equal(0, button.State);
+			Assert.True(GameRun.RunUntil(() => Idle(root), 60f));
+			int spins = root.SpinCount;
+			GameRun.RunUntil(() => false, 5f);
+			Assert.Equal(spins, root.SpinCount);
+		}
+
+		[Fact]
+		public void ThreeBonusSymbolsGiveFiveFreeSpinsCountedDownOnTheirOwnReelsAndTheSummaryShowsTheirWin()
+		{
+			SimpleMachineRoot root = OpenMachine("FreeSpins7s");
+			User user = UserManager.Instance.User;
+			UnityEngine.Random.InitState(74);
+			Program.Click("SpinButton");
+			Assert.Equal(5, user.GetResource("FreeSpins7sFreeSpin").Count);
+			SimpleMachineFeature reels = root.SecondaryMachines[0].View;
+			MinimalBottomUI bar = (MinimalBottomUI)root.UI.CurrentSlotMachineUI.BottomUIOverride;
+			Assert.True(GameRun.RunUntil(() => reels.gameObject.activeSelf && bar.WinFrameLabelText.text == "BONUS", 60f));
+			Assert.True(GameRun.RunUntil(() => root.UI.CurrentSlotMachineUI.BetDisplay.text == "3" && bar.FreeSpinButtonCounterText.text == "3", 60f));
+			// The summary counts up what the free spins won.
+			double won = 0;
+			Spin last = null;
+			CreditAmountTarget summary = null;
+			Assert.True(GameRun.RunUntil(() =>
+			{
+				if (root.LastSpinResult.Spin != last && !root.LastSpinResult.IsPrimaryMachine)
+				{
+					won += root.LastSpinResult.Spin.GetCreditsAwarded();
+				}
+				last = root.LastSpinResult.Spin;
+				return (summary = Object.FindObjectsOfType<CreditAmountTarget>().FirstOrDefault(c => c.name.StartsWith("FreeSpinsSummary"))) != null;
+			}, 120f));
+			Assert.True(won > 0);
+			Assert.True(GameRun.RunUntil(() => summary.TextField.text == won.ToString("N0")));
+			Assert.True(GameRun.RunUntil(() => !reels.gameObject.activeSelf && Idle(root) && bar.WinFrameLabelText.text == "LAST WIN", 60f));
+			Assert.Equal(0, user.GetResource("FreeSpins7sFreeSpin").Count);
+			Assert.Equal(6, root.SpinCount);
+		}
 	}
 }
