@@ -68,6 +68,7 @@ public abstract class BaseBottomUI : MonoBehaviour
 		BaseUI = baseUI;
 		m_defaultInfoDesc = infoText;
 		UpdateInfoText(infoText);
+		UpdateBetDisplay(Util.CreditFormat(baseUI.Bet, false, false));
 		if (ChallengeProgressBar != null)
 		{
 			challengeBarSize = ChallengeProgressBar.dimensions;

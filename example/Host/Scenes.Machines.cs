@@ -16,6 +16,7 @@ public static partial class Scenes
 		Scene("SimpleSlot", () => { Loader(typeof(SlotLoader)); FullMachines(); });
 		Resource("DialogPrefabs/OutOfCreditsDialogV2", OutOfCredits, typeof(OutOfCreditsDialogV2));
 		Resource("DialogPrefabs/OutOfCreditsDialogXPromo", OutOfCredits, typeof(OutOfCreditsDialogXPromo));
+		Resource("DialogPrefabs/SimpleProgressiveBetDialog", ProgressiveBet, typeof(SimpleProgressiveBetDialog));
 		foreach (string ui in new[] { "Default", "Classic" })
 		{
 			Resource("MachineUI/" + ui + "MachineSpecificUI", ClassicUI, typeof(ClassicMachineSpecificUI));
@@ -56,6 +57,9 @@ public static partial class Scenes
 		root.BigWinAnimation = WinCelebration("BigWin", 0f);
 		root.MegaWinAnimation = WinCelebration("MegaWin", 6f);
 		root.UltraWinAnimation = WinCelebration("EpicWin", 8f);
+		root.MiniJackpotWinAnimation = WinCelebration("MiniJackpotWin", 2f);
+		root.MajorJackpotWinAnimation = WinCelebration("MajorJackpotWin", 2f);
+		root.GrandJackpotWinAnimation = WinCelebration("GrandJackpotWin", 2f);
 		SimpleTransition bigWin = Transition(root, "EnterBigWin", null);
 		bigWin.Steps[0].Swappable = true;
 		root.Transitions = (root.Transitions ?? new SimpleTransition[0]).Append(bigWin).ToArray();
@@ -148,6 +152,17 @@ public static partial class Scenes
 		Text(dialog.Slot2Button.gameObject, "Price2");
 		dialog.SeeMoreButton = Button(go, "SeeMoreButton");
 		dialog.XButton = Button(go, "OutOfCreditsCloseButton");
+	}
+
+	// The progressive machine's bet choice: the qualifying and the lower bet, each on its button, and the grand jackpot.
+	static void ProgressiveBet(GameObject go)
+	{
+		SimpleProgressiveBetDialog dialog = go.GetComponent<SimpleProgressiveBetDialog>();
+		dialog.QualifyingBtn = Button(go, "QualifyingBetButton");
+		Text(dialog.QualifyingBtn.gameObject, "QualifyingBet");
+		dialog.NonQualifyingBtn = Button(go, "NonQualifyingBetButton");
+		Text(dialog.NonQualifyingBtn.gameObject, "NonQualifyingBet");
+		dialog.GrandJackpotText = Text(go, "GrandJackpotText");
 	}
 
 	// The classic machine UI: bet -/+/max, spin, lobby, info, menu and buy buttons, credit/bet/win counters, the level bar.

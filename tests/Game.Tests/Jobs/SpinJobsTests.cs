@@ -182,5 +182,47 @@ namespace Game.Tests.Jobs
 			Assert.Equal(0, user.GetResource("FreeSpins7sFreeSpin").Count);
 			Assert.Equal(6, root.SpinCount);
 		}
+
+		[Fact]
+		public void TheProgressiveMachineOffersItsQualifyingBetWhoseSpinsGrowTheJackpotUntilItIsWonAndStartsAgain()
+		{
+			GameRun.ToLobby();
+			Program.Click("Card_Jackpot7s");
+			SimpleProgressiveBetDialog dialog = null;
+			Assert.True(GameRun.RunUntil(() => (dialog = Object.FindObjectOfType<SimpleProgressiveBetDialog>()) != null));
+			Assert.Equal("250", dialog.QualifyingBtn.GetComponentInChildren<tk2dTextMesh>().text);
+			Program.Click("QualifyingBetButton");
+			GameRun.CloseDialogs();
+			SimpleMachineRoot root = Object.FindObjectOfType<SimpleMachineRoot>();
+			User user = UserManager.Instance.User;
+			Assert.Equal(250, user.BetAmount);
+			tk2dTextMesh meter = root.UI.CurrentSlotMachineUI.GrandJackpot;
+			Assert.True(GameRun.RunUntil(() => meter.text == "100,000"));
+			UnityEngine.Random.InitState(2);
+			SpinOnce(root);
+			Assert.True(GameRun.RunUntil(() => meter.text == "100,025"));
+			UnityEngine.Random.InitState(1);
+			Spin spin = SpinOnce(root);
+			Assert.Equal(100050, spin.Result.Winnings.OfType<WinningProgressiveJackpot>().Single().Reward.Count);
+			Assert.True(GameRun.RunUntil(() => meter.text == "100,000"));
+		}
+
+		// The free spins machine lays its own minimal bottom bar over the machine UI.
+		[Fact]
+		public void TheMinimalBottomBarShowsTheBetAndTheLastWinAndItsTurboButtonTurnsTurboSpinsOn()
+		{
+			SimpleMachineRoot root = OpenMachine("FreeSpins7s");
+			MinimalBottomUI bar = (MinimalBottomUI)root.UI.CurrentSlotMachineUI.BottomUIOverride;
+			Assert.Equal("3 BONUS PAY 5 FREE SPINS", bar.InfoText.text);
+			Assert.Equal("100", bar.BetDisplay.text);
+			Program.Click("TurboButtonContainer");
+			Assert.True(UserManager.Instance.User.TurboSpin);
+			Assert.True(bar.TurboButtonOn.gameObject.activeSelf && !bar.TurboButtonOff.gameObject.activeSelf);
+			UnityEngine.Random.InitState(2);
+			Program.Click("SpinButton");
+			string won = root.LastSpinResult.Spin.GetCreditsAwarded().ToString("N0");
+			Assert.True(GameRun.RunUntil(() => bar.WinDisplay.text == won && bar.WinDisplayContainer.activeSelf && bar.WinFrameWinText.text == won && bar.WinFrameLabelText.text == "LAST WIN"));
+			Assert.True(GameRun.RunUntil(() => Idle(root)));
+		}
 	}
 }
