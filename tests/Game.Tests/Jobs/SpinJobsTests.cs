@@ -224,5 +224,23 @@ namespace Game.Tests.Jobs
 			Assert.True(GameRun.RunUntil(() => bar.WinDisplay.text == won && bar.WinDisplayContainer.activeSelf && bar.WinFrameWinText.text == won && bar.WinFrameLabelText.text == "LAST WIN"));
 			Assert.True(GameRun.RunUntil(() => Idle(root)));
 		}
+
+		[Fact]
+		public void BelowTheQualifyingBetTheJackpotLineNeitherPaysNorGrowsTheJackpot()
+		{
+			GameRun.ToLobby();
+			Program.Click("Card_Jackpot7s");
+			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<SimpleProgressiveBetDialog>() != null));
+			Program.Click("NonQualifyingBetButton");
+			GameRun.CloseDialogs();
+			SimpleMachineRoot root = Object.FindObjectOfType<SimpleMachineRoot>();
+			Assert.Equal(100, UserManager.Instance.User.BetAmount);
+			Assert.Equal("Min Bet: 250", root.UI.CurrentSlotMachineUI.RedProgressiveToasterBetText.text);
+			UnityEngine.Random.InitState(1);
+			Spin spin = SpinOnce(root);
+			Assert.Contains(spin.Result.MachineSymbols, reel => reel.Any(s => s.Name == "Jackpot"));
+			Assert.Empty(spin.Result.Winnings.OfType<WinningProgressiveJackpot>());
+			Assert.Equal(100000, UserManager.Instance.User.GetJackpot("Jackpot7s", "GrandJackpot", 0));
+		}
 	}
 }
