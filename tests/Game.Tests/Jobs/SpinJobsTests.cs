@@ -38,7 +38,7 @@ namespace Game.Tests.Jobs
 			Spin spin = root.LastSpinResult.Spin;
 			Assert.True(GameRun.RunUntil(() => Idle(root), 60f));
 			double grants = GameConfig.Instance.Levels.Where(l => l.LevelNum > level && l.LevelNum <= user.Level.LevelNum).Sum(l => l.CreditGrant);
-			Assert.Equal(before - spin.BetAmount + spin.GetCreditsAwarded() + grants, user.Credits);
+			Assert.Equal(before + spin.Result.SpinCost.Count + spin.GetCreditsAwarded() + grants, user.Credits);
 			return spin;
 		}
 
@@ -241,6 +241,26 @@ namespace Game.Tests.Jobs
 			Assert.Contains(spin.Result.MachineSymbols, reel => reel.Any(s => s.Name == "Jackpot"));
 			Assert.Empty(spin.Result.Winnings.OfType<WinningProgressiveJackpot>());
 			Assert.Equal(100000, UserManager.Instance.User.GetJackpot("Jackpot7s", "GrandJackpot", 0));
+		}
+
+		[Fact]
+		public void AReelFullOfWildsLocksForTwoFreeRespinsThatTheRespinCounterCountsDown()
+		{
+			SimpleMachineRoot root = OpenMachine("Respin7s");
+			UnityEngine.Random.InitState(9);
+			Assert.Equal(-100, SpinOnce(root).Result.SpinCost.Count);
+			LockedReelBuff locked = UserManager.Instance.User.BuffManager.GetLockedReels("Respin7s", null).Single();
+			RespinCounterDialog counter = Object.FindObjectOfType<RespinCounterDialog>();
+			Assert.Equal("2", counter.RewardTextMiddle.text);
+			for (int left = 1; left >= 0; left--)
+			{
+				Spin respin = SpinOnce(root);
+				Assert.Equal(0, respin.Result.SpinCost.Count);
+				Assert.Equal(locked.Stop, respin.Result.FinalPositions[locked.ReelIndex]);
+				Assert.Equal(left.ToString(), counter.RewardTextMiddle.text);
+			}
+			Assert.True(GameRun.RunUntil(() => counter == null));
+			Assert.Equal(-100, SpinOnce(root).Result.SpinCost.Count);
 		}
 	}
 }
