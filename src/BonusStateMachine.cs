@@ -6,7 +6,7 @@ using Engine;
 // the view, takes the player's choices, pays through the machine, and goes back to the main slot when the view completes.
 public class BonusStateMachine : ScreenStateMachine
 {
-	private readonly Random m_random = new Random();
+	private readonly Random m_random = new Random(UnityEngine.Random.Range(0, int.MaxValue));
 	private bool m_playing;
 	private Queue<Resource> m_picks;
 
@@ -29,6 +29,10 @@ public class BonusStateMachine : ScreenStateMachine
 
 	private void Complete()
 	{
+		if (!m_playing)
+		{
+			return;
+		}
 		if (Machine is PyramidProgressiveMachine && m_picks != null)
 		{
 			((PyramidProgressiveMachine)Machine).Award(m_picks, User);
@@ -81,7 +85,13 @@ public class BonusStateMachine : ScreenStateMachine
 					view.SetCurrentOffer(deal.NextOffer(), deal.Tries);
 				}
 			};
-			view.OnTakeDeal += () => view.CompleteBonus(deal.Take());
+			view.OnTakeDeal += () =>
+			{
+				if (deal.Offer > 0)
+				{
+					view.CompleteBonus(deal.Take());
+				}
+			};
 		}
 		else if (View is IMoneyBagsBonusView)
 		{
@@ -96,7 +106,13 @@ public class BonusStateMachine : ScreenStateMachine
 					view.SetCurrentOffer(bags.NextOffer(), bags.Prize, bags.Tries);
 				}
 			};
-			view.OnTakeDeal += () => view.CompleteBonus(bags.Take());
+			view.OnTakeDeal += () =>
+			{
+				if (bags.Offer > 0)
+				{
+					view.CompleteBonus(bags.Take());
+				}
+			};
 		}
 		else if (View is IPachinkoBonusView)
 		{
@@ -130,6 +146,11 @@ public class BonusStateMachine : ScreenStateMachine
 			return;
 		}
 		m_playing = true;
+		// The round spends the bonus that the reels won.
+		if (User.GetResource("Bonus").Count > 0)
+		{
+			User.UpdateResource(new Resource { Name = "Bonus", Count = -1 });
+		}
 		Queue<Resource> hidden;
 		if (Machine is PickRandomBonusMachine)
 		{
@@ -153,6 +174,8 @@ public class BonusStateMachine : ScreenStateMachine
 			int card = hiLo.Start(User, m_random);
 			IHiLoBonusView view = (IHiLoBonusView)View;
 			view.Init(hiLo.WinTable);
+			// No guess until the first card is shown.
+			view.SetButtonState(false, false, false, false);
 			view.DisplayValue(card, true, false);
 		}
 		else if (Machine is DealNoDealBonusMachine)

@@ -8,6 +8,17 @@ public class CheckBonusGameState : SlotsGameState
     {
     }
 
+    // Entered once the spin's animations have played: the bonus or free spins that it won start, else its winnings are awarded.
+    public override void EnterState()
+    {
+        base.EnterState();
+        View_OnAnimationComplete();
+        if (Active)
+        {
+            StateMachine.TransitionTo(new AwardWinningsGameState());
+        }
+    }
+
     private void View_OnAnimationComplete()
     {
         if (!Active)

@@ -24,6 +24,131 @@ public static partial class Scenes
 		s_Machines.Clear();
 		SceneManager.sceneLoaded -= AddBonusGames;
 		SceneManager.sceneLoaded += AddBonusGames;
+		SceneManager.sceneLoaded -= ClassicScenes;
+		SceneManager.sceneLoaded += ClassicScenes;
+	}
+
+	// The classic machines with a bonus screen: machine name, the bonus view's builder (its config is the file <machine>_Bonus).
+	static readonly Dictionary<string, Func<GameObject, BonusView>> ClassicBonuses = new Dictionary<string, Func<GameObject, BonusView>>
+	{
+		{ "PickAPrize", PickRandomView }, { "FindAPair", FindPairView }, { "HiLoCards", HiLoView }, { "DealOrNoDeal", DealView },
+		{ "MoneyBags", MoneyBagsView },
+	};
+
+	// The machine loader has registered every machine's scene (Scenes.Machines): the classic ones are built as GameLogic scenes.
+	static void ClassicScenes(Scene scene, LoadSceneMode mode)
+	{
+		if (scene.name == "Slot")
+		{
+			foreach (var bonus in ClassicBonuses)
+			{
+				EngineLoop.RegisterScene(bonus.Key, () =>
+				{
+					s_Roots.Clear();
+					GameLogic logic = Classic(bonus.Key, bonus.Value);
+					s_Roots.ForEach(FillAll);
+					// No free-spin reels and no progressive screen: the game logic passes over those it hasn't.
+					logic.FreeSpinSlot = logic.Progressive = null;
+					s_Roots.ForEach(r => r.SetActive(true));
+					s_Roots.Clear();
+				});
+			}
+		}
+	}
+
+	// The sounds that the classic machine and its bonus games play by name.
+	static readonly string[] ClassicSounds = { "Reel_Start", "AnticipationBuildup", "GetCoin", "GetFail", "CardSuccess", "RewardSummaryDialog", "Bonus_Barrel", "Bonus_Bullet", "Bonus_Fail" };
+
+	// A classic machine: its reels' view (the main slot), the bonus screen, and the game logic that switches between them.
+	static GameLogic Classic(string name, Func<GameObject, BonusView> bonus)
+	{
+		MainCamera();
+		SlotMachineView view = Root(name + "Slot", typeof(SlotMachineView)).GetComponent<SlotMachineView>();
+		view.MachineName = name;
+		view.IsPrimarySlot = true;
+		view.PhysicalConfig = new List<TextAsset> { Data(name) };
+		view.ReelRect = new Vector4(0f, 0f, 6f, 6f);
+		GameObject screen = Root(name + "Bonus");
+		BonusView bonusView = bonus(screen);
+		bonusView.MachineName = name;
+		bonusView.ConfigAsset = Data(name + "_Bonus");
+		GameLogic logic = Root(name, typeof(GameLogic)).GetComponent<GameLogic>();
+		logic.MainSlot = view;
+		logic.Bonus = bonusView;
+		logic.Screens = new ScreenBehavior[] { view, bonusView };
+		logic.Background = Part<BGManager>(logic.gameObject, "Background");
+		view.GameLogic = bonusView.GameLogic = logic;
+		view.DooberSpawnerPrefab = Prefab("DooberSpawner", null, typeof(DooberEmitter));
+		view.HighlightEffect = Prefab("Highlight", null, typeof(Highlight));
+		logic.AudioReferences = Part<AudioClipReferences>(logic.gameObject, "AudioReferences");
+		logic.AudioReferences.AudioClips = ClassicSounds.Select(Clip).ToList();
+		logic.ReelPrefab = Prefab("Reel", reel =>
+		{
+			reel.GetComponent<ReelView>().SymbolPrefab = Prefab("Symbol", symbol => symbol.GetComponent<SymbolView>().SymbolImage = Child(symbol, "Image", typeof(tk2dSprite)), typeof(SymbolView));
+			FillAll(reel);
+		}, typeof(ReelView), typeof(BoxCollider));
+		return logic;
+	}
+
+	// The pick bonus: the cards to pick, and what a pick turns up (a sprite with its text); the view's other parts are its fields' children.
+	static BonusView PickRandomView(GameObject go)
+	{
+		PickRandomBonusView view = go.AddComponent<PickRandomBonusView>();
+		view.Items = Pickables(go, "Pick", 6);
+		view.ResultPrefab = PickResult();
+		return view;
+	}
+
+	// Find a pair: the tiles (each of the config's three items lies under two of them).
+	static BonusView FindPairView(GameObject go)
+	{
+		FindPairBonusView view = go.AddComponent<FindPairBonusView>();
+		view.Items = Pickables(go, "Tile", 6);
+		view.ResultPrefab = PickResult();
+		return view;
+	}
+
+	static tk2dUIItem[] Pickables(GameObject go, string name, int count)
+	{
+		return Enumerable.Range(1, count).Select(i => Child(go, name + i, typeof(tk2dUIItem), typeof(tk2dSprite)).GetComponent<tk2dUIItem>()).ToArray();
+	}
+
+	static GameObject PickResult()
+	{
+		return Prefab("PickResult", r => { Text(r, "Value"); Part<tk2dSprite>(r, "Art"); });
+	}
+
+	// Hi-lo: the win table's steps (a frame with its amount each) and the playing card that each guess deals.
+	static BonusView HiLoView(GameObject go)
+	{
+		HiLoBonusView view = go.AddComponent<HiLoBonusView>();
+		view.RewardAmounts = Enumerable.Range(1, 6).Select(i => { GameObject step = Child(go, "Step" + i, typeof(tk2dSprite)); Text(step, "Amount"); return step; }).ToArray();
+		view.CardPrefab = EngineLoop.BuildAsset(() =>
+		{
+			PlayingCard card = Prefab("PlayingCard", null, typeof(PlayingCard)).GetComponent<PlayingCard>();
+			card.Suits = new[] { Part<tk2dSprite>(card.gameObject, "Suit") };
+			card.ValueText = Text(card.gameObject, "CardValue");
+			FillAll(card.gameObject);
+			return card;
+		});
+		return view;
+	}
+
+	// Deal or no deal: the offer, the tries left and the take and retry buttons are the view's fields' children.
+	static BonusView DealView(GameObject go)
+	{
+		return go.AddComponent<DealNoDealBonusView>();
+	}
+
+	// Money bags: the bags (each with its value) and their glows, one for each of the config's bag values.
+	static BonusView MoneyBagsView(GameObject go)
+	{
+		MoneyBagsBonusView view = go.AddComponent<MoneyBagsBonusView>();
+		view.BagsOrdered = Enumerable.Range(1, 5).Select(i => { tk2dSprite bag = Part<tk2dSprite>(go, "Bag" + i); Text(bag.gameObject, "BagValue"); return bag; }).ToList();
+		view.GlowsOrdered = Enumerable.Range(1, 5).Select(i => Part<tk2dSprite>(view.BagsOrdered[i - 1].gameObject, "Glow")).ToList();
+		view.WinDialog = Child(go, "WinDialog");
+		view.WinningsText = Text(view.WinDialog, "WinningsText");
+		return view;
 	}
 
 	// Whoever builds a bonus machine's scene, its root gets its bonus games before it starts (the scene is built, not yet started).

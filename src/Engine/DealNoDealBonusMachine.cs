@@ -31,6 +31,7 @@ namespace Engine
 			Low = Config.MinOffer * user.BetAmount;
 			High = Config.MaxOffer * user.BetAmount;
 			Tries = Config.NumPicks;
+			Offer = 0;
 		}
 
 		// A new offer, whole credits between Low and High; the first is free, each next one uses a try.
@@ -44,10 +45,14 @@ namespace Engine
 			return Offer;
 		}
 
+		// Pays the offer on the table, once: the game is over.
 		public double Take()
 		{
-			m_user.UpdateResource(new Resource { Name = "Credits", Count = Offer });
-			return Offer;
+			double taken = Offer;
+			m_user.UpdateResource(new Resource { Name = "Credits", Count = taken });
+			Offer = 0;
+			Tries = 0;
+			return taken;
 		}
 	}
 }

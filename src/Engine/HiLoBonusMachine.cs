@@ -47,9 +47,10 @@ namespace Engine
 			return Card;
 		}
 
+		// Only once the first card is dealt, and never past the card at that end.
 		public bool CanChoose(HiLoChoice choice)
 		{
-			return !IsOver && (choice == HiLoChoice.Hi ? Card < HighestCard : Card > LowestCard);
+			return WinTable != null && !IsOver && (choice == HiLoChoice.Hi ? Card < HighestCard : Card > LowestCard);
 		}
 
 		// Deals the next card (never the same value) and judges the guess; when the game ends, pays the win.

@@ -46,10 +46,14 @@ namespace Engine
 			return Offer;
 		}
 
+		// Pays the offer on the table, once: the game is over.
 		public double Take()
 		{
-			m_user.UpdateResource(new Resource { Name = "Credits", Count = Offer });
-			return Offer;
+			double taken = Offer;
+			m_user.UpdateResource(new Resource { Name = "Credits", Count = taken });
+			Offer = 0;
+			Tries = 0;
+			return taken;
 		}
 	}
 }

@@ -73,7 +73,7 @@ namespace Game.Tests.Bonus
 		}
 
 		[Fact]
-		public void DealOffersStayWithinTheBoundsEachPassUsesATryAndTheTakenOfferIsPaid()
+		public void DealOffersStayWithinTheBoundsEachPassUsesATryAndTheTakenOfferIsPaidOnce()
 		{
 			var machine = new DealNoDealBonusMachine(new DealNoDealConfig(Json("{'NumPicks':3,'MinOffer':5,'MaxOffer':20}")));
 			User user = Player(10);
@@ -84,8 +84,12 @@ namespace Game.Tests.Bonus
 				Assert.InRange(offer, 50, 200);
 				Assert.Equal(3 - i, machine.Tries);
 			}
-			Assert.Equal(machine.Offer, machine.Take());
-			Assert.Equal(machine.Offer, user.Credits);
+			double taken = machine.Offer;
+			Assert.Equal(taken, machine.Take());
+			Assert.Equal(taken, user.Credits);
+			// The offer is taken once: nothing is left on the table.
+			Assert.Equal(0, machine.Take());
+			Assert.Equal(taken, user.Credits);
 		}
 
 		[Fact]

@@ -122,6 +122,103 @@ namespace Game.Tests.Jobs
 			Paid(view.AllChosenFish.Sum(i => fishing.Config.Payouts[i].BetMultiplier * User.BetAmount), credits, level);
 		}
 	
+		// From the lobby into a classic machine (GameLogic) by its card, the page swiped along to it as the player would.
+		private static GameLogic EnterClassic(string machine)
+		{
+			GameRun.ToLobby();
+			Program.Click("LobbyTab_Classic");
+			GameRun.RunUntil(() => false, 1f);
+			LobbyOrthoLogic lobby = Find<LobbyOrthoLogic>();
+			for (int i = 0; i < 10 && !UnityEngine.Object.FindObjectsOfType<LobbyCard>().Any(c => c.name == "Card_" + machine && c.gameObject.activeInHierarchy); i++)
+			{
+				lobby.PageContainer.localPosition -= new Vector3(lobby.LobbyPagePrefab.SingleCardWidth, 0f, 0f);
+				GameRun.RunUntil(() => false, 0.5f);
+			}
+			Program.Click("Card_" + machine);
+			Assert.True(GameRun.RunUntil(() => Find<GameLogic>() != null && Find<GameLogic>().MainSlot.GetStateMachine() != null, 30f));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			return Find<GameLogic>();
+		}
+
+		// Spins until the reels' three Bonus scatters take the game to its bonus screen, then plays the bonus with the given
+		// clicks in turn until the game is back on its reels; what the bonus paid (the credits from the bonus screen on).
+		private static double PlayBonus(GameLogic logic, params string[] clicks)
+		{
+			for (int i = 0; i < 20 && logic.CurrentScreen != logic.Bonus; i++)
+			{
+				Program.Click("SpinButton");
+				GameRun.RunUntil(() => logic.CurrentScreen == logic.Bonus, 8f);
+			}
+			Assert.Equal(logic.Bonus, logic.CurrentScreen);
+			double credits = User.Credits;
+			Func<bool> back = () => logic.CurrentScreen == logic.MainSlot && logic.MainSlot.GetStateMachine().CurrentState is IdleGameState;
+			for (int i = 0; i < 60 && !back(); i++)
+			{
+				Program.Click(clicks[i % clicks.Length]);
+				GameRun.RunUntil(back, 1f);
+			}
+			Assert.True(back());
+			Assert.Equal(0, User.GetResource("Bonus").Count);
+			return User.Credits - credits;
+		}
+
+		// The summary that the pick games show at their end.
+		private static string Summary()
+		{
+			return Find<UILogic>().FreeSpinSummaryDialog.GetComponentInChildren<tk2dTextMesh>(true).text;
+		}
+
+		[Fact]
+		public void PickAPrizeRevealsPrizesUpToAnEndBonusAndPaysWhatTheSummaryShows()
+		{
+			GameLogic logic = EnterClassic("PickAPrize");
+			double won = PlayBonus(logic, "Pick1", "Pick2", "Pick3", "Pick4", "Pick5", "Pick6");
+			Assert.True(won > 0);
+			Assert.Equal("You won " + Util.CreditFormat(won, false, false, Util.DecimalFormat.OptionalDecimals) + " credits!", Summary());
+		}
+
+		[Fact]
+		public void FindAPairTurnsTilesUpToTheFirstPairAndPaysItsValue()
+		{
+			GameLogic logic = EnterClassic("FindAPair");
+			double won = PlayBonus(logic, "Tile1", "Tile2", "Tile3", "Tile4", "Tile5", "Tile6");
+			Engine.FindPairConfig config = new Engine.FindPairConfig(new System.IO.MemoryStream(((BonusView)logic.Bonus).ConfigAsset.bytes));
+			Assert.Contains(won, config.Items.Select(i => i.Count * User.BetAmount));
+			Assert.Equal("You won " + Util.CreditFormat(won, false, false, Util.DecimalFormat.OptionalDecimals) + " credits!", Summary());
+		}
+
+		[Fact]
+		public void HiLoGuessesClimbTheWinTableAndTheGameOverPaysTheStepReached()
+		{
+			GameLogic logic = EnterClassic("HiLoCards");
+			HiLoBonusView view = (HiLoBonusView)logic.Bonus;
+			double won = PlayBonus(logic, "HiButton", "LoButton");
+			Assert.Equal(Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), view.RewardAmounts[view.CurrentReward].GetComponentInChildren<tk2dTextMesh>(true).text);
+			Assert.Equal("You won " + Util.CreditFormat(won, false, false, Util.DecimalFormat.OptionalDecimals) + " credits!", Summary());
+		}
+
+		[Fact]
+		public void DealOrNoDealPaysTheOfferTaken()
+		{
+			GameLogic logic = EnterClassic("DealOrNoDeal");
+			DealNoDealBonusView view = (DealNoDealBonusView)logic.Bonus;
+			double won = PlayBonus(logic, "RetryButton", "TakeButton");
+			Assert.InRange(won, 5 * User.BetAmount, 50 * User.BetAmount);
+			Assert.Equal(Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), view.OfferText.text);
+		}
+
+		[Fact]
+		public void MoneyBagsPaysTheLitBagsOfTheOfferTaken()
+		{
+			GameLogic logic = EnterClassic("MoneyBags");
+			MoneyBagsBonusView view = (MoneyBagsBonusView)logic.Bonus;
+			double won = PlayBonus(logic, "RetryButton", "TakeButton");
+			List<int> bags = new Engine.MoneyBagsConfig(new System.IO.MemoryStream(view.ConfigAsset.bytes)).BagValues;
+			Assert.Contains(won / User.BetAmount, bags.SelectMany((a, i) => bags.Skip(i + 1).Select(b => (double)a + b)).Concat(bags.SelectMany((a, i) => bags.Skip(i + 1).SelectMany((b, j) => bags.Skip(i + j + 2).Select(c => (double)a + b + c)))));
+			Assert.Equal(Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), view.WinningsText.text);
+		}
+
 		// A bonus view given another game's machine (a config of the wrong type) refuses it.
 		[Fact]
 		public void APickNViewRefusesAMachineThatIsNotPickN()
