@@ -32,7 +32,7 @@ public static partial class Scenes
 	static readonly Dictionary<string, Func<GameObject, BonusView>> ClassicBonuses = new Dictionary<string, Func<GameObject, BonusView>>
 	{
 		{ "PickAPrize", PickRandomView }, { "FindAPair", FindPairView }, { "HiLoCards", HiLoView }, { "DealOrNoDeal", DealView },
-		{ "MoneyBags", MoneyBagsView },
+		{ "MoneyBags", MoneyBagsView }, { "TripleWheel", TripleWheelView },
 	};
 
 	// The machine loader has registered every machine's scene (Scenes.Machines): the classic ones are built as GameLogic scenes.
@@ -197,6 +197,41 @@ public static partial class Scenes
 		go.SetActive(false);
 		go.transform.SetParent(parent.transform, false);
 		return go;
+	}
+
+	// The triple wheel: the picker with its tickers (each with its lights), the three wheels, the spin button and the win dialog.
+	static BonusView TripleWheelView(GameObject go)
+	{
+		TripleWheelBonusView view = go.AddComponent<TripleWheelBonusView>();
+		view.PickerDialog = Child(go, "PickerDialog");
+		view.PickerObjects = Pickables(view.PickerDialog, "Ticker", 5);
+		Func<string, tk2dSprite[]> lights = name => view.PickerObjects.Select(p => Part<tk2dSprite>(p.gameObject, name)).ToArray();
+		view.PickerObjectsOn = lights("On");
+		view.PickerObjectsOff = lights("Off");
+		view.PickerTickersOn = lights("TickerOn");
+		view.PickerTickersOff = lights("TickerOff");
+		view.PickerTickersAnimation = lights("TickerAnimation");
+		view.TickersOn = lights("LightOn");
+		view.TickersOff = lights("LightOff");
+		view.WinGlowSprites = lights("WinGlow");
+		view.View = Child(go, "Wheels");
+		view.WheelObjGreen = Wheel(view.View, "GreenWheel");
+		view.WheelObjYellow = Wheel(view.View, "YellowWheel");
+		view.WheelObjRed = Wheel(view.View, "RedWheel");
+		view.SpinButton = Button(view.View, "WheelSpinButton");
+		view.WinDialog = Child(go, "WinDialog");
+		view.WinText = Text(view.WinDialog, "WinText");
+		view.CloseButton = Button(view.WinDialog, "CloseButton");
+		return view;
+	}
+
+	static SpinningWheel Wheel(GameObject parent, string name)
+	{
+		SpinningWheel wheel = Part<SpinningWheel>(parent, name);
+		wheel.WheelSprite = Part<tk2dSprite>(wheel.gameObject, "WheelSprite");
+		wheel.TextLayer = Child(wheel.gameObject, "TextLayer");
+		wheel.FontScale = 1f;
+		return wheel;
 	}
 
 	// Pick-N: the bonus games to pick from, lit in turn until the selection lands on the drawn one.

@@ -219,6 +219,16 @@ namespace Game.Tests.Jobs
 			Assert.Equal(Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), view.WinningsText.text);
 		}
 
+		[Fact]
+		public void TripleWheelPaysGreenPlusRedTimesYellowTimesTheBet()
+		{
+			GameLogic logic = EnterClassic("TripleWheel");
+			TripleWheelBonusView view = (TripleWheelBonusView)logic.Bonus;
+			double won = PlayBonus(logic, "Ticker1", "Ticker2", "Ticker3", "WheelSpinButton", "CloseButton");
+			Assert.Equal((double.Parse(view.GreenRewardText.text) + double.Parse(view.RedRewardText.text)) * double.Parse(view.YellowRewardText.text) * User.BetAmount, won);
+			Assert.Equal(Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), view.WinText.text);
+		}
+
 		// A bonus view given another game's machine (a config of the wrong type) refuses it.
 		[Fact]
 		public void APickNViewRefusesAMachineThatIsNotPickN()
