@@ -13,8 +13,9 @@ public class PiggyBankCollectDialog : DialogView
 
 	public void Init()
 	{
-		m_package = PiggyBankManager.Instance.GetCurrentPiggyBankPackage();
+		// The bank's package built now: its module holds what the spins have put in the bank so far.
 		PiggyBank bank = PiggyBankManager.Instance.GetCurrentPiggyBank();
+		m_package = bank != null ? PlatformConstants.PurchaseManager.GetPackageByName(bank.Name) : null;
 		if (AmountText != null)
 		{
 			AmountText.text = string.Format("{0:n0}", m_package != null ? m_package.GetGrantValue("Credits") : 0);

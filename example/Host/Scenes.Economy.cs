@@ -1,6 +1,9 @@
 // The economy's part of the start: the store (buy page) with its package rows, the purchase executor with its message and
-// celebration panels, and the lobby's credit button that opens the store as its tk2d send-message would.
+// celebration panels, the lobby's credit button that opens the store as its tk2d send-message would, the sale, special
+// offer, piggy bank and VIP dialogs with their buttons, the machine UI's piggy bank, the purchase sweetener's wheel, and
+// the lobby's sale and scratcher logic.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,6 +20,21 @@ public static partial class Scenes
 		Resource("DialogPrefabs/VIPPurchaseDialogWithPages", Store, typeof(VIPPurchaseDialogWithPages));
 		Resource("DialogPrefabs/PurchaseExecutor", Executor, typeof(Assets.Payments.PurchaseExecutor));
 		Resource("DialogPrefabs/PurchaseExecutor_sweepstakes", Executor, typeof(Assets.Payments.PurchaseExecutor));
+		// The classic machine UI carries the piggy bank (its button, icon and coin stack), as BaseMachineSpecificUI looks it up.
+		foreach (string ui in new[] { "Default", "Classic" })
+		{
+			Resource("MachineUI/" + ui + "MachineSpecificUI", ClassicUI, typeof(ClassicMachineSpecificUI), typeof(PiggyBankLobbyLogic));
+		}
+		Resource("DialogPrefabs/VIPMemberDialog", go => go.GetComponent<VIPMemberDialog>().CloseButton = Button(go, "VIPCloseButton"), typeof(VIPMemberDialog));
+		Resource("DialogPrefabs/SaleDialogB", Sale, typeof(SaleDialog));
+		Resource("DialogPrefabs/PiggyBankCollectDialog", go =>
+		{
+			PiggyBankCollectDialog dialog = go.GetComponent<PiggyBankCollectDialog>();
+			dialog.BuyButton = Button(go, "PiggyBuyButton");
+			dialog.CloseButton = Button(go, "PiggyCloseButton");
+		}, typeof(PiggyBankCollectDialog));
+		Resource("DialogPrefabs/SpecialOfferDialog", Offer, typeof(SpecialOfferDialog));
+		Resource("DialogPrefabs/SpecialDealDialog", Offer, typeof(SpecialDealDialog));
 		SceneManager.sceneLoaded -= AddLobbyEconomy;
 		SceneManager.sceneLoaded += AddLobbyEconomy;
 	}
@@ -58,9 +76,61 @@ public static partial class Scenes
 		executor.CelebrationDialog.CloseButton = Button(executor.CelebrationDialog.gameObject, "CelebrationCloseButton");
 	}
 
-	// A lobby's credit view gets its button: in the editor a tk2d item sending UIShowPurchaseDialog to the UI.
+	// The sale dialog: one column per package of the sale page, its buy button ("SaleBuy1".."SaleBuy3") labelled with the price.
+	static void Sale(GameObject go)
+	{
+		SaleDialog dialog = go.GetComponent<SaleDialog>();
+		dialog.CloseButton = Button(go, "SaleCloseButton");
+		int n = SaleDialog.NumberOfSlots;
+		dialog.PurchaseButtons = new tk2dUIItem[n];
+		dialog.CreditAmount = new tk2dTextMesh[n];
+		dialog.WasCost = new tk2dTextMesh[n];
+		dialog.NowCost = new tk2dTextMesh[n];
+		dialog.VIPPointText = new tk2dTextMesh[n];
+		for (int i = 0; i < n; i++)
+		{
+			GameObject column = Child(go, "SalePackage" + (i + 1));
+			dialog.PurchaseButtons[i] = Button(column, "SaleBuy" + (i + 1));
+			dialog.PurchaseButtons[i].gameObject.AddComponent<GenericButton>();
+			Text(dialog.PurchaseButtons[i].gameObject, "Price");
+			dialog.CreditAmount[i] = Text(column, "Credits");
+			dialog.WasCost[i] = Text(column, "WasCost");
+			dialog.NowCost[i] = Text(column, "NowCost");
+			dialog.VIPPointText[i] = Text(column, "VIPPoints");
+		}
+	}
+
+	// A special offer or deal: its close and buy buttons (its texts are the fields' own children).
+	static void Offer(GameObject go)
+	{
+		SpecialOfferDialog dialog = go.GetComponent<SpecialOfferDialog>();
+		dialog.CloseButton = Button(go, "OfferCloseButton");
+		dialog.PurchaseButton = Button(go, "OfferBuyButton");
+	}
+
+	// The purchase sweetener's screen that the UI instantiates after a purchase that granted a token: the wheel with its
+	// spin button, the purchase and earned-credit texts, and the win panel with its close button.
+	static void Sweetener(GameObject go)
+	{
+		WheelPurchaseSweetener wheel = go.GetComponent<WheelPurchaseSweetener>();
+		SpinningWheel spinning = Part<SpinningWheel>(go, "Wheel");
+		spinning.Direction = 1;
+		wheel.Wheels = new List<SpinningWheel> { spinning };
+		wheel.SpinButton = Button(go, "WheelSpinButton");
+		wheel.WinDialog = Child(go, "WheelWin");
+		wheel.WinText = Text(wheel.WinDialog, "WinText");
+		wheel.CloseButton = Button(wheel.WinDialog, "WheelCloseButton");
+		FillAll(go);
+	}
+
+	// The persisted UI gets the sweetener's screen; a lobby's credit view gets its button (in the editor a tk2d item sending
+	// UIShowPurchaseDialog to the UI), and the lobby its sale and scratcher logic.
 	static void AddLobbyEconomy(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
 	{
+		if (scene.name == "PersistedElements")
+		{
+			UnityEngine.Object.FindObjectOfType<UILogic>().PurchaseSweetenerScreen = Prefab("PurchaseSweetenerScreen", Sweetener, typeof(WheelPurchaseSweetener));
+		}
 		if (!Lobbies.Contains(scene.name))
 		{
 			return;
@@ -72,5 +142,12 @@ public static partial class Scenes
 			return;
 		}
 		Button(credits.gameObject, "BuyButton").OnClick += ui.UIShowPurchaseDialog;
+		// The lobby's sale logic with its carousel button and timer.
+		SaleLobbyLogic sale = Part<SaleLobbyLogic>(credits.transform.parent.gameObject, "Sale");
+		sale.SaleButton = Button(sale.gameObject, "SaleButton");
+		sale.SaleImage = Part<tk2dSprite>(sale.gameObject, "SaleImage");
+		sale.SaleTimer = Text(sale.gameObject, "SaleTimer");
+		// The lobby's scratcher button, shown while a scratcher event runs.
+		Part<ScratcherLobbyLogic>(credits.transform.parent.gameObject, "Scratchers").ScratcherButton = Button(credits.transform.parent.gameObject, "ScratcherButton");
 	}
 }

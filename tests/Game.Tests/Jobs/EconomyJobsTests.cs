@@ -1,5 +1,6 @@
 using System.Linq;
 using Assets.Payments;
+using Engine;
 using Game.Tests.Start;
 using UnityEngine;
 using Xunit;
@@ -23,18 +24,42 @@ namespace Game.Tests.Jobs
 		// A new player in the lobby, past the daily bonus and the game event, opens the store from the credit button.
 		static VIPPurchaseDialog OpenStore()
 		{
-			GameRun.Start();
-			Assert.True(GameRun.RunUntil(() => Shown("CollectButton"), 60f));
-			Program.Click("CollectButton");
-			Assert.True(GameRun.RunUntil(() => Shown("EventCloseButton"), 20f));
-			while (GameRun.RunUntil(() => Shown("EventCloseButton"), 5f))
-			{
-				GameRun.RunUntil(() => false, 1f);
-				Program.Click("EventCloseButton");
-			}
+			GameRun.ToLobby();
 			Program.Click("BuyButton");
 			Assert.True(GameRun.RunUntil(() => Active<VIPPurchaseDialog>() != null, 5f));
 			return Active<VIPPurchaseDialog>();
+		}
+
+		// A new player in the classic machine, past the lobby's and the machine's dialogs.
+		static SimpleMachineRoot OpenMachine()
+		{
+			GameRun.ToLobby();
+			Program.Click("Card_Classic7s");
+			SimpleMachineRoot root = null;
+			Assert.True(GameRun.RunUntil(() => (root = Active<SimpleMachineRoot>()) != null && root.Logic != null && root.UI.CurrentSlotMachineUI != null));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			return root;
+		}
+
+		static void Spin(SimpleMachineRoot root)
+		{
+			Program.Click("SpinButton");
+			Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 60f));
+		}
+
+		// A paid purchase of the store's first package, its celebration and the VIP tier it reached closed: the special offer follows.
+		static SpecialOfferDialog PaidPurchaseToOffer()
+		{
+			OpenStore();
+			IAP.AllowNextPurchase = true;
+			Program.Click("Buy6");
+			Assert.True(GameRun.RunUntil(() => Shown("CelebrationCloseButton"), 5f));
+			Program.Click("CelebrationCloseButton");
+			Assert.True(GameRun.RunUntil(() => Shown("VIPCloseButton"), 5f));
+			Program.Click("VIPCloseButton");
+			Assert.True(GameRun.RunUntil(() => Shown("OfferBuyButton"), 5f));
+			return Active<SpecialOfferDialog>();
 		}
 
 		[Fact]
@@ -78,6 +103,103 @@ namespace Game.Tests.Jobs
 			Assert.Equal(500, VIPUserEx.GetVIPPoints(UserManager.Instance.User));
 			Assert.Equal(1, VIPUserEx.CalculateVIPTier(UserManager.Instance.User));
 			Assert.Equal("Silver", PlatformConstants.GetConfig<VIPConfig>().Tiers[1].Name);
+		}
+
+		[Fact]
+		public void TheSaleOfLevelTwoOpensInTheLobbyWithItsExtraCreditsAndASalePackageIsCreditedWhenPaid()
+		{
+			SimpleMachineRoot root = OpenMachine();
+			User user = UserManager.Instance.User;
+			for (int i = 0; i < 5 && user.Level.LevelNum < 2; i++)
+			{
+				Spin(root);
+			}
+			Program.Click("BackButton");
+			Assert.True(GameRun.RunUntil(() => Active<SaleDialog>() != null && Active<SaleDialog>().PercentageDiscount.text != "", 30f));
+			SaleDialog sale = Active<SaleDialog>();
+			Assert.Equal("LevelUpSale", SaleManager.Instance.ActiveSale.Key);
+			Assert.Equal("50%", sale.PercentageDiscount.text);
+			Assert.Equal("$4.99", sale.PurchaseButtons[0].GetComponent<GenericButton>().ButtonText);
+			Assert.Equal("WAS $6.99", sale.WasCost[0].text);
+			Assert.StartsWith("23:5", sale.SaleTimer.text);
+			double credits = user.Credits;
+			IAP.AllowNextPurchase = true;
+			Program.Click("SaleBuy1");
+			Assert.True(GameRun.RunUntil(() => Shown("CelebrationCloseButton"), 5f));
+			Assert.Equal(sale.CreditAmount[0].text, (user.Credits - credits).ToString("N0"));
+		}
+
+		[Fact]
+		public void APaidPurchaseIsFollowedByTheSpecialOfferOfItsPackageWithExtraCredits()
+		{
+			SpecialOfferDialog offer = PaidPurchaseToOffer();
+			Assert.Equal("50", offer.PercentageDiscount.text);
+			Assert.Equal("3,145,000", offer.CreditAmount.text);
+			Assert.Equal("$14.99", offer.WasDollarCost.text + offer.WasCentCost.text);
+			Assert.Equal("$9.99", offer.NowDollarCost.text + offer.NowCentCost.text);
+			Program.Click("OfferCloseButton");
+			Assert.True(GameRun.RunUntil(() => Active<SpecialOfferDialog>() == null, 3f));
+			Assert.Equal("ThankYouOffer", SpecialOfferManager.Instance.LastActiveOffer.Key);
+		}
+
+		[Fact]
+		public void SpinsFillThePiggyBankWhoseButtonOffersItsCreditsAndAPaidPurchaseCollectsThem()
+		{
+			SimpleMachineRoot root = OpenMachine();
+			User user = UserManager.Instance.User;
+			Spin(root);
+			Spin(root);
+			double bank = user.MoneyInThePiggyBank;
+			Assert.Equal(2 * user.BetAmount * 0.1, bank, 6);
+			GameRun.CloseDialogs();
+			Program.Click("PiggyBankButton");
+			Assert.True(GameRun.RunUntil(() => Shown("PiggyBuyButton"), 5f));
+			PiggyBankCollectDialog dialog = Active<PiggyBankCollectDialog>();
+			Assert.Equal(bank.ToString("n0"), dialog.AmountText.text);
+			Assert.Equal("$2.99", dialog.PriceText.text);
+			double credits = user.Credits;
+			IAP.AllowNextPurchase = true;
+			Program.Click("PiggyBuyButton");
+			Assert.True(GameRun.RunUntil(() => Shown("CelebrationCloseButton"), 5f));
+			Assert.Equal(credits + bank, user.Credits);
+			Assert.Equal(0, user.MoneyInThePiggyBank);
+			Assert.Equal(1, user.PiggyBanksPurchased["piggybank_299"]);
+		}
+
+		[Fact]
+		public void TheSpecialOffersTokenSpinsTheSweetenerWheelThatPaysASliceOfThePurchase()
+		{
+			PaidPurchaseToOffer();
+			User user = UserManager.Instance.User;
+			IAP.AllowNextPurchase = true;
+			Program.Click("OfferBuyButton");
+			Assert.True(GameRun.RunUntil(() => Shown("CelebrationCloseButton"), 5f));
+			Assert.Equal(1, user.GetResource("PurchaseSweetenerToken").Count);
+			Program.Click("CelebrationCloseButton");
+			Assert.True(GameRun.RunUntil(() => Shown("WheelSpinButton"), 5f));
+			WheelPurchaseSweetener wheel = Active<WheelPurchaseSweetener>();
+			Assert.Equal("3,145,000", wheel.PurchaseAmount.text);
+			double credits = user.Credits;
+			Program.Click("WheelSpinButton");
+			Assert.True(GameRun.RunUntil(() => Shown("WheelCloseButton"), 30f));
+			double won = user.Credits - credits;
+			Assert.Contains(won / 3145000, new[] { 0.25, 0.5, 1 });
+			Assert.Equal(won.ToString("N0"), wheel.WinText.text);
+			Assert.Equal(0, user.GetResource("PurchaseSweetenerToken").Count);
+			Program.Click("WheelCloseButton");
+			Assert.True(GameRun.RunUntil(() => Active<WheelPurchaseSweetener>() == null, 3f));
+		}
+
+		[Fact]
+		public void TheScratcherEventGrantsItsFreeScratchersOnceADayAndShowsTheLobbyButton()
+		{
+			GameRun.ToLobby();
+			Assert.True(Shown("ScratcherButton"));
+			Assert.Equal(3, UserManager.Instance.User.GetResource("Scratcher_LuckyScratch").Count);
+			UserManager.Instance.Save(true);
+			GameRun.Start(false);
+			Assert.True(GameRun.RunUntil(() => Shown("ScratcherButton"), 60f));
+			Assert.Equal(3, UserManager.Instance.User.GetResource("Scratcher_LuckyScratch").Count);
 		}
 	}
 }
