@@ -1,5 +1,5 @@
 // The economy's part of the start: the store (buy page) with its package rows, the purchase executor with its message and
-// celebration panels, the lobby's credit button that opens the store as its tk2d send-message would, the sale, special
+// celebration panels, the lobby's credit view with its buy and special deal buttons, the sale, special
 // offer, piggy bank and VIP dialogs with their buttons, the machine UI's piggy bank, the purchase sweetener's wheel, and
 // the lobby's sale and scratcher logic.
 using System;
@@ -123,8 +123,8 @@ public static partial class Scenes
 		FillAll(go);
 	}
 
-	// The persisted UI gets the sweetener's screen; a lobby's credit view gets its button (in the editor a tk2d item sending
-	// UIShowPurchaseDialog to the UI), and the lobby its sale and scratcher logic.
+	// The persisted UI gets the sweetener's screen; a lobby's credit view gets its purchase logic, and the lobby its sale and
+	// scratcher logic.
 	static void AddLobbyEconomy(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
 	{
 		if (scene.name == "PersistedElements")
@@ -141,7 +141,13 @@ public static partial class Scenes
 		{
 			return;
 		}
-		Button(credits.gameObject, "BuyButton").OnClick += ui.UIShowPurchaseDialog;
+		// The credit view's purchase logic: the buy button, and the buy and deal buttons with the deal's timer while a special deal runs.
+		PurchaseUILogic purchase = Part<PurchaseUILogic>(credits.gameObject, "Purchase");
+		purchase.PurchaseButton = Button(credits.gameObject, "BuyButton");
+		purchase.PurchaseButtonWithDeal = Button(credits.gameObject, "BuyWithDealButton");
+		purchase.DealButton = Button(credits.gameObject, "DealButton");
+		purchase.DealTimer = Part<CountdownTimer>(purchase.DealButton.gameObject, "DealTimer");
+		purchase.DealTimer.Text = Text(purchase.DealTimer.gameObject, "DealTime");
 		// The lobby's sale logic with its carousel button and timer.
 		SaleLobbyLogic sale = Part<SaleLobbyLogic>(credits.transform.parent.gameObject, "Sale");
 		sale.SaleButton = Button(sale.gameObject, "SaleButton");

@@ -143,6 +143,31 @@ namespace Game.Tests.Jobs
 		}
 
 		[Fact]
+		public void AtLevelThreeTheLobbyOpensTheSpecialDealWhoseButtonAndTimerStandInForTheBuyButton()
+		{
+			SimpleMachineRoot root = OpenMachine();
+			for (int i = 0; i < 10 && UserManager.Instance.User.Level.LevelNum < 3; i++)
+			{
+				Spin(root);
+			}
+			Program.Click("BackButton");
+			Assert.True(GameRun.RunUntil(() => Active<SaleDialog>() != null && Active<SaleDialog>().PercentageDiscount.text != "", 30f));
+			Program.Click("SaleCloseButton");
+			Assert.True(GameRun.RunUntil(() => Shown("OfferBuyButton"), 10f));
+			SpecialDealDialog deal = Active<SpecialDealDialog>();
+			Assert.Equal("100", deal.PercentageDiscount.text);
+			Assert.Equal("$9.99", deal.WasDollarCost.text + deal.WasCentCost.text);
+			Assert.Equal("$4.99", deal.NowDollarCost.text + deal.NowCentCost.text);
+			Assert.StartsWith("59:", deal.Timer.Text.text);
+			Assert.True(Shown("DealButton") && Shown("BuyWithDealButton"));
+			Assert.False(Shown("BuyButton"));
+			Program.Click("OfferCloseButton");
+			Assert.True(GameRun.RunUntil(() => Active<SpecialDealDialog>() == null, 3f));
+			Program.Click("DealButton");
+			Assert.True(GameRun.RunUntil(() => Active<SpecialDealDialog>() != null, 3f));
+		}
+
+		[Fact]
 		public void SpinsFillThePiggyBankWhoseButtonOffersItsCreditsAndAPaidPurchaseCollectsThem()
 		{
 			SimpleMachineRoot root = OpenMachine();
