@@ -366,6 +366,7 @@ public class SimpleMachineView : SimpleMachineFeature
             OnReelSpun = OnReelSpin
         });
         OperationQueue.Push(new WaitOperation(Machine.Config.SpinTimeBeforeFirstStop, true));
+        OperationQueue.Push(new ShowHypeOperation(this));
         OperationQueue.Push(new ShowWildBurstOperation(this, spin.Spin.Result.DisplayMechanics.FirstOrDefault(d => d is WildBurstDisplayMechanic) as WildBurstDisplayMechanic));
         OperationQueue.Push(new LambdaOperation(() => {
             for (int i = 0; i < Reels.Count; ++i)

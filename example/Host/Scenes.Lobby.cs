@@ -1,4 +1,7 @@
-// The lobby's part of the start: the prefabs of the lobby and its menu that need more than Fill gives them.
+// The lobby's part of the start: the prefabs of the lobby and its menu that need more than Fill gives them, and the
+// lobby's machine carousel (its scroll area, paged by its banners' spacing, and the banner the player clicks).
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -6,14 +9,24 @@ public static partial class Scenes
 	static partial void RegisterLobby()
 	{
 		Resource("DialogPrefabs/DailyBonusDialog", DailyBonus, typeof(DailyBonusDialog));
+		Resource("DialogPrefabs/MenuDialog", Menu, typeof(MenuDialog));
+		Resource("CarouselPrefabs/MachineBanner", null, typeof(MachineCarouselLogic), typeof(tk2dSprite));
+		foreach (string lobby in Lobbies)
+		{
+			Scene(lobby, () =>
+			{
+				Lobby();
+				Carousel(s_Roots.Select(r => r.GetComponent<LobbyOrthoLogic>()).First(l => l != null));
+			});
+		}
 	}
 
 	// The daily bonus dialog: a day sprite with its text for each of the five days of the streak, and its collect button.
 	static void DailyBonus(GameObject go)
 	{
 		DailyBonusDialog dialog = go.GetComponent<DailyBonusDialog>();
-		dialog.DaySprites = new System.Collections.Generic.List<tk2dSprite>();
-		dialog.DayText = new System.Collections.Generic.List<tk2dTextMesh>();
+		dialog.DaySprites = new List<tk2dSprite>();
+		dialog.DayText = new List<tk2dTextMesh>();
 		for (int i = 1; i <= 5; i++)
 		{
 			tk2dSprite day = Part<tk2dSprite>(go, "Day" + i);
@@ -21,5 +34,31 @@ public static partial class Scenes
 			dialog.DayText.Add(Text(day.gameObject, "DayText", "Day " + i));
 		}
 		dialog.CollectButton = Button(go, "CollectButton");
+	}
+
+	// The menu: its rows in their order from the top (the dialog shows those of the lobby or of the machine), each row's
+	// on/off buttons inside it, and a close button named apart from the other dialogs' close buttons.
+	static void Menu(GameObject go)
+	{
+		FillAll(go);
+		MenuDialog menu = go.GetComponent<MenuDialog>();
+		menu.CloseButton.name = "MenuCloseButton";
+		foreach (tk2dUIItem[] row in new[] { new[] { menu.QuickTournamentRow, menu.QuickTournamentOn, menu.QuickTournamentOff }, new[] { menu.QuickSpinRow, menu.QuickSpinOnButton, menu.QuickSpinOffButton }, new[] { menu.AutoDownloadRow, menu.AutoDownloadOnButton, menu.AutoDownloadOffButton }, new[] { menu.FavoritesRow, menu.AddToFavoritesRow, menu.RemoveFromFavoritesRow } })
+		{
+			row[1].transform.SetParent(row[0].transform, false);
+			row[2].transform.SetParent(row[0].transform, false);
+		}
+		menu.MenuRows = new List<tk2dUIItem> { menu.MapButton, menu.PurchaseButton, menu.HelpButton, menu.SupportButton, menu.QuickTournamentRow, menu.QuickSpinRow, menu.AutoDownloadRow, menu.FavoritesRow, menu.TOSButton, menu.MarqueeButton };
+	}
+
+	static void Carousel(LobbyOrthoLogic lobby)
+	{
+		LobbyCarousel carousel = Part<LobbyCarousel>(lobby.gameObject, "Carousel");
+		carousel.ScrollArea = Part<tk2dUIScrollableArea>(carousel.gameObject, "CarouselScroll");
+		carousel.ScrollArea.scrollAxes = tk2dUIScrollableArea.Axes.XAxis;
+		carousel.ScrollArea.contentContainer = Child(carousel.ScrollArea.gameObject, "Banners");
+		carousel.ScrollArea.PageSize = carousel.Spacing;
+		carousel.ClickableArea = Button(carousel.gameObject, "CarouselBanner");
+		lobby.Carousel = carousel;
 	}
 }

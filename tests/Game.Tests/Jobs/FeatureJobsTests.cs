@@ -148,20 +148,50 @@ namespace Game.Tests.Jobs
 			Assert.Contains(spin.Result.MysteryReveal.RevealedSymbol.Name, new[] { "Seven", "Bell", "Cherry", "Bar" });
 		}
 
-		[Fact]
-		public void TwoScattersMakeTheLaterReelsAnticipateAndTheConfigsHypeIsRolled()
+		// Into a machine as the player goes: the lobby's tab, the machine's card, the machine's first dialogs closed.
+		private static SimpleMachineRoot Enter(string tab, string machine)
 		{
-			SlotLogic logic = Machine("HypeAndAnticipation");
-			Spin spin = SpinUntil(logic, s => s.Result.AnticipationResults.Reels.Count > 0);
-			int second = Enumerable.Range(0, 5).First(r => Window(spin).Take(r + 1).Sum(c => c.Count(x => x.Name == "Scatter")) >= 2);
-			Assert.Equal(Enumerable.Range(second + 1, 4 - second), spin.Result.AnticipationResults.Reels);
-			Assert.Equal(0.2, spin.Result.HypeHint.ChanceMap[HypeType.ANTICIPATION]);
-			HypeManager hype = new HypeManager();
-			List<SimpleHypeEffect> rolled = Enumerable.Range(0, 200).Select(i => hype.CreateHypeForSpinResults(spin.Result, (SimpleMachineView)null)).ToList();
-			Assert.Contains(rolled, h => h != null && h.Type == HypeType.ANTICIPATION && h.Result == spin.Result);
-			Assert.Contains(rolled, h => h == null);
+			GameRun.ToLobby();
+			Program.Click(tab);
+			Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectsOfType<LobbyCard>().Any(c => c.name == "Card_" + machine)));
+			Program.Click("Card_" + machine);
+			SimpleMachineRoot root = null;
+			Assert.True(GameRun.RunUntil(() => (root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>()) != null && root.Logic != null && root.UI.CurrentSlotMachineUI != null));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			UserManager.Instance.User.Credits = 1000000;
+			return root;
 		}
-	
+
+		// Spins with the spin button until the machine is idle again, watching each frame; at most the given spins.
+		private static bool SpinUntil(SimpleMachineRoot root, Func<bool> seen, int spins = 30)
+		{
+			for (int i = 0; i < spins; i++)
+			{
+				Program.Click("SpinButton");
+				bool hit = false;
+				GameRun.RunUntil(() =>
+				{
+					hit |= seen();
+					return !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions();
+				}, 30f);
+				if (hit)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		[Fact]
+		public void AHypeRolledFromTheMachinesChancesPlaysOverEveryReelWhileTheReelsStillSpin()
+		{
+			typeof(HypeManager).GetField("Rand", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new Random(1));
+			SimpleMachineRoot root = Enter("LobbyTab_Classic", "HypeAndAnticipation");
+			Assert.Equal(0.2, root.Logic.PrimaryMachine.Config.HypeVariant.Current.ChanceMap[HypeType.ANTICIPATION]);
+			Assert.True(SpinUntil(root, () => UnityEngine.Object.FindObjectsOfType<UnityEngine.GameObject>().Count(g => g.name == "ReelAnticipationPrefab(Clone)" && g.transform.parent == null) == 5 && root.MainMachineView.Reels.All(r => r.IsSpinning)));
+		}
+
 		[Fact]
 		public void AnUpgradedSymbolOfTheHourlyMachinePaysItsLevelsMultiplier()
 		{
