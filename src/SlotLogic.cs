@@ -121,6 +121,12 @@ public class SlotLogic
 		PrespinSetup(Config, options);
 		Spin spin = machine.Spin(User.BetAmount, User, options);
 		PostSpinSetup(Config, options);
+		// The machine's bonus feature event (a promotion's modifier): it drops on a spin at its drop rate, and a drop is won at its hit rate.
+		BaseBonusFeatureModifier bonus = GameEventManager.Instance.GetActiveBonusMachineEvent(Config.Name, machine == PrimaryMachine);
+		if (bonus != null && UnityEngine.Random.value < bonus.DropRate)
+		{
+			(UnityEngine.Random.value < bonus.HitRate ? spin.Result.ActiveFeaturesWon : spin.Result.ActiveFeaturesDropped).Add(new BasicDropBonusFeature { Key = bonus.FeatureName });
+		}
 		if (FreeSpin && spin.Result.SpinCost != null)
 		{
 			User.UpdateResource(new Resource { Name = spin.Result.SpinCost.Name, Count = -spin.Result.SpinCost.Count });

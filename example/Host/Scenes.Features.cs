@@ -27,6 +27,13 @@ public static partial class Scenes
 			EngineLoop.RegisterAssetBundle(name, new AssetBundle(name, Prefab(name + "Machine", null), Prefab(name + "Small", null, typeof(tk2dSprite))));
 		}
 		FeatureScenes();
+		// The watermark event's machine UI (a reward per result of the event's config) and its win celebrations (one per result's asset).
+		Art("number_3", "number_5");
+		Resource("BonusFeatureEvents/Watermark/WatermarkBonusEventUI", go => go.GetComponent<WatermarkFeatureUI>().WatermarkContainers = Enumerable.Range(1, 2).Select(i => Part<WatermarkContainer>(go, "WatermarkReward" + i)).ToList(), typeof(WatermarkFeatureUI));
+		foreach (string asset in new[] { "Small", "Big" })
+		{
+			Resource("BonusFeatureEvents/Watermark/WatermarkWinCelebration_" + asset, null, typeof(CreditAmountTarget));
+		}
 		// The machines' loader scene may register every machine's scene again: the feature machines keep their own builders.
 		if (!s_FeatureScenesHooked)
 		{

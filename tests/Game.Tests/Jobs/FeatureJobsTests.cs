@@ -148,10 +148,14 @@ namespace Game.Tests.Jobs
 			Assert.Contains(spin.Result.MysteryReveal.RevealedSymbol.Name, new[] { "Seven", "Bell", "Cherry", "Bar" });
 		}
 
-		// Into a machine as the player goes: the lobby's tab, the machine's card, the machine's first dialogs closed.
-		private static SimpleMachineRoot Enter(string tab, string machine)
+		// Into a machine as the player goes (at the given level): the lobby's tab, the machine's card, its first dialogs closed.
+		private static SimpleMachineRoot Enter(string tab, string machine, int level = 1)
 		{
 			GameRun.ToLobby();
+			UserManager.Instance.User.Exp = GameConfig.Instance.Levels.First(l => l.LevelNum == level).RequiredExp;
+			UserManager.Instance.User.CheckLevelUp(false);
+			// The promotion events that the game works out again each minute, at the player's level.
+			GameEventManager.Instance.ActivePromotionEvents(false);
 			Program.Click(tab);
 			Assert.True(GameRun.RunUntil(() => UnityEngine.Object.FindObjectsOfType<LobbyCard>().Any(c => c.name == "Card_" + machine)));
 			Program.Click("Card_" + machine);
@@ -190,6 +194,38 @@ namespace Game.Tests.Jobs
 			SimpleMachineRoot root = Enter("LobbyTab_Classic", "HypeAndAnticipation");
 			Assert.Equal(0.2, root.Logic.PrimaryMachine.Config.HypeVariant.Current.ChanceMap[HypeType.ANTICIPATION]);
 			Assert.True(SpinUntil(root, () => UnityEngine.Object.FindObjectsOfType<UnityEngine.GameObject>().Count(g => g.name == "ReelAnticipationPrefab(Clone)" && g.transform.parent == null) == 5 && root.MainMachineView.Reels.All(r => r.IsSpinning)));
+		}
+
+		[Fact]
+		public void AWinWithTheCalledOutSymbolInTheWindowSoundsItsCallOut()
+		{
+			SimpleMachineRoot root = Enter("LobbyTab_Video", "SymbolCallOut", 2);
+			Assert.True(SpinUntil(root, () => UnityEngine.Object.FindObjectsOfType<UnityEngine.AudioSource>().Any(a => a.clip != null && a.clip.name == "symbolCallOut_uc")));
+			SpinResult result = root.LastSpinResult.Spin.Result;
+			Assert.Contains(result.MachineSymbols.SelectMany(r => r), x => x.Name == root.Logic.PrimaryMachine.Config.SymbolCallout);
+			Assert.NotEmpty(result.Winnings);
+		}
+
+		[Fact]
+		public void AWonWatermarkPaysItsResultsMultipleOfTheBetAndItsCelebrationCountsItUp()
+		{
+			SimpleMachineRoot root = Enter("LobbyTab_Video", "SymbolCallOut", 2);
+			Engine.User user = UserManager.Instance.User;
+			Assert.Equal(new[] { "500", "2,500" }, UnityEngine.Object.FindObjectOfType<WatermarkFeatureUI>().WatermarkContainers.Select(c => c.RewardText.text));
+			double bonus = 0;
+			for (int i = 0; i < 60 && bonus == 0; i++)
+			{
+				double before = user.Credits;
+				int level = user.Level.LevelNum;
+				Program.Click("SpinButton");
+				Spin spin = root.LastSpinResult.Spin;
+				Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 30f));
+				double grants = GameConfig.Instance.Levels.Where(l => l.LevelNum > level && l.LevelNum <= user.Level.LevelNum).Sum(l => l.CreditGrant);
+				bonus = user.Credits - (before + spin.Result.SpinCost.Count + spin.GetCreditsAwarded() + grants);
+				Assert.Equal(spin.Result.ActiveFeaturesWon.Count > 0, bonus != 0);
+			}
+			Assert.Contains(bonus, new[] { 5 * user.BetAmount, 25 * user.BetAmount });
+			Assert.Equal(bonus.ToString("N0"), UnityEngine.Object.FindObjectsOfType<CreditAmountTarget>().Single(c => c.name.StartsWith("WatermarkWinCelebration_")).TextField.text);
 		}
 
 		[Fact]
