@@ -10,6 +10,18 @@ public static partial class Scenes
 	{
 		Resource("DialogPrefabs/DailyBonusDialog", DailyBonus, typeof(DailyBonusDialog));
 		Resource("DialogPrefabs/MenuDialog", Menu, typeof(MenuDialog));
+		// The dialogs' buttons named apart from those of the same names on the persisted UI.
+		Resource("DialogPrefabs/GenericDialog", go =>
+		{
+			FillAll(go);
+			go.GetComponent<GenericDialog>().XButton.name = "DialogXButton";
+			go.GetComponent<GenericDialog>().ActionButton.name = "DialogOkButton";
+		}, typeof(GenericDialog));
+		Resource("DialogPrefabs/MachineLockDialog", go =>
+		{
+			FillAll(go);
+			go.GetComponent<MachineLockDialog>().ActionButton.name = "LockOkButton";
+		}, typeof(MachineLockDialog));
 		Resource("CarouselPrefabs/MachineBanner", null, typeof(MachineCarouselLogic), typeof(tk2dSprite));
 		foreach (string lobby in Lobbies)
 		{
@@ -51,6 +63,7 @@ public static partial class Scenes
 		menu.MenuRows = new List<tk2dUIItem> { menu.MapButton, menu.PurchaseButton, menu.HelpButton, menu.SupportButton, menu.QuickTournamentRow, menu.QuickSpinRow, menu.AutoDownloadRow, menu.FavoritesRow, menu.TOSButton, menu.MarqueeButton };
 	}
 
+	// The lobby's carousel: its banners in a scroll area paged by their spacing, under the area the player clicks.
 	static void Carousel(LobbyOrthoLogic lobby)
 	{
 		LobbyCarousel carousel = Part<LobbyCarousel>(lobby.gameObject, "Carousel");

@@ -20,7 +20,7 @@ namespace Game.Tests.Jobs
 			MachineLockDialog dialog = null;
 			Assert.True(GameRun.RunUntil(() => (dialog = Object.FindObjectOfType<MachineLockDialog>()) != null, 5f));
 			Assert.Equal("Symbol Call-Out unlocks at Level 2", dialog.BodyText.text);
-			Program.Click("ActionButton");
+			Program.Click("LockOkButton");
 			GameRun.RunUntil(() => false, 3f);
 			Assert.Null(Object.FindObjectOfType<MachineLockDialog>());
 			Assert.Null(Object.FindObjectOfType<SimpleMachineRoot>());
@@ -44,8 +44,9 @@ namespace Game.Tests.Jobs
 			GenericDialog support = null;
 			Assert.True(GameRun.RunUntil(() => (support = Object.FindObjectsOfType<GenericDialog>().FirstOrDefault(d => d.gameObject.activeInHierarchy)) != null));
 			Assert.Contains("Support id: " + UserManager.Instance.User.UserID, support.BodyText.text);
-			Program.Click("XButton");
+			Program.Click("DialogXButton");
 			GameRun.RunUntil(() => false, 2f);
+			Assert.DoesNotContain(Object.FindObjectsOfType<GenericDialog>(), d => d.gameObject.activeInHierarchy);
 			Program.Click("Card_Classic7s");
 			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<SimpleMachineRoot>() != null));
 		}
