@@ -14,19 +14,21 @@ namespace Game.Tests.Start
 	{
 		public static void Start(bool newPlayer = true)
 		{
-			// The game saves its player on a thread, up to a second after it asks: the last game's save ends before a new
-			// player's files go, or it would bring that player back.
+			EngineLoop.Reset();
+			// The game saves its player on a thread, up to a second after it asks: with the last game gone (nothing asks
+			// again), its save ends before a new player's files go, or it would bring that player back.
 			if (newPlayer && UserManager.Persistence != null && UserManager.Instance.User != null)
 			{
 				bool saved = false;
 				UserManager.Persistence[0].SaveUser(UserManager.Instance.User, () => saved = true);
+				new GameObject("UnityRunner").AddComponent<UnityRunner>();
 				for (int i = 0; i < 1000 && !saved; i++)
 				{
 					EngineLoop.Step();
-					System.Threading.Thread.Sleep(10);
+					System.Threading.Thread.Sleep(5);
 				}
+				EngineLoop.Reset();
 			}
-			EngineLoop.Reset();
 			if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
 			{
 				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
