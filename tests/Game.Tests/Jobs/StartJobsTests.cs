@@ -119,6 +119,7 @@ namespace Game.Tests.Jobs
 				Program.Click("Card_Classic7s");
 				SimpleMachineRoot root = null;
 				Assert.True(GameRun.RunUntil(() => (root = Object.FindObjectOfType<SimpleMachineRoot>()) != null && root.UI.CurrentSlotMachineUI != null));
+				GameRun.RunUntil(() => false, 2f);
 				GameRun.CloseDialogs();
 				Program.Click("SpinButton");
 				Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning), 60f));
