@@ -15,6 +15,9 @@ public static partial class Scenes
 		Resource("DialogPrefabs/CRMDialog", InterventionDialog, typeof(InterventionDialog));
 		Resource("DialogPrefabs/EmailRequest", EmailRequest, typeof(EmailRequest));
 		Resource("DialogPrefabs/NPSDialog", NPSDialog, typeof(NPSDialog));
+		Resource("DialogPrefabs/RateAppDialog_Step1", RateAppDialog, typeof(RateAppDialogV2));
+		SceneManager.sceneLoaded -= AddLobbyRateApp;
+		SceneManager.sceneLoaded += AddLobbyRateApp;
 		SceneManager.sceneLoaded -= AddTournamentCards;
 		SceneManager.sceneLoaded += AddTournamentCards;
 	}
@@ -85,6 +88,28 @@ public static partial class Scenes
 		}
 		dialog.ActionButton = Child(go, "NPSSubmitButton", typeof(tk2dUIItem), typeof(GenericButton), typeof(tk2dSlicedSprite)).GetComponent<tk2dUIItem>();
 		dialog.XButton = Button(go, "NPSCloseButton");
+	}
+
+	// The rate-us dialog: its rating page of five stars ("Star1".."Star5") and its review page with the review button.
+	static void RateAppDialog(GameObject go)
+	{
+		RateAppDialogV2 dialog = go.GetComponent<RateAppDialogV2>();
+		dialog.CloseButton = Button(go, "RateCloseButton");
+		dialog.RatePage = Child(go, "RatePage");
+		dialog.Stars = Enumerable.Range(1, 5).Select(i => Button(dialog.RatePage, "Star" + i)).ToArray();
+		dialog.ReviewPage = Child(go, "ReviewPage");
+		dialog.ReviewButton = Button(dialog.ReviewPage, "RateReviewButton");
+		dialog.RewardText = Text(dialog.ReviewPage, "RateRewardText");
+	}
+
+	// The lobby's rate-us button (shown while the bonus timer runs) gets its timer text, which the lobby finds by name.
+	static void AddLobbyRateApp(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
+	{
+		LobbyOrthoLogic lobby = Lobbies.Contains(scene.name) ? UnityEngine.Object.FindObjectOfType<LobbyOrthoLogic>() : null;
+		if (lobby != null && lobby.RateAppPostBonusUI != null)
+		{
+			Text(lobby.RateAppPostBonusUI.gameObject, "Text", "Rate Us");
+		}
 	}
 }
 

@@ -68,6 +68,7 @@ namespace Game.Tests.Events
 			GameConfig.Instance = config;
 			var user = new Engine.User { Exp = 150 };
 			user.Stats.InstallDate = DateTime.UtcNow.AddDays(-3);
+			Engine.User before = UserManager.Instance.User;
 			UserManager.Instance.User = user;
 			Func<string, bool> verdict = json => Condition.AreConditionsValid(Condition.ParseConditions((List<object>)MiniJSON.Json.Deserialize(json)));
 
@@ -82,14 +83,14 @@ namespace Game.Tests.Events
 			Assert.False(verdict("[{\"Type\":\"PlayerLevel\",\"MinLevel\":2},{\"Type\":\"IsPayer\"}]"));
 			user.Stats.PayerStatus = true;
 			Assert.True(verdict("[{\"Type\":\"PlayerLevel\",\"MinLevel\":2},{\"Type\":\"IsPayer\"}]"));
+			UserManager.Instance.User = before;
 		}
 
 		// The incentives are collected when the game comes back to the foreground.
 		[Fact]
 		public void AnIncentivePaysOnlyBetweenItsTargetAndItsExpiryAndAnExpiredOneIsDropped()
 		{
-			Game.Tests.Start.GameRun.Start();
-			Assert.True(Game.Tests.Start.GameRun.RunUntil(() => PersistedLogicManager.Instance != null && UserManager.Instance.User != null));
+			Game.Tests.Start.GameRun.ToLobby();
 			Engine.User user = UserManager.Instance.User;
 			Func<double, double, Incentive> incentive = (target, expire) => new NotifIncentive
 			{

@@ -253,6 +253,27 @@ namespace Game.Tests.Jobs
 			Assert.Null(Active<NPSDialog>());
 		}
 
+		// Job 68: on the player's third session, once the lobby's bonus is collected and its timer runs, the lobby offers to
+		// rate the game; five stars lead to the review page, and once rated the offer is gone.
+		[Fact]
+		public void RateUsButtonOfTheLobbyOpensTheRatingWhoseFiveStarsLeadToTheReview()
+		{
+			GameRun.ToLobby();
+			User user = UserManager.Instance.User;
+			user.GetResource("RatingSessionDays").Count = 3;
+			Program.Click("DailyBonusButton");
+			Assert.True(Until(() => Shown("RateAppPostBonusUI")));
+			Program.Click("RateAppPostBonusUI");
+			RateAppDialogV2 dialog = Next<RateAppDialogV2>();
+			Assert.Equal(0, user.GetResource("RatingSessionDays").Count);
+			Assert.True(user.GetDate("LastRatingDate").HasValue);
+			Program.Click("Star5");
+			Assert.True(dialog.ReviewPage.activeSelf);
+			Assert.False(dialog.RatePage.activeSelf);
+			Program.Click("RateReviewButton");
+			Assert.True(Until(() => Active<RateAppDialogV2>() == null && !Shown("RateAppPostBonusUI")));
+		}
+
 		// Job 69: a level-up past level 5 in a machine asks for the player's email address. A malformed address is not sent;
 		// a good one is saved with the player, sent to the server and paid with the sign-up reward.
 		[Fact]
