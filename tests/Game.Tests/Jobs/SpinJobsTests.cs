@@ -38,7 +38,7 @@ namespace Game.Tests.Jobs
 			Spin spin = root.LastSpinResult.Spin;
 			Assert.True(GameRun.RunUntil(() => Idle(root), 60f));
 			double grants = GameConfig.Instance.Levels.Where(l => l.LevelNum > level && l.LevelNum <= user.Level.LevelNum).Sum(l => l.CreditGrant);
-			Assert.Equal(before - spin.BetAmount + spin.GetCreditsAwarded() + grants, user.Credits);
+			Assert.Equal(before + spin.Result.SpinCost.Count + spin.GetCreditsAwarded() + grants, user.Credits);
 			return spin;
 		}
 
@@ -113,6 +113,154 @@ namespace Game.Tests.Jobs
 			Assert.Equal(seven.Amount.CreditFormat(), dialog.GetComponentsInChildren<tk2dTextMesh>(true).First(t => t.name == "Pays " + seven.Key).text);
 			Program.Click("InfoPlayButton");
 			Assert.True(GameRun.RunUntil(() => dialog == null));
+		}
+
+		[Fact]
+		public void AWinOfOverTwentyFiveBetsIsCelebratedAsAMegaWinCountingUpTheAmount()
+		{
+			SimpleMachineRoot root = OpenMachine("Classic7s");
+			UnityEngine.Random.InitState(1813);
+			Program.Click("SpinButton");
+			double won = root.LastSpinResult.Spin.GetCreditsAwarded();
+			Assert.True(won >= 25 * root.LastSpinResult.Spin.BetAmount);
+			CreditAmountTarget amount = null;
+			Assert.True(GameRun.RunUntil(() => (amount = root.MainMachineView.GetComponentsInChildren<CreditAmountTarget>().FirstOrDefault(a => a.transform.parent.name.StartsWith("MegaWin"))) != null));
+			Assert.True(GameRun.RunUntil(() => amount.TextField.text == won.ToString("N0")));
+			Assert.True(GameRun.RunUntil(() => amount == null && Idle(root), 60f));
+		}
+
+		// The spin button held for a second starts the auto spins (the host's click presses and releases at once, so the test
+		// presses and releases through the UI that the button calls); a press of the button stops them.
+		[Fact]
+		public void TheSpinButtonHeldForASecondSpinsOnByItselfUntilItIsPressedAgain()
+		{
+			SimpleMachineRoot root = OpenMachine("Classic7s");
+			root.UI.UISpin_Down();
+			GameRun.RunUntil(() => false, 1.2f);
+			root.UI.UISpin_Up();
+			MultiStateImageButton button = ((ClassicMachineSpecificUI)root.UI.CurrentSlotMachineUI).SpinImageButton;
+			Assert.True(GameRun.RunUntil(() => root.SpinCount >= 4, 60f));
+			Assert.Equal((int)ClassicSpinButtonUI.States.Autospin, button.State);
+			Assert.Equal(root.SpinCount - 1, UserManager.Instance.User.GetResource("Classic7s_AutoSpinCountSession").Count);
+			Program.Click("SpinButton");
+			Assert.False(root.AutoSpinning);
+			Assert.Equal(0, button.State);
+			Assert.True(GameRun.RunUntil(() => Idle(root), 60f));
+			int spins = root.SpinCount;
+			GameRun.RunUntil(() => false, 5f);
+			Assert.Equal(spins, root.SpinCount);
+		}
+
+		[Fact]
+		public void ThreeBonusSymbolsGiveFiveFreeSpinsCountedDownOnTheirOwnReelsAndTheSummaryShowsTheirWin()
+		{
+			SimpleMachineRoot root = OpenMachine("FreeSpins7s");
+			User user = UserManager.Instance.User;
+			UnityEngine.Random.InitState(74);
+			Program.Click("SpinButton");
+			Assert.Equal(5, user.GetResource("FreeSpins7sFreeSpin").Count);
+			SimpleMachineFeature reels = root.SecondaryMachines[0].View;
+			MinimalBottomUI bar = (MinimalBottomUI)root.UI.CurrentSlotMachineUI.BottomUIOverride;
+			Assert.True(GameRun.RunUntil(() => reels.gameObject.activeSelf && bar.WinFrameLabelText.text == "BONUS", 60f));
+			Assert.True(GameRun.RunUntil(() => root.UI.CurrentSlotMachineUI.BetDisplay.text == "3" && bar.FreeSpinButtonCounterText.text == "3", 60f));
+			// The summary counts up what the free spins won.
+			double won = 0;
+			Spin last = null;
+			CreditAmountTarget summary = null;
+			Assert.True(GameRun.RunUntil(() =>
+			{
+				if (root.LastSpinResult.Spin != last && !root.LastSpinResult.IsPrimaryMachine)
+				{
+					won += root.LastSpinResult.Spin.GetCreditsAwarded();
+				}
+				last = root.LastSpinResult.Spin;
+				return (summary = Object.FindObjectsOfType<CreditAmountTarget>().FirstOrDefault(c => c.name.StartsWith("FreeSpinsSummary"))) != null;
+			}, 120f));
+			Assert.True(won > 0);
+			Assert.True(GameRun.RunUntil(() => summary.TextField.text == won.ToString("N0")));
+			Assert.True(GameRun.RunUntil(() => !reels.gameObject.activeSelf && Idle(root) && bar.WinFrameLabelText.text == "LAST WIN", 60f));
+			Assert.Equal(0, user.GetResource("FreeSpins7sFreeSpin").Count);
+			Assert.Equal(6, root.SpinCount);
+		}
+
+		[Fact]
+		public void TheProgressiveMachineOffersItsQualifyingBetWhoseSpinsGrowTheJackpotUntilItIsWonAndStartsAgain()
+		{
+			GameRun.ToLobby();
+			Program.Click("Card_Jackpot7s");
+			SimpleProgressiveBetDialog dialog = null;
+			Assert.True(GameRun.RunUntil(() => (dialog = Object.FindObjectOfType<SimpleProgressiveBetDialog>()) != null));
+			Assert.Equal("250", dialog.QualifyingBtn.GetComponentInChildren<tk2dTextMesh>().text);
+			Program.Click("QualifyingBetButton");
+			GameRun.CloseDialogs();
+			SimpleMachineRoot root = Object.FindObjectOfType<SimpleMachineRoot>();
+			User user = UserManager.Instance.User;
+			Assert.Equal(250, user.BetAmount);
+			tk2dTextMesh meter = root.UI.CurrentSlotMachineUI.GrandJackpot;
+			Assert.True(GameRun.RunUntil(() => meter.text == "100,000"));
+			UnityEngine.Random.InitState(2);
+			SpinOnce(root);
+			Assert.True(GameRun.RunUntil(() => meter.text == "100,025"));
+			UnityEngine.Random.InitState(1);
+			Spin spin = SpinOnce(root);
+			Assert.Equal(100050, spin.Result.Winnings.OfType<WinningProgressiveJackpot>().Single().Reward.Count);
+			Assert.True(GameRun.RunUntil(() => meter.text == "100,000"));
+		}
+
+		// The free spins machine lays its own minimal bottom bar over the machine UI.
+		[Fact]
+		public void TheMinimalBottomBarShowsTheBetAndTheLastWinAndItsTurboButtonTurnsTurboSpinsOn()
+		{
+			SimpleMachineRoot root = OpenMachine("FreeSpins7s");
+			MinimalBottomUI bar = (MinimalBottomUI)root.UI.CurrentSlotMachineUI.BottomUIOverride;
+			Assert.Equal("3 BONUS PAY 5 FREE SPINS", bar.InfoText.text);
+			Assert.Equal("100", bar.BetDisplay.text);
+			Program.Click("TurboButtonContainer");
+			Assert.True(UserManager.Instance.User.TurboSpin);
+			Assert.True(bar.TurboButtonOn.gameObject.activeSelf && !bar.TurboButtonOff.gameObject.activeSelf);
+			UnityEngine.Random.InitState(2);
+			Program.Click("SpinButton");
+			string won = root.LastSpinResult.Spin.GetCreditsAwarded().ToString("N0");
+			Assert.True(GameRun.RunUntil(() => bar.WinDisplay.text == won && bar.WinDisplayContainer.activeSelf && bar.WinFrameWinText.text == won && bar.WinFrameLabelText.text == "LAST WIN"));
+			Assert.True(GameRun.RunUntil(() => Idle(root)));
+		}
+
+		[Fact]
+		public void BelowTheQualifyingBetTheJackpotLineNeitherPaysNorGrowsTheJackpot()
+		{
+			GameRun.ToLobby();
+			Program.Click("Card_Jackpot7s");
+			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<SimpleProgressiveBetDialog>() != null));
+			Program.Click("NonQualifyingBetButton");
+			GameRun.CloseDialogs();
+			SimpleMachineRoot root = Object.FindObjectOfType<SimpleMachineRoot>();
+			Assert.Equal(100, UserManager.Instance.User.BetAmount);
+			Assert.Equal("Min Bet: 250", root.UI.CurrentSlotMachineUI.RedProgressiveToasterBetText.text);
+			UnityEngine.Random.InitState(1);
+			Spin spin = SpinOnce(root);
+			Assert.Contains(spin.Result.MachineSymbols, reel => reel.Any(s => s.Name == "Jackpot"));
+			Assert.Empty(spin.Result.Winnings.OfType<WinningProgressiveJackpot>());
+			Assert.Equal(100000, UserManager.Instance.User.GetJackpot("Jackpot7s", "GrandJackpot", 0));
+		}
+
+		[Fact]
+		public void AReelFullOfWildsLocksForTwoFreeRespinsThatTheRespinCounterCountsDown()
+		{
+			SimpleMachineRoot root = OpenMachine("Respin7s");
+			UnityEngine.Random.InitState(9);
+			Assert.Equal(-100, SpinOnce(root).Result.SpinCost.Count);
+			LockedReelBuff locked = UserManager.Instance.User.BuffManager.GetLockedReels("Respin7s", null).Single();
+			RespinCounterDialog counter = Object.FindObjectOfType<RespinCounterDialog>();
+			Assert.Equal("2", counter.RewardTextMiddle.text);
+			for (int left = 1; left >= 0; left--)
+			{
+				Spin respin = SpinOnce(root);
+				Assert.Equal(0, respin.Result.SpinCost.Count);
+				Assert.Equal(locked.Stop, respin.Result.FinalPositions[locked.ReelIndex]);
+				Assert.Equal(left.ToString(), counter.RewardTextMiddle.text);
+			}
+			Assert.True(GameRun.RunUntil(() => counter == null));
+			Assert.Equal(-100, SpinOnce(root).Result.SpinCost.Count);
 		}
 	}
 }
