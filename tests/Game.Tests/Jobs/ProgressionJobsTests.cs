@@ -151,7 +151,15 @@ namespace Game.Tests.Jobs
 			User.Exp = Engine.GameConfig.Instance.Levels.First(l => l.LevelNum == 8).RequiredExp - 1;
 			Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>().MainMachineView.CanSpin(), 20f));
 			Program.Click("SpinButton");
-			Assert.True(GameRun.RunUntil(() => Shown("GrantOpenButton"), 20f));
+			// The level-up's dialogs before the pack are closed as the player would.
+			Assert.True(GameRun.RunUntil(() =>
+			{
+				foreach (DialogView shown in Object.FindObjectsOfType<DialogView>().Where(d => d.gameObject.activeInHierarchy && !(d is RocketCardGrantDialog)).ToList())
+				{
+					shown.Close();
+				}
+				return Shown("GrantOpenButton");
+			}, 20f));
 			Program.Click("GrantOpenButton");
 			RocketCardGrantDialog grant = Find<RocketCardGrantDialog>();
 			Assert.Equal(new[] { "Blue Rocket", "Gold Rocket", "Red Rocket" }, new[] { grant.RocketCard1, grant.RocketCard2, grant.RocketCard3 }.Select(c => c.Title.text).OrderBy(t => t));
