@@ -22,16 +22,8 @@ namespace Game.Tests.Jobs
 			return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
 		}
 
-		// The game saves on a thread of its own a second after the save call: each test waits for the saves before and after
-		// it, so that a start's new player isn't the one of the test before.
-		static void SaveSettles()
-		{
-			System.Threading.Thread.Sleep(1500);
-		}
-
 		static void ToLobby(string userFile)
 		{
-			SaveSettles();
 			Environment.SetEnvironmentVariable("GAME_FB_USER", userFile);
 			GameRun.ToLobby();
 		}
@@ -81,7 +73,6 @@ namespace Game.Tests.Jobs
 			finally
 			{
 				Environment.SetEnvironmentVariable("GAME_FB_USER", null);
-				SaveSettles();
 			}
 		}
 
@@ -115,7 +106,6 @@ namespace Game.Tests.Jobs
 			finally
 			{
 				Environment.SetEnvironmentVariable("GAME_FB_USER", null);
-				SaveSettles();
 			}
 		}
 
@@ -134,7 +124,6 @@ namespace Game.Tests.Jobs
 			Assert.False(UserManager.Instance.User.IsFBUser);
 			Assert.Equal(credits, UserManager.Instance.User.Credits);
 			Assert.True(Shown("FacebookButton"));
-			SaveSettles();
 		}
 
 		// Nothing in the game opens the admin page: the test opens it as a debug build's trigger would, and clicks its buttons.
@@ -158,7 +147,6 @@ namespace Game.Tests.Jobs
 			GUI.Click("X");
 			EngineLoop.Step();
 			Assert.Equal(AdminState.OFF, admin.State);
-			SaveSettles();
 		}
 	}
 }
