@@ -16,6 +16,7 @@ public static partial class Scenes
 		Scene("SimpleSlot", () => { Loader(typeof(SlotLoader)); FullMachines(); });
 		Resource("DialogPrefabs/OutOfCreditsDialogV2", OutOfCredits, typeof(OutOfCreditsDialogV2));
 		Resource("DialogPrefabs/OutOfCreditsDialogXPromo", OutOfCredits, typeof(OutOfCreditsDialogXPromo));
+		Resource("DialogPrefabs/SimpleProgressiveBetDialog", ProgressiveBet, typeof(SimpleProgressiveBetDialog));
 		foreach (string ui in new[] { "Default", "Classic" })
 		{
 			Resource("MachineUI/" + ui + "MachineSpecificUI", ClassicUI, typeof(ClassicMachineSpecificUI));
@@ -53,6 +54,20 @@ public static partial class Scenes
 				reel.SymbolViewPrefab.gameObject.AddComponent<SymbolObjectName>();
 			}
 		}
+		root.BigWinAnimation = WinCelebration("BigWin", 0f);
+		root.MegaWinAnimation = WinCelebration("MegaWin", 6f);
+		root.UltraWinAnimation = WinCelebration("EpicWin", 8f);
+		root.MiniJackpotWinAnimation = WinCelebration("MiniJackpotWin", 2f);
+		root.MajorJackpotWinAnimation = WinCelebration("MajorJackpotWin", 2f);
+		root.GrandJackpotWinAnimation = WinCelebration("GrandJackpotWin", 2f);
+		SimpleTransition bigWin = Transition(root, "EnterBigWin", null);
+		bigWin.Steps[0].Swappable = true;
+		root.Transitions = (root.Transitions ?? new SimpleTransition[0]).Append(bigWin).ToArray();
+		TextAsset freeSpins = Data(name + "_FreeSpin");
+		if (freeSpins != null)
+		{
+			FreeSpins(root, freeSpins);
+		}
 		if (root.PhysicalConfigAsset != null)
 		{
 			using (MemoryStream stream = new MemoryStream(root.PhysicalConfigAsset.bytes))
@@ -77,6 +92,45 @@ public static partial class Scenes
 		}, typeof(IndividualMachineInfoPanel));
 	}
 
+	// A machine with free spins (its config <name>_FreeSpin): their reels (a copy of the machine's view, shown while they last),
+	// the transitions into them and out of them with the summary of their win, and the machine's own minimal bottom bar.
+	static void FreeSpins(SimpleMachineRoot root, TextAsset config)
+	{
+		GameObject view = (GameObject)Object.Instantiate(root.MainMachineView.gameObject, root.transform);
+		view.name = "FreeSpinView";
+		root.SecondaryMachines = new List<SimpleMachineRoot.SecondaryMachine> { new SimpleMachineRoot.SecondaryMachine { ConfigSuffix = "_FreeSpin", ConfigAsset = config, View = view.GetComponent<SimpleMachineView>(), MachineFeatures = new List<GenericFeatureSetupScript>() } };
+		GameObject intro = Prefab("FreeSpinsIntro", go => Text(go, "FreeSpinsIntroText", "FREE SPINS"));
+		GameObject summary = Prefab("FreeSpinsSummary", go => go.GetComponent<CreditAmountTarget>().TextField = Text(go, "FreeSpinsWinText"), typeof(CreditAmountTarget));
+		root.Transitions = root.Transitions.Append(Transition(root, "EnterFreeSpin", intro)).Append(Transition(root, "ExitFreeSpin", summary)).ToArray();
+		root.BottomUIOverride = EngineLoop.BuildAsset(() =>
+		{
+			GameObject go = Prefab("MinimalBottomUI", null, typeof(MinimalBottomUI));
+			go.GetComponent<MinimalBottomUI>().WinAnimationSymbol = Prefab("WinAnimationSymbol", symbol => Text(symbol, "WinAmountText"), typeof(WinAmountSymbol));
+			FillAll(go);
+			return go.GetComponent<MinimalBottomUI>();
+		});
+		root.BottomUIText = "3 BONUS PAY 5 FREE SPINS";
+	}
+
+	static SimpleTransition Transition(SimpleMachineRoot root, string name, GameObject shown)
+	{
+		SimpleTransition transition = Part<SimpleTransition>(root.gameObject, name);
+		transition.Root = root;
+		transition.Steps = new List<SimpleTransition.TransitionStep> { new SimpleTransition.TransitionStep { DurationSeconds = 2f, PrefabToSpawn = shown == null ? new GameObject[0] : new[] { shown } } };
+		return transition;
+	}
+
+	// A big, mega or epic win's celebration (shown by the EnterBigWin transition): its banner and the counted-up win amount.
+	static SimpleMachineRoot.WinAnimation WinCelebration(string name, float duration)
+	{
+		return new SimpleMachineRoot.WinAnimation { Duration = duration, Prefab = Prefab(name, go =>
+		{
+			Child(go, "Banner", typeof(tk2dSprite));
+			CreditAmountTarget amount = Part<CreditAmountTarget>(go, "WinAmount");
+			amount.TextField = Text(amount.gameObject, "WinAmountText");
+		}) };
+	}
+
 	// A symbol's win animation (loaded by its machine and art name): its static and animated parts.
 	static void WinAnimation(string path)
 	{
@@ -98,6 +152,17 @@ public static partial class Scenes
 		Text(dialog.Slot2Button.gameObject, "Price2");
 		dialog.SeeMoreButton = Button(go, "SeeMoreButton");
 		dialog.XButton = Button(go, "OutOfCreditsCloseButton");
+	}
+
+	// The progressive machine's bet choice: the qualifying and the lower bet, each on its button, and the grand jackpot.
+	static void ProgressiveBet(GameObject go)
+	{
+		SimpleProgressiveBetDialog dialog = go.GetComponent<SimpleProgressiveBetDialog>();
+		dialog.QualifyingBtn = Button(go, "QualifyingBetButton");
+		Text(dialog.QualifyingBtn.gameObject, "QualifyingBet");
+		dialog.NonQualifyingBtn = Button(go, "NonQualifyingBetButton");
+		Text(dialog.NonQualifyingBtn.gameObject, "NonQualifyingBet");
+		dialog.GrandJackpotText = Text(go, "GrandJackpotText");
 	}
 
 	// The classic machine UI: bet -/+/max, spin, lobby, info, menu and buy buttons, credit/bet/win counters, the level bar.
