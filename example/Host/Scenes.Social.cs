@@ -1,6 +1,6 @@
 // The social part of the start: the lobby's Facebook object (connect, gift and inbox buttons, gift badge), the Facebook
-// login prompt and gift dialog with their friend and gift cells, and in the persisted elements the bundle tracker label
-// and the admin page's controller (its pages draw with OnGUI once its state leaves OFF).
+// login prompt and gift dialog with their friend and gift cells, and in the persisted elements the admin page's
+// controller (its pages draw with OnGUI once its state leaves OFF; the boot part adds the bundle tracker its misc page reads).
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -27,10 +27,8 @@ public static partial class Scenes
 		PersistedLogicManager manager = scene.name == "PersistedElements" ? Object.FindObjectOfType<PersistedLogicManager>() : null;
 		if (manager != null)
 		{
-			// Found by name (Util, AdminMiscPage); its label starts hidden.
-			Child(manager.gameObject, "BundleTracker", typeof(GUIText), typeof(BundleTracker));
 			Child(manager.gameObject, "Admin", typeof(AdminController)).GetComponent<AdminController>().UI = manager.UI;
-			// The UI's own text dialog waits hidden (the game shows its dialogs from prefabs): its buttons' names are the gift dialogs'.
+			// The UI's own text dialog waits hidden, as the game shows its dialogs from prefabs.
 			manager.UI.GenericTextDialog.gameObject.SetActive(false);
 		}
 	}

@@ -22,8 +22,10 @@ namespace Game.Tests.Jobs
 			return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
 		}
 
+		// A start is a new process: the Facebook manager keeps no user of an earlier game.
 		static void ToLobby(string userFile)
 		{
+			typeof(FacebookManager).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 			Environment.SetEnvironmentVariable("GAME_FB_USER", userFile);
 			GameRun.ToLobby();
 		}
@@ -117,7 +119,7 @@ namespace Game.Tests.Jobs
 			Program.Click("GiftButton");
 			Assert.True(GameRun.RunUntil(() => Active<GenericDialog>() != null, 3f));
 			Assert.Equal("You need to be logged into Facebook to send and receive gifts.", Active<GenericDialog>().BodyText.text);
-			Program.Click("ActionButton");
+			Program.Click("DialogOkButton");
 			Assert.True(GameRun.RunUntil(() => Shown("LoginButton"), 3f));
 			Program.Click("LoginButton");
 			GameRun.RunUntil(() => false, 2f);
