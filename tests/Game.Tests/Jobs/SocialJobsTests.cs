@@ -22,16 +22,10 @@ namespace Game.Tests.Jobs
 			return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
 		}
 
-		// The game saves on a thread of its own a second after the save call: each test waits for the saves before and after
-		// it, so that a start's new player isn't the one of the test before.
-		static void SaveSettles()
-		{
-			System.Threading.Thread.Sleep(1500);
-		}
-
+		// A start is a new process: the Facebook manager keeps no user of an earlier game.
 		static void ToLobby(string userFile)
 		{
-			SaveSettles();
+			typeof(FacebookManager).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 			Environment.SetEnvironmentVariable("GAME_FB_USER", userFile);
 			GameRun.ToLobby();
 		}
@@ -81,7 +75,6 @@ namespace Game.Tests.Jobs
 			finally
 			{
 				Environment.SetEnvironmentVariable("GAME_FB_USER", null);
-				SaveSettles();
 			}
 		}
 
@@ -115,7 +108,6 @@ namespace Game.Tests.Jobs
 			finally
 			{
 				Environment.SetEnvironmentVariable("GAME_FB_USER", null);
-				SaveSettles();
 			}
 		}
 
@@ -127,14 +119,13 @@ namespace Game.Tests.Jobs
 			Program.Click("GiftButton");
 			Assert.True(GameRun.RunUntil(() => Active<GenericDialog>() != null, 3f));
 			Assert.Equal("You need to be logged into Facebook to send and receive gifts.", Active<GenericDialog>().BodyText.text);
-			Program.Click("ActionButton");
+			Program.Click("DialogOkButton");
 			Assert.True(GameRun.RunUntil(() => Shown("LoginButton"), 3f));
 			Program.Click("LoginButton");
 			GameRun.RunUntil(() => false, 2f);
 			Assert.False(UserManager.Instance.User.IsFBUser);
 			Assert.Equal(credits, UserManager.Instance.User.Credits);
 			Assert.True(Shown("FacebookButton"));
-			SaveSettles();
 		}
 
 		// Nothing in the game opens the admin page: the test opens it as a debug build's trigger would, and clicks its buttons.
@@ -158,7 +149,6 @@ namespace Game.Tests.Jobs
 			GUI.Click("X");
 			EngineLoop.Step();
 			Assert.Equal(AdminState.OFF, admin.State);
-			SaveSettles();
 		}
 	}
 }
