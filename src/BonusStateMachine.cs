@@ -160,6 +160,8 @@ public class BonusStateMachine : ScreenStateMachine
 		else if (Machine is PyramidProgressiveMachine)
 		{
 			m_picks = ((PyramidProgressiveMachine)Machine).GetResult(User, m_random, out hidden);
+			// A new round starts from a whole pyramid.
+			((IProgressiveBonusView)View).Reset();
 			((IProgressiveBonusView)View).InitWinnings(new Queue<Resource>(m_picks), hidden);
 		}
 		else if (Machine is FindPairBonusMachine)

@@ -33,6 +33,7 @@ public static partial class Scenes
 	{
 		{ "PickAPrize", PickRandomView }, { "FindAPair", FindPairView }, { "HiLoCards", HiLoView }, { "DealOrNoDeal", DealView },
 		{ "MoneyBags", MoneyBagsView }, { "TripleWheel", TripleWheelView },
+		{ "Pyramid", PyramidView },
 	};
 
 	// The machine loader has registered every machine's scene (Scenes.Machines): the classic ones are built as GameLogic scenes.
@@ -222,6 +223,29 @@ public static partial class Scenes
 		view.WinDialog = Child(go, "WinDialog");
 		view.WinText = Text(view.WinDialog, "WinText");
 		view.CloseButton = Button(view.WinDialog, "CloseButton");
+		return view;
+	}
+
+	// The pyramid: its rows of amulets (bottom row first, one for each item of the config's row), each row's progress
+	// animation, and what a pick turns up (a sprite with its text and animations).
+	static BonusView PyramidView(GameObject go)
+	{
+		PyramidProgressiveBonusView view = go.AddComponent<PyramidProgressiveBonusView>();
+		int[] sizes = { 5, 4, 3, 3, 2, 1 };
+		tk2dUIItem[][] rows = sizes.Select((n, row) => Enumerable.Range(0, n).Select(i =>
+		{
+			tk2dUIItem item = Child(go, "Amulet" + row + "_" + i, typeof(tk2dUIItem), typeof(tk2dSprite)).GetComponent<tk2dUIItem>();
+			item.transform.localPosition = new Vector3(i * 2f, row * 2f, 0f);
+			return item;
+		}).ToArray()).ToArray();
+		view.Row0 = rows[0];
+		view.Row1 = rows[1];
+		view.Row2 = rows[2];
+		view.Row3 = rows[3];
+		view.Row4 = rows[4];
+		view.Row5 = rows[5];
+		view.ProgressRowAnimations = sizes.Select((n, row) => Child(go, "ProgressRow" + row)).ToArray();
+		view.ResultPrefab = Prefab("PyramidResult", r => { Text(r, "Value"); FillAll(r); }, typeof(tk2dSprite), typeof(ProgressiveResultItem));
 		return view;
 	}
 

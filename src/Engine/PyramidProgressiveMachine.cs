@@ -20,23 +20,22 @@ namespace Engine
 			return Config.BetResource;
 		}
 
-		// The picks in order (not paid yet); nonWinnings: what stays hidden on the last row played.
+		// The picks in order (not paid yet); nonWinnings: what stays hidden, row by row (the rest of each row played, then the rows not reached).
 		public Queue<Resource> GetResult(User user, Random random, out Queue<Resource> nonWinnings)
 		{
 			List<Resource> picks = new List<Resource>();
-			nonWinnings = new Queue<Resource>();
+			List<Resource> hidden = new List<Resource>();
+			bool playing = true;
 			foreach (List<Resource> level in Config.Levels)
 			{
 				List<Resource> row = level.OrderBy(i => random.Next()).Select(i => new Resource { Name = i.Name, Count = i.Name == "Credits" ? i.Count * user.BetAmount : i.Count }).ToList();
-				int end = row.FindIndex(r => r.Name != "Credits");
-				int count = end < 0 ? row.Count : end + 1;
+				int end = playing ? row.FindIndex(r => r.Name != "Credits") : -1;
+				int count = !playing ? 0 : end < 0 ? row.Count : end + 1;
 				picks.AddRange(row.Take(count));
-				nonWinnings = new Queue<Resource>(row.Skip(count));
-				if (end < 0 || row[end].Name != "MoveUp")
-				{
-					break;
-				}
+				hidden.AddRange(row.Skip(count));
+				playing = playing && end >= 0 && row[end].Name == "MoveUp";
 			}
+			nonWinnings = new Queue<Resource>(hidden);
 			return new Queue<Resource>(picks);
 		}
 

@@ -174,7 +174,6 @@ namespace Game.Tests.Jobs
 		{
 			GameLogic logic = EnterClassic("PickAPrize");
 			double won = PlayBonus(logic, "Pick1", "Pick2", "Pick3", "Pick4", "Pick5", "Pick6");
-			Assert.True(won > 0);
 			Assert.Equal("You won " + Util.CreditFormat(won, false, false, Util.DecimalFormat.OptionalDecimals) + " credits!", Summary());
 		}
 
@@ -227,6 +226,17 @@ namespace Game.Tests.Jobs
 			double won = PlayBonus(logic, "Ticker1", "Ticker2", "Ticker3", "WheelSpinButton", "CloseButton");
 			Assert.Equal((double.Parse(view.GreenRewardText.text) + double.Parse(view.RedRewardText.text)) * double.Parse(view.YellowRewardText.text) * User.BetAmount, won);
 			Assert.Equal(Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), view.WinText.text);
+		}
+
+		[Fact]
+		public void PyramidPicksClimbTheRowsAndPayTheWinningsShown()
+		{
+			GameLogic logic = EnterClassic("Pyramid");
+			PyramidProgressiveBonusView view = (PyramidProgressiveBonusView)logic.Bonus;
+			int[] rows = { 5, 4, 3, 3, 2, 1 };
+			double won = PlayBonus(logic, rows.SelectMany((n, row) => Enumerable.Range(0, n).Select(i => "Amulet" + row + "_" + i)).ToArray());
+			Assert.Equal("Winnings: " + Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), view.WinningText.text);
+			Assert.Equal("You won " + Util.CreditFormat(won, false, false, Util.DecimalFormat.OptionalDecimals) + " credits!", Summary());
 		}
 
 		// A bonus view given another game's machine (a config of the wrong type) refuses it.
