@@ -13,6 +13,7 @@ namespace Game.Tests.Jobs
 		public void TheCarouselsBannerOfAMachineAboveThePlayersLevelOpensItsLockDialogAndLoadsNothing()
 		{
 			GameRun.ToLobby();
+			Program.Click("LobbyTab_Video");
 			MachineCarouselLogic banner = Object.FindObjectOfType<MachineCarouselLogic>();
 			Assert.True(GameRun.RunUntil(() => banner.transform.localPosition.x == 0f && banner.transform.parent.localPosition.x == 0f));
 			GameRun.CloseDialogs();
@@ -31,7 +32,8 @@ namespace Game.Tests.Jobs
 		{
 			GameRun.ToLobby();
 			GameRun.CloseDialogs();
-			Program.Click("MenuButton");
+			// The lobby shows the small menu button beside the piggy bank when that experiment is on.
+			Program.Click(Object.FindObjectOfType<LobbyOrthoLogic>().MenuButtonSM.gameObject.activeSelf ? "MenuButtonSM" : "MenuButton");
 			MenuDialog menu = null;
 			Assert.True(GameRun.RunUntil(() => (menu = Object.FindObjectOfType<MenuDialog>()) != null, 5f));
 			Assert.False(menu.HelpButton.gameObject.activeSelf);
