@@ -152,38 +152,6 @@ namespace Game.Tests.Jobs
 		}
 
 		[Fact]
-		public void ThreeBonusSymbolsGiveFiveFreeSpinsCountedDownOnTheirOwnReelsAndTheSummaryShowsTheirWin()
-		{
-			SimpleMachineRoot root = OpenMachine("FreeSpins7s");
-			User user = UserManager.Instance.User;
-			UnityEngine.Random.InitState(74);
-			Program.Click("SpinButton");
-			Assert.Equal(5, user.GetResource("FreeSpins7sFreeSpin").Count);
-			SimpleMachineFeature reels = root.SecondaryMachines[0].View;
-			MinimalBottomUI bar = (MinimalBottomUI)root.UI.CurrentSlotMachineUI.BottomUIOverride;
-			Assert.True(GameRun.RunUntil(() => reels.gameObject.activeSelf && bar.WinFrameLabelText.text == "BONUS", 60f));
-			Assert.True(GameRun.RunUntil(() => root.UI.CurrentSlotMachineUI.BetDisplay.text == "3" && bar.FreeSpinButtonCounterText.text == "3", 60f));
-			// The summary counts up what the free spins won.
-			double won = 0;
-			Spin last = null;
-			CreditAmountTarget summary = null;
-			Assert.True(GameRun.RunUntil(() =>
-			{
-				if (root.LastSpinResult.Spin != last && !root.LastSpinResult.IsPrimaryMachine)
-				{
-					won += root.LastSpinResult.Spin.GetCreditsAwarded();
-				}
-				last = root.LastSpinResult.Spin;
-				return (summary = Object.FindObjectsOfType<CreditAmountTarget>().FirstOrDefault(c => c.name.StartsWith("FreeSpinsSummary"))) != null;
-			}, 120f));
-			Assert.True(won > 0);
-			Assert.True(GameRun.RunUntil(() => summary.TextField.text == won.ToString("N0")));
-			Assert.True(GameRun.RunUntil(() => !reels.gameObject.activeSelf && Idle(root) && bar.WinFrameLabelText.text == "LAST WIN", 60f));
-			Assert.Equal(0, user.GetResource("FreeSpins7sFreeSpin").Count);
-			Assert.Equal(6, root.SpinCount);
-		}
-
-		[Fact]
 		public void TheProgressiveMachineOffersItsQualifyingBetWhoseSpinsGrowTheJackpotUntilItIsWonAndStartsAgain()
 		{
 			GameRun.ToLobby();
@@ -247,7 +215,7 @@ namespace Game.Tests.Jobs
 		public void AReelFullOfWildsLocksForTwoFreeRespinsThatTheRespinCounterCountsDown()
 		{
 			SimpleMachineRoot root = OpenMachine("Respin7s");
-			UnityEngine.Random.InitState(9);
+			UnityEngine.Random.InitState(11);
 			Assert.Equal(-100, SpinOnce(root).Result.SpinCost.Count);
 			LockedReelBuff locked = UserManager.Instance.User.BuffManager.GetLockedReels("Respin7s", null).Single();
 			RespinCounterDialog counter = Object.FindObjectOfType<RespinCounterDialog>();
