@@ -42,6 +42,19 @@ namespace Game.Tests.Jobs
 			return root;
 		}
 
+		// Back in the lobby the sale opens; the dialogs queued before it (a level-up's email request, an intervention) are closed.
+		static bool SaleOpens()
+		{
+			return GameRun.RunUntil(() =>
+			{
+				foreach (DialogView shown in UnityEngine.Object.FindObjectsOfType<DialogView>().Where(d => d.gameObject.activeInHierarchy && !(d is SaleDialog)).ToList())
+				{
+					shown.Close();
+				}
+				return Active<SaleDialog>() != null && Active<SaleDialog>().PercentageDiscount.text != "";
+			}, 30f);
+		}
+
 		static void Spin(SimpleMachineRoot root)
 		{
 			Program.Click("SpinButton");
@@ -106,6 +119,30 @@ namespace Game.Tests.Jobs
 		}
 
 		[Fact]
+		public void TheSaleOfLevelTwoOpensInTheLobbyWithItsExtraCreditsAndASalePackageIsCreditedWhenPaid()
+		{
+			SimpleMachineRoot root = OpenMachine();
+			User user = UserManager.Instance.User;
+			for (int i = 0; i < 5 && user.Level.LevelNum < 2; i++)
+			{
+				Spin(root);
+			}
+			Program.Click("BackButton");
+			Assert.True(SaleOpens());
+			SaleDialog sale = Active<SaleDialog>();
+			Assert.Equal("LevelUpSale", SaleManager.Instance.ActiveSale.Key);
+			Assert.Equal("50%", sale.PercentageDiscount.text);
+			Assert.Equal("$4.99", sale.PurchaseButtons[0].GetComponent<GenericButton>().ButtonText);
+			Assert.Equal("WAS $6.99", sale.WasCost[0].text);
+			Assert.StartsWith("23:5", sale.SaleTimer.text);
+			double credits = user.Credits;
+			IAP.AllowNextPurchase = true;
+			Program.Click("SaleBuy1");
+			Assert.True(GameRun.RunUntil(() => Shown("CelebrationCloseButton"), 5f));
+			Assert.Equal(sale.CreditAmount[0].text, (user.Credits - credits).ToString("N0"));
+		}
+
+		[Fact]
 		public void APaidPurchaseIsFollowedByTheSpecialOfferOfItsPackageWithExtraCredits()
 		{
 			SpecialOfferDialog offer = PaidPurchaseToOffer();
@@ -116,6 +153,31 @@ namespace Game.Tests.Jobs
 			Program.Click("OfferCloseButton");
 			Assert.True(GameRun.RunUntil(() => Active<SpecialOfferDialog>() == null, 3f));
 			Assert.Equal("ThankYouOffer", SpecialOfferManager.Instance.LastActiveOffer.Key);
+		}
+
+		[Fact]
+		public void AtLevelThreeTheLobbyOpensTheSpecialDealWhoseButtonAndTimerStandInForTheBuyButton()
+		{
+			SimpleMachineRoot root = OpenMachine();
+			for (int i = 0; i < 10 && UserManager.Instance.User.Level.LevelNum < 3; i++)
+			{
+				Spin(root);
+			}
+			Program.Click("BackButton");
+			Assert.True(SaleOpens());
+			Program.Click("SaleCloseButton");
+			Assert.True(GameRun.RunUntil(() => Shown("OfferBuyButton"), 10f));
+			SpecialDealDialog deal = Active<SpecialDealDialog>();
+			Assert.Equal("100", deal.PercentageDiscount.text);
+			Assert.Equal("$9.99", deal.WasDollarCost.text + deal.WasCentCost.text);
+			Assert.Equal("$4.99", deal.NowDollarCost.text + deal.NowCentCost.text);
+			Assert.StartsWith("59:", deal.Timer.Text.text);
+			Assert.True(Shown("DealButton") && Shown("BuyWithDealButton"));
+			Assert.False(Shown("BuyButton"));
+			Program.Click("OfferCloseButton");
+			Assert.True(GameRun.RunUntil(() => Active<SpecialDealDialog>() == null, 3f));
+			Program.Click("DealButton");
+			Assert.True(GameRun.RunUntil(() => Active<SpecialDealDialog>() != null, 3f));
 		}
 
 		[Fact]

@@ -215,7 +215,10 @@ namespace Game.Tests.Jobs
 			}
 			finally
 			{
+				// The game keeps these for its process (a completed stage holds back the lobby's sale): the next test's player
+				// has neither.
 				MissionManager.Instance.PauseActiveMission();
+				StageManager.Instance.LastCompletedStage = null;
 			}
 		}
 	}
