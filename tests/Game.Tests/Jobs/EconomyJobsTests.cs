@@ -11,23 +11,13 @@ namespace Game.Tests.Jobs
 	[Collection("Engine")]
 	public class EconomyJobsTests
 	{
-		static T Active<T>() where T : Component
-		{
-			return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
-		}
-
-		static bool Shown(string name)
-		{
-			return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
-		}
-
 		// A new player in the lobby, past the daily bonus and the game event, opens the store from the credit button.
 		static VIPPurchaseDialog OpenStore()
 		{
 			GameRun.ToLobby();
 			Program.Click("BuyButton");
-			Assert.True(GameRun.RunUntil(() => Active<VIPPurchaseDialog>() != null, 5f));
-			return Active<VIPPurchaseDialog>();
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<VIPPurchaseDialog>() != null, 5f));
+			return GameRun.Active<VIPPurchaseDialog>();
 		}
 
 		// A new player in the classic machine, past the lobby's and the machine's dialogs.
@@ -36,7 +26,7 @@ namespace Game.Tests.Jobs
 			GameRun.ToLobby();
 			Program.Click("Card_Classic7s");
 			SimpleMachineRoot root = null;
-			Assert.True(GameRun.RunUntil(() => (root = Active<SimpleMachineRoot>()) != null && root.Logic != null && root.UI.CurrentSlotMachineUI != null));
+			Assert.True(GameRun.RunUntil(() => (root = GameRun.Active<SimpleMachineRoot>()) != null && root.Logic != null && root.UI.CurrentSlotMachineUI != null));
 			GameRun.RunUntil(() => false, 2f);
 			GameRun.CloseDialogs();
 			return root;
@@ -51,7 +41,7 @@ namespace Game.Tests.Jobs
 				{
 					shown.Close();
 				}
-				return Active<SaleDialog>() != null && Active<SaleDialog>().PercentageDiscount.text != "";
+				return GameRun.Active<SaleDialog>() != null && GameRun.Active<SaleDialog>().PercentageDiscount.text != "";
 			}, 30f);
 		}
 
@@ -67,12 +57,12 @@ namespace Game.Tests.Jobs
 			OpenStore();
 			IAP.AllowNextPurchase = true;
 			Program.Click("Buy6");
-			Assert.True(GameRun.RunUntil(() => Shown("CelebrationCloseButton"), 5f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CelebrationCloseButton"), 5f));
 			Program.Click("CelebrationCloseButton");
-			Assert.True(GameRun.RunUntil(() => Shown("VIPCloseButton"), 5f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("VIPCloseButton"), 5f));
 			Program.Click("VIPCloseButton");
-			Assert.True(GameRun.RunUntil(() => Shown("OfferBuyButton"), 5f));
-			return Active<SpecialOfferDialog>();
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("OfferBuyButton"), 5f));
+			return GameRun.Active<SpecialOfferDialog>();
 		}
 
 		[Fact]
@@ -83,13 +73,13 @@ namespace Game.Tests.Jobs
 			Assert.Equal("$4", store.PackageRows[5].ButtonDollarText.text);
 			double credits = UserManager.Instance.User.Credits;
 			Program.Click("Buy6");
-			Assert.True(GameRun.RunUntil(() => Shown("MessageCloseButton"), 5f));
-			PurchaseExecutor executor = Active<PurchaseExecutor>();
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("MessageCloseButton"), 5f));
+			PurchaseExecutor executor = GameRun.Active<PurchaseExecutor>();
 			Assert.Equal("PURCHASE FAILED", executor.MessageDialog.Title.text);
 			Assert.Equal(credits, UserManager.Instance.User.Credits);
 			Assert.Equal("credits_499", PlatformConstants.PurchaseManager.LastCancelledPackage.Name);
 			Program.Click("MessageCloseButton");
-			Assert.True(GameRun.RunUntil(() => Active<PurchaseExecutor>() == null, 3f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<PurchaseExecutor>() == null, 3f));
 		}
 
 		[Fact]
@@ -100,9 +90,9 @@ namespace Game.Tests.Jobs
 			double granted = store.PackageRows[5].Credits;
 			IAP.AllowNextPurchase = true;
 			Program.Click("Buy6");
-			Assert.True(GameRun.RunUntil(() => Shown("CelebrationCloseButton"), 5f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CelebrationCloseButton"), 5f));
 			Assert.Equal(credits + granted, UserManager.Instance.User.Credits);
-			Assert.Equal(string.Format("{0:n0}", granted), Active<PurchaseCelebrationDialog>().CreditsText.text);
+			Assert.Equal(string.Format("{0:n0}", granted), GameRun.Active<PurchaseCelebrationDialog>().CreditsText.text);
 			Assert.Equal(499, UserManager.Instance.User.GetResource("LastPurchase").Count);
 		}
 
@@ -112,7 +102,7 @@ namespace Game.Tests.Jobs
 			OpenStore();
 			IAP.AllowNextPurchase = true;
 			Program.Click("Buy6");
-			Assert.True(GameRun.RunUntil(() => Shown("CelebrationCloseButton"), 5f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CelebrationCloseButton"), 5f));
 			Assert.Equal(500, VIPUserEx.GetVIPPoints(UserManager.Instance.User));
 			Assert.Equal(1, VIPUserEx.CalculateVIPTier(UserManager.Instance.User));
 			Assert.Equal("Silver", PlatformConstants.GetConfig<VIPConfig>().Tiers[1].Name);
@@ -129,7 +119,7 @@ namespace Game.Tests.Jobs
 			}
 			Program.Click("BackButton");
 			Assert.True(SaleOpens());
-			SaleDialog sale = Active<SaleDialog>();
+			SaleDialog sale = GameRun.Active<SaleDialog>();
 			Assert.Equal("LevelUpSale", SaleManager.Instance.ActiveSale.Key);
 			Assert.Equal("50%", sale.PercentageDiscount.text);
 			Assert.Equal("$4.99", sale.PurchaseButtons[0].GetComponent<GenericButton>().ButtonText);
@@ -138,7 +128,7 @@ namespace Game.Tests.Jobs
 			double credits = user.Credits;
 			IAP.AllowNextPurchase = true;
 			Program.Click("SaleBuy1");
-			Assert.True(GameRun.RunUntil(() => Shown("CelebrationCloseButton"), 5f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CelebrationCloseButton"), 5f));
 			Assert.Equal(sale.CreditAmount[0].text, (user.Credits - credits).ToString("N0"));
 		}
 
@@ -151,7 +141,7 @@ namespace Game.Tests.Jobs
 			Assert.Equal("$14.99", offer.WasDollarCost.text + offer.WasCentCost.text);
 			Assert.Equal("$9.99", offer.NowDollarCost.text + offer.NowCentCost.text);
 			Program.Click("OfferCloseButton");
-			Assert.True(GameRun.RunUntil(() => Active<SpecialOfferDialog>() == null, 3f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<SpecialOfferDialog>() == null, 3f));
 			Assert.Equal("ThankYouOffer", SpecialOfferManager.Instance.LastActiveOffer.Key);
 		}
 
@@ -166,18 +156,18 @@ namespace Game.Tests.Jobs
 			Program.Click("BackButton");
 			Assert.True(SaleOpens());
 			Program.Click("SaleCloseButton");
-			Assert.True(GameRun.RunUntil(() => Shown("OfferBuyButton"), 10f));
-			SpecialDealDialog deal = Active<SpecialDealDialog>();
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("OfferBuyButton"), 10f));
+			SpecialDealDialog deal = GameRun.Active<SpecialDealDialog>();
 			Assert.Equal("100", deal.PercentageDiscount.text);
 			Assert.Equal("$9.99", deal.WasDollarCost.text + deal.WasCentCost.text);
 			Assert.Equal("$4.99", deal.NowDollarCost.text + deal.NowCentCost.text);
 			Assert.StartsWith("59:", deal.Timer.Text.text);
-			Assert.True(Shown("DealButton") && Shown("BuyWithDealButton"));
-			Assert.False(Shown("BuyButton"));
+			Assert.True(GameRun.Shown("DealButton") && GameRun.Shown("BuyWithDealButton"));
+			Assert.False(GameRun.Shown("BuyButton"));
 			Program.Click("OfferCloseButton");
-			Assert.True(GameRun.RunUntil(() => Active<SpecialDealDialog>() == null, 3f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<SpecialDealDialog>() == null, 3f));
 			Program.Click("DealButton");
-			Assert.True(GameRun.RunUntil(() => Active<SpecialDealDialog>() != null, 3f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<SpecialDealDialog>() != null, 3f));
 		}
 
 		[Fact]
@@ -191,14 +181,14 @@ namespace Game.Tests.Jobs
 			Assert.Equal(2 * user.BetAmount * 0.1, bank, 6);
 			GameRun.CloseDialogs();
 			Program.Click("PiggyBankButton");
-			Assert.True(GameRun.RunUntil(() => Shown("PiggyBuyButton"), 5f));
-			PiggyBankCollectDialog dialog = Active<PiggyBankCollectDialog>();
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("PiggyBuyButton"), 5f));
+			PiggyBankCollectDialog dialog = GameRun.Active<PiggyBankCollectDialog>();
 			Assert.Equal(bank.ToString("n0"), dialog.AmountText.text);
 			Assert.Equal("$2.99", dialog.PriceText.text);
 			double credits = user.Credits;
 			IAP.AllowNextPurchase = true;
 			Program.Click("PiggyBuyButton");
-			Assert.True(GameRun.RunUntil(() => Shown("CelebrationCloseButton"), 5f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CelebrationCloseButton"), 5f));
 			Assert.Equal(credits + bank, user.Credits);
 			Assert.Equal(0, user.MoneyInThePiggyBank);
 			Assert.Equal(1, user.PiggyBanksPurchased["piggybank_299"]);
@@ -211,32 +201,32 @@ namespace Game.Tests.Jobs
 			User user = UserManager.Instance.User;
 			IAP.AllowNextPurchase = true;
 			Program.Click("OfferBuyButton");
-			Assert.True(GameRun.RunUntil(() => Shown("CelebrationCloseButton"), 5f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CelebrationCloseButton"), 5f));
 			Assert.Equal(1, user.GetResource("PurchaseSweetenerToken").Count);
 			Program.Click("CelebrationCloseButton");
-			Assert.True(GameRun.RunUntil(() => Shown("WheelSpinButton"), 5f));
-			WheelPurchaseSweetener wheel = Active<WheelPurchaseSweetener>();
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("WheelSpinButton"), 5f));
+			WheelPurchaseSweetener wheel = GameRun.Active<WheelPurchaseSweetener>();
 			Assert.Equal("3,145,000", wheel.PurchaseAmount.text);
 			double credits = user.Credits;
 			Program.Click("WheelSpinButton");
-			Assert.True(GameRun.RunUntil(() => Shown("WheelCloseButton"), 30f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("WheelCloseButton"), 30f));
 			double won = user.Credits - credits;
 			Assert.Contains(won / 3145000, new[] { 0.25, 0.5, 1 });
 			Assert.Equal(won.ToString("N0"), wheel.WinText.text);
 			Assert.Equal(0, user.GetResource("PurchaseSweetenerToken").Count);
 			Program.Click("WheelCloseButton");
-			Assert.True(GameRun.RunUntil(() => Active<WheelPurchaseSweetener>() == null, 3f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<WheelPurchaseSweetener>() == null, 3f));
 		}
 
 		[Fact]
 		public void TheScratcherEventGrantsItsFreeScratchersOnceADayAndShowsTheLobbyButton()
 		{
 			GameRun.ToLobby();
-			Assert.True(Shown("ScratcherButton"));
+			Assert.True(GameRun.Shown("ScratcherButton"));
 			Assert.Equal(3, UserManager.Instance.User.GetResource("Scratcher_LuckyScratch").Count);
 			UserManager.Instance.Save(true);
 			GameRun.Start(false);
-			Assert.True(GameRun.RunUntil(() => Shown("ScratcherButton"), 60f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("ScratcherButton"), 60f));
 			Assert.Equal(3, UserManager.Instance.User.GetResource("Scratcher_LuckyScratch").Count);
 		}
 	}

@@ -11,16 +11,6 @@ namespace Game.Tests.Jobs
 	[Collection("Engine")]
 	public class EventJobsTests
 	{
-		static T Active<T>() where T : Component
-		{
-			return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
-		}
-
-		static bool Shown(string name)
-		{
-			return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
-		}
-
 		// Runs frames until the condition holds, giving the web requests (real time) their time: at most the given real seconds.
 		static bool Until(Func<bool> condition, double seconds = 20)
 		{
@@ -46,18 +36,18 @@ namespace Game.Tests.Jobs
 				{
 					other.Close();
 				}
-				return Active<T>() != null;
+				return GameRun.Active<T>() != null;
 			}));
 			// Its Start runs before the next frame's Update.
 			EngineLoop.Step();
-			return Active<T>();
+			return GameRun.Active<T>();
 		}
 
 		// A new player: the lobby opens with the daily bonus first, collected; the dialogs queued behind it follow.
 		static void ToLobbyPastDailyBonus()
 		{
 			GameRun.Start();
-			Assert.True(Until(() => Shown("CollectButton")));
+			Assert.True(Until(() => GameRun.Shown("CollectButton")));
 			Program.Click("CollectButton");
 		}
 
@@ -66,16 +56,16 @@ namespace Game.Tests.Jobs
 		{
 			ToLobbyPastDailyBonus();
 			GameEvent ev = GameEventManager.Instance.ActiveEvent;
-			Assert.True(Until(() => Active<GameEventDialog>() != null));
+			Assert.True(Until(() => GameRun.Active<GameEventDialog>() != null));
 			Program.Click("EventCloseButton");
-			Assert.True(Until(() => Active<GameEventDialog>() != null && Active<GameEventDialog>().ComingSoon.text == ev.ComingSoon));
-			GameEventDialog dialog = Active<GameEventDialog>();
+			Assert.True(Until(() => GameRun.Active<GameEventDialog>() != null && GameRun.Active<GameEventDialog>().ComingSoon.text == ev.ComingSoon));
+			GameEventDialog dialog = GameRun.Active<GameEventDialog>();
 			Assert.Equal("HappyHour", ev.Key);
 			Assert.Equal(ev.ComingSoon, dialog.ComingSoon.text);
 			Assert.EndsWith("Days Remaining", dialog.TimeRemaining.text);
 			Assert.True(UserManager.Instance.User.Dates.ContainsKey(ev.GetDialogSeenKey()));
 			Program.Click("EventCloseButton");
-			Assert.True(Until(() => Active<GameEventDialog>() == null));
+			Assert.True(Until(() => GameRun.Active<GameEventDialog>() == null));
 		}
 
 		[Fact]
@@ -94,8 +84,8 @@ namespace Game.Tests.Jobs
 			ToLobbyPastDailyBonus();
 			PromotionEvent first = GameEventManager.Instance.ActivePromotionEvents().Single();
 			Assert.Equal("StoreWeek", first.Key);
-			Assert.True(Until(() => Active<GameEventDialog>() != null));
-			Assert.Equal(first.ComingSoon, Active<GameEventDialog>().ComingSoon.text);
+			Assert.True(Until(() => GameRun.Active<GameEventDialog>() != null));
+			Assert.Equal(first.ComingSoon, GameRun.Active<GameEventDialog>().ComingSoon.text);
 			Assert.True(UserManager.Instance.User.Dates.ContainsKey(first.GetDialogSeenKey()));
 		}
 
@@ -115,20 +105,20 @@ namespace Game.Tests.Jobs
 		public void MachineEventRaffleTicketOfAQualifyingSpinWinsItsBonus()
 		{
 			GameRun.ToLobby();
-			Assert.True(Until(() => Shown("Card_Classic7s")));
+			Assert.True(Until(() => GameRun.Shown("Card_Classic7s")));
 			Program.Click("Card_Classic7s");
-			Assert.True(Until(() => Shown("MachineEventTop") && Shown("SpinButton")));
+			Assert.True(Until(() => GameRun.Shown("MachineEventTop") && GameRun.Shown("SpinButton")));
 			GameRun.RunUntil(() => false, 2f);
 			GameRun.CloseDialogs();
 			Program.Click("MachineEventTop");
-			Assert.True(Until(() => Active<MachineEventInfoDialog>() != null));
-			Assert.Equal("1,000", Active<MachineEventInfoDialog>().Bet2Text.text);
+			Assert.True(Until(() => GameRun.Active<MachineEventInfoDialog>() != null));
+			Assert.Equal("1,000", GameRun.Active<MachineEventInfoDialog>().Bet2Text.text);
 			Program.Click("BetButton2");
 			Assert.Equal(1000, UserManager.Instance.User.BetAmount);
 			SimpleMachineRoot root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>();
 			for (int spin = 0; spin < 3; spin++)
 			{
-				Assert.Null(Active<MachineEventPreBonusDialog>());
+				Assert.Null(GameRun.Active<MachineEventPreBonusDialog>());
 				Program.Click("SpinButton");
 				Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 60f));
 			}
@@ -148,22 +138,22 @@ namespace Game.Tests.Jobs
 		{
 			GameRun.ToLobby();
 			Assert.Null(ConfigManager.Instance.GetActiveIntervention());
-			Assert.True(Until(() => Shown("Card_Classic7s")));
+			Assert.True(Until(() => GameRun.Shown("Card_Classic7s")));
 			Program.Click("Card_Classic7s");
 			SimpleMachineRoot root = null;
-			Assert.True(Until(() => (root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>()) != null && Shown("SpinButton")));
+			Assert.True(Until(() => (root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>()) != null && GameRun.Shown("SpinButton")));
 			GameRun.RunUntil(() => false, 2f);
 			GameRun.CloseDialogs();
 			Program.Click("SpinButton");
 			Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 60f));
 			Assert.True(UserManager.Instance.User.Level.LevelNum >= 2);
 			Program.Click("BackButton");
-			Assert.True(Until(() => Active<InterventionDialog>() != null));
-			Assert.Equal("25,000", Active<InterventionDialog>().BonusText.text);
+			Assert.True(Until(() => GameRun.Active<InterventionDialog>() != null));
+			Assert.Equal("25,000", GameRun.Active<InterventionDialog>().BonusText.text);
 			double credits = UserManager.Instance.User.Credits;
 			Program.Click("InterventionOkButton");
 			Assert.Equal(credits + 25000, UserManager.Instance.User.Credits);
-			Assert.Null(Active<InterventionDialog>());
+			Assert.Null(GameRun.Active<InterventionDialog>());
 		}
 
 		// Job 64: Classic7s has a tournament (game config, TournamentsV2): its window joins the bracket of the player's bet
@@ -172,10 +162,10 @@ namespace Game.Tests.Jobs
 		public void TournamentWindowOfTheMachineCountsTheSpinIntoTheScoreAndThePrizePool()
 		{
 			GameRun.ToLobby();
-			Assert.True(Until(() => Shown("Card_Classic7s")));
+			Assert.True(Until(() => GameRun.Shown("Card_Classic7s")));
 			Program.Click("Card_Classic7s");
 			User user = UserManager.Instance.User;
-			Assert.True(Until(() => Active<TournamentWindow>() != null && user.HasTournamentStarted("Global500") && Shown("SpinButton")));
+			Assert.True(Until(() => GameRun.Active<TournamentWindow>() != null && user.HasTournamentStarted("Global500") && GameRun.Shown("SpinButton")));
 			GameRun.RunUntil(() => false, 2f);
 			GameRun.CloseDialogs();
 			SimpleMachineRoot root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>();
@@ -185,7 +175,7 @@ namespace Game.Tests.Jobs
 			Assert.Equal(1, tournament.UserSpinCount);
 			Assert.Equal(spin.BetAmount, tournament.UserTotalBet);
 			Assert.Equal(spin.GetCreditsAwarded(), tournament.UserCurrentScore);
-			Assert.True(Until(() => Active<TournamentWindow>().PrizePoolValue.text == spin.BetAmount.ToString("N0")));
+			Assert.True(Until(() => GameRun.Active<TournamentWindow>().PrizePoolValue.text == spin.BetAmount.ToString("N0")));
 		}
 
 		// Job 67: a sweepstakes running (the remote config's Sweepstakes entry, here set while the player plays): the lobby shows
@@ -203,9 +193,9 @@ namespace Game.Tests.Jobs
 			};
 			try
 			{
-				Assert.True(Until(() => Shown("Card_Classic7s")));
+				Assert.True(Until(() => GameRun.Shown("Card_Classic7s")));
 				Program.Click("Card_Classic7s");
-				Assert.True(Until(() => Shown("SpinButton")));
+				Assert.True(Until(() => GameRun.Shown("SpinButton")));
 				GameRun.RunUntil(() => false, 2f);
 				GameRun.CloseDialogs();
 				Program.Click("BackButton");
@@ -215,7 +205,7 @@ namespace Game.Tests.Jobs
 				Next<VIPPurchaseDialog>();
 				IAP.AllowNextPurchase = true;
 				Program.Click("Buy6");
-				Assert.True(Until(() => Shown("CelebrationCloseButton")));
+				Assert.True(Until(() => GameRun.Shown("CelebrationCloseButton")));
 				Assert.Equal(49, SweepstakesMananger.Instance.GetActiveSweepstakesCount());
 			}
 			finally
@@ -230,10 +220,10 @@ namespace Game.Tests.Jobs
 		public void NPSSurveyOnLeavingAMachineOfMoreThanAHundredSpinsPaysForARating()
 		{
 			GameRun.ToLobby();
-			Assert.True(Until(() => Shown("Card_Classic7s")));
+			Assert.True(Until(() => GameRun.Shown("Card_Classic7s")));
 			Program.Click("Card_Classic7s");
 			SimpleMachineRoot root = null;
-			Assert.True(Until(() => (root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>()) != null && Shown("SpinButton")));
+			Assert.True(Until(() => (root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>()) != null && GameRun.Shown("SpinButton")));
 			GameRun.RunUntil(() => false, 2f);
 			GameRun.CloseDialogs();
 			User user = UserManager.Instance.User;
@@ -250,7 +240,7 @@ namespace Game.Tests.Jobs
 			Program.Click("NPSSubmitButton");
 			Assert.Equal(credits + 3000, user.Credits);
 			Assert.Equal(1, user.GetResource("Classic7s_NPSRated").Count);
-			Assert.Null(Active<NPSDialog>());
+			Assert.Null(GameRun.Active<NPSDialog>());
 		}
 
 		// Job 68: on the player's third session, once the lobby's bonus is collected and its timer runs, the lobby offers to
@@ -262,7 +252,7 @@ namespace Game.Tests.Jobs
 			User user = UserManager.Instance.User;
 			user.GetResource("RatingSessionDays").Count = 3;
 			Program.Click("DailyBonusButton");
-			Assert.True(Until(() => Shown("RateAppPostBonusUI")));
+			Assert.True(Until(() => GameRun.Shown("RateAppPostBonusUI")));
 			Program.Click("RateAppPostBonusUI");
 			RateAppDialogV2 dialog = Next<RateAppDialogV2>();
 			Assert.Equal(0, user.GetResource("RatingSessionDays").Count);
@@ -271,7 +261,7 @@ namespace Game.Tests.Jobs
 			Assert.True(dialog.ReviewPage.activeSelf);
 			Assert.False(dialog.RatePage.activeSelf);
 			Program.Click("RateReviewButton");
-			Assert.True(Until(() => Active<RateAppDialogV2>() == null && !Shown("RateAppPostBonusUI")));
+			Assert.True(Until(() => GameRun.Active<RateAppDialogV2>() == null && !GameRun.Shown("RateAppPostBonusUI")));
 		}
 
 		// Job 69: a level-up past level 5 in a machine asks for the player's email address. A malformed address is not sent;
@@ -280,9 +270,9 @@ namespace Game.Tests.Jobs
 		public void EmailRequestAfterALevelUpPaysItsRewardForAGoodAddressOnly()
 		{
 			GameRun.ToLobby();
-			Assert.True(Until(() => Shown("Card_Classic7s")));
+			Assert.True(Until(() => GameRun.Shown("Card_Classic7s")));
 			Program.Click("Card_Classic7s");
-			Assert.True(Until(() => Shown("SpinButton")));
+			Assert.True(Until(() => GameRun.Shown("SpinButton")));
 			GameRun.RunUntil(() => false, 2f);
 			GameRun.CloseDialogs();
 			Program.Click("BetMaxButton");
@@ -295,13 +285,13 @@ namespace Game.Tests.Jobs
 			dialog.EmailInputBox.Text = "player@example";
 			Program.Click("EmailSubmitButton");
 			Assert.Equal(credits, user.Credits);
-			Assert.Same(dialog, Active<EmailRequest>());
+			Assert.Same(dialog, GameRun.Active<EmailRequest>());
 			dialog.EmailInputBox.Text = "player@example.com";
 			Program.Click("EmailSubmitButton");
 			Assert.Equal(credits + 200000, user.Credits);
 			Assert.Equal("player@example.com", user.Stats.RegisteredEmail);
 			Assert.True(Until(() => Talvirio.RocketNetwork.EmailAddresses.Contains("player@example.com")));
-			Assert.Null(Active<EmailRequest>());
+			Assert.Null(GameRun.Active<EmailRequest>());
 		}
 
 		// Job 70: no code of the game opens NetworkIssuesDialog; with the server out of reach (the host's auto-start skipped)
@@ -322,13 +312,13 @@ namespace Game.Tests.Jobs
 			{
 				Scenes.Register();
 				UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.First);
-				Assert.True(Until(() => Shown("CollectButton")));
+				Assert.True(Until(() => GameRun.Shown("CollectButton")));
 				Assert.Equal("App", RemoteConfig.CONFIG_LOADED_FROM);
 				Assert.Equal("HappyHour", GameEventManager.Instance.ActiveEvent.Key);
 				Program.Click("CollectButton");
 				Until(() => false, 3);
-				Assert.Null(Active<GameEventDialog>());
-				Assert.Null(Active<NetworkIssuesDialog>());
+				Assert.Null(GameRun.Active<GameEventDialog>());
+				Assert.Null(GameRun.Active<NetworkIssuesDialog>());
 			}
 			finally
 			{

@@ -23,11 +23,6 @@ namespace Game.Tests.Jobs
 			return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "Data", "CrossVersionChallengesConfig.txt");
 		}
 
-		private static bool Shown(string name)
-		{
-			return Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
-		}
-
 		// A new player in the lobby, the first day's streak dialog collected.
 		private static LobbyOrthoLogic Lobby(bool challenges = false)
 		{
@@ -38,7 +33,7 @@ namespace Game.Tests.Jobs
 				EngineLoop.RegisterResource("CrossVersionChallengesConfig", new TextAsset(System.IO.File.ReadAllBytes(DataFile())));
 			}
 			Assert.True(GameRun.RunUntil(() => Find<LobbyOrthoLogic>() != null));
-			Assert.True(GameRun.RunUntil(() => Shown("CollectButton"), 30f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CollectButton"), 30f));
 			Program.Click("CollectButton");
 			GameRun.RunUntil(() => false, 1f);
 			return Find<LobbyOrthoLogic>();
@@ -48,7 +43,7 @@ namespace Game.Tests.Jobs
 		public void TheFirstDaysStreakDialogGrantsItsTotalOnCollect()
 		{
 			GameRun.Start();
-			Assert.True(GameRun.RunUntil(() => Shown("CollectButton"), 40f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CollectButton"), 40f));
 			DailyBonusDialog dialog = Find<DailyBonusDialog>();
 			double credits = User.Credits;
 			Assert.Equal("Today", dialog.DayText[0].text);
@@ -158,7 +153,7 @@ namespace Game.Tests.Jobs
 				{
 					shown.Close();
 				}
-				return Shown("GrantOpenButton");
+				return GameRun.Shown("GrantOpenButton");
 			}, 20f));
 			Program.Click("GrantOpenButton");
 			RocketCardGrantDialog grant = Find<RocketCardGrantDialog>();
@@ -167,10 +162,10 @@ namespace Game.Tests.Jobs
 			// The collection's bonus, then the album's, each counted up, then the album at the collection.
 			foreach (string bonus in new[] { "+100,000", "+500,000" })
 			{
-				Assert.True(GameRun.RunUntil(() => Shown("CompleteCloseButton") && Find<RocketCardCompletionDialog>().CreditsText.text == bonus, 10f));
+				Assert.True(GameRun.RunUntil(() => GameRun.Shown("CompleteCloseButton") && Find<RocketCardCompletionDialog>().CreditsText.text == bonus, 10f));
 				Program.Click("CompleteCloseButton");
 			}
-			Assert.True(GameRun.RunUntil(() => Shown("AlbumCompletedTag"), 5f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("AlbumCompletedTag"), 5f));
 			Assert.StartsWith("Complete this set to earn 100,000 BONUS CREDITS!", Find<RocketCardAlbumDialog>().CollectionText.text);
 		}
 

@@ -17,22 +17,12 @@ namespace Game.Tests.Jobs
 			+ "{ \"id\": \"102\", \"name\": \"Cat Reed\" }, { \"id\": \"103\", \"name\": \"Dan Ford\", \"installed\": false } ], "
 			+ "\"requests\": [ { \"id\": \"5001\", \"from\": { \"id\": \"101\", \"name\": \"Bob Stone\" }, \"message\": \"Free credits!\" } ] }";
 
-		static bool Shown(string name)
-		{
-			return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
-		}
-
 		// A start is a new process: the Facebook manager keeps no user of an earlier game.
 		static void ToLobby(string userFile)
 		{
 			typeof(FacebookManager).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 			Environment.SetEnvironmentVariable("GAME_FB_USER", userFile);
 			GameRun.ToLobby();
-		}
-
-		static T Active<T>() where T : Component
-		{
-			return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
 		}
 
 		// A new player in the lobby (Facebook's user named or not) connects from the lobby's Facebook button; the credits before.
@@ -43,7 +33,7 @@ namespace Game.Tests.Jobs
 			ToLobby(named ? file : null);
 			double credits = UserManager.Instance.User.Credits;
 			Program.Click("FacebookButton");
-			Assert.True(GameRun.RunUntil(() => Shown("LoginButton"), 5f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("LoginButton"), 5f));
 			Program.Click("LoginButton");
 			GameRun.RunUntil(() => false, 2f);
 			return credits;
@@ -55,8 +45,8 @@ namespace Game.Tests.Jobs
 			try
 			{
 				double credits = Connect(true);
-				Assert.True(GameRun.RunUntil(() => Active<GenericDialog>() != null, 5f));
-				Assert.StartsWith("You've successfully connected!", Active<GenericDialog>().BodyText.text);
+				Assert.True(GameRun.RunUntil(() => GameRun.Active<GenericDialog>() != null, 5f));
+				Assert.StartsWith("You've successfully connected!", GameRun.Active<GenericDialog>().BodyText.text);
 				Assert.Equal(credits + 100000, UserManager.Instance.User.Credits);
 				Assert.True(UserManager.Instance.User.IsFBUser);
 				Assert.Equal(1, UserManager.Instance.User.GetResource("FBLoginBonus").Count);
@@ -66,7 +56,7 @@ namespace Game.Tests.Jobs
 				Assert.Equal(1, invitable);
 				GameRun.CloseDialogs();
 				Program.Click("GiftButton");
-				Assert.True(GameRun.RunUntil(() => Shown("SendGift_103"), 5f));
+				Assert.True(GameRun.RunUntil(() => GameRun.Shown("SendGift_103"), 5f));
 				FBFriendCell[] cells = UnityEngine.Object.FindObjectsOfType<FBFriendCell>();
 				Assert.Equal("SEND INVITE", cells.Single(c => c.User.Id == "103").ButtonText.text);
 				Assert.Equal("SEND GIFT", cells.Single(c => c.User.Id == "101").ButtonText.text);
@@ -86,19 +76,19 @@ namespace Game.Tests.Jobs
 				Connect(true);
 				GameRun.CloseDialogs();
 				Program.Click("GiftButton");
-				Assert.True(GameRun.RunUntil(() => Shown("SendGift_102"), 5f));
+				Assert.True(GameRun.RunUntil(() => GameRun.Shown("SendGift_102"), 5f));
 				Program.Click("SendGift_102");
-				Assert.True(GameRun.RunUntil(() => !Shown("SendGift_102") && Shown("SendGift_101"), 2f));
+				Assert.True(GameRun.RunUntil(() => !GameRun.Shown("SendGift_102") && GameRun.Shown("SendGift_101"), 2f));
 				Assert.Contains("102", UserManager.Instance.User.PendingGiftSends.Keys);
 				Program.Click("GiftCloseButton");
 				Program.Click("InboxButton");
-				Assert.True(GameRun.RunUntil(() => Shown("Accept_5001"), 5f));
+				Assert.True(GameRun.RunUntil(() => GameRun.Shown("Accept_5001"), 5f));
 				FBGiftCell gift = UnityEngine.Object.FindObjectsOfType<FBGiftCell>().Single(c => c.Request != null);
 				Assert.Equal("Bob Stone", gift.Name.text);
 				Assert.Equal("+10,000", gift.Reward.text);
 				double credits = UserManager.Instance.User.Credits;
 				Program.Click("Accept_5001");
-				Assert.True(GameRun.RunUntil(() => !Shown("Accept_5001"), 2f));
+				Assert.True(GameRun.RunUntil(() => !GameRun.Shown("Accept_5001"), 2f));
 				Assert.Equal(credits + 10000, UserManager.Instance.User.Credits);
 				System.Collections.Generic.List<FBRequest> left = null;
 				FacebookManager.Instance.GetRequests(r => left = r, false);
@@ -117,15 +107,15 @@ namespace Game.Tests.Jobs
 			ToLobby(null);
 			double credits = UserManager.Instance.User.Credits;
 			Program.Click("GiftButton");
-			Assert.True(GameRun.RunUntil(() => Active<GenericDialog>() != null, 3f));
-			Assert.Equal("You need to be logged into Facebook to send and receive gifts.", Active<GenericDialog>().BodyText.text);
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<GenericDialog>() != null, 3f));
+			Assert.Equal("You need to be logged into Facebook to send and receive gifts.", GameRun.Active<GenericDialog>().BodyText.text);
 			Program.Click("DialogOkButton");
-			Assert.True(GameRun.RunUntil(() => Shown("LoginButton"), 3f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("LoginButton"), 3f));
 			Program.Click("LoginButton");
 			GameRun.RunUntil(() => false, 2f);
 			Assert.False(UserManager.Instance.User.IsFBUser);
 			Assert.Equal(credits, UserManager.Instance.User.Credits);
-			Assert.True(Shown("FacebookButton"));
+			Assert.True(GameRun.Shown("FacebookButton"));
 		}
 
 		// Nothing in the game opens the admin page: the test opens it as a debug build's trigger would, and clicks its buttons.

@@ -74,6 +74,18 @@ namespace Game.Tests.Start
 			}, 10f);
 		}
 
+		// Whether the button of that name is on an active object.
+		public static bool Shown(string name)
+		{
+			return Object.FindObjectsOfType<tk2dUIItem>().Any(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
+		}
+
+		// The first active component of that type.
+		public static T Active<T>() where T : Component
+		{
+			return Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+		}
+
 		// Runs frames until the condition holds, at most the given game seconds; tells whether it held.
 		public static bool RunUntil(Func<bool> condition, float seconds = 30f)
 		{
