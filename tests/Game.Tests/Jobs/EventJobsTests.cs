@@ -301,13 +301,16 @@ namespace Game.Tests.Jobs
 		public void ServerOutOfReachTheGamePlaysOnFromItsShippedConfig()
 		{
 			string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL"), data = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-			System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			// A port held by a socket that does not listen: every connection to it is refused at once, and no other
+			// process nor the client's own end can take it while the test runs.
+			System.Net.Sockets.Socket held = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+			held.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+			int port = ((System.Net.IPEndPoint)held.LocalEndPoint).Port;
 			EngineLoop.Reset();
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GameTests-down-" + port));
+			// A new player of its own, whose files go with the test.
+			string files = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GameTests-down-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", files);
 			try
 			{
 				Scenes.Register();
@@ -322,6 +325,8 @@ namespace Game.Tests.Jobs
 			}
 			finally
 			{
+				held.Dispose();
+				try { System.IO.Directory.Delete(files, true); } catch (System.IO.IOException) { }
 				Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
 				Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
 			}

@@ -36,7 +36,7 @@ namespace Game.Tests.Start
 				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 				probe.Stop();
 				Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
-				Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "GameTests-" + port));
+				Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "GameTests-" + Guid.NewGuid().ToString("N")));
 			}
 			if (newPlayer && Directory.Exists(Application.persistentDataPath))
 			{
