@@ -38,7 +38,8 @@ public class HideWinsOperation : MachineViewOperation
 		View.UpdatePaylineText(string.Empty);
 		BaseMachineSpecificUI ui = View.Root.UI.CurrentSlotMachineUI;
 		ui.CompleteUpdateWin();
-		if (ResetWin)
+		// A secondary machine's (free spins') wins add up to the summary's amount: they are reset when it is entered, not after each spin.
+		if (ResetWin && !View.IsSecondaryMachine())
 		{
 			ui.ResetWinAmount();
 		}

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Engine;
 using Game.Tests.Start;
@@ -149,6 +150,41 @@ namespace Game.Tests.Jobs
 			int spins = root.SpinCount;
 			GameRun.RunUntil(() => false, 5f);
 			Assert.Equal(spins, root.SpinCount);
+		}
+
+		// The free spins' wins add up: the summary counts up their sum, which the credits got.
+		[Fact]
+		public void ThreeBonusSymbolsGiveFiveFreeSpinsCountedDownOnTheirOwnReelsAndTheSummaryShowsTheSumOfTheirWins()
+		{
+			SimpleMachineRoot root = OpenMachine("FreeSpins7s");
+			User user = UserManager.Instance.User;
+			double credits = user.Credits;
+			int level = user.Level.LevelNum;
+			UnityEngine.Random.InitState(74);
+			Program.Click("SpinButton");
+			Spin trigger = root.LastSpinResult.Spin;
+			Assert.Equal(5, user.GetResource("FreeSpins7sFreeSpin").Count);
+			SimpleMachineFeature reels = root.SecondaryMachines[0].View;
+			MinimalBottomUI bar = (MinimalBottomUI)root.UI.CurrentSlotMachineUI.BottomUIOverride;
+			Assert.True(GameRun.RunUntil(() => reels.gameObject.activeSelf && bar.WinFrameLabelText.text == "BONUS", 60f));
+			List<Spin> spins = new List<Spin>();
+			CreditAmountTarget summary = null;
+			Assert.True(GameRun.RunUntil(() =>
+			{
+				if (!root.LastSpinResult.IsPrimaryMachine && !spins.Contains(root.LastSpinResult.Spin))
+				{
+					spins.Add(root.LastSpinResult.Spin);
+				}
+				return (summary = Object.FindObjectsOfType<CreditAmountTarget>().FirstOrDefault(c => c.name.StartsWith("FreeSpinsSummary"))) != null;
+			}, 120f));
+			Assert.Equal(5, spins.Count);
+			double won = spins.Sum(s => s.GetCreditsAwarded());
+			Assert.True(spins.Count(s => s.GetCreditsAwarded() > 0) > 1);
+			Assert.True(GameRun.RunUntil(() => summary.TextField.text == won.ToString("N0")));
+			Assert.True(GameRun.RunUntil(() => !reels.gameObject.activeSelf && Idle(root), 60f));
+			Assert.Equal(0, user.GetResource("FreeSpins7sFreeSpin").Count);
+			double grants = GameConfig.Instance.Levels.Where(l => l.LevelNum > level && l.LevelNum <= user.Level.LevelNum).Sum(l => l.CreditGrant);
+			Assert.Equal(credits + trigger.Result.SpinCost.Count + trigger.GetCreditsAwarded() + won + grants, user.Credits);
 		}
 
 		[Fact]
