@@ -49,7 +49,10 @@ public static partial class Scenes
 			}
 			MissionLobby();
 		});
-		Resource("DialogPrefabs/MissionSelectDialog", go => go.GetComponent<MissionSelectDialog>().MissionSelectWidgetPrefab = SelectWidget(), typeof(MissionSelectDialog));
+		foreach (Type dialog in new[] { typeof(MissionSelectDialog), typeof(MissionCompleteDialog) })
+		{
+			Resource("DialogPrefabs/" + dialog.Name, go => go.GetComponent<MissionSelectDialog>().MissionSelectWidgetPrefab = SelectWidget(), dialog);
+		}
 		Resource("DialogPrefabs/MissionFreePlayDialog", go => go.GetComponent<MissionFreePlayDialog>().MissionSelectWidgetPrefab = SelectWidget(), typeof(MissionFreePlayDialog));
 		SceneManager.sceneLoaded -= AddLobbyRocketCards;
 		SceneManager.sceneLoaded += AddLobbyRocketCards;

@@ -299,7 +299,7 @@ namespace Game.Tests.Jobs
 		}
 	
 		[Fact]
-		public void BackOnTheMapACompletedStageShowsItsRewardsOpensTheNextStageAndLoadsItsOnlyMission()
+		public void BackOnTheMapACompletedStageShowsItsRewardsOpensTheNextStageLoadsItsOnlyMissionAndFreePlaysItsMachine()
 		{
 			try
 			{
@@ -331,6 +331,15 @@ namespace Game.Tests.Jobs
 				Machine("FreeSpins7s");
 				Assert.Same(next.Missions[0], MissionManager.Instance.ActiveMission);
 				Assert.Equal(Stage.StageState.Completed, StageManager.Instance.GetCurrentState(first));
+				// Free play now offers the machine of the stage reached, without a mission.
+				Program.Click("BackButton");
+				Assert.True(GameRun.RunUntil(() => GameRun.Shown("FreePlayButton"), 30f));
+				GameRun.CloseDialogs();
+				Program.Click("FreePlayButton");
+				Assert.True(GameRun.RunUntil(() => GameRun.Shown("SelectButton"), 5f));
+				Program.Click("SelectButton");
+				Machine("FreeSpins7s");
+				Assert.Null(MissionManager.Instance.ActiveMission);
 			}
 			finally
 			{
