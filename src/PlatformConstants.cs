@@ -196,6 +196,8 @@ public class PlatformConstants
 		{
 			StreakMultiplier = 50*Util.Thousand
 		});
+		PlatformConfigs.Add(new ResourceConfig { ResourceName = "Energy", PurchasePageName = "EnergyPage" });
+		PlatformConfigs.Add(new MarqueeRewardsConfig { ShowAtLevel = 10, LinkReward = 100000 });
 
 		StartingCredits = 200*Util.Thousand;
 	}

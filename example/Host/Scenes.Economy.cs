@@ -37,6 +37,8 @@ public static partial class Scenes
 		Resource("DialogPrefabs/SpecialDealDialog", Offer, typeof(SpecialDealDialog));
 		SceneManager.sceneLoaded -= AddLobbyEconomy;
 		SceneManager.sceneLoaded += AddLobbyEconomy;
+		Resource("MachineUI/HourlyMachineSpecificUI", HourlyUI, typeof(HourlyMachineSpecificUI));
+		Resource("DialogPrefabs/SpendEnergyDialog", SpendEnergy, typeof(SpendEnergyDialog));
 	}
 
 	// The buy page: its close button and one row per package of the page, each with its buy button ("Buy1".."Buy6").
@@ -155,5 +157,32 @@ public static partial class Scenes
 		sale.SaleTimer = Text(sale.gameObject, "SaleTimer");
 		// The lobby's scratcher button, shown while a scratcher event runs.
 		Part<ScratcherLobbyLogic>(credits.transform.parent.gameObject, "Scratchers").ScratcherButton = Button(credits.transform.parent.gameObject, "ScratcherButton");
+	}
+
+	// The hourly machine's UI: the bet buttons as the classic UI has them, the session timer, the button that unlocks another
+	// session for energy, and the upgrade tokens.
+	static void HourlyUI(GameObject go)
+	{
+		HourlyMachineSpecificUI ui = go.GetComponent<HourlyMachineSpecificUI>();
+		ui.BetAddButton = MachineButton(go, "BetAddButton");
+		ui.BetSubtractButton = MachineButton(go, "BetSubtractButton");
+		ui.SpinButton = MachineButton(go, "SpinButton");
+		ui.SessionTimer = Part<CountdownTimer>(go, "SessionTimer");
+		ui.SessionTimer.Text = Text(ui.SessionTimer.gameObject, "SessionTime");
+		ui.UnlockBonusSessionButton = Button(go, "UnlockBonusSessionButton");
+		ui.UpgradeResource = Text(go, "UpgradeTokens");
+		ui.CreditDisplay = Text(go, "CreditDisplay");
+		Child(go, "XPAttach");
+	}
+
+	// The spend-energy dialog: its title and text, the spend (or buy) button with its label, and its close button.
+	static void SpendEnergy(GameObject go)
+	{
+		SpendEnergyDialog dialog = go.GetComponent<SpendEnergyDialog>();
+		dialog.Title = Text(go, "EnergyTitle");
+		dialog.Body = Text(go, "EnergyText");
+		dialog.BuyButton = Button(go, "EnergySpendButton");
+		dialog.ButtonText = Text(dialog.BuyButton.gameObject, "Label");
+		dialog.CloseButton = Button(go, "EnergyCloseButton");
 	}
 }

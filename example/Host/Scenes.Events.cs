@@ -20,6 +20,37 @@ public static partial class Scenes
 		SceneManager.sceneLoaded += AddLobbyRateApp;
 		SceneManager.sceneLoaded -= AddTournamentCards;
 		SceneManager.sceneLoaded += AddTournamentCards;
+		Resource("DialogPrefabs/MarqueeDialog", MarqueeDialog, typeof(MarqueeDialog));
+	}
+
+	// The Marquee Rewards dialog: its intro, login (account number and birthday fields with their clear buttons), account and
+	// failure pages, each with its own buttons and texts.
+	static void MarqueeDialog(GameObject go)
+	{
+		MarqueeDialog dialog = go.GetComponent<MarqueeDialog>();
+		dialog.IntroPage = Child(go, "MarqueeIntroPage");
+		dialog.IntroPageOK = Button(dialog.IntroPage, "MarqueeIntroOkButton");
+		dialog.IntroPageX = Button(dialog.IntroPage, "MarqueeIntroCloseButton");
+		dialog.LoginPage = Child(go, "MarqueeLoginPage");
+		dialog.LoginPageOK = Button(dialog.LoginPage, "MarqueeLoginOkButton");
+		dialog.LoginPageX = Button(dialog.LoginPage, "MarqueeLoginCloseButton");
+		dialog.AccountNumberInput = Part<tk2dUITextInput>(dialog.LoginPage, "MarqueeAccountInput");
+		dialog.AccountNumberClear = Button(dialog.LoginPage, "MarqueeAccountClearButton");
+		dialog.BirthdayInput = Part<tk2dUITextInput>(dialog.LoginPage, "MarqueeBirthdayInput");
+		dialog.BirthdayClear = Button(dialog.LoginPage, "MarqueeBirthdayClearButton");
+		dialog.InvalidEntryText = Text(dialog.LoginPage, "MarqueeInvalidEntry", "Please enter your account number and birthday (MMDDYYYY)");
+		dialog.AccountPage = Child(go, "MarqueeAccountPage");
+		dialog.AccountPageOK = Button(dialog.AccountPage, "MarqueeAccountOkButton");
+		dialog.AccountNumber = Text(dialog.AccountPage, "MarqueeAccountNumber");
+		dialog.TierLevel = Text(dialog.AccountPage, "MarqueeTier");
+		dialog.TierPoints = Text(dialog.AccountPage, "MarqueeTierPoints");
+		dialog.MarqueeComps = Text(dialog.AccountPage, "MarqueeComps");
+		dialog.MembershipStart = Text(dialog.AccountPage, "MarqueeMemberSince");
+		dialog.FailPage = Child(go, "MarqueeFailPage");
+		dialog.FailPageOK = Button(dialog.FailPage, "MarqueeFailOkButton");
+		dialog.FailPageTitle = Text(dialog.FailPage, "MarqueeFailTitle");
+		dialog.FailPageText = Text(dialog.FailPage, "MarqueeFailText");
+		dialog.Loading = Child(go, "MarqueeLoading");
 	}
 
 	// The loading screen, its push plugin's object kept under the push handler, which lives on through every scene (as

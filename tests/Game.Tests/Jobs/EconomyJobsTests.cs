@@ -229,5 +229,53 @@ namespace Game.Tests.Jobs
 			Assert.True(GameRun.RunUntil(() => GameRun.Shown("ScratcherButton"), 60f));
 			Assert.Equal(3, UserManager.Instance.User.GetResource("Scratcher_LuckyScratch").Count);
 		}
+
+		// Runs until a dialog of the type shows, closing the others that show before it (the VIP tier, the offer) as the player would.
+		static T Next<T>() where T : DialogView
+		{
+			Assert.True(GameRun.RunUntil(() =>
+			{
+				foreach (DialogView other in UnityEngine.Object.FindObjectsOfType<DialogView>().Where(d => d.gameObject.activeInHierarchy && !(d is T)).ToList())
+				{
+					other.Close();
+				}
+				return GameRun.Active<T>() != null;
+			}, 10f));
+			return GameRun.Active<T>();
+		}
+
+		// Job 51: with the hourly bonus collected, the hourly machine offers another session for energy. Without energy the
+		// dialog leads to the store's energy page; once a package is paid it asks again and spends the energy.
+		[Fact]
+		public void TheHourlyMachinesExtraSessionCostsEnergyWhichTheStoresEnergyPageSells()
+		{
+			GameRun.ToLobby();
+			User user = UserManager.Instance.User;
+			Program.Click("DailyBonusButton");
+			GameRun.CloseDialogs();
+			Program.Click("LobbyTab_Classic");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("Card_HourlyBonus"), 5f));
+			Program.Click("Card_HourlyBonus");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("UnlockBonusSessionButton")));
+			GameRun.CloseDialogs();
+			Program.Click("UnlockBonusSessionButton");
+			SpendEnergyDialog dialog = Next<SpendEnergyDialog>();
+			Assert.Equal("Not enough Energy!", dialog.Title.text);
+			Assert.Equal("Buy", dialog.ButtonText.text);
+			Program.Click("EnergySpendButton");
+			VIPPurchaseDialog store = Next<VIPPurchaseDialog>();
+			Assert.Equal("10", store.PackageRows[5].CreditText.text);
+			IAP.AllowNextPurchase = true;
+			Program.Click("Buy6");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CelebrationCloseButton"), 5f));
+			Assert.Equal(10, user.GetResource("Energy").Count);
+			dialog = Next<SpendEnergyDialog>();
+			Assert.Equal("Spin Again?", dialog.Title.text);
+			Assert.Equal("1", dialog.ButtonText.text);
+			Program.Click("EnergySpendButton");
+			Assert.Equal(9, user.GetResource("Energy").Count);
+			Assert.Equal(1, user.GetResource("HourlyBonusSession").Count);
+			Assert.Equal(2, MissionUtil.CurrentEnergyCost);
+		}
 	}
 }

@@ -354,5 +354,30 @@ namespace Game.Tests.Jobs
 			Assert.NotNull(logged);
 			Assert.Equal("device-token-1", logged["token"]);
 		}
+
+		// Job 66: Marquee Rewards (on by the app's MarqueeRewardsConfig) from the lobby's menu: the login page refuses empty
+		// fields; a member's account number and birthday link the account through the server, whose details the account page
+		// shows, and the link pays its reward.
+		[Fact]
+		public void MarqueeRewardsFromTheMenuLinksAMembersAccountAndPaysTheLinkReward()
+		{
+			GameRun.ToLobby();
+			Program.Click(UnityEngine.Object.FindObjectOfType<LobbyOrthoLogic>().MenuButtonSM.gameObject.activeSelf ? "MenuButtonSM" : "MenuButton");
+			Assert.True(Until(() => GameRun.Shown("MarqueeButton")));
+			Program.Click("MarqueeButton");
+			MarqueeDialog dialog = Next<MarqueeDialog>();
+			Program.Click("MarqueeIntroOkButton");
+			Program.Click("MarqueeLoginOkButton");
+			Assert.True(dialog.InvalidEntryText.gameObject.activeSelf);
+			dialog.AccountNumberInput.Text = "1234567";
+			dialog.BirthdayInput.Text = "01021980";
+			double credits = UserManager.Instance.User.Credits;
+			Program.Click("MarqueeLoginOkButton");
+			Assert.True(Until(() => GameRun.Shown("MarqueeAccountOkButton")));
+			Assert.Equal("Gold", dialog.TierLevel.text);
+			Assert.Equal("2,500", dialog.TierPoints.text);
+			Assert.Equal(credits + 100000, UserManager.Instance.User.Credits);
+			Assert.True(MarqueeRewardsManager.Instance.IsLinked());
+		}
 	}
 }
