@@ -12,7 +12,7 @@ namespace Game.Tests.Jobs
 	public class EventJobsTests
 	{
 		// Runs frames until the condition holds, giving the web requests (real time) their time: at most the given real seconds.
-		static bool Until(Func<bool> condition, double seconds = 20)
+		static bool Until(Func<bool> condition, double seconds = 60)
 		{
 			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
 			while (!condition())
