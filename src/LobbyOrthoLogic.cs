@@ -1063,7 +1063,7 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour {
         if (MusicFader != null)
             MusicFader.ResetIdleElapsedTime();
 
-        if (PageContainer.position.x > 0 && !AnimatingPage) {
+        if (PageContainer.position.x + ScrollArea.ContentLength - PageUnitWidth > 0 && !AnimatingPage) {
             AnimatingPage = true;
             HOTween.To(PageContainer, 0.2f, new TweenParms()
                 .Ease(EaseType.EaseOutSine)

@@ -22,6 +22,11 @@ public static partial class Scenes
 			FillAll(go);
 			go.GetComponent<MachineLockDialog>().ActionButton.name = "LockOkButton";
 		}, typeof(MachineLockDialog));
+		Resource("DialogPrefabs/TermsOfService", go =>
+		{
+			FillAll(go);
+			go.GetComponent<TermsOfServiceDialog>().CloseButton.name = "TermsCloseButton";
+		}, typeof(TermsOfServiceDialog));
 		Resource("CarouselPrefabs/MachineBanner", null, typeof(MachineCarouselLogic), typeof(tk2dSprite));
 		foreach (string lobby in Lobbies)
 		{

@@ -1,5 +1,5 @@
 // The social part of the start: the lobby's Facebook object (connect, gift and inbox buttons, gift badge), the Facebook
-// login prompt and gift dialog with their friend and gift cells, and in the persisted elements the admin page's
+// login prompt (its login and close buttons) and gift dialog with their friend and gift cells, and in the persisted elements the admin page's
 // controller (its pages draw with OnGUI once its state leaves OFF; the boot part adds the bundle tracker its misc page reads).
 using System.Linq;
 using UnityEngine;
@@ -9,7 +9,11 @@ public static partial class Scenes
 {
 	static partial void RegisterSocial()
 	{
-		Resource("DialogPrefabs/FacebookLoginPrompt", go => go.GetComponent<FBLoginPrompt>().LoginButton = Button(go, "LoginButton"), typeof(FBLoginPrompt));
+		Resource("DialogPrefabs/FacebookLoginPrompt", go =>
+		{
+			go.GetComponent<FBLoginPrompt>().LoginButton = Button(go, "LoginButton");
+			Child(go, "LoginCloseButton", typeof(tk2dUIItem), typeof(SocialButton));
+		}, typeof(FBLoginPrompt));
 		Resource("DialogPrefabs/FacebookGiftDialog", GiftDialog, typeof(FBGiftDialog));
 		SceneManager.sceneLoaded -= AddSocial;
 		SceneManager.sceneLoaded += AddSocial;

@@ -28,12 +28,14 @@ namespace Game.Tests.Jobs
 		}
 
 		[Fact]
-		public void TheMenuMutesTheGameOpensSupportAndOnceClosedTheLobbysCardsStillPlay()
+		public void TheMenuMutesTheGameOpensSupportAndTermsAndOnceClosedTheLobbyPagesOnAndBackAndItsCardsStillPlay()
 		{
 			GameRun.ToLobby();
 			GameRun.CloseDialogs();
+			LobbyOrthoLogic lobby = Object.FindObjectOfType<LobbyOrthoLogic>();
 			// The lobby shows the small menu button beside the piggy bank when that experiment is on.
-			Program.Click(Object.FindObjectOfType<LobbyOrthoLogic>().MenuButtonSM.gameObject.activeSelf ? "MenuButtonSM" : "MenuButton");
+			string menuButton = lobby.MenuButtonSM.gameObject.activeSelf ? "MenuButtonSM" : "MenuButton";
+			Program.Click(menuButton);
 			MenuDialog menu = null;
 			Assert.True(GameRun.RunUntil(() => (menu = Object.FindObjectOfType<MenuDialog>()) != null, 5f));
 			Assert.False(menu.HelpButton.gameObject.activeSelf);
@@ -49,6 +51,22 @@ namespace Game.Tests.Jobs
 			Program.Click("DialogXButton");
 			GameRun.RunUntil(() => false, 2f);
 			Assert.DoesNotContain(Object.FindObjectsOfType<GenericDialog>(), d => d.gameObject.activeInHierarchy);
+			Program.Click(menuButton);
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("TOSButton"), 5f));
+			Program.Click("TOSButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<TermsOfServiceDialog>() != null));
+			Program.Click("TermsCloseButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<TermsOfServiceDialog>() == null, 2f));
+			// The next page shows the last columns' cards; at the end of the cards it stays put; the previous page comes back.
+			Program.Click("NextPageButton");
+			GameRun.RunUntil(() => false, 1f);
+			Assert.True(GameRun.Shown("Card_Pyramid") && !GameRun.Shown("Card_Classic7s"));
+			float last = lobby.PageContainer.position.x;
+			Program.Click("NextPageButton");
+			GameRun.RunUntil(() => false, 1f);
+			Assert.Equal(last, lobby.PageContainer.position.x);
+			Program.Click("PrevPageButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("Card_Classic7s"), 2f));
 			Program.Click("Card_Classic7s");
 			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<SimpleMachineRoot>() != null));
 		}
