@@ -27,6 +27,8 @@ public static partial class Scenes
 			FillAll(go);
 			go.GetComponent<TermsOfServiceDialog>().CloseButton.name = "TermsCloseButton";
 		}, typeof(TermsOfServiceDialog));
+		Resource("MachineUI/HourlyMachineSpecificUI", HourlyUI, typeof(HourlyMachineSpecificUI));
+		Resource("DialogPrefabs/SpinStatsDialog", SpinStats, typeof(SpinStatsDialog));
 		Resource("CarouselPrefabs/MachineBanner", null, typeof(MachineCarouselLogic), typeof(tk2dSprite));
 		foreach (string lobby in Lobbies)
 		{
@@ -66,6 +68,36 @@ public static partial class Scenes
 			row[2].transform.SetParent(row[0].transform, false);
 		}
 		menu.MenuRows = new List<tk2dUIItem> { menu.MapButton, menu.PurchaseButton, menu.HelpButton, menu.SupportButton, menu.QuickTournamentRow, menu.QuickSpinRow, menu.AutoDownloadRow, menu.FavoritesRow, menu.TOSButton, menu.MarqueeButton };
+	}
+
+	// The hourly machine's UI: bet buttons with their images (the machine greys them), the spin and unlock-session
+	// buttons, the session timer with its text; the rest as Fill gives it.
+	static void HourlyUI(GameObject go)
+	{
+		HourlyMachineSpecificUI ui = go.GetComponent<HourlyMachineSpecificUI>();
+		ui.BetAddButton = MachineButton(go, "BetAddButton");
+		ui.BetSubtractButton = MachineButton(go, "BetSubtractButton");
+		ui.SpinButton = MachineButton(go, "SpinButton");
+		ui.UnlockBonusSessionButton = MachineButton(go, "UnlockBonusSessionButton");
+		ui.SessionTimer = Part<CountdownTimer>(go, "SessionTimer");
+		ui.SessionTimer.Text = Text(ui.SessionTimer.gameObject, "SessionTime");
+		Child(Part<LevelUI>(go, "LevelUI").gameObject, "XPAttach");
+	}
+
+	// The spin-stats dialog: a place for each symbol of the hourly machine, each taking a container of the symbol's name
+	// and winnings, the total and the collect button.
+	static void SpinStats(GameObject go)
+	{
+		SpinStatsDialog dialog = go.GetComponent<SpinStatsDialog>();
+		dialog.Containers = Enumerable.Range(1, 5).Select(i => Child(go, "Stats" + i).transform).ToArray();
+		dialog.StatsContainerPrefab = Prefab("StatsContainer", cell =>
+		{
+			SpinStatsContainer c = cell.GetComponent<SpinStatsContainer>();
+			c.SymbolName = Text(cell, "SymbolName");
+			c.SymbolWinnings = Text(cell, "SymbolWinnings");
+		}, typeof(SpinStatsContainer));
+		dialog.TotalAmountText = Text(go, "TotalAmountText");
+		dialog.CollectButton = Button(go, "StatsCollectButton");
 	}
 
 	// The lobby's carousel: its banners in a scroll area paged by their spacing, under the area the player clicks.

@@ -70,5 +70,39 @@ namespace Game.Tests.Jobs
 			Program.Click("Card_Classic7s");
 			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<SimpleMachineRoot>() != null));
 		}
+
+		// The hourly machine's first spin press starts its bonus session; the session's end (its half minute counts in real
+		// time, as the game counts it: the test ends it at once) shows the spin-stats dialog, totalling what its spins won.
+		[Fact]
+		public void TheHourlyMachinesBonusSessionEndsInTheSpinStatsDialogTotallingItsWins()
+		{
+			GameRun.ToLobby();
+			Program.Click("LobbyTab_Classic");
+			GameRun.RunUntil(() => false, 1f);
+			Program.Click("Card_HourlyBonus");
+			HourlyBonusMachineRoot root = null;
+			Assert.True(GameRun.RunUntil(() => (root = Object.FindObjectOfType<HourlyBonusMachineRoot>()) != null));
+			GameRun.RunUntil(() => false, 3f);
+			GameRun.CloseDialogs();
+			Program.Click("SpinButton");
+			GameRun.RunUntil(() => false, 4f);
+			UnityEngine.Random.InitState(7);
+			System.Collections.Generic.HashSet<FeatureActionResult> spins = new System.Collections.Generic.HashSet<FeatureActionResult>();
+			for (int i = 0; i < 10; i++)
+			{
+				Program.Click("SpinButton");
+				spins.Add(root.LastSpinResult);
+				GameRun.RunUntil(() => false, 2f);
+			}
+			double won = spins.Sum(r => r.Spin.GetCreditsAwarded());
+			Assert.True(won > 0);
+			((HourlyMachineSpecificUI)root.UI.CurrentSlotMachineUI).SessionTimer.SetEnd(System.DateTime.UtcNow);
+			SpinStatsDialog dialog = null;
+			Assert.True(GameRun.RunUntil(() => (dialog = GameRun.Active<SpinStatsDialog>()) != null, 10f));
+			GameRun.RunUntil(() => false, 4f);
+			Assert.Equal(won.ToString("N0"), dialog.TotalAmountText.text);
+			Program.Click("StatsCollectButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<SpinStatsDialog>() == null && GameRun.Shown("UnlockBonusSessionButton") && !GameRun.Shown("SpinButton"), 3f));
+		}
 	}
 }
