@@ -27,7 +27,6 @@ public static partial class Scenes
 			FillAll(go);
 			go.GetComponent<TermsOfServiceDialog>().CloseButton.name = "TermsCloseButton";
 		}, typeof(TermsOfServiceDialog));
-		Resource("MachineUI/HourlyMachineSpecificUI", HourlyUI, typeof(HourlyMachineSpecificUI));
 		Resource("DialogPrefabs/SpinStatsDialog", SpinStats, typeof(SpinStatsDialog));
 		Resource("CarouselPrefabs/MachineBanner", null, typeof(MachineCarouselLogic), typeof(tk2dSprite));
 		foreach (string lobby in Lobbies)
@@ -68,20 +67,6 @@ public static partial class Scenes
 			row[2].transform.SetParent(row[0].transform, false);
 		}
 		menu.MenuRows = new List<tk2dUIItem> { menu.MapButton, menu.PurchaseButton, menu.HelpButton, menu.SupportButton, menu.QuickTournamentRow, menu.QuickSpinRow, menu.AutoDownloadRow, menu.FavoritesRow, menu.TOSButton, menu.MarqueeButton };
-	}
-
-	// The hourly machine's UI: bet buttons with their images (the machine greys them), the spin and unlock-session
-	// buttons, the session timer with its text; the rest as Fill gives it.
-	static void HourlyUI(GameObject go)
-	{
-		HourlyMachineSpecificUI ui = go.GetComponent<HourlyMachineSpecificUI>();
-		ui.BetAddButton = MachineButton(go, "BetAddButton");
-		ui.BetSubtractButton = MachineButton(go, "BetSubtractButton");
-		ui.SpinButton = MachineButton(go, "SpinButton");
-		ui.UnlockBonusSessionButton = MachineButton(go, "UnlockBonusSessionButton");
-		ui.SessionTimer = Part<CountdownTimer>(go, "SessionTimer");
-		ui.SessionTimer.Text = Text(ui.SessionTimer.gameObject, "SessionTime");
-		Child(Part<LevelUI>(go, "LevelUI").gameObject, "XPAttach");
 	}
 
 	// The spin-stats dialog: a place for each symbol of the hourly machine, each taking a container of the symbol's name
