@@ -28,12 +28,14 @@ namespace Game.Tests.Jobs
 		}
 
 		[Fact]
-		public void TheMenuMutesTheGameOpensSupportAndOnceClosedTheLobbysCardsStillPlay()
+		public void TheMenuMutesTheGameOpensSupportAndTermsAndOnceClosedTheLobbyPagesOnAndBackAndItsCardsStillPlay()
 		{
 			GameRun.ToLobby();
 			GameRun.CloseDialogs();
+			LobbyOrthoLogic lobby = Object.FindObjectOfType<LobbyOrthoLogic>();
 			// The lobby shows the small menu button beside the piggy bank when that experiment is on.
-			Program.Click(Object.FindObjectOfType<LobbyOrthoLogic>().MenuButtonSM.gameObject.activeSelf ? "MenuButtonSM" : "MenuButton");
+			string menuButton = lobby.MenuButtonSM.gameObject.activeSelf ? "MenuButtonSM" : "MenuButton";
+			Program.Click(menuButton);
 			MenuDialog menu = null;
 			Assert.True(GameRun.RunUntil(() => (menu = Object.FindObjectOfType<MenuDialog>()) != null, 5f));
 			Assert.False(menu.HelpButton.gameObject.activeSelf);
@@ -49,8 +51,58 @@ namespace Game.Tests.Jobs
 			Program.Click("DialogXButton");
 			GameRun.RunUntil(() => false, 2f);
 			Assert.DoesNotContain(Object.FindObjectsOfType<GenericDialog>(), d => d.gameObject.activeInHierarchy);
+			Program.Click(menuButton);
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("TOSButton"), 5f));
+			Program.Click("TOSButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<TermsOfServiceDialog>() != null));
+			Program.Click("TermsCloseButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<TermsOfServiceDialog>() == null, 2f));
+			// The next page shows the last columns' cards; at the end of the cards it stays put; the previous page comes back.
+			Program.Click("NextPageButton");
+			GameRun.RunUntil(() => false, 1f);
+			Assert.True(GameRun.Shown("Card_Pyramid") && !GameRun.Shown("Card_Classic7s"));
+			float last = lobby.PageContainer.position.x;
+			Program.Click("NextPageButton");
+			GameRun.RunUntil(() => false, 1f);
+			Assert.Equal(last, lobby.PageContainer.position.x);
+			Program.Click("PrevPageButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("Card_Classic7s"), 2f));
 			Program.Click("Card_Classic7s");
 			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<SimpleMachineRoot>() != null));
+		}
+
+		// The hourly machine's first spin press starts its bonus session; the session's end (its half minute counts in real
+		// time, as the game counts it: the test ends it at once) shows the spin-stats dialog, totalling what its spins won.
+		[Fact]
+		public void TheHourlyMachinesBonusSessionEndsInTheSpinStatsDialogTotallingItsWins()
+		{
+			GameRun.ToLobby();
+			Program.Click("LobbyTab_Classic");
+			GameRun.RunUntil(() => false, 1f);
+			Program.Click("Card_HourlyBonus");
+			HourlyBonusMachineRoot root = null;
+			Assert.True(GameRun.RunUntil(() => (root = Object.FindObjectOfType<HourlyBonusMachineRoot>()) != null));
+			GameRun.RunUntil(() => false, 3f);
+			GameRun.CloseDialogs();
+			Program.Click("SpinButton");
+			GameRun.RunUntil(() => false, 4f);
+			UnityEngine.Random.InitState(7);
+			System.Collections.Generic.HashSet<FeatureActionResult> spins = new System.Collections.Generic.HashSet<FeatureActionResult>();
+			for (int i = 0; i < 10; i++)
+			{
+				Program.Click("SpinButton");
+				spins.Add(root.LastSpinResult);
+				GameRun.RunUntil(() => false, 2f);
+			}
+			double won = spins.Sum(r => r.Spin.GetCreditsAwarded());
+			Assert.True(won > 0);
+			((HourlyMachineSpecificUI)root.UI.CurrentSlotMachineUI).SessionTimer.SetEnd(System.DateTime.UtcNow);
+			SpinStatsDialog dialog = null;
+			Assert.True(GameRun.RunUntil(() => (dialog = GameRun.Active<SpinStatsDialog>()) != null, 10f));
+			GameRun.RunUntil(() => false, 4f);
+			Assert.Equal(won.ToString("N0"), dialog.TotalAmountText.text);
+			Program.Click("StatsCollectButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<SpinStatsDialog>() == null && GameRun.Shown("UnlockBonusSessionButton") && !GameRun.Shown("SpinButton"), 3f));
 		}
 	}
 }
