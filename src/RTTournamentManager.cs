@@ -8,7 +8,7 @@ using RTTournaments;
 using UnityEngine;
 
 // Client of the real-time tournament server at IPAddress ("host:port"), one JSON object a line each way.
-// The project has no such server: Connect then fails, and the game goes on without real-time tournaments.
+// Without one (no address in the remote config) the game goes on without real-time tournaments.
 public class RTTournamentManager
 {
 	private const int TimeoutMs = 2000;

@@ -9,6 +9,7 @@ public static partial class Scenes
 {
 	static partial void RegisterEvents()
 	{
+		RegisterLeaders();
 		Resource("DialogPrefabs/GameEventDialog", GameEventDialog, typeof(GameEventDialog));
 		Resource("DialogPrefabs/GameEventDialog_1", GameEventDialog, typeof(GameEventDialog));
 		Scene("PreLobby", PreLobbyWithPush);
@@ -159,5 +160,47 @@ public class ClickSendsMessage : MonoBehaviour
 	void Start()
 	{
 		GetComponent<tk2dUIItem>().OnClick += () => Target.SendMessage(Method);
+	}
+}
+
+// The weekly leaders (real-time tournaments): the lobby's button with the player's rank and the week's timer, the dialogs
+// asking for the boards, of the jackpot (the week's first, with its collect button) and of the summary (rank and score of
+// this and last week).
+public static partial class Scenes
+{
+	static void RegisterLeaders()
+	{
+		SceneManager.sceneLoaded -= AddWeeklyLeaders;
+		SceneManager.sceneLoaded += AddWeeklyLeaders;
+		Resource("DialogPrefabs/RequestingLeadersDialog", go => go.GetComponent<RequestingLeadersDialog>().CloseButton = Button(go, "LeadersRequestCloseButton"), typeof(RequestingLeadersDialog));
+		Resource("DialogPrefabs/LeadersJackpotDialog", go =>
+		{
+			go.GetComponent<LeadersJackpotDialog>().OKButton = Child(go, "LeadersCollectButton", typeof(tk2dUIItem), typeof(GenericButton)).GetComponent<tk2dUIItem>();
+			Text(go.GetComponent<LeadersJackpotDialog>().OKButton.gameObject, "Label");
+		}, typeof(LeadersJackpotDialog));
+		Resource("DialogPrefabs/LeadersSummaryDialog", LeadersSummaryDialog, typeof(LeadersSummaryDialog));
+	}
+
+	static void LeadersSummaryDialog(GameObject go)
+	{
+		LeadersSummaryDialog dialog = go.GetComponent<LeadersSummaryDialog>();
+		dialog.OKButton = Button(go, "LeadersOkButton");
+		dialog.CurrentRankText = Text(go, "LeadersCurrentRank");
+		dialog.CurrentScoreText = Text(go, "LeadersCurrentScore");
+		dialog.LastRankText = Text(go, "LeadersLastRank");
+		dialog.LastScoreText = Text(go, "LeadersLastScore");
+	}
+
+	static void AddWeeklyLeaders(UnityEngine.SceneManagement.Scene scene, LoadSceneMode mode)
+	{
+		if (!Lobbies.Contains(scene.name))
+		{
+			return;
+		}
+		GameObject go = new GameObject("WeeklyLeaders");
+		go.SetActive(false);
+		go.AddComponent<WeeklyLeadersLobbyLogic>();
+		FillAll(go);
+		go.SetActive(true);
 	}
 }

@@ -69,6 +69,7 @@ namespace GameServer
 			if (Is(c, "POST", "2", "purchases", "verify", "*")) return Reply.Error(400, "purchase not verified (" + p[3] + "): the stand-in server verifies no purchase");
 			if (p.Length >= 3 && p.Length <= 4 && p[0] == "1" && p[1] == "classes") return Parse(c);
 			if (p.Length == 0 && c.Method == "POST") return files.PostBlob(c);
+			if (c.Method == "GET" && p.Length > 0 && p[p.Length - 1] == "Config.txt") return RealTimeTournaments.Config(files.Get(c));
 			if (c.Method == "GET" || c.Method == "HEAD") return files.Get(c);
 			return Reply.Error(404, "no route: " + c.Method + " /" + string.Join("/", p));
 		}

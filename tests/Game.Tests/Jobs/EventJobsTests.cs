@@ -379,5 +379,51 @@ namespace Game.Tests.Jobs
 			Assert.Equal(credits + 100000, UserManager.Instance.User.Credits);
 			Assert.True(MarqueeRewardsManager.Instance.IsLinked());
 		}
+
+		// Job 65: with the real-time tournament stand-in that GAME_RT_PORT names in the served remote config, the spins of a
+		// machine post their bets and wins; back in the lobby the weekly leaders button shows the player's rank that the
+		// stand-in computed, and its summary the week's score (the wins).
+		[Fact]
+		public void WeeklyLeadersOfTheLobbyShowTheRankAndScoreOfThePlayersSpinsThisWeek()
+		{
+			System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			probe.Start();
+			Environment.SetEnvironmentVariable("GAME_RT_PORT", ((System.Net.IPEndPoint)probe.LocalEndpoint).Port.ToString());
+			probe.Stop();
+			try
+			{
+				GameRun.ToLobby();
+				Assert.True(Until(() => GameRun.Shown("WeeklyLeadersButton") && GameRun.Shown("Card_Classic7s")));
+				Assert.Equal("---", UnityEngine.Object.FindObjectOfType<WeeklyLeadersLobbyLogic>().WeeklyLeadersRank.text);
+				Program.Click("Card_Classic7s");
+				Assert.True(Until(() => GameRun.Shown("SpinButton")));
+				GameRun.RunUntil(() => false, 2f);
+				GameRun.CloseDialogs();
+				SimpleMachineRoot root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>();
+				long won = 0;
+				for (int i = 0; i < 10 && won == 0; i++)
+				{
+					Program.Click("SpinButton");
+					won += (long)root.LastSpinResult.Spin.GetCreditsAwarded();
+					Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 60f));
+				}
+				Assert.True(won > 0);
+				Program.Click("BackButton");
+				Assert.True(Until(() => GameRun.Shown("WeeklyLeadersButton")));
+				Assert.Equal("1", UnityEngine.Object.FindObjectOfType<WeeklyLeadersLobbyLogic>().WeeklyLeadersRank.text);
+				GameRun.CloseDialogs();
+				Program.Click("WeeklyLeadersButton");
+				LeadersSummaryDialog summary = Next<LeadersSummaryDialog>();
+				Assert.Equal("1", summary.CurrentRankText.text);
+				Assert.Equal(won.ToString("N0"), summary.CurrentScoreText.text);
+				Assert.Equal("---", summary.LastRankText.text);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_RT_PORT", null);
+				RTTournamentManager.Instance.IPAddress = null;
+				RTTournamentManager.Instance.Rejoin();
+			}
+		}
 	}
 }
