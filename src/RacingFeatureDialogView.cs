@@ -14,7 +14,11 @@ public class RacingFeatureDialogView : MonoBehaviour
 		for (int i = 0; ContenderButtons != null && i < ContenderButtons.Count; i++)
 		{
 			int contender = i;
-			ContenderButtons[i].OnClick += () => race.HandleContenderSelected(contender);
+			ContenderButtons[i].OnClick += () =>
+			{
+				race.HandleContenderSelected(contender);
+				GetComponent<SimpleMachineView>().Machine.GetFeature<Engine.RacingFeature>().SelectedContender = contender;
+			};
 		}
 		if (StartButton != null)
 		{

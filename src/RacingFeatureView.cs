@@ -489,6 +489,7 @@ public class RacingFeatureView : MonoBehaviour
     private void ShowInTheLeadToaster(double rewardAmount)
     {
         ShowToaster(InTheLeadToaster);
+        InTheLeadToaster.SetActive(true);
 
         var creditAmountTarget = InTheLeadToaster.GetComponentInChildren<CreditAmountTarget>();
         creditAmountTarget.Increment(rewardAmount, false, 1f);

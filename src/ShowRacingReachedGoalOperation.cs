@@ -12,7 +12,7 @@ public class ShowRacingReachedGoalOperation : MachineViewOperation
 		SkipBlock = true;
 	}
 
-	// A race that reached its goal plays out its finish, then the track is set up again and the machine's buttons come back.
+	// A race that reached its goal plays out its finish, then the track is set up again for the next race and the machine's buttons come back.
 	protected override IEnumerator Process()
 	{
 		RacingFeatureView racing = View.GetComponent<RacingFeatureView>();
@@ -23,6 +23,9 @@ public class ShowRacingReachedGoalOperation : MachineViewOperation
 		}
 		yield return new WaitForSeconds(Mathf.Max(FinishSeconds, racing.ToasterShowTime));
 		racing.ResetRaceGUI();
+		// The next race (the next stage of the machine's racing configs) waits for the player's pick.
+		feature.InitRace(feature.CurrentStage + 1);
+		View.GetComponent<RacingFeatureDialogView>().ResetDialogs();
 		View.Root.EnableDisableUIButtons(true);
 	}
 }

@@ -26,6 +26,8 @@ public static partial class Scenes
 		SceneManager.sceneLoaded += AddBonusGames;
 		SceneManager.sceneLoaded -= ClassicScenes;
 		SceneManager.sceneLoaded += ClassicScenes;
+		SceneManager.sceneLoaded -= AddRace;
+		SceneManager.sceneLoaded += AddRace;
 	}
 
 	// The classic machines with a bonus screen: machine name, the bonus view's builder (its config is the file <machine>_Bonus).
@@ -319,5 +321,40 @@ public static partial class Scenes
 			view.FishValueContainers.Add(fish);
 		}
 		pond.SetActive(true);
+	}
+
+	// A machine whose config has RacingConfigs runs a race on its reels' view: the contenders on the track (as many as its
+	// stages have), the dialog where the player picks one and starts the race, the in-the-lead toaster with the reward won.
+	static void AddRace(Scene scene, LoadSceneMode mode)
+	{
+		SimpleMachineRoot root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>();
+		if (root == null || root.name != scene.name || root.PhysicalConfigAsset == null)
+		{
+			return;
+		}
+		List<Engine.RacingConfig> stages = new Engine.SlotConfig(new System.IO.MemoryStream(root.PhysicalConfigAsset.bytes)).RacingConfigs;
+		if (stages == null || stages.Count == 0)
+		{
+			return;
+		}
+		GameObject go = root.MainMachineView.gameObject;
+		go.AddComponent<ScrollingBackgroundView>();
+		RacingFeatureDialogView dialogs = go.AddComponent<RacingFeatureDialogView>();
+		RacingFeatureView race = go.AddComponent<RacingFeatureView>();
+		race.DynamicContentContainer = Child(go, "Track");
+		race.Contenders = Enumerable.Range(1, stages.Max(s => s.Contenders)).Select(i => Child(race.DynamicContentContainer, "Contender" + i, typeof(tk2dSprite))).ToList();
+		race.ContenderColors = race.Contenders.Select((c, i) => new[] { Color.red, Color.blue, Color.green, Color.yellow }[i % 4]).ToList();
+		dialogs.SelectContenderDialog = Child(go, "SelectContenderDialog");
+		dialogs.ContenderButtons = race.Contenders.Select(c => Button(dialogs.SelectContenderDialog, "Pick" + c.name)).ToList();
+		dialogs.StartButton = Button(dialogs.SelectContenderDialog, "StartRaceButton");
+		race.InTheLeadToaster = Child(go, "InTheLeadToaster");
+		Part<CreditAmountTarget>(race.InTheLeadToaster, "Reward").TextField = Text(race.InTheLeadToaster, "RewardText");
+		Fill(race, 0);
+		race.GoalEndTransform.localPosition = new Vector3(10f, 0f, 0f);
+		race.DistancePerMoveUnit = 0.1f;
+		race.ContenderMoveSpeed = race.RewardFlyInSpeed = race.ToasterZoomTime = race.ContenderCollectRewardBlinkSpeed = 0.2f;
+		race.ToasterShowTime = race.InstructionToasterShowTime = race.ContenderAnimationRotationMinSpeed = race.ContenderAnimationRotationMaxSpeed = 1f;
+		race.ContenderNumberOfBlinks = 2f;
+		race.DynamicContainerScrollTime = race.DynamicContainerScrollTimeBack = 2f;
 	}
 }

@@ -59,6 +59,9 @@ namespace Engine
 				contender.CurrentMoveAmount = config.MinMove + (float)random.NextDouble() * (config.MaxMove - config.MinMove);
 				contender.CurrentDistance += contender.CurrentMoveAmount;
 			}
+			// The track shows each contender by its lead over the last one.
+			float last = RacingContenders.Min(c => c.CurrentDistance);
+			RacingContenders.ForEach(c => c.DistanceAdvantage = c.CurrentDistance - last);
 			bool playerLeads = GetLeadingContender() == RacingContenders[SelectedContender];
 			float progress = Progress;
 			float next = Math.Min(1f, (GetLeadingContender().CurrentDistance + config.MaxMove) / config.FinishLineDistance);

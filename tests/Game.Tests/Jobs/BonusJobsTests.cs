@@ -122,8 +122,18 @@ namespace Game.Tests.Jobs
 			Paid(view.AllChosenFish.Sum(i => fishing.Config.Payouts[i].BetMultiplier * User.BetAmount), credits, level);
 		}
 	
-		// From the lobby into a classic machine (GameLogic) by its card, the page swiped along to it as the player would.
+		// From the lobby into a classic machine (GameLogic) by its card.
 		private static GameLogic EnterClassic(string machine)
+		{
+			ClickCard(machine);
+			Assert.True(GameRun.RunUntil(() => Find<GameLogic>() != null && Find<GameLogic>().MainSlot.GetStateMachine() != null, 30f));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			return Find<GameLogic>();
+		}
+
+		// A new player's lobby, the Classic tab, its page swiped along to the machine's card as the player would, and the card's click.
+		private static void ClickCard(string machine)
 		{
 			GameRun.ToLobby();
 			Program.Click("LobbyTab_Classic");
@@ -135,10 +145,6 @@ namespace Game.Tests.Jobs
 				GameRun.RunUntil(() => false, 0.5f);
 			}
 			Program.Click("Card_" + machine);
-			Assert.True(GameRun.RunUntil(() => Find<GameLogic>() != null && Find<GameLogic>().MainSlot.GetStateMachine() != null, 30f));
-			GameRun.RunUntil(() => false, 2f);
-			GameRun.CloseDialogs();
-			return Find<GameLogic>();
 		}
 
 		// Spins until the reels' three Bonus scatters take the game to its bonus screen, then plays the bonus with the given
@@ -247,6 +253,36 @@ namespace Game.Tests.Jobs
 			SimplePickNMachineView view = new GameObject("PickN").AddComponent<SimplePickNMachineView>();
 			Exception refused = Assert.Throws<InvalidOperationException>(() => view.Init(new Engine.MegaWheelBonusMachine(new Engine.MegaWheelConfig()), null));
 			Assert.Contains("Is the config correct?", refused.Message);
+		}
+
+		[Fact]
+		public void TheRacePaysTheRewardMarkersThatThePlayersContenderReachesInTheLead()
+		{
+			ClickCard("Racing");
+			SimpleMachineRoot root = null;
+			Assert.True(GameRun.RunUntil(() => (root = Find<SimpleMachineRoot>()) != null && root.Logic != null && root.UI.CurrentSlotMachineUI != null, 30f));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			Engine.RacingFeature race = root.MainMachineView.Machine.GetFeature<Engine.RacingFeature>();
+			Program.Click("PickContender2");
+			Program.Click("StartRaceButton");
+			Assert.Equal(1, race.SelectedContender);
+			Engine.RacingDisplayMechanic display = null;
+			for (int i = 0; i < 40 && (display == null || !display.ShowSmallRewardAnimation && !display.ShowMediumRewardAnimation); i++)
+			{
+				double credits = User.Credits;
+				int level = User.Level.LevelNum;
+				Program.Click("SpinButton");
+				Engine.Spin spin = root.LastSpinResult.Spin;
+				Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 30f));
+				display = spin.Result.DisplayMechanics.OfType<Engine.RacingDisplayMechanic>().Single();
+				// A marker reached by another contender pays nothing; the spin's credits hold the race's reward.
+				Assert.Equal(display.ShowSmallRewardAnimation || display.ShowMediumRewardAnimation, display.RewardAmount > 0);
+				Assert.True(User.Level.LevelNum != level || User.Credits == credits + spin.Result.SpinCost.Count + spin.GetCreditsAwarded());
+			}
+			Assert.Equal(1, race.RacingContenders.IndexOf(race.GetLeadingContender()));
+			Assert.Equal((display.ShowSmallRewardAnimation ? race.CurrentRacingConfig.SmallReward : race.CurrentRacingConfig.MediumReward) * User.BetAmount, display.RewardAmount);
+			Assert.True(GameRun.RunUntil(() => Find<RacingFeatureView>().InTheLeadToaster.GetComponentInChildren<tk2dTextMesh>(true).text == Util.CreditFormat(display.RewardAmount, false, false, Util.DecimalFormat.NoDecimals), 5f));
 		}
 	}
 }
