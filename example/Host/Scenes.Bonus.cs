@@ -28,6 +28,7 @@ public static partial class Scenes
 		SceneManager.sceneLoaded += ClassicScenes;
 		SceneManager.sceneLoaded -= AddRace;
 		SceneManager.sceneLoaded += AddRace;
+		Resource("DialogPrefabs/MatchThreeBonusDialog", MatchThreeDialog, typeof(MatchXBasicBonusFeatureDialogView));
 	}
 
 	// The classic machines with a bonus screen: machine name, the bonus view's builder (its config is the file <machine>_Bonus).
@@ -356,5 +357,38 @@ public static partial class Scenes
 		race.ToasterShowTime = race.InstructionToasterShowTime = race.ContenderAnimationRotationMinSpeed = race.ContenderAnimationRotationMaxSpeed = 1f;
 		race.ContenderNumberOfBlinks = 2f;
 		race.DynamicContainerScrollTime = race.DynamicContainerScrollTimeBack = 2f;
+	}
+
+	// The match-X pick dialog: nine pickables (each at its location, named after it), a meter for each result of the match
+	// three event's config (its picks so far and its win), and the roll-up of the win at the end.
+	static void MatchThreeDialog(GameObject go)
+	{
+		MatchXBonusFeatureView view = Part<MatchXBonusFeatureView>(go, "MatchThreeView");
+		go.GetComponent<MatchXBasicBonusFeatureDialogView>().View = view;
+		view.PickableObject = Prefab("Pickable", p => p.GetComponent<SimpleMatchThreePickItem>().AssetSprite = Part<tk2dSprite>(p, "Asset"), typeof(SimpleMatchThreePickItem), typeof(PickableName));
+		view.PickableLocations = Enumerable.Range(1, 9).Select(i => Child(view.gameObject, "Location" + i).transform).ToArray();
+		view.EventMeters = new[] { "Cherry", "Bell", "Seven" }.Select(asset =>
+		{
+			MatchThreeEventMeter meter = Part<MatchThreeEventMeter>(view.gameObject, asset + "Meter");
+			meter.assetName = asset;
+			meter.winnings = Text(meter.gameObject, "Winnings");
+			meter.fill = Enumerable.Range(1, 3).Select(i => Child(meter.gameObject, "Fill" + i)).ToList();
+			return meter;
+		}).ToList();
+		view.RollupObject = Part<CreditAmountTarget>(view.gameObject, "Rollup");
+		view.RollupObject.TextField = Text(view.RollupObject.gameObject, "RollupText");
+		view.RollupObject.gameObject.SetActive(false);
+	}
+}
+
+// Names a match-X pickable after its location ("Pick<n>"), so that the host's `click` tells them apart.
+public class PickableName : MonoBehaviour
+{
+	void LateUpdate()
+	{
+		if (transform.parent != null)
+		{
+			gameObject.name = transform.parent.name.Replace("Location", "Pick");
+		}
 	}
 }

@@ -87,7 +87,7 @@ namespace Engine
 			RacingFeature racing = machine.GetFeature<RacingFeature>();
 			if (racing != null)
 			{
-				racing.Race(spin, user, spin.SpinOptions.PRNG ?? new Random());
+				racing.Race(spin, user, spin.SpinOptions.PRNG ?? new Random(spin.SpinOptions.Next(int.MaxValue)));
 			}
 		}
 

@@ -18,7 +18,7 @@ namespace Engine
 
 		public Spin Spin(double betAmount, User user, Random random = null)
 		{
-			random = random ?? new Random();
+			random = random ?? new Random(UnityEngine.Random.Range(0, int.MaxValue));
 			List<PickRandomResult> results = Config.PossibleResults;
 			double draw = random.NextDouble() * results.Sum(r => r.Weight);
 			PickRandomResult winner = results.First(r => (draw -= r.Weight) < 0 || r == results.Last());

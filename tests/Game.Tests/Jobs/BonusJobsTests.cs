@@ -284,5 +284,47 @@ namespace Game.Tests.Jobs
 			Assert.Equal((display.ShowSmallRewardAnimation ? race.CurrentRacingConfig.SmallReward : race.CurrentRacingConfig.MediumReward) * User.BetAmount, display.RewardAmount);
 			Assert.True(GameRun.RunUntil(() => Find<RacingFeatureView>().InTheLeadToaster.GetComponentInChildren<tk2dTextMesh>(true).text == Util.CreditFormat(display.RewardAmount, false, false, Util.DecimalFormat.NoDecimals), 5f));
 		}
+
+		[Fact]
+		public void MatchThreePicksRevealTheDrawnAssetThreeTimesAndPayItsMultipleOfTheBet()
+		{
+			GameRun.ToLobby();
+			// The match three event runs from level two on (the remote config's Bonus queue).
+			User.Exp = Engine.GameConfig.Instance.Levels.First(l => l.LevelNum == 2).RequiredExp;
+			User.CheckLevelUp(false);
+			GameEventManager.Instance.ActivePromotionEvents(false);
+			Program.Click("LobbyTab_Video");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("Card_ExpandingWilds")));
+			Program.Click("Card_ExpandingWilds");
+			SimpleMachineRoot root = null;
+			Assert.True(GameRun.RunUntil(() => (root = Find<SimpleMachineRoot>()) != null && root.Logic != null && root.UI.CurrentSlotMachineUI != null, 30f));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			User.Credits = 1000000;
+			double bonus = 0;
+			for (int i = 0; i < 60 && bonus == 0; i++)
+			{
+				double before = User.Credits;
+				int level = User.Level.LevelNum;
+				Program.Click("SpinButton");
+				Engine.Spin spin = root.LastSpinResult.Spin;
+				Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions() || GameRun.Active<MatchXBasicBonusFeatureDialogView>() != null, 30f));
+				double grants = Engine.GameConfig.Instance.Levels.Where(l => l.LevelNum > level && l.LevelNum <= User.Level.LevelNum).Sum(l => l.CreditGrant);
+				bonus = User.Credits - (before + spin.Result.SpinCost.Count + spin.GetCreditsAwarded() + grants);
+			}
+			// The bonus paid on the spin that won it: the drawn asset's multiple of the bet.
+			MatchXBonusFeatureView view = GameRun.Active<MatchXBasicBonusFeatureDialogView>().View;
+			Engine.PickMatchThreeBonusConfig config = ((MatchXBonusFeatureModifier)GameEventManager.Instance.GetActiveBonusMachineEvent("ExpandingWilds")).PickFeature.Config;
+			Assert.Equal(config.PossibleResults.Single(r => r.Asset == view.WinningAsset).Multiplier * User.BetAmount, bonus);
+			GameRun.RunUntil(() => false, 0.5f);
+			for (int i = 1; i <= 9 && !view.RollupObject.gameObject.activeSelf; i++)
+			{
+				Program.Click("Pick" + i);
+			}
+			// The picks turned up the drawn asset three times, and the roll-up counts the win up before the dialog closes.
+			Assert.Equal(Enumerable.Repeat(view.WinningAsset, 3), UnityEngine.Object.FindObjectsOfType<SimpleMatchThreePickItem>().Where(p => p.Matched).Select(p => p.Asset));
+			Assert.True(GameRun.RunUntil(() => view.RollupObject.TextField.text == bonus.ToString("N0"), 4f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<MatchXBasicBonusFeatureDialogView>() == null, 10f));
+		}
 	}
 }
