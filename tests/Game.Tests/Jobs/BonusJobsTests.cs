@@ -255,26 +255,38 @@ namespace Game.Tests.Jobs
 			Assert.Contains("Is the config correct?", refused.Message);
 		}
 
-		[Fact]
-		public void TheRacePaysTheRewardMarkersThatThePlayersContenderReachesInTheLead()
+		// Into the racing machine; the player picks the second contender and starts the race.
+		private static SimpleMachineRoot EnterRace()
 		{
 			ClickCard("Racing");
 			SimpleMachineRoot root = null;
 			Assert.True(GameRun.RunUntil(() => (root = Find<SimpleMachineRoot>()) != null && root.Logic != null && root.UI.CurrentSlotMachineUI != null, 30f));
 			GameRun.RunUntil(() => false, 2f);
 			GameRun.CloseDialogs();
-			Engine.RacingFeature race = root.MainMachineView.Machine.GetFeature<Engine.RacingFeature>();
 			Program.Click("PickContender2");
 			Program.Click("StartRaceButton");
+			return root;
+		}
+
+		private static void SpinToIdle(SimpleMachineRoot root)
+		{
+			Program.Click("SpinButton");
+			Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 30f));
+		}
+
+		[Fact]
+		public void TheRacePaysTheRewardMarkersThatThePlayersContenderReachesInTheLead()
+		{
+			SimpleMachineRoot root = EnterRace();
+			Engine.RacingFeature race = root.MainMachineView.Machine.GetFeature<Engine.RacingFeature>();
 			Assert.Equal(1, race.SelectedContender);
 			Engine.RacingDisplayMechanic display = null;
 			for (int i = 0; i < 40 && (display == null || !display.ShowSmallRewardAnimation && !display.ShowMediumRewardAnimation); i++)
 			{
 				double credits = User.Credits;
 				int level = User.Level.LevelNum;
-				Program.Click("SpinButton");
+				SpinToIdle(root);
 				Engine.Spin spin = root.LastSpinResult.Spin;
-				Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 30f));
 				display = spin.Result.DisplayMechanics.OfType<Engine.RacingDisplayMechanic>().Single();
 				// A marker reached by another contender pays nothing; the spin's credits hold the race's reward.
 				Assert.Equal(display.ShowSmallRewardAnimation || display.ShowMediumRewardAnimation, display.RewardAmount > 0);
@@ -283,6 +295,26 @@ namespace Game.Tests.Jobs
 			Assert.Equal(1, race.RacingContenders.IndexOf(race.GetLeadingContender()));
 			Assert.Equal((display.ShowSmallRewardAnimation ? race.CurrentRacingConfig.SmallReward : race.CurrentRacingConfig.MediumReward) * User.BetAmount, display.RewardAmount);
 			Assert.True(GameRun.RunUntil(() => Find<RacingFeatureView>().InTheLeadToaster.GetComponentInChildren<tk2dTextMesh>(true).text == Util.CreditFormat(display.RewardAmount, false, false, Util.DecimalFormat.NoDecimals), 5f));
+		}
+
+		// The code's answer to a bet change in the middle of a race: it asks first, and a player who closes the question keeps
+		// both the bet and the race.
+		[Fact]
+		public void ABetChangeMidRaceAsksToRestartTheRaceAndClosingTheQuestionKeepsBetAndRace()
+		{
+			SimpleMachineRoot root = EnterRace();
+			Engine.RacingFeature race = root.MainMachineView.Machine.GetFeature<Engine.RacingFeature>();
+			SpinToIdle(root);
+			double bet = User.BetAmount;
+			float progress = race.Progress;
+			Program.Click("BetAddButton");
+			GenericDialog dialog = null;
+			Assert.True(GameRun.RunUntil(() => (dialog = GameRun.Active<GenericDialog>()) != null, 5f));
+			Assert.Equal("Restart Race?", dialog.TitleText.text);
+			Program.Click(dialog.XButton.name);
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<GenericDialog>() == null, 5f));
+			Assert.Equal(bet, User.BetAmount);
+			Assert.True(progress > 0 && progress == race.Progress);
 		}
 
 		[Fact]
