@@ -22,6 +22,12 @@ public static partial class Scenes
 			FillAll(go);
 			go.GetComponent<MachineLockDialog>().ActionButton.name = "LockOkButton";
 		}, typeof(MachineLockDialog));
+		Resource("DialogPrefabs/TermsOfService", go =>
+		{
+			FillAll(go);
+			go.GetComponent<TermsOfServiceDialog>().CloseButton.name = "TermsCloseButton";
+		}, typeof(TermsOfServiceDialog));
+		Resource("DialogPrefabs/SpinStatsDialog", SpinStats, typeof(SpinStatsDialog));
 		Resource("CarouselPrefabs/MachineBanner", null, typeof(MachineCarouselLogic), typeof(tk2dSprite));
 		foreach (string lobby in Lobbies)
 		{
@@ -61,6 +67,22 @@ public static partial class Scenes
 			row[2].transform.SetParent(row[0].transform, false);
 		}
 		menu.MenuRows = new List<tk2dUIItem> { menu.MapButton, menu.PurchaseButton, menu.HelpButton, menu.SupportButton, menu.QuickTournamentRow, menu.QuickSpinRow, menu.AutoDownloadRow, menu.FavoritesRow, menu.TOSButton, menu.MarqueeButton };
+	}
+
+	// The spin-stats dialog: a place for each symbol of the hourly machine, each taking a container of the symbol's name
+	// and winnings, the total and the collect button.
+	static void SpinStats(GameObject go)
+	{
+		SpinStatsDialog dialog = go.GetComponent<SpinStatsDialog>();
+		dialog.Containers = Enumerable.Range(1, 5).Select(i => Child(go, "Stats" + i).transform).ToArray();
+		dialog.StatsContainerPrefab = Prefab("StatsContainer", cell =>
+		{
+			SpinStatsContainer c = cell.GetComponent<SpinStatsContainer>();
+			c.SymbolName = Text(cell, "SymbolName");
+			c.SymbolWinnings = Text(cell, "SymbolWinnings");
+		}, typeof(SpinStatsContainer));
+		dialog.TotalAmountText = Text(go, "TotalAmountText");
+		dialog.CollectButton = Button(go, "StatsCollectButton");
 	}
 
 	// The lobby's carousel: its banners in a scroll area paged by their spacing, under the area the player clicks.
