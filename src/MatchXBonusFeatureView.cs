@@ -131,8 +131,6 @@ public class MatchXBonusFeatureView : MonoBehaviour
     {
         var pickItem = item as SimpleMatchThreePickItem;
 
-        if (Picks.Count == 0)
-            return;
         var pick = Picks.Dequeue();
         pickItem.Select(pick.Asset);
         var Meter = EventMeters.Where(s => s.assetName == pick.Asset).FirstOrDefault();
