@@ -122,8 +122,18 @@ namespace Game.Tests.Jobs
 			Paid(view.AllChosenFish.Sum(i => fishing.Config.Payouts[i].BetMultiplier * User.BetAmount), credits, level);
 		}
 	
-		// From the lobby into a classic machine (GameLogic) by its card, the page swiped along to it as the player would.
+		// From the lobby into a classic machine (GameLogic) by its card.
 		private static GameLogic EnterClassic(string machine)
+		{
+			ClickCard(machine);
+			Assert.True(GameRun.RunUntil(() => Find<GameLogic>() != null && Find<GameLogic>().MainSlot.GetStateMachine() != null, 30f));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			return Find<GameLogic>();
+		}
+
+		// A new player's lobby, the Classic tab, its page swiped along to the machine's card as the player would, and the card's click.
+		private static void ClickCard(string machine)
 		{
 			GameRun.ToLobby();
 			Program.Click("LobbyTab_Classic");
@@ -135,10 +145,6 @@ namespace Game.Tests.Jobs
 				GameRun.RunUntil(() => false, 0.5f);
 			}
 			Program.Click("Card_" + machine);
-			Assert.True(GameRun.RunUntil(() => Find<GameLogic>() != null && Find<GameLogic>().MainSlot.GetStateMachine() != null, 30f));
-			GameRun.RunUntil(() => false, 2f);
-			GameRun.CloseDialogs();
-			return Find<GameLogic>();
 		}
 
 		// Spins until the reels' three Bonus scatters take the game to its bonus screen, then plays the bonus with the given
@@ -247,6 +253,110 @@ namespace Game.Tests.Jobs
 			SimplePickNMachineView view = new GameObject("PickN").AddComponent<SimplePickNMachineView>();
 			Exception refused = Assert.Throws<InvalidOperationException>(() => view.Init(new Engine.MegaWheelBonusMachine(new Engine.MegaWheelConfig()), null));
 			Assert.Contains("Is the config correct?", refused.Message);
+		}
+
+		// Into the racing machine; the player picks the second contender and starts the race.
+		private static SimpleMachineRoot EnterRace()
+		{
+			ClickCard("Racing");
+			SimpleMachineRoot root = null;
+			Assert.True(GameRun.RunUntil(() => (root = Find<SimpleMachineRoot>()) != null && root.Logic != null && root.UI.CurrentSlotMachineUI != null, 30f));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			Program.Click("PickContender2");
+			Program.Click("StartRaceButton");
+			return root;
+		}
+
+		private static void SpinToIdle(SimpleMachineRoot root)
+		{
+			Program.Click("SpinButton");
+			Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 30f));
+		}
+
+		[Fact]
+		public void TheRacePaysTheRewardMarkersThatThePlayersContenderReachesInTheLead()
+		{
+			SimpleMachineRoot root = EnterRace();
+			Engine.RacingFeature race = root.MainMachineView.Machine.GetFeature<Engine.RacingFeature>();
+			Assert.Equal(1, race.SelectedContender);
+			Engine.RacingDisplayMechanic display = null;
+			for (int i = 0; i < 40 && (display == null || !display.ShowSmallRewardAnimation && !display.ShowMediumRewardAnimation); i++)
+			{
+				double credits = User.Credits;
+				int level = User.Level.LevelNum;
+				SpinToIdle(root);
+				Engine.Spin spin = root.LastSpinResult.Spin;
+				display = spin.Result.DisplayMechanics.OfType<Engine.RacingDisplayMechanic>().Single();
+				// A marker reached by another contender pays nothing; the spin's credits hold the race's reward.
+				Assert.Equal(display.ShowSmallRewardAnimation || display.ShowMediumRewardAnimation, display.RewardAmount > 0);
+				Assert.True(User.Level.LevelNum != level || User.Credits == credits + spin.Result.SpinCost.Count + spin.GetCreditsAwarded());
+			}
+			Assert.Equal(1, race.RacingContenders.IndexOf(race.GetLeadingContender()));
+			Assert.Equal((display.ShowSmallRewardAnimation ? race.CurrentRacingConfig.SmallReward : race.CurrentRacingConfig.MediumReward) * User.BetAmount, display.RewardAmount);
+			Assert.True(GameRun.RunUntil(() => Find<RacingFeatureView>().InTheLeadToaster.GetComponentInChildren<tk2dTextMesh>(true).text == Util.CreditFormat(display.RewardAmount, false, false, Util.DecimalFormat.NoDecimals), 5f));
+		}
+
+		// The code's answer to a bet change in the middle of a race: it asks first, and a player who closes the question keeps
+		// both the bet and the race.
+		[Fact]
+		public void ABetChangeMidRaceAsksToRestartTheRaceAndClosingTheQuestionKeepsBetAndRace()
+		{
+			SimpleMachineRoot root = EnterRace();
+			Engine.RacingFeature race = root.MainMachineView.Machine.GetFeature<Engine.RacingFeature>();
+			SpinToIdle(root);
+			double bet = User.BetAmount;
+			float progress = race.Progress;
+			Program.Click("BetAddButton");
+			GenericDialog dialog = null;
+			Assert.True(GameRun.RunUntil(() => (dialog = GameRun.Active<GenericDialog>()) != null, 5f));
+			Assert.Equal("Restart Race?", dialog.TitleText.text);
+			Program.Click(dialog.XButton.name);
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<GenericDialog>() == null, 5f));
+			Assert.Equal(bet, User.BetAmount);
+			Assert.True(progress > 0 && progress == race.Progress);
+		}
+
+		[Fact]
+		public void MatchThreePicksRevealTheDrawnAssetThreeTimesAndPayItsMultipleOfTheBet()
+		{
+			GameRun.ToLobby();
+			// The match three event runs from level two on (the remote config's Bonus queue).
+			User.Exp = Engine.GameConfig.Instance.Levels.First(l => l.LevelNum == 2).RequiredExp;
+			User.CheckLevelUp(false);
+			GameEventManager.Instance.ActivePromotionEvents(false);
+			Program.Click("LobbyTab_Video");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("Card_ExpandingWilds")));
+			Program.Click("Card_ExpandingWilds");
+			SimpleMachineRoot root = null;
+			Assert.True(GameRun.RunUntil(() => (root = Find<SimpleMachineRoot>()) != null && root.Logic != null && root.UI.CurrentSlotMachineUI != null, 30f));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			User.Credits = 1000000;
+			double bonus = 0;
+			for (int i = 0; i < 60 && bonus == 0; i++)
+			{
+				double before = User.Credits;
+				int level = User.Level.LevelNum;
+				Program.Click("SpinButton");
+				Engine.Spin spin = root.LastSpinResult.Spin;
+				Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions() || GameRun.Active<MatchXBasicBonusFeatureDialogView>() != null, 30f));
+				double grants = Engine.GameConfig.Instance.Levels.Where(l => l.LevelNum > level && l.LevelNum <= User.Level.LevelNum).Sum(l => l.CreditGrant);
+				bonus = User.Credits - (before + spin.Result.SpinCost.Count + spin.GetCreditsAwarded() + grants);
+			}
+			// The bonus paid on the spin that won it: the drawn asset's multiple of the bet.
+			MatchXBonusFeatureView view = GameRun.Active<MatchXBasicBonusFeatureDialogView>().View;
+			Engine.PickMatchThreeBonusConfig config = ((MatchXBonusFeatureModifier)GameEventManager.Instance.GetActiveBonusMachineEvent("ExpandingWilds")).PickFeature.Config;
+			Assert.Equal(config.PossibleResults.Single(r => r.Asset == view.WinningAsset).Multiplier * User.BetAmount, bonus);
+			GameRun.RunUntil(() => false, 0.5f);
+			for (int i = 1; i <= 9 && !view.RollupObject.gameObject.activeSelf; i++)
+			{
+				Program.Click("Pick" + i);
+			}
+			// The picks turned up the drawn asset three times, and the roll-up counts the win up before the dialog closes.
+			Assert.Equal(Enumerable.Repeat(view.WinningAsset, 3), UnityEngine.Object.FindObjectsOfType<SimpleMatchThreePickItem>().Where(p => p.Matched).Select(p => p.Asset));
+			Assert.True(GameRun.RunUntil(() => view.RollupObject.TextField.text == bonus.ToString("N0"), 4f));
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<MatchXBasicBonusFeatureDialogView>() == null, 10f));
 		}
 	}
 }
