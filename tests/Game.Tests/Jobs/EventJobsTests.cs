@@ -11,6 +11,17 @@ namespace Game.Tests.Jobs
 	[Collection("Engine")]
 	public class EventJobsTests
 	{
+		// Opens Classic7s from the lobby, waits for its spin button (and the condition), and closes the dialogs it opens with.
+		static SimpleMachineRoot EnterClassic7s(Func<bool> ready = null)
+		{
+			Assert.True(Until(() => GameRun.Shown("Card_Classic7s")));
+			Program.Click("Card_Classic7s");
+			Assert.True(Until(() => (ready == null || ready()) && GameRun.Shown("SpinButton")));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			return UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>();
+		}
+
 		// Runs frames until the condition holds, giving the web requests (real time) their time: at most the given real seconds.
 		static bool Until(Func<bool> condition, double seconds = 60)
 		{
@@ -105,11 +116,7 @@ namespace Game.Tests.Jobs
 		public void MachineEventRaffleTicketOfAQualifyingSpinWinsItsBonus()
 		{
 			GameRun.ToLobby();
-			Assert.True(Until(() => GameRun.Shown("Card_Classic7s")));
-			Program.Click("Card_Classic7s");
-			Assert.True(Until(() => GameRun.Shown("MachineEventTop") && GameRun.Shown("SpinButton")));
-			GameRun.RunUntil(() => false, 2f);
-			GameRun.CloseDialogs();
+			EnterClassic7s(() => GameRun.Shown("MachineEventTop"));
 			Program.Click("MachineEventTop");
 			Assert.True(Until(() => GameRun.Active<MachineEventInfoDialog>() != null));
 			Assert.Equal("1,000", GameRun.Active<MachineEventInfoDialog>().Bet2Text.text);
@@ -138,12 +145,7 @@ namespace Game.Tests.Jobs
 		{
 			GameRun.ToLobby();
 			Assert.Null(ConfigManager.Instance.GetActiveIntervention());
-			Assert.True(Until(() => GameRun.Shown("Card_Classic7s")));
-			Program.Click("Card_Classic7s");
-			SimpleMachineRoot root = null;
-			Assert.True(Until(() => (root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>()) != null && GameRun.Shown("SpinButton")));
-			GameRun.RunUntil(() => false, 2f);
-			GameRun.CloseDialogs();
+			SimpleMachineRoot root = EnterClassic7s();
 			Program.Click("SpinButton");
 			Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 60f));
 			Assert.True(UserManager.Instance.User.Level.LevelNum >= 2);
@@ -162,13 +164,8 @@ namespace Game.Tests.Jobs
 		public void TournamentWindowOfTheMachineCountsTheSpinIntoTheScoreAndThePrizePool()
 		{
 			GameRun.ToLobby();
-			Assert.True(Until(() => GameRun.Shown("Card_Classic7s")));
-			Program.Click("Card_Classic7s");
 			User user = UserManager.Instance.User;
-			Assert.True(Until(() => GameRun.Active<TournamentWindow>() != null && user.HasTournamentStarted("Global500") && GameRun.Shown("SpinButton")));
-			GameRun.RunUntil(() => false, 2f);
-			GameRun.CloseDialogs();
-			SimpleMachineRoot root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>();
+			SimpleMachineRoot root = EnterClassic7s(() => GameRun.Active<TournamentWindow>() != null && user.HasTournamentStarted("Global500"));
 			Program.Click("SpinButton");
 			Spin spin = root.LastSpinResult.Spin;
 			Tournament tournament = user.GetTournamentForMachine("Global500");
@@ -193,11 +190,7 @@ namespace Game.Tests.Jobs
 			};
 			try
 			{
-				Assert.True(Until(() => GameRun.Shown("Card_Classic7s")));
-				Program.Click("Card_Classic7s");
-				Assert.True(Until(() => GameRun.Shown("SpinButton")));
-				GameRun.RunUntil(() => false, 2f);
-				GameRun.CloseDialogs();
+				EnterClassic7s();
 				Program.Click("BackButton");
 				Next<SweepstakesIntroDialog>();
 				Assert.False(SweepstakesMananger.Instance.ShouldShowIntoDialog());
@@ -220,12 +213,7 @@ namespace Game.Tests.Jobs
 		public void NPSSurveyOnLeavingAMachineOfMoreThanAHundredSpinsPaysForARating()
 		{
 			GameRun.ToLobby();
-			Assert.True(Until(() => GameRun.Shown("Card_Classic7s")));
-			Program.Click("Card_Classic7s");
-			SimpleMachineRoot root = null;
-			Assert.True(Until(() => (root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>()) != null && GameRun.Shown("SpinButton")));
-			GameRun.RunUntil(() => false, 2f);
-			GameRun.CloseDialogs();
+			SimpleMachineRoot root = EnterClassic7s();
 			User user = UserManager.Instance.User;
 			user.SetResource("Classic7s_SpinCount", 100);
 			Program.Click("SpinButton");
@@ -270,11 +258,7 @@ namespace Game.Tests.Jobs
 		public void EmailRequestAfterALevelUpPaysItsRewardForAGoodAddressOnly()
 		{
 			GameRun.ToLobby();
-			Assert.True(Until(() => GameRun.Shown("Card_Classic7s")));
-			Program.Click("Card_Classic7s");
-			Assert.True(Until(() => GameRun.Shown("SpinButton")));
-			GameRun.RunUntil(() => false, 2f);
-			GameRun.CloseDialogs();
+			EnterClassic7s();
 			Program.Click("BetMaxButton");
 			Program.Click("SpinButton");
 			EmailRequest dialog = Next<EmailRequest>();
@@ -395,11 +379,7 @@ namespace Game.Tests.Jobs
 				GameRun.ToLobby();
 				Assert.True(Until(() => GameRun.Shown("WeeklyLeadersButton") && GameRun.Shown("Card_Classic7s")));
 				Assert.Equal("---", UnityEngine.Object.FindObjectOfType<WeeklyLeadersLobbyLogic>().WeeklyLeadersRank.text);
-				Program.Click("Card_Classic7s");
-				Assert.True(Until(() => GameRun.Shown("SpinButton")));
-				GameRun.RunUntil(() => false, 2f);
-				GameRun.CloseDialogs();
-				SimpleMachineRoot root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>();
+				SimpleMachineRoot root = EnterClassic7s();
 				long won = 0;
 				for (int i = 0; i < 10 && won == 0; i++)
 				{
