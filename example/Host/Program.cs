@@ -1,6 +1,6 @@
 // The start: plays the engine's part and nothing more. It starts the server stand-in when none answers, registers a
 // builder for each scene and prefab the game loads (Scenes.cs), loads the first scene, runs the frame loop and reads
-// commands from standard input, one a line: click NAME, wait SECONDS, screen, quit.
+// commands from standard input, one a line: click NAME, key KEYCODE, wait SECONDS, screen, quit.
 using System;
 using System.Linq;
 using System.Net.Sockets;
@@ -23,6 +23,7 @@ public static class Program
 				case "": break;
 				case "wait": EngineLoop.RunFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 				case "click": Click(arg); break;
+				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg)); EngineLoop.Step(); break;
 				case "screen": Console.Write(Screen()); break;
 				case "quit": Application.Quit(); break;
 				default: Console.WriteLine("unknown command: " + words[0]); break;
