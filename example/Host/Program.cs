@@ -1,6 +1,7 @@
 // The start: plays the engine's part and nothing more. It starts the server stand-in when none answers, registers a
 // builder for each scene and prefab the game loads (Scenes.cs), loads the first scene, runs the frame loop and reads
-// commands from standard input, one a line: click NAME, key KEYCODE, wait SECONDS, screen, quit.
+// commands from standard input, one a line: click NAME, key KEYCODE, type NAME TEXT, hold NAME SECONDS, push TEXT,
+// wait SECONDS, screen, quit.
 using System;
 using System.Linq;
 using System.Net.Sockets;
@@ -16,22 +17,54 @@ public static class Program
 		string line;
 		while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
 		{
-			string[] words = line.Trim().Split(new[] { ' ' }, 2);
-			string arg = words.Length > 1 ? words[1].Trim() : "";
-			switch (words[0])
-			{
-				case "": break;
-				case "wait": EngineLoop.RunFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
-				case "click": Click(arg); break;
-				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg)); EngineLoop.Step(); break;
-				case "screen": Console.Write(Screen()); break;
-				case "quit": Application.Quit(); break;
-				default: Console.WriteLine("unknown command: " + words[0]); break;
-			}
+			Run(line);
 		}
+		End();
 		// The game's own threads (time, jobs, the server stand-in) end with the player.
 		Environment.Exit(0);
 		return 0;
+	}
+
+	// One command line, as the player types it.
+	public static void Run(string line)
+	{
+		string[] words = line.Trim().Split(new[] { ' ' }, 2);
+		string arg = words.Length > 1 ? words[1].Trim() : "";
+		string[] args = arg.Split(new[] { ' ' }, 2);
+		switch (words[0])
+		{
+			case "": break;
+			case "wait": EngineLoop.RunFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+			case "click": Click(arg); break;
+			case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg)); EngineLoop.Step(); break;
+			case "type": Type(args[0], args.Length > 1 ? args[1] : ""); break;
+			case "hold": Hold(args[0], float.Parse(args[1], System.Globalization.CultureInfo.InvariantCulture)); break;
+			case "push": GameObject.Find(DynamicParseInitializeBehaviour.PARSE_OBJECT_NAME).SendMessage("OnPushNotificationReceived", arg); EngineLoop.Step(); break;
+			case "screen": Console.Write(Screen()); break;
+			case "quit": Application.Quit(); break;
+			default: Console.WriteLine("unknown command: " + words[0]); break;
+		}
+	}
+
+	// The game ends as on the device: its quit handling runs (the session's end saves the player), and the process lives
+	// on until LocalFilePersistence's thread has written that save.
+	public static void End()
+	{
+		Application.Quit();
+		int pending = 0;
+		if (UserManager.Instance.User != null)
+		{
+			foreach (LocalFilePersistence local in UserManager.Persistence.OfType<LocalFilePersistence>())
+			{
+				pending++;
+				local.SaveUser(UserManager.Instance.User, () => pending--);
+			}
+		}
+		for (int i = 0; i < 1000 && pending > 0; i++)
+		{
+			EngineLoop.Step();
+			Thread.Sleep(10);
+		}
 	}
 
 	// Starts the game as the player's device would: the server stand-in, the scene builders, the first scene.
@@ -66,6 +99,48 @@ public static class Program
 			Debug.LogException(e);
 		}
 		EngineLoop.Step();
+	}
+
+	// Presses the button of that name, holds it for the game seconds, and lets it go over it.
+	public static void Hold(string name, float seconds)
+	{
+		tk2dUIItem item = Find<tk2dUIItem>(name);
+		if (item == null)
+		{
+			return;
+		}
+		try
+		{
+			item.SimulateDown();
+			EngineLoop.RunFor(seconds);
+			item.SimulateUp();
+		}
+		catch (Exception e)
+		{
+			Debug.LogException(e);
+		}
+		EngineLoop.Step();
+	}
+
+	// Types the text into the text input of that name, as the device's keyboard does.
+	public static void Type(string name, string text)
+	{
+		tk2dUITextInput input = Find<tk2dUITextInput>(name);
+		if (input != null)
+		{
+			input.Text = text;
+			EngineLoop.Step();
+		}
+	}
+
+	static T Find<T>(string name) where T : Component
+	{
+		T found = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.name == name && c.gameObject.activeInHierarchy);
+		if (found == null)
+		{
+			Console.WriteLine("no " + typeof(T).Name + " named " + name);
+		}
+		return found;
 	}
 
 	// "The screen": the active objects' names, indented under their parents, with the texts they show.

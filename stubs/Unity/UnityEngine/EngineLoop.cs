@@ -142,8 +142,10 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in s_Objects.ToArray())
+			// An object made while the others go (a singleton asked for in an OnDestroy) goes too.
+			for (int i = 0; i < s_Objects.Count; i++)
 			{
+				GameObject go = s_Objects[i];
 				if (!go.m_Destroyed && go.m_Transform.m_Parent == null) DestroyGameObject(go);
 			}
 			s_Objects.Clear();
@@ -160,6 +162,7 @@ namespace UnityEngine
 			s_Time = s_UnscaledTime = s_FixedTime = 0;
 			s_CreatingAssets = 0;
 			Time.Reset();
+			Input.Reset();
 			SceneManager.s_ActiveScene = new Scene();
 			PlayerPrefs.Unload();
 			Caching.s_Cached.Clear();

@@ -38,6 +38,13 @@ namespace UnityEngine
 			get { return 0; }
 		}
 
+		// A new game (EngineLoop.Reset) counts its frames from the start again: no key nor click of the last one stays.
+		internal static void Reset()
+		{
+			keyFrames.Clear();
+			clickFrame = -10;
+		}
+
 		public static void PressKey(KeyCode key)
 		{
 			keyFrames[key] = Pending;

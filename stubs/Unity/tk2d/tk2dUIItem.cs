@@ -1,4 +1,4 @@
-// Stand-in for 2D Toolkit: a touchable UI item; SimulateClick (the host's click) raises its press, click and release events.
+// Stand-in for 2D Toolkit: a touchable UI item; SimulateClick (the host's click) raises its press, click and release events; SimulateDown and SimulateUp a press held between them (the host's hold).
 using System;
 using UnityEngine;
 
@@ -26,10 +26,22 @@ public class tk2dUIItem : MonoBehaviour
 		{
 			return;
 		}
+		SimulateDown();
+		SimulateUp();
+	}
+
+	// The press alone: the touch stays on the item until SimulateUp.
+	public void SimulateDown()
+	{
 		if (OnDown != null)
 		{
 			OnDown();
 		}
+	}
+
+	// The release over the item that ends a press: its up, click and release events.
+	public void SimulateUp()
+	{
 		if (OnUp != null)
 		{
 			OnUp();

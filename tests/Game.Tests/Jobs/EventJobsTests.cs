@@ -266,11 +266,11 @@ namespace Game.Tests.Jobs
 			Assert.True(user.Level.LevelNum >= 5);
 			Assert.Equal("200,000 credits for your email address!", dialog.RewardText.text);
 			double credits = user.Credits;
-			dialog.EmailInputBox.Text = "player@example";
+			Program.Run("type EmailInput player@example");
 			Program.Click("EmailSubmitButton");
 			Assert.Equal(credits, user.Credits);
 			Assert.Same(dialog, GameRun.Active<EmailRequest>());
-			dialog.EmailInputBox.Text = "player@example.com";
+			Program.Run("type EmailInput player@example.com");
 			Program.Click("EmailSubmitButton");
 			Assert.Equal(credits + 200000, user.Credits);
 			Assert.Equal("player@example.com", user.Stats.RegisteredEmail);
@@ -316,8 +316,8 @@ namespace Game.Tests.Jobs
 			}
 		}
 	
-		// Job 71: the push plugin hands its token, then a push arrives while the game runs: PushHandler (hooked by the
-		// pipeline's InitPushHandler step) records it with the device's token.
+		// Job 71: the push plugin hands its token, then a push arrives while the game runs (the host's push): PushHandler
+		// (hooked by the pipeline's InitPushHandler step) records it with the device's token.
 		[Fact]
 		public void PushReceivedWhileActiveIsRecordedWithTheDeviceToken()
 		{
@@ -333,7 +333,7 @@ namespace Game.Tests.Jobs
 			};
 			GameObject parse = GameObject.Find(DynamicParseInitializeBehaviour.PARSE_OBJECT_NAME);
 			parse.SendMessage("OnGcmRegistrationReceived", "device-token-1");
-			parse.SendMessage("OnPushNotificationReceived", "{\"alert\":\"Free credits!\"}");
+			Program.Run("push {\"alert\":\"Free credits!\"}");
 			Assert.Equal("device-token-1", PushHandler.Instance.DeviceToken);
 			Assert.NotNull(logged);
 			Assert.Equal("device-token-1", logged["token"]);
@@ -353,8 +353,8 @@ namespace Game.Tests.Jobs
 			Program.Click("MarqueeIntroOkButton");
 			Program.Click("MarqueeLoginOkButton");
 			Assert.True(dialog.InvalidEntryText.gameObject.activeSelf);
-			dialog.AccountNumberInput.Text = "1234567";
-			dialog.BirthdayInput.Text = "01021980";
+			Program.Run("type MarqueeAccountInput 1234567");
+			Program.Run("type MarqueeBirthdayInput 01021980");
 			double credits = UserManager.Instance.User.Credits;
 			Program.Click("MarqueeLoginOkButton");
 			Assert.True(Until(() => GameRun.Shown("MarqueeAccountOkButton")));

@@ -27,6 +27,25 @@ namespace Game.Tests.Jobs
 			Assert.Null(Object.FindObjectOfType<SimpleMachineRoot>());
 		}
 
+		// The back key: in a machine it returns to the lobby; in the lobby it asks whether to quit, and yes quits the game.
+		[Fact]
+		public void TheBackKeyLeavesTheMachineForTheLobbyWhereItAsksToQuitTheGame()
+		{
+			GameRun.ToLobby();
+			Program.Click("Card_Classic7s");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("SpinButton")));
+			Program.Run("key Escape");
+			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<LobbyOrthoLogic>() != null && Object.FindObjectOfType<SimpleMachineRoot>() == null));
+			GameRun.CloseDialogs();
+			Program.Run("key Escape");
+			GenericDialog dialog = null;
+			Assert.True(GameRun.RunUntil(() => (dialog = GameRun.Active<GenericDialog>()) != null, 5f));
+			Assert.Equal("Quit Game", dialog.TitleText.text);
+			Program.Run("wait 1");
+			Program.Click("DialogOkButton");
+			Assert.True(EngineLoop.QuitRequested);
+		}
+
 		[Fact]
 		public void TheMenuMutesTheGameOpensSupportAndTermsAndOnceClosedTheLobbyPagesOnAndBackAndItsCardsStillPlay()
 		{

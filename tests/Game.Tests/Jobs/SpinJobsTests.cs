@@ -130,15 +130,12 @@ namespace Game.Tests.Jobs
 			Assert.True(GameRun.RunUntil(() => amount == null && Idle(root), 60f));
 		}
 
-		// The spin button held for a second starts the auto spins (the host's click presses and releases at once, so the test
-		// presses and releases through the UI that the button calls); a press of the button stops them.
+		// The spin button held for a second (the host's hold) starts the auto spins; a press of the button stops them.
 		[Fact]
 		public void TheSpinButtonHeldForASecondSpinsOnByItselfUntilItIsPressedAgain()
 		{
 			SimpleMachineRoot root = OpenMachine("Classic7s");
-			root.UI.UISpin_Down();
-			GameRun.RunUntil(() => false, 1.2f);
-			root.UI.UISpin_Up();
+			Program.Run("hold SpinButton 1.2");
 			MultiStateImageButton button = ((ClassicMachineSpecificUI)root.UI.CurrentSlotMachineUI).SpinImageButton;
 			Assert.True(GameRun.RunUntil(() => root.SpinCount >= 4, 60f));
 			Assert.Equal((int)ClassicSpinButtonUI.States.Autospin, button.State);

@@ -13,14 +13,9 @@ namespace Game.Tests.Jobs
 	[Collection("Engine")]
 	public class StartJobsTests
 	{
-		// A start is a new process: the game's state machine (a plain static) begins empty, as it does on a device, and the
-		// last process's save is on disk (LocalFilePersistence's thread writes it a second of real time after it is asked).
+		// A start is a new process: the game's state machine (a plain static) begins empty, as it does on a device.
 		static void Start(bool newPlayer = true)
 		{
-			var local = (LocalFilePersistence)PlatformConstants.Persistence[0];
-			var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-			var thread = (System.Threading.Thread)typeof(LocalFilePersistence).GetField("SaveThread", flags).GetValue(local);
-			System.Threading.SpinWait.SpinUntil(() => typeof(LocalFilePersistence).GetField("UserToSave", flags).GetValue(local) == null && (thread == null || thread.ThreadState == System.Threading.ThreadState.WaitSleepJoin), 5000);
 			typeof(GameStateMachine).GetField("s_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 			GameRun.Start(newPlayer);
 		}
@@ -49,20 +44,23 @@ namespace Game.Tests.Jobs
 		}
 
 		[Fact]
-		public void ANewPlayerStartsWithTheStartingCreditsAndTheCollectedDailyBonusComesBackAtTheNextStart()
+		public void ANewPlayerStartsWithTheStartingCreditsAndTheCollectedBonusesComeBackAfterQuitAtTheNextStart()
 		{
 			Start();
 			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<DailyBonusDialog>() != null));
 			Assert.Equal(PlatformConstants.StartingCredits, UserManager.Instance.User.Credits);
 			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<DailyBonusDialog>().CollectButton.gameObject.activeInHierarchy, 20f));
 			Program.Click("CollectButton");
+			GameRun.CloseDialogs();
+			Program.Click("DailyBonusButton");
 			double credits = UserManager.Instance.User.Credits;
 			Assert.True(credits > PlatformConstants.StartingCredits);
-			UserManager.Instance.Save(true);
-			EngineLoop.RunFor(2f);
+			Program.Run("quit");
+			Program.End();
 			OpenLobby(false);
 			Assert.Equal(credits, UserManager.Instance.User.Credits);
 			Assert.Null(Object.FindObjectOfType<DailyBonusDialog>());
+			Assert.Matches("^59:5[0-9]$", GameObject.Find("DailyBonusText").GetComponent<tk2dTextMesh>().text);
 		}
 
 		[Fact]
@@ -98,6 +96,8 @@ namespace Game.Tests.Jobs
 			Assert.True(GameRun.RunUntil(() => (tracker = GameObject.Find("BundleTracker").GetComponent<GUIText>()).text.Contains("Web")));
 			Assert.Equal("Using Bundle Web version 2", tracker.text);
 			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, PreLobbyLogic.DISK_BUNDLE_BYTES_NAME)));
+			Program.Run("quit");
+			Program.End();
 
 			OpenLobby(false);
 			EngineLoop.RunFor(1f);
