@@ -10,6 +10,9 @@ using UnityEngine;
 
 public static partial class Scenes
 {
+	// The multi-game machines: each plays the single-line machines that its config names together (MultiMachineRoot).
+	static readonly string[] MultiMachines = { "TriplePlay7s" };
+
 	static partial void RegisterMachines()
 	{
 		Scene("Slot", () => { Loader(typeof(SlotLoader)); FullMachines(); });
@@ -30,7 +33,7 @@ public static partial class Scenes
 			string name = bundle.Name;
 			if (name != null)
 			{
-				Scene(name, () => FullMachine(name));
+				Scene(name, () => { if (MultiMachines.Contains(name)) MultiMachine(name); else FullMachine(name); });
 			}
 		}
 	}
@@ -79,6 +82,30 @@ public static partial class Scenes
 				}
 				root.InfoAndPaylinesPrefab = InfoPanel(name, config);
 			}
+		}
+	}
+
+	// A multi-game machine (its config names its single-line machines): the full machine of the first made the multi root,
+	// with a copy of its view for each further machine, one under the other.
+	static void MultiMachine(string name)
+	{
+		TextAsset config = Data(name);
+		List<string> machines;
+		using (MemoryStream stream = new MemoryStream(config.bytes))
+		{
+			machines = new MultiMachineConfig(stream).Machines;
+		}
+		FullMachine(machines[0]);
+		MultiMachineRoot root = Upgrade<MultiMachineRoot>(s_Roots.Select(r => r.GetComponent<SimpleMachineRoot>()).First(r => r != null));
+		root.name = name;
+		root.MultiConfigAsset = config;
+		root.MachineViews = new List<SimpleMachineView> { root.MainMachineView };
+		for (int i = 1; i < machines.Count; i++)
+		{
+			GameObject view = (GameObject)Object.Instantiate(root.MainMachineView.gameObject, root.transform);
+			view.name = "MachineView" + (i + 1);
+			view.transform.localPosition = new Vector3(0f, -8f * i, 0f);
+			root.MachineViews.Add(view.GetComponent<SimpleMachineView>());
 		}
 	}
 

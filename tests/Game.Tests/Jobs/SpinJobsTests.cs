@@ -104,6 +104,60 @@ namespace Game.Tests.Jobs
 			Assert.Equal(0, root.SpinCount);
 		}
 
+		// The multi-game machine (its card under the Classic tab, pages along): the bet shows times its three machines; each
+		// spin shows each machine's symbols on its own reels and pays each machine's line as its config pays it; too little
+		// credit for all three opens the out-of-credits dialog and takes nothing; the lobby button returns to the lobby.
+		[Fact]
+		public void TheMultiGameMachineSpinsEachMachineOnItsOwnReelsAndPaysEachAtTheBetTimesTheirNumber()
+		{
+			GameRun.ToLobby();
+			Program.Click("LobbyTab_Classic");
+			for (int i = 0; i < 10 && !GameRun.Shown("Card_TriplePlay7s"); i++)
+			{
+				Program.Click("NextPageButton");
+				GameRun.RunUntil(() => false, 1f);
+			}
+			Program.Click("Card_TriplePlay7s");
+			MultiMachineRoot root = null;
+			Assert.True(GameRun.RunUntil(() => (root = Object.FindObjectOfType<MultiMachineRoot>()) != null && root.MultiLogic != null));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			User user = UserManager.Instance.User;
+			BaseMachineSpecificUI ui = root.UI.CurrentSlotMachineUI;
+			Assert.Equal((3 * user.BetAmount).ToString("N0"), ui.BetDisplay.text);
+			UnityEngine.Random.InitState(5);
+			List<Spin> all = new List<Spin>();
+			for (int n = 0; n < 3; n++)
+			{
+				double before = user.Credits;
+				int level = user.Level.LevelNum;
+				Program.Click("SpinButton");
+				List<Spin> spins = root.Spins;
+				Assert.True(GameRun.RunUntil(() => root.MachineViews.All(v => v.CanSpin() && !v.Reels.Any(r => r.IsSpinning)), 60f));
+				double grants = GameConfig.Instance.Levels.Where(l => l.LevelNum > level && l.LevelNum <= user.Level.LevelNum).Sum(l => l.CreditGrant);
+				Assert.Equal(before - 3 * spins[0].BetAmount + spins.Sum(s => s.GetCreditsAwarded()) + grants, user.Credits);
+				Assert.True(GameRun.RunUntil(() => ui.WinDisplay.text == spins.Sum(s => s.GetCreditsAwarded()).ToString("N0")));
+				for (int m = 0; m < 3; m++)
+				{
+					Assert.Equal(spins[m].Result.Winnings.Sum(w => w.Payout.Amount) * spins[m].BetAmount, spins[m].GetCreditsAwarded());
+					for (int reel = 0; reel < 3; reel++)
+					{
+						Assert.Equal(spins[m].Result.MachineSymbols[reel][1].Name, root.MachineViews[m].Reels[reel].GetSymbolAtIndex(1).SymbolName);
+					}
+				}
+				all.AddRange(spins);
+			}
+			Assert.Contains(all, s => s.GetCreditsAwarded() > 0);
+			Assert.Contains(all, s => s.GetCreditsAwarded() == 0);
+			user.Credits = 3 * user.BetAmount - 1;
+			Program.Click("SpinButton");
+			Assert.Equal(3 * user.BetAmount - 1, user.Credits);
+			Assert.Contains(root.UI.DialogManager.GetCurrentDialogs(), d => d is OutOfCreditsDialogV2);
+			GameRun.CloseDialogs();
+			Program.Click("LobbyButton");
+			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<LobbyOrthoLogic>() != null && Object.FindObjectOfType<MultiMachineRoot>() == null));
+		}
+
 		[Fact]
 		public void TheInfoButtonShowsThePayTableAndItsPlayButtonClosesIt()
 		{
