@@ -168,6 +168,8 @@ public class BonusStateMachine : ScreenStateMachine
 		{
 			Queue<GraphicAndResource> tiles;
 			Queue<GraphicAndResource> pairs = ((FindPairBonusMachine)Machine).GetResult(User, m_random, out tiles);
+			// A new round starts with every tile face down.
+			((FindPairBonusView)View).Reset();
 			((FindPairBonusView)View).InitWinnings(pairs, tiles);
 		}
 		else if (Machine is HiLoBonusMachine)

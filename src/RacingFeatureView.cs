@@ -353,7 +353,7 @@ public class RacingFeatureView : MonoBehaviour
     {
         for (int i = 0; i < Contenders.Count; i++)
         {
-            var spriteRenderer = Contenders[i].GetComponentInChildren<tk2dSprite>();
+            var spriteRenderer = Contenders[i].GetComponentInChildren<tk2dSprite>(true);
             if (normalizeIndex >= 0 && normalizeIndex == i)
             {
                 spriteRenderer.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);

@@ -1,6 +1,6 @@
 // The start: plays the engine's part and nothing more. It starts the server stand-in when none answers, registers a
 // builder for each scene and prefab the game loads (Scenes.cs), loads the first scene, runs the frame loop and reads
-// commands from standard input, one a line: click NAME, key KEYCODE, wait SECONDS, screen, quit.
+// commands from standard input, one a line: click NAME, key KEYCODE, tap X Y, wait SECONDS, screen, quit.
 using System;
 using System.Linq;
 using System.Net.Sockets;
@@ -24,6 +24,7 @@ public static class Program
 				case "wait": EngineLoop.RunFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 				case "click": Click(arg); break;
 				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg)); EngineLoop.Step(); break;
+				case "tap": Tap(arg); break;
 				case "screen": Console.Write(Screen()); break;
 				case "quit": Application.Quit(); break;
 				default: Console.WriteLine("unknown command: " + words[0]); break;
@@ -65,6 +66,15 @@ public static class Program
 		{
 			Debug.LogException(e);
 		}
+		EngineLoop.Step();
+	}
+
+	// A tap on the screen point "X Y" (pixels from the bottom left): pressed in the next frame, released in the one after.
+	public static void Tap(string point)
+	{
+		float[] xy = point.Split(' ').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+		Input.Click(new Vector2(xy[0], xy[1]));
+		EngineLoop.Step();
 		EngineLoop.Step();
 	}
 

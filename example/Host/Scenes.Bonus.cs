@@ -11,7 +11,7 @@ public static partial class Scenes
 	// Machine name, then its bonus games: config suffix (the file <machine>_<suffix>), the view's builder.
 	static readonly Dictionary<string, (string Suffix, Func<GameObject, SimpleMachineFeature> View)[]> BonusMachines = new Dictionary<string, (string, Func<GameObject, SimpleMachineFeature>)[]>
 	{
-		{ "PickAWheel", new[] { ("PickN", (Func<GameObject, SimpleMachineFeature>)PickNView), ("MegaWheel", MegaWheelView) } },
+		{ "PickAWheel", new[] { ("PickN", (Func<GameObject, SimpleMachineFeature>)PickNView), ("MegaWheel", MegaWheelView), ("PowerSpins", PowerSpinsView) } },
 		{ "GoneFishing", new[] { ("Fishing", (Func<GameObject, SimpleMachineFeature>)(go => go.AddComponent<SimpleFishingMachine>())) } },
 		{ "PrizeWheel", new[] { ("PreFSWheel", (Func<GameObject, SimpleMachineFeature>)PreFSWheelView) } },
 	};
@@ -36,7 +36,8 @@ public static partial class Scenes
 	{
 		{ "PickAPrize", PickRandomView }, { "FindAPair", FindPairView }, { "HiLoCards", HiLoView }, { "DealOrNoDeal", DealView },
 		{ "MoneyBags", MoneyBagsView }, { "TripleWheel", TripleWheelView },
-		{ "Pyramid", PyramidView },
+		{ "Pyramid", PyramidView }, { "PickABarrel", PickBarrelView }, { "PickACard", PickCardView }, { "BigWheel", BigWheelView },
+		{ "Pachinko", PachinkoView },
 	};
 
 	// The machine loader has registered every machine's scene (Scenes.Machines): the classic ones are built as GameLogic scenes.
@@ -100,6 +101,38 @@ public static partial class Scenes
 		PickRandomBonusView view = go.AddComponent<PickRandomBonusView>();
 		view.Items = Pickables(go, "Pick", 6);
 		view.ResultPrefab = PickResult();
+		return view;
+	}
+
+	// The barrel pick: barrels rolling across the screen, and what a shot turns up (a barrel with its sprite and text).
+	static BonusView PickBarrelView(GameObject go)
+	{
+		PickRandomBarrelBonusView view = go.AddComponent<PickRandomBarrelBonusView>();
+		view.Items = Pickables(go, "Barrel", 6);
+		for (int i = 0; i < view.Items.Length; i++)
+		{
+			MovingBarrel barrel = view.Items[i].gameObject.AddComponent<MovingBarrel>();
+			barrel.Moving = true;
+			barrel.LeftDirection = i % 2 == 0;
+		}
+		view.ResultPrefab = Prefab("BarrelResult", r => { Text(r, "Value"); Part<tk2dSprite>(r, "Art"); r.GetComponent<MovingBarrel>().Moving = true; }, typeof(MovingBarrel));
+		view.WinningSpriteNames = new[] { "wildwest_bonus_gold", "wildwest_bonus_bag" };
+		return view;
+	}
+
+	// The card pick: cards lying face down (a playing card each, with the text that its pick turns up).
+	static BonusView PickCardView(GameObject go)
+	{
+		PickRandomCardBonusView view = go.AddComponent<PickRandomCardBonusView>();
+		view.Items = Pickables(go, "Card", 6);
+		foreach (tk2dUIItem item in view.Items)
+		{
+			Text(item.gameObject, "Value");
+			PlayingCard card = item.gameObject.AddComponent<PlayingCard>();
+			card.Suits = new[] { Part<tk2dSprite>(item.gameObject, "Suit") };
+		}
+		view.WinningSpriteNames = new[] { "card_coin" };
+		view.EndSprite = "card_end";
 		return view;
 	}
 
@@ -191,7 +224,7 @@ public static partial class Scenes
 	static readonly string[] Transitions =
 	{
 		"EnterPickNBonusMachine", "EnterPickN", "ExitPickN", "EnterMegaWheelBonusMachine", "EnterMegaWheel", "ExitMegaWheel",
-		"EnterSimpleMemoryWheelBonusMachine", "EnterPreFSWheel", "ExitPreFSWheel", "EnterFishing", "ExitFishing",
+		"EnterSimpleMemoryWheelBonusMachine", "EnterPreFSWheel", "ExitPreFSWheel", "EnterFishing", "ExitFishing", "EnterFreeSpin", "ExitFreeSpin",
 	};
 
 	// An object added to a running scene: inactive, so that nothing of it wakes before its fields are wired.
@@ -252,6 +285,64 @@ public static partial class Scenes
 		return view;
 	}
 
+	// The classic mega wheel: the wheel, its spin button (the player's click), and the win dialog with its texts.
+	static BonusView BigWheelView(GameObject go)
+	{
+		MegaWheelBonusView view = go.AddComponent<MegaWheelBonusView>();
+		view.View = Child(go, "View");
+		view.WheelObj = Wheel(view.View, "Wheel");
+		view.SpinButton = Button(view.View, "WheelSpinButton");
+		view.ButtonText = Text(view.SpinButton.gameObject, "SpinText", "SPIN");
+		view.WinDialog = Child(go, "WinDialog");
+		view.WinText = Text(view.WinDialog, "WinText");
+		view.RegularWinLayer = Child(view.WinDialog, "RegularWin");
+		view.WheelMultiplierText = Text(view.RegularWinLayer, "WheelMultiplierText");
+		view.BetMultiplierText = Text(view.RegularWinLayer, "BetMultiplierText");
+		view.WedgeText = Text(view.RegularWinLayer, "WedgeText");
+		view.WedgeArt = Part<tk2dSprite>(view.RegularWinLayer, "WedgeArt");
+		return view;
+	}
+
+	// Pachinko: the pegs, the buckets (each with its area, named after the config's bucket, and its reward), the ball that a tap
+	// drops, the texts of the balls left and the win, the tutorial pane, and the drop area (layer 8) that a tap's ray meets.
+	static BonusView PachinkoView(GameObject go)
+	{
+		PachinkoBonusView view = go.AddComponent<PachinkoBonusView>();
+		for (int i = 0; i < 8; i++)
+		{
+			PachinkoPeg peg = Child(go, "Peg" + (i + 1), typeof(PachinkoPeg), typeof(tk2dSprite)).GetComponent<PachinkoPeg>();
+			peg.StandardSprite = "pachinko_peg";
+			peg.MultiplierSprite = "pachinko_peg_multiplier";
+		}
+		view.Buckets = new[] { "Small", "BigWin", "Exp", "Medium" }.Select((name, i) =>
+		{
+			PachinkoBucket bucket = Part<PachinkoBucket>(go, "Bucket" + (i + 1));
+			bucket.RewardText = Text(bucket.gameObject, "RewardText");
+			bucket.RewardImage = Part<tk2dSprite>(bucket.gameObject, "RewardImage");
+			PachinkoBucketArea area = Part<PachinkoBucketArea>(bucket.gameObject, "Area");
+			area.BucketName = name;
+			area.Bucket = bucket;
+			return bucket;
+		}).ToList();
+		view.BallText = Text(go, "BallText");
+		view.CreditsText = Text(go, "CreditsText");
+		view.ExpText = Text(go, "ExpText");
+		view.TutorialPane = Child(go, "TutorialPane");
+		Text(view.TutorialPane, "TutorialText", "Tap to drop a ball");
+		GameObject drop = Child(go, "DropArea", typeof(BoxCollider));
+		drop.layer = 8;
+		drop.transform.localPosition = new Vector3(0f, 0f, 10f);
+		drop.GetComponent<BoxCollider>().size = new Vector3(30f, 20f, 1f);
+		view.BallPrefab = EngineLoop.BuildAsset(() =>
+		{
+			PachinkoBall ball = Prefab("Ball", null, typeof(PachinkoBall), typeof(tk2dSprite), typeof(PachinkoHitSound)).GetComponent<PachinkoBall>();
+			ball.View = view;
+			FillAll(ball.gameObject);
+			return ball;
+		});
+		return view;
+	}
+
 	static SpinningWheel Wheel(GameObject parent, string name)
 	{
 		SpinningWheel wheel = Part<SpinningWheel>(parent, name);
@@ -280,6 +371,15 @@ public static partial class Scenes
 		return view;
 	}
 
+	// The free power spins that Pick-N may pick: the machine's reels again (a copy of its reels' view beside it), spun for free while they last.
+	static SimpleMachineFeature PowerSpinsView(GameObject go)
+	{
+		Transform root = go.transform.parent;
+		GameObject view = (GameObject)UnityEngine.Object.Instantiate(root.GetComponent<SimpleMachineRoot>().MainMachineView.gameObject, root);
+		view.name = "PowerSpinsReels";
+		return view.GetComponent<SimpleMachineView>();
+	}
+
 	// The mega wheel: the wheel, its spin button (the player's click), and the win dialog with its texts.
 	static SimpleMachineFeature MegaWheelView(GameObject go)
 	{
@@ -302,7 +402,8 @@ public static partial class Scenes
 		return view;
 	}
 
-	// The wheel before the free spins: its start, remaining and quick panels (children named after its fields, filled as the editor would).
+	// The wheel before the free spins: its start, remaining and quick panels and the texts of the slice and the win (children named after its
+	// fields, filled as the editor would).
 	static SimpleMachineFeature PreFSWheelView(GameObject go)
 	{
 		return go.AddComponent<PreFSWheelMachine>();

@@ -91,9 +91,15 @@ namespace UnityEngine
 			return GetMouseButtonDown(button);
 		}
 
+		// A click is a press in the first frame that reads it and its release in the frame after.
 		public static bool GetMouseButtonUp(int button)
 		{
-			return button == 0 && clickFrame != Pending && clickFrame + 1 == Time.frameCount;
+			if (button != 0)
+			{
+				return false;
+			}
+			clickFrame = FrameOf(clickFrame);
+			return clickFrame + 1 == Time.frameCount;
 		}
 	}
 }

@@ -61,30 +61,31 @@ namespace Game.Tests.Jobs
 		}
 
 		[Fact]
-		public void PickNPicksTheMegaWheelWhoseSpinPaysItsSliceTimesTheBet()
+		public void PickNDrawsFromItsPicksAndHandsOnToThePickedGame()
 		{
 			SimpleMachineRoot root = Enter("PickAWheel");
-			SpinUntilBonus(root);
 			SimplePickNMachineView pickN = root.SecondaryMachines.Select(m => m.View).OfType<SimplePickNMachineView>().Single();
-			SimpleMegaWheelMachine wheel = root.SecondaryMachines.Select(m => m.View).OfType<SimpleMegaWheelMachine>().Single();
-			// The reels' Bonus scatters start Pick-N, whose selection lands on the mega wheel.
-			Assert.True(GameRun.RunUntil(() => root.Logic.CurrentMachine is Engine.MegaWheelBonusMachine, 60f));
-			double credits = User.Credits;
-			int level = User.Level.LevelNum;
-			Assert.True(GameRun.RunUntil(() => wheel.gameObject.activeInHierarchy && wheel.SpinButton.gameObject.activeInHierarchy, 60f));
-			Assert.True(pickN.BonusPrefabs.Single(p => p.ResourceName == "MegaWheel").IsSelected);
-			Assert.False(pickN.gameObject.activeSelf);
-			// The button takes the player's click once the wheel has come in.
-			for (int i = 0; i < 10 && !wheel.WheelObj.IsWheelSpinning(); i++)
+			HashSet<string> picked = new HashSet<string>();
+			for (int round = 0; round < 12 && picked.Count < 3; round++)
 			{
-				Program.Click("WheelSpinButton");
-				GameRun.RunUntil(() => wheel.WheelObj.IsWheelSpinning(), 1f);
+				SpinUntilBonus(root);
+				// The selection runs over the picks and lands on what the machine drew: the mega wheel (whose spin button the player
+				// clicks), free power spins or the wheel's multiplier (kept for the next wheel).
+				Assert.True(GameRun.RunUntil(() => !pickN.BonusPrefabs.Any(p => p.IsSelected), 10f));
+				Assert.True(GameRun.RunUntil(() => pickN.BonusPrefabs.Any(p => p.IsSelected), 60f));
+				string pick = pickN.BonusPrefabs.Single(p => p.IsSelected).ResourceName;
+				Assert.True(GameRun.RunUntil(() => pick == "MegaWheelMultiplier" ? User.GetResource(pick).Count > 0 : root.Logic.CurrentMachine.GetBetResourceName() == pick, 30f));
+				picked.Add(pick);
+				Func<bool> back = () => root.Logic.CurrentMachine == root.Logic.PrimaryMachine && root.SecondaryMachines.All(m => m.View.CanSpin()) && root.MainMachineView.gameObject.activeInHierarchy;
+				for (int i = 0; i < 60 && !back(); i++)
+				{
+					Program.Click("WheelSpinButton");
+					GameRun.RunUntil(back, 2f);
+				}
+				Assert.True(back());
+				Assert.Equal(0, User.GetResource("FreeSpin").Count + User.GetResource("MegaWheel").Count);
 			}
-			Assert.True(GameRun.RunUntil(() => root.Logic.CurrentMachine == root.Logic.PrimaryMachine && !wheel.gameObject.activeSelf, 60f));
-			// The win dialog shows the slice's bet multiple, and the credits have it.
-			Engine.MegaWheelConfig config = ((Engine.MegaWheelBonusMachine)wheel.Machine).Config;
-			double won = config.Payouts.Select(p => p.BetMultiplier * User.BetAmount).Single(v => Util.CreditFormat(v, false, false, Util.DecimalFormat.NoDecimals) == wheel.WinText.text);
-			Paid(won, credits, level);
+			Assert.Equal(3, picked.Count);
 		}
 
 		[Fact]
@@ -102,8 +103,20 @@ namespace Game.Tests.Jobs
 			Engine.SimpleMemoryWheelResult last = ((Engine.SimpleMemoryWheelBonusMachine)wheel.Machine).LastResult;
 			List<int> slices = last.PreviouslyEliminated.Concat(last.Selected).ToList();
 			Assert.Equal(2, slices.Distinct().Count());
-			Paid(slices.Sum(i => wheel.Config.Payouts[i].BetMultiplier * User.BetAmount), credits, level);
+			double won = slices.Sum(i => wheel.Config.Payouts[i].BetMultiplier * User.BetAmount);
+			Paid(won, credits, level);
 			Assert.Equal(0, User.GetResource("PreFSWheel").Count);
+			// The screen showed the last slice and the round's win; the credits move to what the round paid.
+			Engine.SimpleMemoryWheelPayout slice = wheel.Config.Payouts[last.Selected[0]];
+			Assert.Equal(slice.Text + ": " + Util.CreditFormat(slice.BetMultiplier * User.BetAmount, false, false, Util.DecimalFormat.NoDecimals), wheel.SliceText.text);
+			Assert.Equal(Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), wheel.WinText.text);
+			CreditsShown(root);
+		}
+
+		// The machine's credit counter comes to the player's credits without another spin.
+		private static void CreditsShown(SimpleMachineRoot root)
+		{
+			Assert.True(GameRun.RunUntil(() => root.UI.CurrentSlotMachineUI.CreditDisplay.text == Util.CreditFormat(User.Credits, false, false), 15f));
 		}
 	
 		[Fact]
@@ -119,7 +132,12 @@ namespace Game.Tests.Jobs
 			SimpleFishingMachine view = (SimpleFishingMachine)root.SecondaryMachines.Single().View;
 			Assert.True(GameRun.RunUntil(() => root.Logic.CurrentMachine == root.Logic.PrimaryMachine && !view.gameObject.activeSelf, 60f));
 			Assert.Equal(3, view.AllChosenFish.Distinct().Count());
-			Paid(view.AllChosenFish.Sum(i => fishing.Config.Payouts[i].BetMultiplier * User.BetAmount), credits, level);
+			double won = view.AllChosenFish.Sum(i => fishing.Config.Payouts[i].BetMultiplier * User.BetAmount);
+			Paid(won, credits, level);
+			// The screen showed the last fish caught (named as on the reels) and the round's win; the credits move to what it paid.
+			Assert.Equal("Fish " + (view.AllChosenFish.Last() + 1) + ": " + pond.FishValueContainers[view.AllChosenFish.Last()].Value.text, view.CatchText.text);
+			Assert.Equal(Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), view.WinText.text);
+			CreditsShown(root);
 		}
 	
 		// From the lobby into a classic machine (GameLogic) by its card.
@@ -151,22 +169,32 @@ namespace Game.Tests.Jobs
 		// clicks in turn until the game is back on its reels; what the bonus paid (the credits from the bonus screen on).
 		private static double PlayBonus(GameLogic logic, params string[] clicks)
 		{
+			SpinToBonus(logic);
+			double credits = User.Credits;
+			for (int i = 0; i < 60 && !Back(logic); i++)
+			{
+				Program.Click(clicks[i % clicks.Length]);
+				GameRun.RunUntil(() => Back(logic), 1f);
+			}
+			Assert.True(Back(logic));
+			Assert.Equal(0, User.GetResource("Bonus").Count);
+			return User.Credits - credits;
+		}
+
+		private static void SpinToBonus(GameLogic logic)
+		{
 			for (int i = 0; i < 20 && logic.CurrentScreen != logic.Bonus; i++)
 			{
 				Program.Click("SpinButton");
 				GameRun.RunUntil(() => logic.CurrentScreen == logic.Bonus, 8f);
 			}
 			Assert.Equal(logic.Bonus, logic.CurrentScreen);
-			double credits = User.Credits;
-			Func<bool> back = () => logic.CurrentScreen == logic.MainSlot && logic.MainSlot.GetStateMachine().CurrentState is IdleGameState;
-			for (int i = 0; i < 60 && !back(); i++)
-			{
-				Program.Click(clicks[i % clicks.Length]);
-				GameRun.RunUntil(back, 1f);
-			}
-			Assert.True(back());
-			Assert.Equal(0, User.GetResource("Bonus").Count);
-			return User.Credits - credits;
+		}
+
+		// The game is back on its reels, waiting for a spin.
+		private static bool Back(GameLogic logic)
+		{
+			return logic.CurrentScreen == logic.MainSlot && logic.MainSlot.GetStateMachine().CurrentState is IdleGameState;
 		}
 
 		// The summary that the pick games show at their end.
@@ -175,22 +203,31 @@ namespace Game.Tests.Jobs
 			return Find<UILogic>().FreeSpinSummaryDialog.GetComponentInChildren<tk2dTextMesh>(true).text;
 		}
 
-		[Fact]
-		public void PickAPrizeRevealsPrizesUpToAnEndBonusAndPaysWhatTheSummaryShows()
+		// The plain pick (cards that turn up a prize), the barrels and the playing cards.
+		[Theory]
+		[InlineData("PickAPrize", "Pick")]
+		[InlineData("PickABarrel", "Barrel")]
+		[InlineData("PickACard", "Card")]
+		public void APickRevealsPrizesUpToAnEndBonusAndPaysWhatTheSummaryShows(string machine, string item)
 		{
-			GameLogic logic = EnterClassic("PickAPrize");
-			double won = PlayBonus(logic, "Pick1", "Pick2", "Pick3", "Pick4", "Pick5", "Pick6");
+			GameLogic logic = EnterClassic(machine);
+			double won = PlayBonus(logic, Enumerable.Range(1, 6).Select(i => item + i).ToArray());
+			Assert.True(won > 0);
 			Assert.Equal("You won " + Util.CreditFormat(won, false, false, Util.DecimalFormat.OptionalDecimals) + " credits!", Summary());
 		}
 
 		[Fact]
-		public void FindAPairTurnsTilesUpToTheFirstPairAndPaysItsValue()
+		public void FindAPairTurnsTilesUpToTheFirstPairAndPaysItsValueAndTheNextRoundStartsFaceDown()
 		{
 			GameLogic logic = EnterClassic("FindAPair");
-			double won = PlayBonus(logic, "Tile1", "Tile2", "Tile3", "Tile4", "Tile5", "Tile6");
+			string[] tiles = Enumerable.Range(1, 6).Select(i => "Tile" + i).ToArray();
+			double won = PlayBonus(logic, tiles);
 			Engine.FindPairConfig config = new Engine.FindPairConfig(new System.IO.MemoryStream(((BonusView)logic.Bonus).ConfigAsset.bytes));
 			Assert.Contains(won, config.Items.Select(i => i.Count * User.BetAmount));
 			Assert.Equal("You won " + Util.CreditFormat(won, false, false, Util.DecimalFormat.OptionalDecimals) + " credits!", Summary());
+			SpinToBonus(logic);
+			Assert.True(GameRun.RunUntil(() => tiles.All(GameRun.Shown), 10f));
+			Assert.DoesNotContain(logic.Bonus.GetComponentsInChildren<tk2dTextMesh>(), t => t.name == "Value");
 		}
 
 		[Fact]
@@ -240,8 +277,53 @@ namespace Game.Tests.Jobs
 			GameLogic logic = EnterClassic("Pyramid");
 			PyramidProgressiveBonusView view = (PyramidProgressiveBonusView)logic.Bonus;
 			int[] rows = { 5, 4, 3, 3, 2, 1 };
+			SpinToBonus(logic);
+			// The jackpots to find are the configured ones, grown by the bets: the machine's meters show what a jackpot pick pays.
+			BaseMachineSpecificUI ui = Find<UILogic>().CurrentSlotMachineUI;
+			Engine.ProgressiveJackpotConfig jackpots = Engine.GameConfig.Instance.GetProgressiveConfigForMachine("Pyramid");
+			Assert.True(GameRun.RunUntil(() => ui.MiniJackpot.text == string.Format("{0:n0}", User.GetJackpot("Pyramid", "MiniJackpot", 0)), 1f));
+			Assert.InRange(User.GetJackpot("Pyramid", "MiniJackpot", 0), jackpots.StartValue("MiniJackpot"), jackpots.StartValue("GrandJackpot") - 1);
+			Assert.Equal(string.Format("{0:n0}", User.GetJackpot("Pyramid", "GrandJackpot", 0)), ui.GrandJackpot.text);
+			Assert.True(User.GetJackpot("Pyramid", "GrandJackpot", 0) >= jackpots.StartValue("GrandJackpot"));
 			double won = PlayBonus(logic, rows.SelectMany((n, row) => Enumerable.Range(0, n).Select(i => "Amulet" + row + "_" + i)).ToArray());
 			Assert.Equal("Winnings: " + Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), view.WinningText.text);
+			Assert.Equal("You won " + Util.CreditFormat(won, false, false, Util.DecimalFormat.OptionalDecimals) + " credits!", Summary());
+		}
+
+		[Fact]
+		public void TheClassicMegaWheelStopsOnADrawnSliceAndPaysItTimesTheBet()
+		{
+			GameLogic logic = EnterClassic("BigWheel");
+			MegaWheelBonusView view = (MegaWheelBonusView)logic.Bonus;
+			double won = PlayBonus(logic, "WheelSpinButton");
+			// The win dialog shows the slice's bet multiple, and the credits have it.
+			Assert.Contains(won / User.BetAmount, Engine.MegaWheelConfig.FromFile(new System.IO.MemoryStream(view.ConfigAsset.bytes)).Payouts.Select(p => p.BetMultiplier));
+			Assert.Equal((won / User.BetAmount).ToString(), view.WheelMultiplierText.text);
+			Assert.Equal(Util.CreditFormat(won, false, false, Util.DecimalFormat.NoDecimals), view.WinText.text);
+		}
+
+		[Fact]
+		public void PachinkoDropsABallWhereThePlayerTapsAndPaysEachBallThatNeverLands()
+		{
+			GameLogic logic = EnterClassic("Pachinko");
+			PachinkoBonusView view = (PachinkoBonusView)logic.Bonus;
+			Engine.PachinkoConfig config = new Engine.PachinkoConfig(new System.IO.MemoryStream(view.ConfigAsset.bytes));
+			SpinToBonus(logic);
+			double credits = User.Credits;
+			// The first tap puts the tutorial away; each tap after drops a ball above the point tapped.
+			Assert.True(GameRun.RunUntil(() => view.BallText.text == config.BallCount.ToString(), 10f));
+			Program.Tap("960 540");
+			Assert.False(view.TutorialPane.activeSelf);
+			for (int i = 0; i < config.BallCount; i++)
+			{
+				Program.Tap((400 + 250 * i) + " 600");
+			}
+			Assert.Equal(config.BallCount, UnityEngine.Object.FindObjectsOfType<PachinkoBall>().Length);
+			Assert.Equal("0", view.BallText.text);
+			// No peg or bucket stops a ball (no 2D physics): the game's end expires each, paying its expire credits.
+			Assert.True(GameRun.RunUntil(() => Back(logic), 60f));
+			double won = config.BallCount * config.ExpireMultiplier * User.BetAmount;
+			Assert.Equal(credits + won, User.Credits);
 			Assert.Equal("You won " + Util.CreditFormat(won, false, false, Util.DecimalFormat.OptionalDecimals) + " credits!", Summary());
 		}
 
@@ -275,26 +357,46 @@ namespace Game.Tests.Jobs
 		}
 
 		[Fact]
-		public void TheRacePaysTheRewardMarkersThatThePlayersContenderReachesInTheLead()
+		public void ARaceRunsToItsGoalWithoutAnExceptionAndPaysTheMarkersThePlayersContenderReachesInTheLead()
 		{
 			SimpleMachineRoot root = EnterRace();
 			Engine.RacingFeature race = root.MainMachineView.Machine.GetFeature<Engine.RacingFeature>();
 			Assert.Equal(1, race.SelectedContender);
-			Engine.RacingDisplayMechanic display = null;
-			for (int i = 0; i < 40 && (display == null || !display.ShowSmallRewardAnimation && !display.ShowMediumRewardAnimation); i++)
+			List<Engine.RacingContender> contenders = race.RacingContenders;
+			List<string> exceptions = new List<string>();
+			Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
+			Application.logMessageReceived += log;
+			try
 			{
-				double credits = User.Credits;
-				int level = User.Level.LevelNum;
-				SpinToIdle(root);
-				Engine.Spin spin = root.LastSpinResult.Spin;
-				display = spin.Result.DisplayMechanics.OfType<Engine.RacingDisplayMechanic>().Single();
-				// A marker reached by another contender pays nothing; the spin's credits hold the race's reward.
-				Assert.Equal(display.ShowSmallRewardAnimation || display.ShowMediumRewardAnimation, display.RewardAmount > 0);
-				Assert.True(User.Level.LevelNum != level || User.Credits == credits + spin.Result.SpinCost.Count + spin.GetCreditsAwarded());
+				double paid = 0;
+				// The race ends at its goal, and the next one starts (and runs on until the player's contender has led at a marker).
+				for (int i = 0; i < 80 && (race.RacingContenders == contenders || paid == 0); i++)
+				{
+					double credits = User.Credits;
+					int level = User.Level.LevelNum;
+					SpinToIdle(root);
+					// The player watches the track for a second (a contender that reached a marker blinks).
+					GameRun.RunUntil(() => false, 1f);
+					Engine.Spin spin = root.LastSpinResult.Spin;
+					Engine.RacingDisplayMechanic display = spin.Result.DisplayMechanics.OfType<Engine.RacingDisplayMechanic>().Single();
+					// A marker reached by another contender pays nothing; the spin's credits hold the race's reward, which the toaster shows.
+					Assert.Equal(display.ShowSmallRewardAnimation || display.ShowMediumRewardAnimation, display.RewardAmount > 0);
+					Assert.True(User.Level.LevelNum != level || User.Credits == credits + spin.Result.SpinCost.Count + spin.GetCreditsAwarded());
+					if (display.RewardAmount > 0 && paid == 0)
+					{
+						paid = display.RewardAmount;
+						Assert.Equal((display.ShowSmallRewardAnimation ? race.CurrentRacingConfig.SmallReward : race.CurrentRacingConfig.MediumReward) * User.BetAmount, paid);
+						Assert.True(GameRun.RunUntil(() => Find<RacingFeatureView>().InTheLeadToaster.GetComponentInChildren<tk2dTextMesh>(true).text == Util.CreditFormat(paid, false, false, Util.DecimalFormat.NoDecimals), 5f));
+					}
+				}
+				Assert.NotSame(contenders, race.RacingContenders);
+				Assert.True(paid > 0);
 			}
-			Assert.Equal(1, race.RacingContenders.IndexOf(race.GetLeadingContender()));
-			Assert.Equal((display.ShowSmallRewardAnimation ? race.CurrentRacingConfig.SmallReward : race.CurrentRacingConfig.MediumReward) * User.BetAmount, display.RewardAmount);
-			Assert.True(GameRun.RunUntil(() => Find<RacingFeatureView>().InTheLeadToaster.GetComponentInChildren<tk2dTextMesh>(true).text == Util.CreditFormat(display.RewardAmount, false, false, Util.DecimalFormat.NoDecimals), 5f));
+			finally
+			{
+				Application.logMessageReceived -= log;
+			}
+			Assert.Empty(exceptions);
 		}
 
 		// The code's answer to a bet change in the middle of a race: it asks first, and a player who closes the question keeps

@@ -57,16 +57,24 @@ namespace Game.Tests.Jobs
 			Assert.True(GameRun.RunUntil(() => GameRun.Active<TermsOfServiceDialog>() != null));
 			Program.Click("TermsCloseButton");
 			Assert.True(GameRun.RunUntil(() => GameRun.Active<TermsOfServiceDialog>() == null, 2f));
-			// The next page shows the last columns' cards; at the end of the cards it stays put; the previous page comes back.
+			// The next pages show the later columns' cards; at the end of the cards it stays put; the previous pages come back.
 			Program.Click("NextPageButton");
 			GameRun.RunUntil(() => false, 1f);
 			Assert.True(GameRun.Shown("Card_Pyramid") && !GameRun.Shown("Card_Classic7s"));
-			float last = lobby.PageContainer.position.x;
-			Program.Click("NextPageButton");
-			GameRun.RunUntil(() => false, 1f);
+			float last = float.NaN;
+			for (int i = 0; i < 10 && last != lobby.PageContainer.position.x; i++)
+			{
+				last = lobby.PageContainer.position.x;
+				Program.Click("NextPageButton");
+				GameRun.RunUntil(() => false, 1f);
+			}
 			Assert.Equal(last, lobby.PageContainer.position.x);
-			Program.Click("PrevPageButton");
-			Assert.True(GameRun.RunUntil(() => GameRun.Shown("Card_Classic7s"), 2f));
+			for (int i = 0; i < 10 && !GameRun.Shown("Card_Classic7s"); i++)
+			{
+				Program.Click("PrevPageButton");
+				GameRun.RunUntil(() => GameRun.Shown("Card_Classic7s"), 2f);
+			}
+			Assert.True(GameRun.Shown("Card_Classic7s"));
 			Program.Click("Card_Classic7s");
 			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<SimpleMachineRoot>() != null));
 		}
