@@ -1,7 +1,7 @@
 // The start: plays the engine's part and nothing more. It starts the server stand-in when none answers, registers a
 // builder for each scene and prefab the game loads (Scenes.cs), loads the first scene, runs the frame loop and reads
 // commands from standard input, one a line: click NAME, key KEYCODE, type NAME TEXT, hold NAME SECONDS, push TEXT,
-// wait SECONDS, screen, quit.
+// tap X Y, wait SECONDS, screen, quit.
 using System;
 using System.Linq;
 using System.Net.Sockets;
@@ -39,6 +39,7 @@ public static class Program
 			case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg)); EngineLoop.Step(); break;
 			case "type": Type(args[0], args.Length > 1 ? args[1] : ""); break;
 			case "hold": Hold(args[0], float.Parse(args[1], System.Globalization.CultureInfo.InvariantCulture)); break;
+			case "tap": Tap(arg); break;
 			case "push": GameObject.Find(DynamicParseInitializeBehaviour.PARSE_OBJECT_NAME).SendMessage("OnPushNotificationReceived", arg); EngineLoop.Step(); break;
 			case "screen": Console.Write(Screen()); break;
 			case "quit": Application.Quit(); break;
@@ -141,6 +142,15 @@ public static class Program
 			Console.WriteLine("no " + typeof(T).Name + " named " + name);
 		}
 		return found;
+	}
+
+	// A tap on the screen point "X Y" (pixels from the bottom left): pressed in the next frame, released in the one after.
+	public static void Tap(string point)
+	{
+		float[] xy = point.Split(' ').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+		Input.Click(new Vector2(xy[0], xy[1]));
+		EngineLoop.Step();
+		EngineLoop.Step();
 	}
 
 	// "The screen": the active objects' names, indented under their parents, with the texts they show.
