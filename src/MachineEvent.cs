@@ -144,6 +144,11 @@ public class MachineEvent
             User.Strings.Remove(startDateKey);
         }
         // reset the per round cache vars
+        string betKey = GetBetKey();
+        if (User.Strings.ContainsKey(betKey))
+        {
+            User.Strings.Remove(betKey);
+        }
         string betCountKey = GetBetCountKey();
         if (User.Strings.ContainsKey(betCountKey))
         {

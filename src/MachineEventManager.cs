@@ -206,7 +206,9 @@ public class MachineEventManager
 
 	private void CompleteBonusGame(MachineEvent machineEvent, double win, Action onComplete)
 	{
+		// The raffle pays once for its tickets: they go with the prize.
 		(User ?? UserManager.Instance.User).UpdateResource(new Resource { Name = "Credits", Count = win });
+		(User ?? UserManager.Instance.User).SetResource(machineEvent.ResourceName, 0);
 		Action finish = () =>
 		{
 			machineEvent.OnBonusGameComplete();

@@ -72,31 +72,45 @@ public class ScratcherEventManager
 		UserManager.Instance.Save();
 	}
 
+	// The event dialog: the player's tickets of the event's scratcher.
 	public void OpenEventDialog()
 	{
-		ShowDialog("ScratcherEventDialog");
+		ScratcherEvent active = ActiveEvent;
+		if (active != null)
+		{
+			ShowDialog("ScratcherEventDialog", active, string.Format("You have {0:N0} {1} tickets.", UserManager.Instance.User.GetResource("Scratcher_" + active.Scratcher).Count, ScratcherName(active)));
+		}
 	}
 
+	// The intro dialog: the event's free tickets and its end.
 	public void OpenIntroDialog()
 	{
 		ScratcherEvent active = ActiveEvent;
 		if (active != null)
 		{
 			UserManager.Instance.User.SetDate("ScratcherEventDialogCooldown_" + active.Key, DateTime.Now);
+			ShowDialog("ScratcherIntroDialog", active, string.Format("{0} free {1} tickets every day until {2:MM/dd/yyyy}!", active.FreeGrants, ScratcherName(active), active.EndTime.ToLocalTime()));
 		}
-		ShowDialog("ScratcherIntroDialog");
 	}
 
-	private void ShowDialog(string prefabName)
+	private string ScratcherName(ScratcherEvent active)
+	{
+		ScratcherManager.Scratcher scratcher = ScratcherManager.Instance.Scratchers.FirstOrDefault(s => s.Key == active.Scratcher);
+		return scratcher != null ? scratcher.Name : active.Scratcher;
+	}
+
+	// Each dialog is a generic dialog: the scratcher's name, the text, and its buttons that close it.
+	private void ShowDialog(string prefabName, ScratcherEvent active, string text)
 	{
 		UILogic ui = UnityEngine.Object.FindObjectOfType<UILogic>();
 		if (ui == null)
 		{
 			return;
 		}
-		DialogView dialog = ui.DialogManager.CreateDialog<DialogView>(prefabName, "DialogPrefabs/");
+		GenericDialog dialog = ui.DialogManager.CreateDialog<GenericDialog>(prefabName, "DialogPrefabs/");
 		if (dialog != null)
 		{
+			dialog.Init(ScratcherName(active), text, null, true);
 			ui.DialogManager.Queue(dialog);
 		}
 	}

@@ -10,13 +10,17 @@ public static partial class Scenes
 	{
 		Resource("DialogPrefabs/DailyBonusDialog", DailyBonus, typeof(DailyBonusDialog));
 		Resource("DialogPrefabs/MenuDialog", Menu, typeof(MenuDialog));
-		// The dialogs' buttons named apart from those of the same names on the persisted UI.
-		Resource("DialogPrefabs/GenericDialog", go =>
+		// The dialogs' buttons named apart from those of the same names on the persisted UI; the scratcher event's dialogs
+		// are generic dialogs.
+		foreach (string generic in new[] { "GenericDialog", "ScratcherIntroDialog", "ScratcherEventDialog" })
 		{
-			FillAll(go);
-			go.GetComponent<GenericDialog>().XButton.name = "DialogXButton";
-			go.GetComponent<GenericDialog>().ActionButton.name = "DialogOkButton";
-		}, typeof(GenericDialog));
+			Resource("DialogPrefabs/" + generic, go =>
+			{
+				FillAll(go);
+				go.GetComponent<GenericDialog>().XButton.name = "DialogXButton";
+				go.GetComponent<GenericDialog>().ActionButton.name = "DialogOkButton";
+			}, typeof(GenericDialog));
+		}
 		Resource("DialogPrefabs/MachineLockDialog", go =>
 		{
 			FillAll(go);

@@ -58,6 +58,7 @@ public static partial class Scenes
 		{ "BonusFeatureEvents/Watermark/Watermark", "" }, { "BonusFeatureEvents/Watermark/WatermarkWinAnim", "" },
 		{ "BonusFeatureEvents/Watermark/WatermarkLoseAnim", "" }, { "HighRollerTransition", "CameraTransitionType" },
 		{ "MachineEventBonusPrefabs/MachineEventBonusView", "MainMachineEventBonusMachine" },
+		{ "MachineEventBonusPrefabs/RaffleGifts", "BaseMachineEventBonusMachine" },
 	};
 
 	static readonly string[] Sounds =

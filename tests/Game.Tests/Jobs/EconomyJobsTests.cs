@@ -218,12 +218,26 @@ namespace Game.Tests.Jobs
 			Assert.True(GameRun.RunUntil(() => GameRun.Active<WheelPurchaseSweetener>() == null, 3f));
 		}
 
+		// Job 50: the scratcher event grants its free tickets once a day; its intro dialog shows at the start, and the lobby's
+		// button opens the event dialog with the player's tickets.
 		[Fact]
-		public void TheScratcherEventGrantsItsFreeScratchersOnceADayAndShowsTheLobbyButton()
+		public void TheScratcherEventGrantsItsFreeTicketsOnceADayAndItsButtonShowsThem()
 		{
-			GameRun.ToLobby();
-			Assert.True(GameRun.Shown("ScratcherButton"));
-			Assert.Equal(3, UserManager.Instance.User.GetResource("Scratcher_LuckyScratch").Count);
+			GameRun.Start();
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CollectButton"), 60f));
+			Program.Click("CollectButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("DialogXButton")));
+			GenericDialog intro = GameRun.Active<GenericDialog>();
+			Assert.Equal("ScratcherIntroDialog(Clone)", intro.name);
+			Assert.Equal("3 free Lucky Scratch tickets every day until 12/31/2030!", intro.BodyText.text);
+			Program.Click("DialogXButton");
+			GameRun.CloseDialogs();
+			Program.Click("ScratcherButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("DialogOkButton"), 5f));
+			Assert.Equal("Lucky Scratch", GameRun.Active<GenericDialog>().TitleText.text);
+			Assert.Equal("You have 3 Lucky Scratch tickets.", GameRun.Active<GenericDialog>().BodyText.text);
+			Program.Click("DialogOkButton");
+			Assert.Null(GameRun.Active<GenericDialog>());
 			UserManager.Instance.Save(true);
 			GameRun.Start(false);
 			Assert.True(GameRun.RunUntil(() => GameRun.Shown("ScratcherButton"), 60f));

@@ -109,33 +109,48 @@ namespace Game.Tests.Jobs
 			Assert.Equal("StoreWeekend", GameEventManager.Instance.ActivePromotionEvents(false).Single().Key);
 		}
 	
-		// Job 61: the raffle of the remote config's machine event on Classic7s. Its info dialog offers the qualifying bet,
-		// each spin at that bet drops a ticket, the third ticket wins the raffle: the pre-bonus dialog, the bonus game, and
-		// the win dialog paying the multiplier times the average bet into the credits.
+		// Job 61: the raffle of the remote config's machine event on Classic7s. Its info dialog offers the qualifying bets, each
+		// spin at one drops a ticket, and each ticket is a chance to win the raffle: the pre-bonus dialog, the bonus game, and the
+		// win dialog paying the multiplier (2) times the round's average bet. The raffle takes its tickets: the next round, at
+		// another bet, starts from none and pays on its own bets.
 		[Fact]
-		public void MachineEventRaffleTicketOfAQualifyingSpinWinsItsBonus()
+		public void MachineEventRafflePaysOnceForTheTicketsOfItsRound()
 		{
 			GameRun.ToLobby();
-			EnterClassic7s(() => GameRun.Shown("MachineEventTop"));
-			Program.Click("MachineEventTop");
-			Assert.True(Until(() => GameRun.Active<MachineEventInfoDialog>() != null));
-			Assert.Equal("1,000", GameRun.Active<MachineEventInfoDialog>().Bet2Text.text);
-			Program.Click("BetButton2");
-			Assert.Equal(1000, UserManager.Instance.User.BetAmount);
-			SimpleMachineRoot root = UnityEngine.Object.FindObjectOfType<SimpleMachineRoot>();
-			for (int spin = 0; spin < 3; spin++)
+			SimpleMachineRoot root = EnterClassic7s(() => GameRun.Shown("MachineEventTop"));
+			UILogic ui = UnityEngine.Object.FindObjectOfType<UILogic>();
+			foreach (string bet in new[] { "BetButton2", "BetButton1" })
 			{
-				Assert.Null(GameRun.Active<MachineEventPreBonusDialog>());
-				Program.Click("SpinButton");
-				Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 60f));
+				Program.Click("MachineEventTop");
+				Assert.True(Until(() => GameRun.Active<MachineEventInfoDialog>() != null));
+				Program.Click(bet);
+				double amount = UserManager.Instance.User.BetAmount;
+				int tickets = 0;
+				do
+				{
+					Assert.True(++tickets <= 10);
+					Program.Click("SpinButton");
+					Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 60f));
+					// The dialogs a spin brings (level-ups, offers) are closed until the raffle's shows or none is left.
+					Assert.True(Until(() =>
+					{
+						foreach (DialogView other in UnityEngine.Object.FindObjectsOfType<DialogView>().Where(d => d.gameObject.activeInHierarchy && !(d is MachineEventPreBonusDialog)).ToList())
+						{
+							other.Close();
+						}
+						return GameRun.Active<MachineEventPreBonusDialog>() != null || ui.DialogManager.GetCurrentDialogs().Count + ui.DialogManager.GetQueuedDialogs().Count == 0;
+					}));
+				}
+				while (GameRun.Active<MachineEventPreBonusDialog>() == null);
+				Assert.Equal(tickets.ToString(), Next<MachineEventPreBonusDialog>().CollectedText.text);
+				double credits = UserManager.Instance.User.Credits;
+				Program.Click("OkButton");
+				Assert.Equal((2 * amount).ToString("N0"), Next<MachineEventWinDialog>().WinText.text);
+				Assert.Equal(credits + 2 * amount, UserManager.Instance.User.Credits);
+				Program.Click("OkButton");
+				Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<MainMachineEventBonusMachine>() == null));
+				Assert.Equal("0", ((ClassicMachineSpecificUI)ui.CurrentSlotMachineUI).MachineEventTopResourceText.text);
 			}
-			Assert.Equal("3", Next<MachineEventPreBonusDialog>().CollectedText.text);
-			double credits = UserManager.Instance.User.Credits;
-			Program.Click("OkButton");
-			Assert.Equal("2,000", Next<MachineEventWinDialog>().WinText.text);
-			Assert.Equal(credits + 2000, UserManager.Instance.User.Credits);
-			Program.Click("OkButton");
-			Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<MainMachineEventBonusMachine>() == null));
 		}
 
 		// Job 63: the remote config's intervention for the players past level 1 (its cohort): a new player's first spin
