@@ -23,6 +23,16 @@ public class AdminController : MonoBehaviour
 		pages[AdminState.MISC] = new AdminMiscPage(this);
 	}
 
+	// The admin page opens on a click on the controller's own object; its pages move on from there and close it.
+	void Start()
+	{
+		tk2dUIItem opener = GetComponent<tk2dUIItem>();
+		if (opener != null)
+		{
+			opener.OnClick += () => State = AdminState.HOME;
+		}
+	}
+
 	void OnGUI()
 	{
 		if (State == AdminState.OFF)

@@ -52,6 +52,15 @@ public static class Program
 	public static void Click(string name)
 	{
 		tk2dUIItem item = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().FirstOrDefault(i => i.gameObject.name == name && i.gameObject.activeInHierarchy);
+		// A button that the GUI (OnGUI) drew in the last frame, when no tk2d item has the name: it answers in the next frame,
+		// and what it opens draws in the one after.
+		if (item == null && GUI.Drawn.Contains("Button: " + name))
+		{
+			GUI.Click(name);
+			EngineLoop.Step();
+			EngineLoop.Step();
+			return;
+		}
 		if (item == null)
 		{
 			Console.WriteLine("nothing to click named " + name);
@@ -75,6 +84,11 @@ public static class Program
 		foreach (GameObject root in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null))
 		{
 			Print(sb, root.transform, 0);
+		}
+		// What the GUI (OnGUI) drew in the last frame.
+		foreach (string drawn in GUI.Drawn)
+		{
+			sb.Append("GUI ").Append(drawn.Replace("\n", " ")).Append('\n');
 		}
 		return sb.ToString();
 	}

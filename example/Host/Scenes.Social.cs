@@ -1,6 +1,6 @@
 // The social part of the start: the lobby's Facebook object (connect, gift and inbox buttons, gift badge), the Facebook
 // login prompt (its login and close buttons) and gift dialog with their friend and gift cells, and in the persisted elements the admin page's
-// controller (its pages draw with OnGUI once its state leaves OFF; the boot part adds the bundle tracker its misc page reads).
+// controller with its button (its pages draw with OnGUI once a click opens them; the boot part adds the bundle tracker its misc page reads).
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -31,7 +31,7 @@ public static partial class Scenes
 		PersistedLogicManager manager = scene.name == "PersistedElements" ? Object.FindObjectOfType<PersistedLogicManager>() : null;
 		if (manager != null)
 		{
-			Child(manager.gameObject, "Admin", typeof(AdminController)).GetComponent<AdminController>().UI = manager.UI;
+			Child(manager.gameObject, "Admin", typeof(tk2dUIItem), typeof(AdminController)).GetComponent<AdminController>().UI = manager.UI;
 			// The UI's own text dialog waits hidden, as the game shows its dialogs from prefabs.
 			manager.UI.GenericTextDialog.gameObject.SetActive(false);
 		}

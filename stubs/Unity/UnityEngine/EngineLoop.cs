@@ -95,6 +95,7 @@ namespace UnityEngine
 			RunInvokes();
 			RunCoroutines(Coroutine.Wait.NextFrame);
 			CallAll("LateUpdate");
+			GUI.BeginFrame();
 			CallAll("OnGUI");
 			RunCoroutines(Coroutine.Wait.EndOfFrame);
 			RunDestroys();

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: the immediate-mode GUI (GUI, GUILayout, GUISkin, GUIStyle); it draws nothing, a button answers true only when the host clicked it, a text field keeps its text.
+// Stand-in for UnityEngine: the immediate-mode GUI (GUI, GUILayout, GUISkin, GUIStyle); it draws nothing but keeps what the last frame drew (Drawn, for the host's screen), a button answers true only when the host clicked it, a text field keeps its text.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,6 +6,7 @@ namespace UnityEngine
 	public static class GUI
 	{
 		static readonly List<string> clicks = new List<string>();
+		static readonly List<string> drawn = new List<string>();
 
 		public static Color color = Color.white;
 		public static Color backgroundColor = Color.white;
@@ -21,8 +22,25 @@ namespace UnityEngine
 			return clicks.Remove(buttonText);
 		}
 
+		// What the last frame's OnGUI drew, a line each: its kind and text ("Button: Back").
+		public static IList<string> Drawn
+		{
+			get { return drawn.AsReadOnly(); }
+		}
+
+		internal static void BeginFrame()
+		{
+			drawn.Clear();
+		}
+
+		internal static void Draw(string kind, string text)
+		{
+			drawn.Add(kind + ": " + text);
+		}
+
 		public static void Box(Rect position, string text)
 		{
+			Draw("Box", text);
 		}
 
 		public static void DrawTexture(Rect position, Texture image)
@@ -85,20 +103,24 @@ namespace UnityEngine
 
 		public static bool Button(string text, params GUILayoutOption[] options)
 		{
+			GUI.Draw("Button", text);
 			return GUI.TakeClick(text);
 		}
 
 		public static void Label(string text, params GUILayoutOption[] options)
 		{
+			GUI.Draw("Label", text);
 		}
 
 		public static string TextField(string text, params GUILayoutOption[] options)
 		{
+			GUI.Draw("TextField", text);
 			return text;
 		}
 
 		public static string TextArea(string text, params GUILayoutOption[] options)
 		{
+			GUI.Draw("TextArea", text);
 			return text;
 		}
 	}

@@ -118,27 +118,27 @@ namespace Game.Tests.Jobs
 			Assert.True(GameRun.Shown("FacebookButton"));
 		}
 
-		// Nothing in the game opens the admin page: the test opens it as a debug build's trigger would, and clicks its buttons.
+		// Job 74: a click on the admin object opens the admin page's home; the screen lists the buttons its GUI drew, which the
+		// host's click presses. The incentive page's cheat moves the last play back six hours; the log page shows the game's log
+		// lines; X closes the page.
 		[Fact]
-		public void TheAdminPagesIncentiveCheatMovesTheLastPlayBackSixHours()
+		public void TheAdminPageOpensOnItsObjectAndItsIncentiveCheatMovesTheLastPlayBackSixHours()
 		{
 			ToLobby(null);
-			AdminController admin = UnityEngine.Object.FindObjectOfType<AdminController>();
-			admin.State = AdminState.HOME;
-			GUI.Click("Incentives");
-			EngineLoop.Step();
-			Assert.Equal(AdminState.INCENTIVE, admin.State);
+			Program.Click("Admin");
+			Assert.Contains("GUI Box: Admin Page  v" + PlatformConstants.GAME_VERSION + "\nGUI Button: X\nGUI Button: Player Data\n", Program.Screen());
+			Program.Click("Incentives");
+			Assert.Contains("GUI Button: Shift last played by 6 hours\n", Program.Screen());
 			Engine.User user = UserManager.Instance.User;
 			DateTime played = user.Stats.LastPlayed.Value;
-			GUI.Click("Shift last played by 6 hours");
-			EngineLoop.Step();
+			Program.Click("Shift last played by 6 hours");
 			Assert.Equal(played.AddHours(-6), user.Stats.LastPlayed.Value);
-			GUI.Click("Back");
-			EngineLoop.Step();
-			Assert.Equal(AdminState.HOME, admin.State);
-			GUI.Click("X");
-			EngineLoop.Step();
-			Assert.Equal(AdminState.OFF, admin.State);
+			Program.Click("Back");
+			Program.Click("View Logs");
+			Program.Click("Logs (Off)");
+			Assert.Contains("GUI Button: Could not load app config: CrossVersionChallengesConfig\n", Program.Screen());
+			Program.Click("X");
+			Assert.DoesNotContain("\nGUI ", Program.Screen());
 		}
 	}
 }
