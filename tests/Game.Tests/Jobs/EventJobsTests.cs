@@ -54,12 +54,15 @@ namespace Game.Tests.Jobs
 			return GameRun.Active<T>();
 		}
 
-		// A new player: the lobby opens with the daily bonus first, collected; the dialogs queued behind it follow.
+		// A new player: the lobby opens with the daily bonus first, collected, and the scratcher event's intro, closed; the
+		// dialogs queued behind them follow.
 		static void ToLobbyPastDailyBonus()
 		{
 			GameRun.Start();
 			Assert.True(Until(() => GameRun.Shown("CollectButton")));
 			Program.Click("CollectButton");
+			Assert.True(Until(() => GameRun.Shown("DialogXButton")));
+			Program.Click("DialogXButton");
 		}
 
 		[Fact]
