@@ -1,7 +1,8 @@
 using Holoville.HOTween;
 using UnityEngine;
 
-// A machine's background: the effects that wins spawn, the background animations and transition sounds, and the background audio that GameLogic ducks and fades by message.
+// A machine's background: the effects that wins spawn, the background animations and transition sounds, the pick shown
+// before the free spins, and the background audio that GameLogic ducks and fades by message.
 public class BGManager : MonoBehaviour
 {
 	public GameObject[] AnimationCancelPrefabs;
@@ -18,10 +19,32 @@ public class BGManager : MonoBehaviour
 	public string FreeSpinTransitionSound;
 	public string BonusTransitionSound;
 
+	public TempleGatesFreespinTransition FreeSpinTransition;
+
 	public AudioSource BGAudio;
 	public float DuckedVolume = 0.3f;
 
 	private Tweener volumeTween;
+
+	// The free spins' transition waits for the player's pick of a gate, which shows the reward (none to pick: it goes on).
+	void ShowFreeSpinTransition(TransitionDialog dialog)
+	{
+		if (FreeSpinTransition == null || !(dialog is PickRewardTransitionDialog))
+		{
+			dialog.RaiseComplete();
+			return;
+		}
+		FreeSpinTransition.gameObject.SetActive(true);
+		FreeSpinTransition.Init((PickRewardTransitionDialog)dialog);
+	}
+
+	void HideTransition()
+	{
+		if (FreeSpinTransition != null)
+		{
+			FreeSpinTransition.gameObject.SetActive(false);
+		}
+	}
 
 	// Lowers the background audio while something else plays for that long, then brings it back.
 	void DuckBGAudio(float time)

@@ -1377,6 +1377,10 @@ public class GameLogic : MonoBehaviour
 		}
 		set
 		{
+			if (CurrentScreen.GetComponent<SlotMachineView>() == null)
+			{
+				return;
+			}
 			if (!(CurrentScreen.GetComponent<SlotMachineView>().GetStateMachine() is AutoSpinSlotsStateMachine))
 			{
 				if (value)

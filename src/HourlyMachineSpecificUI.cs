@@ -8,12 +8,19 @@ public class HourlyMachineSpecificUI : BaseMachineSpecificUI
 	public CountdownTimer SessionTimer;
 	public tk2dUIItem UnlockBonusSessionButton;
 	public tk2dTextMesh UpgradeResource;
+	public tk2dUIItem LobbyButton;
 	public List<tk2dSprite> FadeOutOverlays;
 	public float FadeOutTime = 0.5f;
 
 	public override string GetType()
 	{
 		return "Hourly";
+	}
+
+	public override void Init()
+	{
+		base.Init();
+		LobbyButton.OnUp += UI.GotoLobby;
 	}
 
 	public void UpdateResources()

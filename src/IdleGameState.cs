@@ -34,6 +34,11 @@ public class IdleGameState : SlotsGameState
 		}
 		View.StopAnimations(false);
 		LastSpin = SlotMachine.Spin(User.BetAmount, User, null);
+		// The free spins' counter shows those left after this one.
+		foreach (FreeSpinAmountTarget counter in View.GetComponentsInChildren<FreeSpinAmountTarget>())
+		{
+			counter.SetAmount(User.GetResource("FreeSpin").Count);
+		}
 		View.SpinningStarted();
 		View.StartSpinningAllReels();
 		StateMachine.TransitionTo(new StopSpinningGameState());

@@ -46,9 +46,10 @@ public class SlotLogic
 		}
 	}
 
+	// Whether the spins are the free spins of a secondary machine (the FreeSpin flag makes the primary machine's spins free instead).
 	public bool IsInFreeSpin()
 	{
-		return FreeSpin || (CurrentMachine != PrimaryMachine && CurrentMachine.GetMachineIdentifier() == MachineConfig.MACHINE_TYPE_FREE_SPIN);
+		return (CurrentMachine != PrimaryMachine && CurrentMachine.GetMachineIdentifier() == MachineConfig.MACHINE_TYPE_FREE_SPIN);
 	}
 
 	public bool CanSpin()

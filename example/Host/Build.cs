@@ -25,7 +25,7 @@ public static partial class Scenes
 		{ "UILogic.FreeSpinSummaryDialog", "tk2dTextMesh" }, { "VIPPurchaseDialog.CardContainer", "tk2dUIItem" },
 		{ "LobbyCarousel.InitialBanner", "UnityEngine.BoxCollider" }, { "AutoPaylineElement.LayoutRoot", "UnityEngine.MeshFilter" },
 		{ "RacingFeatureView.GoalProgressIcon", "tk2dSprite" }, { "RacingFeatureView.InTheLeadToaster", "CreditAmountTarget" },
-		{ "ReelView.SymbolPrefab", "SymbolView" }, { "ExpandingWildFeatureView.ReelPrefab", "SymbolAnimation" },
+		{ "ReelView.SymbolPrefab", "SymbolView" }, { "ExpandingWildFeatureView.ReelPrefab", "SymbolAnimation" }, { "SlotMachineView.PaylineRenderer", "Trail" },
 	};
 
 	static void Scene(string name, Action build)

@@ -51,8 +51,13 @@ public static partial class Scenes
 					s_Roots.Clear();
 					GameLogic logic = Classic(bonus.Key, bonus.Value);
 					s_Roots.ForEach(FillAll);
-					// No free-spin reels and no progressive screen: the game logic passes over those it hasn't.
-					logic.FreeSpinSlot = logic.Progressive = null;
+					// No progressive screen, and free-spin reels only where the machine has them: the game logic passes over those
+					// it hasn't.
+					logic.Progressive = null;
+					if (!(logic.FreeSpinSlot is SlotMachineView))
+					{
+						logic.FreeSpinSlot = null;
+					}
 					s_Roots.ForEach(r => r.SetActive(true));
 					s_Roots.Clear();
 				});
@@ -61,37 +66,68 @@ public static partial class Scenes
 	}
 
 	// The sounds that the classic machine and its bonus games play by name.
-	static readonly string[] ClassicSounds = { "Reel_Start", "AnticipationBuildup", "GetCoin", "GetFail", "CardSuccess", "RewardSummaryDialog", "Bonus_Barrel", "Bonus_Bullet", "Bonus_Fail" };
+	static readonly string[] ClassicSounds = { "Reel_Start", "AnticipationBuildup", "GetCoin", "GetFail", "CardSuccess", "RewardSummaryDialog", "Bonus_Barrel", "Bonus_Bullet", "Bonus_Fail", "Diamonds_Appear" };
 
-	// A classic machine: its reels' view (the main slot), the bonus screen, and the game logic that switches between them.
+	// A classic machine: its reels' view (the main slot), its free spins' reels where it has them (the config <machine>_FreeSpin)
+	// with their counter and the gates picked before them, the bonus screen, and the game logic that switches between them.
 	static GameLogic Classic(string name, Func<GameObject, BonusView> bonus)
 	{
 		MainCamera();
-		SlotMachineView view = Root(name + "Slot", typeof(SlotMachineView)).GetComponent<SlotMachineView>();
-		view.MachineName = name;
+		// The game logic's object comes first, so that it goes first when the scene is left (its OnDestroy needs the machine UI
+		// that the reels' view destroys); its component comes after the views', so that it starts after them.
+		GameObject game = Root(name);
+		SlotMachineView view = ClassicReels(name, name + "Slot", Data(name));
 		view.IsPrimarySlot = true;
-		view.PhysicalConfig = new List<TextAsset> { Data(name) };
-		view.ReelRect = new Vector4(0f, 0f, 6f, 6f);
+		TextAsset freeSpins = Data(name + "_FreeSpin");
+		SlotMachineView freeSpinView = freeSpins == null ? null : ClassicReels(name, name + "FreeSpinSlot", freeSpins);
+		if (freeSpinView != null)
+		{
+			Part<FreeSpinAmountTarget>(freeSpinView.gameObject, "FreeSpinsLeft").Text = Text(freeSpinView.gameObject, "FreeSpinsLeftText");
+		}
 		GameObject screen = Root(name + "Bonus");
 		BonusView bonusView = bonus(screen);
 		bonusView.MachineName = name;
 		bonusView.ConfigAsset = Data(name + "_Bonus");
-		GameLogic logic = Root(name, typeof(GameLogic)).GetComponent<GameLogic>();
+		Add(game, new[] { typeof(GameLogic) });
+		GameLogic logic = game.GetComponent<GameLogic>();
 		logic.MainSlot = view;
 		logic.Bonus = bonusView;
-		logic.Screens = new ScreenBehavior[] { view, bonusView };
+		logic.FreeSpinSlot = freeSpinView;
+		logic.Screens = new ScreenBehavior[] { view, bonusView, freeSpinView }.Where(v => v != null).ToArray();
 		logic.Background = Part<BGManager>(logic.gameObject, "Background");
 		view.GameLogic = bonusView.GameLogic = logic;
-		view.DooberSpawnerPrefab = Prefab("DooberSpawner", null, typeof(DooberEmitter));
-		view.HighlightEffect = Prefab("Highlight", null, typeof(Highlight));
+		if (freeSpinView != null)
+		{
+			freeSpinView.GameLogic = logic;
+			logic.Background.FreeSpinTransition = Part<TempleGatesFreespinTransition>(logic.Background.gameObject, "FreeSpinGates");
+			logic.Background.FreeSpinTransition.OptionButtons = Enumerable.Range(1, 3).Select(i =>
+			{
+				GameObject gate = Child(logic.Background.FreeSpinTransition.gameObject, "Gate" + i, typeof(tk2dUIItem), typeof(tk2dSprite));
+				Text(Child(gate, "Reward"), "RewardText");
+				return gate.GetComponent<tk2dUIItem>();
+			}).ToArray();
+			logic.Background.FreeSpinTransition.gameObject.SetActive(false);
+		}
 		logic.AudioReferences = Part<AudioClipReferences>(logic.gameObject, "AudioReferences");
 		logic.AudioReferences.AudioClips = ClassicSounds.Select(Clip).ToList();
 		logic.ReelPrefab = Prefab("Reel", reel =>
 		{
-			reel.GetComponent<ReelView>().SymbolPrefab = Prefab("Symbol", symbol => symbol.GetComponent<SymbolView>().SymbolImage = Child(symbol, "Image", typeof(tk2dSprite)), typeof(SymbolView));
+			reel.GetComponent<ReelView>().SymbolPrefab = Prefab("Symbol", symbol => symbol.GetComponent<SymbolView>().SymbolImage = Child(symbol, "Image", typeof(tk2dSprite)), typeof(SymbolView), typeof(SymbolObjectName));
 			FillAll(reel);
 		}, typeof(ReelView), typeof(BoxCollider));
 		return logic;
+	}
+
+	// A classic machine's reels' view, with its doober spawners and highlights.
+	static SlotMachineView ClassicReels(string name, string root, TextAsset config)
+	{
+		SlotMachineView view = Root(root, typeof(SlotMachineView)).GetComponent<SlotMachineView>();
+		view.MachineName = name;
+		view.PhysicalConfig = new List<TextAsset> { config };
+		view.ReelRect = new Vector4(0f, 0f, 6f, 6f);
+		view.DooberSpawnerPrefab = Prefab("DooberSpawner", null, typeof(DooberEmitter));
+		view.HighlightEffect = Prefab("Highlight", null, typeof(Highlight));
+		return view;
 	}
 
 	// The pick bonus: the cards to pick, and what a pick turns up (a sprite with its text); the view's other parts are its fields' children.

@@ -159,14 +159,15 @@ public static partial class Scenes
 		Part<ScratcherLobbyLogic>(credits.transform.parent.gameObject, "Scratchers").ScratcherButton = Button(credits.transform.parent.gameObject, "ScratcherButton");
 	}
 
-	// The hourly machine's UI: the bet buttons as the classic UI has them, the session timer, the button that unlocks another
-	// session for energy, and the upgrade tokens.
+	// The hourly machine's UI: the bet and back buttons as the classic UI has them, the session timer, the button that unlocks
+	// another session for energy, and the upgrade tokens.
 	static void HourlyUI(GameObject go)
 	{
 		HourlyMachineSpecificUI ui = go.GetComponent<HourlyMachineSpecificUI>();
 		ui.BetAddButton = MachineButton(go, "BetAddButton");
 		ui.BetSubtractButton = MachineButton(go, "BetSubtractButton");
 		ui.SpinButton = MachineButton(go, "SpinButton");
+		ui.LobbyButton = MachineButton(go, "BackButton");
 		ui.SessionTimer = Part<CountdownTimer>(go, "SessionTimer");
 		ui.SessionTimer.Text = Text(ui.SessionTimer.gameObject, "SessionTime");
 		ui.UnlockBonusSessionButton = Button(go, "UnlockBonusSessionButton");

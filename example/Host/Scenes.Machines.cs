@@ -165,10 +165,12 @@ public static partial class Scenes
 		dialog.GrandJackpotText = Text(go, "GrandJackpotText");
 	}
 
-	// The classic machine UI: bet -/+/max, spin, lobby, info, menu and buy buttons, credit/bet/win counters, the level bar.
+	// The classic machine UI: bet -/+/max (each with its blank sound), spin, lobby, info, menu and buy buttons, credit/bet/win
+	// counters, the level bar.
 	static void ClassicUI(GameObject go)
 	{
 		ClassicMachineSpecificUI ui = go.GetComponent<ClassicMachineSpecificUI>();
+		ui.BetButtonSounds = ui.BetButtonSoundsDown = new[] { Clip("BetButton") };
 		ui.BetAddButton = MachineButton(go, "BetAddButton");
 		ui.BetSubtractButton = MachineButton(go, "BetSubtractButton");
 		ui.BetMaxButton = MachineButton(go, "BetMaxButton");
@@ -201,9 +203,11 @@ public class SymbolObjectName : MonoBehaviour
 	void LateUpdate()
 	{
 		SimpleSymbol symbol = GetComponent<SimpleSymbol>();
-		if (symbol != null && !string.IsNullOrEmpty(symbol.SymbolName))
+		SymbolView view = GetComponent<SymbolView>();
+		string name = symbol != null ? symbol.SymbolName : view != null && view.Symbol != null ? view.Symbol.Name : null;
+		if (!string.IsNullOrEmpty(name))
 		{
-			gameObject.name = "Symbol_" + symbol.SymbolName;
+			gameObject.name = "Symbol_" + name;
 		}
 	}
 }

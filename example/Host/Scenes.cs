@@ -193,6 +193,14 @@ public static partial class Scenes
 		levelUp.AnimationInZoomDuration = levelUp.AnimationOutZoomDuration = 0.3f;
 		levelUp.CountMoneyTime = 1f;
 		levelUp.WaitTimeTillClose = 2f;
+		// The big win's banners show only while a big win is celebrated.
+		BigWin bigWin = ui.BigWin = Part<BigWin>(ui.gameObject, "BigWin");
+		tk2dSprite[] banners = new[] { "Big", "Mega", "Epic", "FiveOfAKind" }.Select(b => Part<tk2dSprite>(bigWin.gameObject, b)).ToArray();
+		bigWin.Big = banners[0];
+		bigWin.Mega = banners[1];
+		bigWin.Epic = banners[2];
+		bigWin.FiveOfAKind = banners[3];
+		Array.ForEach(banners, b => b.gameObject.SetActive(false));
 	}
 
 	// Every lobby scene: the lobby logic, its page of machine cards (one card per machine of the game config), the

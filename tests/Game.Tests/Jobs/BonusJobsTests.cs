@@ -148,7 +148,8 @@ namespace Game.Tests.Jobs
 		}
 
 		// Spins until the reels' three Bonus scatters take the game to its bonus screen, then plays the bonus with the given
-		// clicks in turn until the game is back on its reels; what the bonus paid (the credits from the bonus screen on).
+		// clicks in turn until the game is back on its reels; what the bonus paid (the credits from the bonus screen on, less
+		// a new level's grant).
 		private static double PlayBonus(GameLogic logic, params string[] clicks)
 		{
 			for (int i = 0; i < 20 && logic.CurrentScreen != logic.Bonus; i++)
@@ -158,6 +159,7 @@ namespace Game.Tests.Jobs
 			}
 			Assert.Equal(logic.Bonus, logic.CurrentScreen);
 			double credits = User.Credits;
+			int level = User.HighestGrantedLevel;
 			Func<bool> back = () => logic.CurrentScreen == logic.MainSlot && logic.MainSlot.GetStateMachine().CurrentState is IdleGameState;
 			for (int i = 0; i < 60 && !back(); i++)
 			{
@@ -166,7 +168,8 @@ namespace Game.Tests.Jobs
 			}
 			Assert.True(back());
 			Assert.Equal(0, User.GetResource("Bonus").Count);
-			return User.Credits - credits;
+			// Back on the reels, the trigger spin's new level (if its XP reached one) has granted its credits too.
+			return User.Credits - credits - Engine.GameConfig.Instance.Levels.Where(l => l.LevelNum > level && l.LevelNum <= User.HighestGrantedLevel).Sum(l => l.CreditGrant);
 		}
 
 		// The summary that the pick games show at their end.

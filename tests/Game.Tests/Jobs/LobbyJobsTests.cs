@@ -104,5 +104,38 @@ namespace Game.Tests.Jobs
 			Program.Click("StatsCollectButton");
 			Assert.True(GameRun.RunUntil(() => GameRun.Active<SpinStatsDialog>() == null && GameRun.Shown("UnlockBonusSessionButton") && !GameRun.Shown("SpinButton"), 3f));
 		}
+
+		// The hourly machine's back button and the menu's map (its spins are free, but not free spins) return to the lobby, and
+		// so does a classic (GameLogic) machine's back button.
+		[Fact]
+		public void TheBackButtonAndTheMenusMapReturnToTheLobbyFromTheHourlyAndTheClassicMachines()
+		{
+			GameRun.ToLobby();
+			foreach (string[] clicks in new[] { new[] { "BackButton" }, new[] { "MenuButtonSM", "MapButton" } })
+			{
+				Program.Click("LobbyTab_Classic");
+				Assert.True(GameRun.RunUntil(() => GameRun.Shown("Card_HourlyBonus"), 5f));
+				Program.Click("Card_HourlyBonus");
+				Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<HourlyBonusMachineRoot>() != null));
+				GameRun.RunUntil(() => false, 3f);
+				GameRun.CloseDialogs();
+				foreach (string click in clicks)
+				{
+					Program.Click(click);
+					GameRun.RunUntil(() => false, 1f);
+				}
+				Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<LobbyOrthoLogic>() != null && Object.FindObjectOfType<SimpleMachineRoot>() == null));
+			}
+			Program.Click("LobbyTab_Classic");
+			GameRun.RunUntil(() => false, 1f);
+			Program.Click("NextPageButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("Card_Pyramid"), 5f));
+			Program.Click("Card_Pyramid");
+			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<GameLogic>() != null));
+			GameRun.RunUntil(() => false, 3f);
+			GameRun.CloseDialogs();
+			Program.Click("BackButton");
+			Assert.True(GameRun.RunUntil(() => Object.FindObjectOfType<LobbyOrthoLogic>() != null && Object.FindObjectOfType<GameLogic>() == null));
+		}
 	}
 }

@@ -266,5 +266,131 @@ namespace Game.Tests.Jobs
 			Assert.True(GameRun.RunUntil(() => counter == null));
 			Assert.Equal(-100, SpinOnce(root).Result.SpinCost.Count);
 		}
+
+		// From the lobby's Classic tab and its next page into a classic (GameLogic) machine.
+		static GameLogic OpenClassic(string machine)
+		{
+			GameRun.ToLobby();
+			Program.Click("LobbyTab_Classic");
+			GameRun.RunUntil(() => false, 1f);
+			Program.Click("NextPageButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("Card_" + machine), 5f));
+			Program.Click("Card_" + machine);
+			GameLogic logic = null;
+			Assert.True(GameRun.RunUntil(() => (logic = Object.FindObjectOfType<GameLogic>()) != null && logic.MainSlot.GetStateMachine() != null, 30f));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			return logic;
+		}
+
+		// The exceptions that the game logs while the action runs (the host's click logs what its handlers throw).
+		static List<string> Thrown(System.Action action)
+		{
+			List<string> thrown = new List<string>();
+			Application.LogCallback log = (message, trace, type) =>
+			{
+				if (type == LogType.Exception)
+				{
+					thrown.Add(message);
+				}
+			};
+			Application.logMessageReceived += log;
+			action();
+			Application.logMessageReceived -= log;
+			return thrown;
+		}
+
+		[Fact]
+		public void AClassicMachinesWinningSpinShowsItsLineAndAMegaWinThenItsXpAndTheNewLevelsReward()
+		{
+			GameLogic logic = OpenClassic("PickAPrize");
+			SlotMachineView view = (SlotMachineView)logic.MainSlot;
+			BaseMachineSpecificUI ui = logic.UI.CurrentSlotMachineUI;
+			User user = UserManager.Instance.User;
+			double credits = user.Credits;
+			UnityEngine.Random.InitState(57);
+			Program.Click("SpinButton");
+			Spin spin = ((SlotsStateMachine)view.GetStateMachine()).LastSpin;
+			WinningLine line = spin.Result.Winnings.OfType<WinningLine>().Single();
+			Assert.True(spin.GetCreditsAwarded() >= 25 * spin.BetAmount);
+			Assert.True(GameRun.RunUntil(() => logic.UI.BigWin.Mega.gameObject.activeSelf, 10f));
+			for (int reel = 0; reel < view.Reels.Count; reel++)
+			{
+				Assert.Equal(spin.Result.MachineSymbols[reel].Select(sym => sym.Name), Enumerable.Range(0, 3).Select(row => view.Reels[reel].GetSymbolAtRelative(row).Symbol.Name));
+			}
+			Assert.True(GameRun.RunUntil(() => view.PaylineWinDisplay.gameObject.activeSelf && view.PaylineWinDisplay.text == line.Reward.Count.ToString(), 10f));
+			LevelUpV3Dialog dialog = Object.FindObjectOfType<LevelUpV3Dialog>();
+			Assert.True(GameRun.RunUntil(() => dialog.RewardTextMiddle.text == user.Level.CreditGrant.ToString(), 10f));
+			Assert.True(GameRun.RunUntil(() => ui.LevelUI.GetComponentsInChildren<tk2dTextMesh>().First(t => t.name == "LevelText").text == "2"));
+			Assert.Equal(credits + spin.Result.SpinCost.Count + spin.GetCreditsAwarded() + user.Level.CreditGrant, user.Credits);
+			Assert.True(GameRun.RunUntil(() => ui.WinDisplay.text == spin.GetCreditsAwarded().ToString("N0") && ui.CreditDisplay.text == user.Credits.ToString("N0"), 60f));
+		}
+
+		[Fact]
+		public void AClassicMachinesMaxBetSetsTheLevelsHighestBet()
+		{
+			GameLogic logic = OpenClassic("MoneyBags");
+			Assert.Empty(Thrown(() => Program.Click("BetMaxButton")));
+			double max = logic.GetPossibleBets().Last().BetAmount;
+			Assert.Equal(max, UserManager.Instance.User.BetAmount);
+			Assert.Equal(max.ToString("N0"), logic.UI.CurrentSlotMachineUI.BetDisplay.text);
+		}
+
+		// The spin button does nothing while the bonus screen is up (nor does its hold, a second later).
+		[Fact]
+		public void AClassicMachinesSpinButtonIsIgnoredWhileItsBonusScreenIsUp()
+		{
+			GameLogic logic = OpenClassic("PickAPrize");
+			for (int i = 0; i < 20 && logic.CurrentScreen != logic.Bonus; i++)
+			{
+				Program.Click("SpinButton");
+				GameRun.RunUntil(() => logic.CurrentScreen == logic.Bonus, 8f);
+			}
+			Spin spin = ((SlotsStateMachine)logic.MainSlot.GetStateMachine()).LastSpin;
+			Assert.Empty(Thrown(() =>
+			{
+				Program.Click("SpinButton");
+				GameRun.RunUntil(() => false, 2f);
+			}));
+			Assert.Equal(logic.Bonus, logic.CurrentScreen);
+			Assert.Same(spin, ((SlotsStateMachine)logic.MainSlot.GetStateMachine()).LastSpin);
+			Assert.IsType<WaitGameState>(logic.MainSlot.GetStateMachine().CurrentState);
+		}
+
+		// Three FreeSpin scatters on the pyramid: the pick of a gate shows the five free spins won, which their own reels spin by
+		// themselves under their counter; the summary shows what they won, and the machine's reels come back.
+		[Fact]
+		public void AClassicMachinesFreeSpinsRunUnderTheirCounterAfterThePickAndTheSummaryShowsTheirWins()
+		{
+			GameLogic logic = OpenClassic("Pyramid");
+			User user = UserManager.Instance.User;
+			UnityEngine.Random.InitState(74);
+			Program.Click("SpinButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("Gate2"), 20f));
+			GameRun.RunUntil(() => false, 0.5f);
+			Program.Click("Gate2");
+			Assert.Equal("5", logic.Background.FreeSpinTransition.OptionButtons[1].GetComponentInChildren<tk2dTextMesh>().text);
+			UnityEngine.Random.InitState(3);
+			SlotMachineView reels = (SlotMachineView)logic.FreeSpinSlot;
+			FreeSpinAmountTarget counter = reels.GetComponentInChildren<FreeSpinAmountTarget>(true);
+			tk2dTextMesh summary = logic.UI.FreeSpinSummaryDialog.GetComponentInChildren<tk2dTextMesh>(true);
+			List<Spin> spins = new List<Spin>();
+			Assert.True(GameRun.RunUntil(() =>
+			{
+				Spin last = reels.GetStateMachine() == null ? null : ((SlotsStateMachine)reels.GetStateMachine()).LastSpin;
+				if (last != null && !spins.Contains(last))
+				{
+					spins.Add(last);
+					Assert.Equal((5 - spins.Count).ToString(), counter.Text.text);
+				}
+				return summary.text != null && summary.text.StartsWith("You won");
+			}, 120f));
+			Assert.Equal(5, spins.Count);
+			double won = spins.Sum(s => s.GetCreditsAwarded());
+			Assert.True(won > 0);
+			Assert.Equal("You won " + Util.CreditFormat(won, false, false, Util.DecimalFormat.OptionalDecimals) + " credits!", summary.text);
+			Assert.True(GameRun.RunUntil(() => logic.CurrentScreen == logic.MainSlot && logic.MainSlot.GetStateMachine().CurrentState is IdleGameState, 30f));
+			Assert.Equal(0, user.GetResource("FreeSpin").Count);
+		}
 	}
 }
