@@ -166,11 +166,13 @@ namespace Game.Tests.Jobs
 		}
 
 		// Spins until the reels' three Bonus scatters take the game to its bonus screen, then plays the bonus with the given
-		// clicks in turn until the game is back on its reels; what the bonus paid (the credits from the bonus screen on).
+		// clicks in turn until the game is back on its reels; what the bonus paid (the credits from the bonus screen on, less
+		// a new level's grant).
 		private static double PlayBonus(GameLogic logic, params string[] clicks)
 		{
 			SpinToBonus(logic);
 			double credits = User.Credits;
+			int level = User.HighestGrantedLevel;
 			for (int i = 0; i < 60 && !Back(logic); i++)
 			{
 				Program.Click(clicks[i % clicks.Length]);
@@ -178,7 +180,8 @@ namespace Game.Tests.Jobs
 			}
 			Assert.True(Back(logic));
 			Assert.Equal(0, User.GetResource("Bonus").Count);
-			return User.Credits - credits;
+			// Back on the reels, the trigger spin's new level (if its XP reached one) has granted its credits too.
+			return User.Credits - credits - Engine.GameConfig.Instance.Levels.Where(l => l.LevelNum > level && l.LevelNum <= User.HighestGrantedLevel).Sum(l => l.CreditGrant);
 		}
 
 		private static void SpinToBonus(GameLogic logic)
