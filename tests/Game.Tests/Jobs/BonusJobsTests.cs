@@ -180,8 +180,13 @@ namespace Game.Tests.Jobs
 			}
 			Assert.True(Back(logic));
 			Assert.Equal(0, User.GetResource("Bonus").Count);
-			// Back on the reels, the trigger spin's new level (if its XP reached one) has granted its credits too.
-			return User.Credits - credits - Engine.GameConfig.Instance.Levels.Where(l => l.LevelNum > level && l.LevelNum <= User.HighestGrantedLevel).Sum(l => l.CreditGrant);
+			return User.Credits - credits - Grants(level);
+		}
+
+		// Back on the reels, the trigger spin's new levels (if its XP reached one) have granted their credits too.
+		private static double Grants(int level)
+		{
+			return Engine.GameConfig.Instance.Levels.Where(l => l.LevelNum > level && l.LevelNum <= User.HighestGrantedLevel).Sum(l => l.CreditGrant);
 		}
 
 		private static void SpinToBonus(GameLogic logic)
@@ -313,6 +318,7 @@ namespace Game.Tests.Jobs
 			Engine.PachinkoConfig config = new Engine.PachinkoConfig(new System.IO.MemoryStream(view.ConfigAsset.bytes));
 			SpinToBonus(logic);
 			double credits = User.Credits;
+			int level = User.HighestGrantedLevel;
 			// The first tap puts the tutorial away; each tap after drops a ball above the point tapped.
 			Assert.True(GameRun.RunUntil(() => view.BallText.text == config.BallCount.ToString(), 10f));
 			Program.Tap("960 540");
@@ -326,7 +332,7 @@ namespace Game.Tests.Jobs
 			// No peg or bucket stops a ball (no 2D physics): the game's end expires each, paying its expire credits.
 			Assert.True(GameRun.RunUntil(() => Back(logic), 60f));
 			double won = config.BallCount * config.ExpireMultiplier * User.BetAmount;
-			Assert.Equal(credits + won, User.Credits);
+			Assert.Equal(credits + won + Grants(level), User.Credits);
 			Assert.Equal("You won " + Util.CreditFormat(won, false, false, Util.DecimalFormat.OptionalDecimals) + " credits!", Summary());
 		}
 
