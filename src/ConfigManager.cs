@@ -162,7 +162,8 @@ public class ConfigManager
 		RemoteLobbyCards.RemoveAll(c => c == null);
 	}
 
-	private int BetLevel(Bet bet)
+	// The level from which the bet is offered (1 for a bet that no config entry gives a level).
+	public int BetLevel(Bet bet)
 	{
 		int level;
 		return betLevels.TryGetValue(bet, out level) ? level : 1;

@@ -6,12 +6,11 @@ public static class CrossPromotionManager
 {
 	private const string ConfigFile = "CrossPromotion.txt";
 
-	private static readonly RemoteAssetManager Assets = new RemoteAssetManager();
 	private static CrossPromotion current;
 
 	public static void Init()
 	{
-		RemoteJSON config = Assets.Load<RemoteJSON>(RemoteAssetManager.GetPlatformUrl(ConfigFile));
+		RemoteJSON config = new RemoteAssetManager().Load<RemoteJSON>(RemoteAssetManager.GetPlatformUrl(ConfigFile));
 		config.OnComplete += asset =>
 		{
 			current = config.Data != null && config.Data.ContainsKey("id") ? new CrossPromotion(config.Data) : null;

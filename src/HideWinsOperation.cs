@@ -5,13 +5,15 @@ public class HideWinsOperation : MachineViewOperation
 {
 	private const float DelaySeconds = 0.25f;
 
-	public HideWinsOperation(SimpleMachineView view, bool resetWin)
+	// keepWin: the win amount stays in view (a bottom bar's last win, after its win animation); else it goes back to 0
+	// (a new spin).
+	public HideWinsOperation(SimpleMachineView view, bool keepWin)
 		: base(view)
 	{
-		ResetWin = resetWin;
+		KeepWin = keepWin;
 	}
 
-	public bool ResetWin { get; private set; }
+	public bool KeepWin { get; private set; }
 
 	// Hide a moment later, in the background: the last win stays in view while the next spin starts.
 	public bool Delayed
@@ -38,8 +40,7 @@ public class HideWinsOperation : MachineViewOperation
 		View.UpdatePaylineText(string.Empty);
 		BaseMachineSpecificUI ui = View.Root.UI.CurrentSlotMachineUI;
 		ui.CompleteUpdateWin();
-		// A secondary machine's (free spins') wins add up to the summary's amount: they are reset when it is entered, not after each spin.
-		if (ResetWin && !View.IsSecondaryMachine())
+		if (!KeepWin)
 		{
 			ui.ResetWinAmount();
 		}

@@ -41,9 +41,18 @@ public class MachineOperation
 		{
 			return false;
 		}
-		OnSkipped();
-		Complete();
+		Stop();
 		return true;
+	}
+
+	// Ends the operation, whether the player may skip it or not (its queue clears it for the next spin).
+	public void Stop()
+	{
+		if (!IsDone)
+		{
+			OnSkipped();
+			Complete();
+		}
 	}
 
 	protected virtual void OnSkipped()

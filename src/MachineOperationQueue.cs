@@ -68,7 +68,7 @@ public class MachineOperationQueue
 		m_background.Clear();
 		foreach (MachineOperation operation in background)
 		{
-			operation.Skip();
+			operation.Stop();
 		}
 	}
 

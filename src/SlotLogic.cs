@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Engine;
 
 public class SlotLogic
@@ -77,7 +78,7 @@ public class SlotLogic
 	{
 		if (Config.Bets != null && Config.Bets.Count > 0)
 		{
-			return Config.Bets;
+			return Config.Bets.Where(b => ConfigManager.Instance.BetLevel(b) <= User.Level.LevelNum).ToList();
 		}
 		return ConfigManager.Instance.GetBetsForLevel(User.Level.LevelNum, Config.Name);
 	}

@@ -15,8 +15,9 @@ public static partial class Scenes
 		Scene("Slot", () => { Loader(typeof(SlotLoader)); FullMachines(); });
 		Scene("SimpleSlot", () => { Loader(typeof(SlotLoader)); FullMachines(); });
 		Resource("DialogPrefabs/OutOfCreditsDialogV2", OutOfCredits, typeof(OutOfCreditsDialogV2));
-		Resource("DialogPrefabs/OutOfCreditsDialogXPromo", OutOfCredits, typeof(OutOfCreditsDialogXPromo));
+		Resource("DialogPrefabs/OutOfCreditsDialogXPromo", XPromoOutOfCredits, typeof(OutOfCreditsDialogXPromo));
 		Resource("DialogPrefabs/SimpleProgressiveBetDialog", ProgressiveBet, typeof(SimpleProgressiveBetDialog));
+		Resource("DialogPrefabs/AutoRewardPaylines/AutoRewardPaylines", PayTable, typeof(AutoInfoPaylinesDialog));
 		foreach (string ui in new[] { "Default", "Classic" })
 		{
 			Resource("MachineUI/" + ui + "MachineSpecificUI", ClassicUI, typeof(ClassicMachineSpecificUI));
@@ -78,6 +79,11 @@ public static partial class Scenes
 					WinAnimation(name + "/Animations/VFX_Win_" + symbol.ArtAsset.Replace("symbol_", ""));
 				}
 				root.InfoAndPaylinesPrefab = InfoPanel(name, config);
+				// Each payline's blank line, shown while it pays; a video machine's pay table is made from its config.
+				view.Paylines = Part<SimplePaylines>(view.gameObject, "Paylines");
+				view.Paylines.Lines = config.Paylines.Select((p, i) => Child(view.Paylines.gameObject, "Payline" + (i + 1))).ToList();
+				view.Paylines.HideAllLines();
+				root.UseAutoInfoPaylines = config.MachineCategory == "Video";
 			}
 		}
 	}
@@ -152,6 +158,51 @@ public static partial class Scenes
 		Text(dialog.Slot2Button.gameObject, "Price2");
 		dialog.SeeMoreButton = Button(go, "SeeMoreButton");
 		dialog.XButton = Button(go, "OutOfCreditsCloseButton");
+	}
+
+	// The pay table made from a machine's config: its overview, payouts and paylines tabs and its close button (each sending
+	// its click to the dialog), the paylines' grid renderer, and the box of a payout: its symbols and a text for each count.
+	static void PayTable(GameObject go)
+	{
+		AutoInfoPaylinesDialog dialog = go.GetComponent<AutoInfoPaylinesDialog>();
+		dialog.OverviewButton = SendsClick(go, "OverviewButton", "OnClickOverview");
+		dialog.PayoutsButton = SendsClick(go, "PayoutsButton", "OnClickPayout");
+		dialog.PaylinesButton = SendsClick(go, "PaylinesButton", "OnClickPayline");
+		SendsClick(go, "PayTableCloseButton", "Close");
+		dialog.GridRenderer = Part<FastLineRenderer>(go, "GridRenderer");
+		dialog.GridRenderer.gameObject.AddComponent<MeshRenderer>();
+		dialog.AutoPayoutPrefab = EngineLoop.BuildAsset(() =>
+		{
+			AutoPayoutElement box = Prefab("Payout", null, typeof(AutoPayoutElement)).GetComponent<AutoPayoutElement>();
+			box.SinglePay = Prefab("Pay", pay =>
+			{
+				pay.GetComponent<PayoutText>().Count = Text(pay, "Count");
+				pay.GetComponent<PayoutText>().Payout = Text(pay, "Payout");
+			}, typeof(PayoutText)).GetComponent<PayoutText>();
+			box.PayoutStyles = new[] { box.SinglePay };
+			box.SymbolView = Prefab("PayoutSymbol", null, typeof(SimpleSymbol), typeof(tk2dSprite), typeof(SymbolObjectName)).GetComponent<SimpleSymbol>();
+			box.SymbolView.Sprite = box.SymbolView.GetComponent<tk2dSprite>();
+			FillAll(box.SymbolView.gameObject);
+			FillAll(box.gameObject);
+			return box;
+		});
+	}
+
+	static tk2dUIItem SendsClick(GameObject dialog, string name, string method)
+	{
+		tk2dUIItem button = Button(dialog, name);
+		button.gameObject.AddComponent<ClickSendsMessage>().Set(dialog, method);
+		return button;
+	}
+
+	// The out-of-credits dialog with a cross promotion: its image, shown once downloaded, whose click opens the promoted game.
+	static void XPromoOutOfCredits(GameObject go)
+	{
+		OutOfCredits(go);
+		GameObject image = Child(go, "CrossPromoImage", typeof(tk2dSprite), typeof(tk2dUIItem));
+		image.AddComponent<ClickSendsMessage>().Set(go, "CrossPromoClick");
+		image.SetActive(false);
+		go.GetComponent<OutOfCreditsDialogXPromo>().CrossPromoSprite = image.GetComponent<tk2dSprite>();
 	}
 
 	// The progressive machine's bet choice: the qualifying and the lower bet, each on its button, and the grand jackpot.

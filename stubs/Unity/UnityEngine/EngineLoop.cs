@@ -142,9 +142,14 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in s_Objects.ToArray())
+			// What an OnDestroy makes (a new UnityRunner) goes too: nothing of this run lives on into the next.
+			for (int count = -1; count != s_Objects.Count; )
 			{
-				if (!go.m_Destroyed && go.m_Transform.m_Parent == null) DestroyGameObject(go);
+				count = s_Objects.Count;
+				foreach (GameObject go in s_Objects.ToArray())
+				{
+					if (!go.m_Destroyed && go.m_Transform.m_Parent == null) DestroyGameObject(go);
+				}
 			}
 			s_Objects.Clear();
 			s_Behaviours.Clear();

@@ -109,13 +109,15 @@ namespace Game.Tests.Jobs
 			Assert.Equal("StoreWeekend", GameEventManager.Instance.ActivePromotionEvents(false).Single().Key);
 		}
 	
-		// Job 61: the raffle of the remote config's machine event on Classic7s. Its info dialog offers the qualifying bet,
-		// each spin at that bet drops a ticket, the third ticket wins the raffle: the pre-bonus dialog, the bonus game, and
-		// the win dialog paying the multiplier times the average bet into the credits.
+		// Job 61: the raffle of the remote config's machine event on Classic7s, at level 3 (where its bet of 1,000 opens). Its
+		// info dialog offers the qualifying bet, each spin at that bet drops a ticket, the third ticket wins the raffle: the
+		// pre-bonus dialog, the bonus game, and the win dialog paying the multiplier times the average bet into the credits.
 		[Fact]
 		public void MachineEventRaffleTicketOfAQualifyingSpinWinsItsBonus()
 		{
 			GameRun.ToLobby();
+			UserManager.Instance.User.Exp = GameConfig.Instance.Levels.First(l => l.LevelNum == 3).RequiredExp;
+			UserManager.Instance.User.CheckLevelUp(false);
 			EnterClassic7s(() => GameRun.Shown("MachineEventTop"));
 			Program.Click("MachineEventTop");
 			Assert.True(Until(() => GameRun.Active<MachineEventInfoDialog>() != null));
@@ -259,10 +261,15 @@ namespace Game.Tests.Jobs
 		{
 			GameRun.ToLobby();
 			EnterClassic7s();
-			Program.Click("BetMaxButton");
-			Program.Click("SpinButton");
-			EmailRequest dialog = Next<EmailRequest>();
 			User user = UserManager.Instance.User;
+			// Spins at each level's highest bet, up to level 5.
+			for (int spins = 0; spins < 20 && user.Level.LevelNum < 5; spins++)
+			{
+				Program.Click("BetMaxButton");
+				Program.Click("SpinButton");
+				GameRun.RunUntil(() => false, 10f);
+			}
+			EmailRequest dialog = Next<EmailRequest>();
 			Assert.True(user.Level.LevelNum >= 5);
 			Assert.Equal("200,000 credits for your email address!", dialog.RewardText.text);
 			double credits = user.Credits;

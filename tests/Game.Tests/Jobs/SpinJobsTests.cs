@@ -11,9 +11,13 @@ namespace Game.Tests.Jobs
 	public class SpinJobsTests
 	{
 		// From the start: the lobby, the machine's card, the machine scene with its UI.
-		static SimpleMachineRoot OpenMachine(string machine)
+		static SimpleMachineRoot OpenMachine(string machine, string tab = null)
 		{
 			GameRun.ToLobby();
+			if (tab != null)
+			{
+				Program.Click(tab);
+			}
 			Assert.True(GameRun.RunUntil(() => Object.FindObjectsOfType<LobbyCard>().Any(c => c.name == "Card_" + machine)));
 			Program.Click("Card_" + machine);
 			SimpleMachineRoot root = null;
@@ -72,6 +76,8 @@ namespace Game.Tests.Jobs
 			Assert.True(user.BetAmount > first);
 			Program.Click("BetMaxButton");
 			double max = user.BetAmount;
+			// The highest bet that the config opens at the player's level (level 1: 500, not 10,000).
+			Assert.Equal(ConfigManager.Instance.GetBetsForLevel(user.Level.LevelNum).Max(b => b.BetAmount), max);
 			Program.Click("BetAddButton");
 			Assert.Equal(max, user.BetAmount);
 			Program.Click("BetSubtractButton");
@@ -100,8 +106,63 @@ namespace Game.Tests.Jobs
 			user.Credits = user.BetAmount - 1;
 			Program.Click("SpinButton");
 			Assert.Equal(user.BetAmount - 1, user.Credits);
-			Assert.Contains(root.UI.DialogManager.GetCurrentDialogs(), d => d is OutOfCreditsDialogV2);
 			Assert.Equal(0, root.SpinCount);
+			// The served config's XPromoOOC experiment and cross promotion: the dialog shows the promotion's image, whose click closes it.
+			OutOfCreditsDialogXPromo dialog = root.UI.DialogManager.GetCurrentDialogs().OfType<OutOfCreditsDialogXPromo>().Single();
+			Assert.True(GameRun.RunUntil(() => dialog.CrossPromoSprite.gameObject.activeSelf));
+			GameRun.RunUntil(() => false, 1f);
+			Program.Click("CrossPromoImage");
+			Assert.True(GameRun.RunUntil(() => dialog == null));
+		}
+
+		// The menu's help on a video machine opens the pay table made from its config: each symbol's pays at the lowest bet,
+		// and a tab of its paylines; its close button closes it.
+		[Fact]
+		public void TheMenusHelpOpensAVideoMachinesPayTableWithItsPaysAtTheLowestBetAndItsPaylines()
+		{
+			SimpleMachineRoot root = OpenMachine("ExpandingWilds", "LobbyTab_Video");
+			Program.Click(root.UI.CurrentSlotMachineUI.MenuButtonSM.gameObject.activeInHierarchy ? "MenuButtonSM" : "MenuButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("HelpButton")));
+			Program.Click("HelpButton");
+			AutoInfoPaylinesDialog dialog = null;
+			Assert.True(GameRun.RunUntil(() => (dialog = GameRun.Active<AutoInfoPaylinesDialog>()) != null));
+			Program.Click("PayoutsButton");
+			SlotConfig config = root.Logic.PrimaryMachine.Config;
+			Payout seven = config.Payouts.Single(p => p.Symbol.Name == "Seven" && p.Count == 5);
+			double pay = seven.GetScaledPayout(ConfigManager.Instance.GetBetsForLevel(1)[0].BetAmount, UserManager.Instance.User).Count;
+			AutoPayoutElement box = dialog.PayoutsPane.GetComponentsInChildren<AutoPayoutElement>().Single(e => e.GetComponentInChildren<SimpleSymbol>().SymbolName == "Seven");
+			Assert.Contains(box.GetComponentsInChildren<PayoutText>(), t => t.Count.text == "5 =" && t.Payout.text == pay.ToString("N0"));
+			Program.Click("PaylinesButton");
+			Assert.Equal(config.Paylines.Count, dialog.PaylinesPane.GetComponentsInChildren<AutoPaylineElement>().Length);
+			Program.Click("PayTableCloseButton");
+			Assert.True(GameRun.RunUntil(() => dialog == null));
+		}
+
+		// The win counter shows each spin's own win, its paying line, and after a losing spin 0 with no payline text; on the
+		// respin machine, whose respins add their win to it, it does not climb from spin to spin.
+		[Fact]
+		public void TheWinCounterShowsEachSpinsOwnWinAndALosingSpinClearsItAndThePaylineText()
+		{
+			SimpleMachineRoot root = OpenMachine("Respin7s");
+			SimpleMachineView view = root.MainMachineView;
+			bool lossAfterWin = false;
+			double last = 0;
+			for (int i = 0; i < 12; i++)
+			{
+				double won = SpinOnce(root).GetCreditsAwarded();
+				Assert.True(GameRun.RunUntil(() => root.UI.CurrentSlotMachineUI.WinDisplay.text == won.ToString("N0")));
+				if (won > 0)
+				{
+					Assert.Contains(view.Paylines.Lines, line => line.activeSelf);
+				}
+				else
+				{
+					Assert.Equal("", view.PaylineText.text);
+					lossAfterWin |= last > 0;
+				}
+				last = won;
+			}
+			Assert.True(lossAfterWin);
 		}
 
 		[Fact]
@@ -208,6 +269,7 @@ namespace Game.Tests.Jobs
 			UnityEngine.Random.InitState(1);
 			Spin spin = SpinOnce(root);
 			Assert.Equal(100050, spin.Result.Winnings.OfType<WinningProgressiveJackpot>().Single().Reward.Count);
+			Assert.True(GameRun.RunUntil(() => root.UI.CurrentSlotMachineUI.WinDisplay.text == spin.GetCreditsAwarded().ToString("N0")));
 			Assert.True(GameRun.RunUntil(() => meter.text == "100,000"));
 		}
 
