@@ -112,15 +112,16 @@ namespace Game.Tests.Jobs
 			Assert.Equal("StoreWeekend", GameEventManager.Instance.ActivePromotionEvents(false).Single().Key);
 		}
 	
-		// Job 61: the raffle of the remote config's machine event on Classic7s. Its info dialog offers the qualifying bets, each
-		// spin at one drops a ticket, and each ticket is a chance to win the raffle: the pre-bonus dialog, the bonus game, and the
-		// win dialog paying the multiplier (2) times the round's average bet. The raffle takes its tickets: the next round, at
-		// another bet, starts from none and pays on its own bets.
+		// Job 61: the raffle of the remote config's machine event on Classic7s, from level 3 (where its bets open). Its info
+		// dialog offers the qualifying bets, each spin at one drops a ticket, and each ticket is a chance to win the raffle: the
+		// pre-bonus dialog, the bonus game, and the win dialog paying the multiplier (2) times the round's average bet. The
+		// raffle takes its tickets: the next round, at another bet, starts from none and pays on its own bets.
 		[Fact]
 		public void MachineEventRafflePaysOnceForTheTicketsOfItsRound()
 		{
 			GameRun.ToLobby();
 			SimpleMachineRoot root = EnterClassic7s(() => GameRun.Shown("MachineEventTop"));
+			SpinToLevel(3);
 			UILogic ui = UnityEngine.Object.FindObjectOfType<UILogic>();
 			foreach (string bet in new[] { "BetButton2", "BetButton1" })
 			{
@@ -277,11 +278,9 @@ namespace Game.Tests.Jobs
 		{
 			GameRun.ToLobby();
 			EnterClassic7s();
-			Program.Click("BetMaxButton");
-			Program.Click("SpinButton");
-			EmailRequest dialog = Next<EmailRequest>();
 			User user = UserManager.Instance.User;
-			Assert.True(user.Level.LevelNum >= 5);
+			SpinToLevel(5);
+			EmailRequest dialog = Next<EmailRequest>();
 			Assert.Equal("200,000 credits for your email address!", dialog.RewardText.text);
 			double credits = user.Credits;
 			Program.Run("type EmailInput player@example");
@@ -294,6 +293,18 @@ namespace Game.Tests.Jobs
 			Assert.Equal("player@example.com", user.Stats.RegisteredEmail);
 			Assert.True(Until(() => Talvirio.RocketNetwork.EmailAddresses.Contains("player@example.com")));
 			Assert.Null(GameRun.Active<EmailRequest>());
+		}
+
+		// Spins at each level's highest bet up to the level.
+		private static void SpinToLevel(int level)
+		{
+			for (int spins = 0; spins < 20 && UserManager.Instance.User.Level.LevelNum < level; spins++)
+			{
+				Program.Click("BetMaxButton");
+				Program.Click("SpinButton");
+				GameRun.RunUntil(() => false, 10f);
+			}
+			Assert.True(UserManager.Instance.User.Level.LevelNum >= level);
 		}
 
 		// Job 70: no code of the game opens NetworkIssuesDialog; with the server out of reach (the host's auto-start skipped)
