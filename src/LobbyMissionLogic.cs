@@ -305,7 +305,7 @@ public class LobbyMissionLogic : LobbyOrthoLogic
 	protected void OnStageClicked (Stage stage)
 	{
 		// only interactive for current card index
-		if (stage == StageManager.Instance.GetActiveStage() && StageManager.Instance.LastCompletedStage == null)
+		if (stage.ID == StageManager.Instance.GetActiveStage()?.ID && StageManager.Instance.LastCompletedStage == null)
 		{
 			StatsManager.Instance.LogEvent(
 				"selectStage",

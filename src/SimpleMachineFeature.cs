@@ -34,8 +34,14 @@ public class SimpleMachineFeature : MonoBehaviour
 	{
 	}
 
+	// A machine told to exit (a mission decided on the spin, MissionOnCompletionOperation) leaves once the spin has played out.
 	protected virtual void OnQueueEmpty()
 	{
+		if (ShouldExit)
+		{
+			ShouldExit = false;
+			Root.UI_OnGotoLobby(this, EventArgs.Empty);
+		}
 	}
 
 	public virtual void Init(ISlotMachine machine, SimpleMachineRoot root)

@@ -23,7 +23,7 @@ public static class Program
 				case "": break;
 				case "wait": EngineLoop.RunFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 				case "click": Click(arg); break;
-				case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg)); EngineLoop.Step(); break;
+				case "key": Key(arg); break;
 				case "screen": Console.Write(Screen()); break;
 				case "quit": Application.Quit(); break;
 				default: Console.WriteLine("unknown command: " + words[0]); break;
@@ -46,6 +46,13 @@ public static class Program
 		StartServerIfNeeded(new Uri(url));
 		Scenes.Register();
 		UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.First);
+		EngineLoop.Step();
+	}
+
+	// A key the device presses (the back key: Escape), seen by the next frame.
+	public static void Key(string name)
+	{
+		Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), name));
 		EngineLoop.Step();
 	}
 

@@ -157,6 +157,26 @@ public static partial class Scenes
 		sale.SaleTimer = Text(sale.gameObject, "SaleTimer");
 		// The lobby's scratcher button, shown while a scratcher event runs.
 		Part<ScratcherLobbyLogic>(credits.transform.parent.gameObject, "Scratchers").ScratcherButton = Button(credits.transform.parent.gameObject, "ScratcherButton");
+		VIPLobby(UnityEngine.Object.FindObjectOfType<LobbyOrthoLogic>());
+	}
+
+	// The VIP logic on a lobby of machine cards (LobbyCard looks it up there): the player's VIP card (tier and points) and,
+	// outside the lounge itself, the button that enters the lounge.
+	static void VIPLobby(LobbyOrthoLogic lobby)
+	{
+		if (lobby == null || lobby is LobbyMissionLogic)
+		{
+			return;
+		}
+		VIPLobbyLogic vip = lobby.gameObject.AddComponent<VIPLobbyLogic>();
+		vip.VIPCardView = Part<VIPLobbyView>(lobby.gameObject, "VIPCardView");
+		vip.VIPCardView.Card = Part<VIPCardBorder>(vip.VIPCardView.gameObject, "VIPCard");
+		vip.VIPCardView.Card.TierText = Text(vip.VIPCardView.Card.gameObject, "VIPCardTier");
+		vip.VIPCardView.PointsText = Text(vip.VIPCardView.gameObject, "VIPCardPoints");
+		if (UserManager.Instance.User.CurrentLobby != -1)
+		{
+			vip.VIPLoungeButton = Button(lobby.gameObject, "VIPLoungeButton");
+		}
 	}
 
 	// The hourly machine's UI: the bet buttons as the classic UI has them, the session timer, the button that unlocks another

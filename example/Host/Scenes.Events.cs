@@ -22,6 +22,7 @@ public static partial class Scenes
 		SceneManager.sceneLoaded -= AddTournamentCards;
 		SceneManager.sceneLoaded += AddTournamentCards;
 		Resource("DialogPrefabs/MarqueeDialog", MarqueeDialog, typeof(MarqueeDialog));
+		NamedButtons("Dialog_Sweepstakes_Intro", "Sweepstakes", typeof(SweepstakesIntroDialog));
 	}
 
 	// The Marquee Rewards dialog: its intro, login (account number and birthday fields with their clear buttons), account and

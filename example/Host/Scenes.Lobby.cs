@@ -29,6 +29,7 @@ public static partial class Scenes
 		}, typeof(TermsOfServiceDialog));
 		Resource("DialogPrefabs/SpinStatsDialog", SpinStats, typeof(SpinStatsDialog));
 		Resource("CarouselPrefabs/MachineBanner", null, typeof(MachineCarouselLogic), typeof(tk2dSprite));
+		Resource("CarouselPrefabs/VIPBanner", null, typeof(VIPCarouselLogic), typeof(tk2dSprite));
 		foreach (string lobby in Lobbies)
 		{
 			Scene(lobby, () =>

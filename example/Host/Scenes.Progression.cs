@@ -35,6 +35,7 @@ public static partial class Scenes
 			}, typeof(AchievementDialog)).GetComponent<AchievementDialog>();
 		});
 		NamedButtons("AchievementInfo", "Info", typeof(AchievementInfoDialog));
+		NamedButtons("TimedChallengeDialog", "Challenge", typeof(TimedChallengeDialog));
 		NamedButtons("RocketCard_FTUE", "FTUE", typeof(RocketCardFTUEDialog));
 		NamedButtons("RocketCard_GrantCards", "Grant", typeof(RocketCardGrantDialog));
 		NamedButtons("RocketCard_Album", "Album", typeof(RocketCardAlbumDialog));
@@ -56,6 +57,32 @@ public static partial class Scenes
 		Resource("DialogPrefabs/MissionFreePlayDialog", go => go.GetComponent<MissionFreePlayDialog>().MissionSelectWidgetPrefab = SelectWidget(), typeof(MissionFreePlayDialog));
 		SceneManager.sceneLoaded -= AddLobbyRocketCards;
 		SceneManager.sceneLoaded += AddLobbyRocketCards;
+		Resource("MachineUI/MissionMachineSpecificUI", MissionUI, typeof(MissionMachineSpecificUI));
+	}
+
+	// The machine UI of a mission's machine: the bet and spin buttons, the menu (whose map row leads back), the credit, bet,
+	// win and energy counters, the level bar and the mission's effects.
+	static void MissionUI(GameObject go)
+	{
+		MissionMachineSpecificUI ui = go.GetComponent<MissionMachineSpecificUI>();
+		ui.BetAddButton = MachineButton(go, "BetAddButton");
+		ui.BetSubtractButton = MachineButton(go, "BetSubtractButton");
+		ui.SpinButton = MachineButton(go, "SpinButton");
+		ui.MenuButton = MachineButton(go, "MenuButton");
+		ui.CreditDisplay = Text(go, "CreditDisplay");
+		ui.BetDisplay = Text(go, "BetDisplay");
+		ui.WinDisplay = Text(go, "WinDisplay");
+		ui.SecondaryResource = Text(go, "EnergyDisplay");
+		// The effects of a decided mission and the keep-spinning text show only once the mission fires them.
+		ui.MissionCompletionVFX = Child(go, "MissionCompletionVFX");
+		ui.MissionFailureVFX = Child(go, "MissionFailureVFX");
+		ui.KeepSpinningText = Child(go, "KeepSpinningText");
+		foreach (GameObject hidden in new[] { ui.MissionCompletionVFX, ui.MissionFailureVFX, ui.KeepSpinningText })
+		{
+			hidden.SetActive(false);
+		}
+		ui.LevelUI = Part<LevelUI>(go, "LevelUI");
+		Child(ui.LevelUI.gameObject, "XPAttach");
 	}
 
 	// A dialog whose buttons carry its own prefix ("FTUECloseButton", "GrantOpenButton"), so that `click` finds them beside other dialogs'.
@@ -87,6 +114,12 @@ public static partial class Scenes
 			lobby.SetActive(false);
 			lobby.AddComponent<RocketCardLobbyLogic>().RocketCardButton = Button(lobby, "RocketCardButton");
 			lobby.SetActive(true);
+			// On a lobby of machine cards, the high roller's button, which enters the high-roller machine.
+			LobbyOrthoLogic cards = UnityEngine.Object.FindObjectOfType<LobbyOrthoLogic>();
+			if (cards != null && map == null)
+			{
+				cards.gameObject.AddComponent<HighRollerLobbyLogic>().HighRollerButton = Button(cards.gameObject, "HighRollerButton");
+			}
 		}
 	}
 

@@ -202,7 +202,7 @@ public static partial class Scenes
 		Machines();
 		MainCamera();
 		LobbyOrthoLogic lobby = Root("Lobby", typeof(LobbyOrthoLogic)).GetComponent<LobbyOrthoLogic>();
-		lobby.PageContainer = Child(lobby.gameObject, "Pages").transform;
+		lobby.PageContainer = Child(lobby.gameObject, "PageContainer").transform;
 		lobby.ScrollArea = Part<tk2dUIScrollableArea>(lobby.gameObject, "ScrollArea");
 		lobby.ScrollArea.contentContainer = lobby.PageContainer.gameObject;
 		lobby.LevelView = Part<LevelView>(lobby.gameObject, "LevelView");
@@ -218,6 +218,8 @@ public static partial class Scenes
 			page.TallCardPrefab = Card("TallCard");
 			page.BigCardPrefab = Card("BigCard");
 			page.DeluxeSmallCardPrefab = Card("DeluxeSmallCard");
+			page.VIPLobbyCard = Part<VIPBannerLogic>(page.gameObject, "VIPLobbyCard");
+			Add(page.VIPLobbyCard.gameObject, new[] { typeof(tk2dUIItem) });
 			FillAll(page.gameObject);
 			return page;
 		});

@@ -160,6 +160,7 @@ namespace UnityEngine
 			s_Time = s_UnscaledTime = s_FixedTime = 0;
 			s_CreatingAssets = 0;
 			Time.Reset();
+			Input.Reset();
 			SceneManager.s_ActiveScene = new Scene();
 			PlayerPrefs.Unload();
 			Caching.s_Cached.Clear();

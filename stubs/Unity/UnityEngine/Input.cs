@@ -38,6 +38,13 @@ namespace UnityEngine
 			get { return 0; }
 		}
 
+		// A new run of the frame loop (its frame count starts again): nothing is pressed.
+		internal static void Reset()
+		{
+			keyFrames.Clear();
+			clickFrame = -10;
+		}
+
 		public static void PressKey(KeyCode key)
 		{
 			keyFrames[key] = Pending;

@@ -51,7 +51,8 @@ namespace Game.Tests.Jobs
 			Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 60f));
 		}
 
-		// A paid purchase of the store's first package, its celebration and the VIP tier it reached closed: the special offer follows.
+		// A paid purchase of the store's first package, its celebration, the running sweepstakes' email request and the VIP tier
+		// it reached closed: the special offer follows.
 		static SpecialOfferDialog PaidPurchaseToOffer()
 		{
 			OpenStore();
@@ -59,6 +60,8 @@ namespace Game.Tests.Jobs
 			Program.Click("Buy6");
 			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CelebrationCloseButton"), 5f));
 			Program.Click("CelebrationCloseButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("EmailForfeitButton"), 5f));
+			Program.Click("EmailForfeitButton");
 			Assert.True(GameRun.RunUntil(() => GameRun.Shown("VIPCloseButton"), 5f));
 			Program.Click("VIPCloseButton");
 			Assert.True(GameRun.RunUntil(() => GameRun.Shown("OfferBuyButton"), 5f));
@@ -106,6 +109,24 @@ namespace Game.Tests.Jobs
 			Assert.Equal(500, VIPUserEx.GetVIPPoints(UserManager.Instance.User));
 			Assert.Equal(1, VIPUserEx.CalculateVIPTier(UserManager.Instance.User));
 			Assert.Equal("Silver", PlatformConstants.GetConfig<VIPConfig>().Tiers[1].Name);
+		}
+
+		// Job 46: the lounge button (experiment VIPLobby) takes the player to the VIP lounge, whose VIP card shows the tier and
+		// points that the player's purchase reached, beside the lounge's machine cards.
+		[Fact]
+		public void TheLoungeButtonEntersTheVIPLoungeWhoseCardShowsThePlayersTierAndPoints()
+		{
+			OpenStore();
+			IAP.AllowNextPurchase = true;
+			Program.Click("Buy6");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CelebrationCloseButton"), 5f));
+			GameRun.CloseDialogs();
+			Program.Click("VIPLoungeButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Active<VIPLobbyLogic>() != null && GameRun.Active<VIPLobbyLogic>().VIPLoungeButton == null, 30f));
+			Assert.Equal(-1, UserManager.Instance.User.CurrentLobby);
+			VIPLobbyView card = GameRun.Active<VIPLobbyView>();
+			Assert.True(GameRun.RunUntil(() => card.PointsText.text == "500" && GameRun.Shown("Card_Classic7s"), 5f));
+			Assert.Equal("SILVER VIP", card.Card.TierText.text);
 		}
 
 		[Fact]

@@ -54,12 +54,18 @@ namespace Game.Tests.Jobs
 			return GameRun.Active<T>();
 		}
 
-		// A new player: the lobby opens with the daily bonus first, collected; the dialogs queued behind it follow.
-		static void ToLobbyPastDailyBonus()
+		// A new player: the lobby opens with the daily bonus first, collected, and the running sweepstakes' intro (closed but
+		// in its own test); the dialogs queued behind them follow.
+		static void ToLobbyPastDailyBonus(bool closeSweepstakes = true)
 		{
 			GameRun.Start();
 			Assert.True(Until(() => GameRun.Shown("CollectButton")));
 			Program.Click("CollectButton");
+			Assert.True(Until(() => GameRun.Shown("SweepstakesCloseButton")));
+			if (closeSweepstakes)
+			{
+				Program.Click("SweepstakesCloseButton");
+			}
 		}
 
 		[Fact]
@@ -175,36 +181,19 @@ namespace Game.Tests.Jobs
 			Assert.True(Until(() => GameRun.Active<TournamentWindow>().PrizePoolValue.text == spin.BetAmount.ToString("N0")));
 		}
 
-		// Job 67: a sweepstakes running (the remote config's Sweepstakes entry, here set while the player plays): the lobby shows
-		// its intro once, whose Enter button opens the store; a paid package gives its entries for each dollar.
+		// Job 67: the remote config's sweepstakes runs: the lobby shows its intro once, whose Enter button opens the store; a
+		// paid package gives its entries for each dollar.
 		[Fact]
 		public void SweepstakesIntroLeadsToTheStoreWhosePurchaseGivesEntriesForEachDollar()
 		{
-			GameRun.ToLobby();
-			SweepstakesMananger.Instance.Sweepstakes = new System.Collections.Generic.List<SweepstakesEvent>
-			{
-				SweepstakesEvent.BuildFromConfig(new System.Collections.Generic.Dictionary<string, object>
-				{
-					{ "Key", "Spring" }, { "Start", DateTime.Now.AddDays(-1).ToString("s") }, { "End", DateTime.Now.AddDays(7).ToString("s") }, { "EntriesPerDollar", 10 }
-				})
-			};
-			try
-			{
-				EnterClassic7s();
-				Program.Click("BackButton");
-				Next<SweepstakesIntroDialog>();
-				Assert.False(SweepstakesMananger.Instance.ShouldShowIntoDialog());
-				Program.Click("EnterButton");
-				Next<VIPPurchaseDialog>();
-				IAP.AllowNextPurchase = true;
-				Program.Click("Buy6");
-				Assert.True(Until(() => GameRun.Shown("CelebrationCloseButton")));
-				Assert.Equal(49, SweepstakesMananger.Instance.GetActiveSweepstakesCount());
-			}
-			finally
-			{
-				SweepstakesMananger.Instance.Sweepstakes = new System.Collections.Generic.List<SweepstakesEvent>();
-			}
+			ToLobbyPastDailyBonus(false);
+			Assert.False(SweepstakesMananger.Instance.ShouldShowIntoDialog());
+			Program.Click("SweepstakesEnterButton");
+			Next<VIPPurchaseDialog>();
+			IAP.AllowNextPurchase = true;
+			Program.Click("Buy6");
+			Assert.True(Until(() => GameRun.Shown("CelebrationCloseButton")));
+			Assert.Equal(49, SweepstakesMananger.Instance.GetActiveSweepstakesCount());
 		}
 
 		// Job 68: a player who has spun a machine more than 100 times is asked, on leaving it, to rate it (NPS). The submit

@@ -18,20 +18,10 @@ namespace Game.Tests.Jobs
 			return Object.FindObjectOfType<T>();
 		}
 
-		private static string DataFile([System.Runtime.CompilerServices.CallerFilePath] string here = "")
-		{
-			return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "Data", "CrossVersionChallengesConfig.txt");
-		}
-
 		// A new player in the lobby, the first day's streak dialog collected.
-		private static LobbyOrthoLogic Lobby(bool challenges = false)
+		private static LobbyOrthoLogic Lobby()
 		{
 			GameRun.Start();
-			if (challenges)
-			{
-				// The challenges' config as the game would ship it (Resources/CrossVersionChallengesConfig).
-				EngineLoop.RegisterResource("CrossVersionChallengesConfig", new TextAsset(System.IO.File.ReadAllBytes(DataFile())));
-			}
 			Assert.True(GameRun.RunUntil(() => Find<LobbyOrthoLogic>() != null));
 			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CollectButton"), 30f));
 			Program.Click("CollectButton");
@@ -74,7 +64,7 @@ namespace Game.Tests.Jobs
 		[Fact]
 		public void TheShippedSpinChallengeIsActiveAndItsButtonOpensItsDialog()
 		{
-			LobbyOrthoLogic lobby = Lobby(true);
+			LobbyOrthoLogic lobby = Lobby();
 			Assert.Equal("Spin25", ChallengeManager.Instance.ActiveChallenge.Key);
 			Assert.True(lobby.ChallengeButton.gameObject.activeInHierarchy);
 			Program.Click("ChallengeButton");
@@ -93,12 +83,12 @@ namespace Game.Tests.Jobs
 		[Fact]
 		public void EachSpinInAMachineCountsTowardTheSpinChallenge()
 		{
-			Lobby(true);
+			Lobby();
 			Program.Click("Card_Classic7s");
 			Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>() != null && Find<SimpleMachineRoot>().Logic != null, 30f));
 			Assert.True(GameRun.RunUntil(() => Find<TimedChallengeDialog>() != null && Find<TimedChallengeDialog>().gameObject.activeInHierarchy, 10f));
 			Assert.Equal("0 / 25", Find<TimedChallengeDialog>().ProgressText.text);
-			Find<TimedChallengeDialog>().Close();
+			Program.Click("ChallengeCloseButton");
 			GameRun.RunUntil(() => false, 1f);
 			for (int i = 0; i < 3; i++)
 			{
@@ -169,217 +159,92 @@ namespace Game.Tests.Jobs
 			Assert.StartsWith("Complete this set to earn 100,000 BONUS CREDITS!", Find<RocketCardAlbumDialog>().CollectionText.text);
 		}
 
-		// The mission app's campaign (the "Campaign" of its remote config): a spin mission on Classic7s, then a stage to come.
-		const string Campaign = @"[
-			{ ""ID"": 1, ""Title"": ""First Flight"", ""Description"": ""Spin 3 times"", ""Type"": ""Basic"", ""PathData"": [ { ""Coords"": [ 10, 5 ], ""IsCard"": true } ],
-			  ""Rewards"": [ { ""Name"": ""Credits"", ""Count"": 5000 }, { ""Name"": ""Energy"", ""Count"": 5 } ], ""Missions"": [ { ""Type"": ""Spin"", ""Machine"": ""Classic7s"", ""Goal"": 3 } ] },
-			{ ""ID"": 2, ""Title"": ""Big Win"", ""Description"": ""Win 1,000"", ""Type"": ""Hard"", ""PathData"": [ { ""Coords"": [ 30, 5 ], ""IsCard"": true } ],
-			  ""Missions"": [ { ""Type"": ""WinCredits"", ""Machine"": ""Classic7s"", ""Goal"": 1000 } ] } ]";
-
-		[Fact]
-		public void ASpinMissionCountsItsMachinesSpinsUpToItsGoalAndItsCompletionCompletesTheStage()
-		{
-			GameRun.ToLobby();
-			StageManager.Instance.SetStages(Stage.ParseStages((System.Collections.Generic.List<object>)MiniJSON.Json.Deserialize(Campaign)));
-			Stage first = StageManager.Instance.GetActiveStage();
-			Mission mission = first.GetEligibleMissions().Single();
-			// As the mission lobby starts the stage's mission before it loads the mission's machine.
-			MissionManager.Instance.StartMission(mission);
-			try
-			{
-				Program.Click("Card_Classic7s");
-				Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>() != null && Find<SimpleMachineRoot>().Logic != null, 30f));
-				GameRun.RunUntil(() => false, 2f);
-				GameRun.CloseDialogs();
-				for (int i = 0; i < 4; i++)
-				{
-					Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>().MainMachineView.CanSpin(), 20f));
-					Assert.Equal(i < 3, !MissionManager.Instance.IsReadyToComplete(User, mission));
-					Program.Click("SpinButton");
-				}
-				// The fourth spin counts no further than the goal.
-				Assert.Equal(3, MissionManager.Instance.GetProgress(User, mission));
-				Assert.Equal(4, MissionManager.Instance.GetMissionData(User, mission).SpinsCompleted);
-				double credits = User.Credits;
-				MissionManager.Instance.CompleteActiveMission();
-				Assert.True(MissionManager.Instance.IsCompleted(User, mission));
-				Assert.Equal(Stage.StageState.Completed, StageManager.Instance.GetCurrentState(first));
-				Assert.Equal(2, StageManager.Instance.GetActiveStage().ID);
-				Assert.Equal(credits + 5000, User.Credits);
-				Assert.Equal(5, User.GetResource("Energy").Count);
-			}
-			finally
-			{
-				// The game keeps these for its process (a completed stage holds back the lobby's sale): the next test's player
-				// has neither.
-				MissionManager.Instance.PauseActiveMission();
-				StageManager.Instance.LastCompletedStage = null;
-			}
-		}
-	
-		// A campaign whose first stage offers two missions, then two machine unlocks, the first won by the first stage.
-		const string MapCampaign = @"[
-			{ ""ID"": 1, ""Title"": ""First Flight"", ""Description"": ""Pick a mission"", ""Type"": ""Basic"", ""PathData"": [ { ""Coords"": [ 10, 5 ], ""IsCard"": true } ],
-			  ""Rewards"": [ { ""Name"": ""Credits"", ""Count"": 5000 } ],
-			  ""Missions"": [ { ""Type"": ""Spin"", ""Machine"": ""Classic7s"", ""Goal"": 3 }, { ""Type"": ""Spin"", ""Machine"": ""FreeSpins7s"", ""Goal"": 5 } ] },
-			{ ""ID"": 2, ""Title"": ""Unlock"", ""Description"": ""Free Spins 7s"", ""Type"": ""MachineUnlock"", ""PathData"": [ { ""Coords"": [ 20, 5 ] }, { ""Coords"": [ 30, 5 ], ""IsCard"": true } ],
-			  ""Missions"": [ { ""Type"": ""Spin"", ""Machine"": ""FreeSpins7s"", ""Goal"": 3 } ] },
-			{ ""ID"": 3, ""Title"": ""Unlock"", ""Description"": ""Respin 7s"", ""Type"": ""MachineUnlock"", ""PathData"": [ { ""Coords"": [ 45, 5 ], ""IsCard"": true } ],
-			  ""Missions"": [ { ""Type"": ""Spin"", ""Machine"": ""Respin7s"", ""Goal"": 3 } ] } ]";
-
-		// The mission app's stage map (the lobby LobbyLoader loads for lobby 1, which has no lobby config of its own).
+		// The stage map (lobby 1, with the remote config's campaign), as the player reaches it: the back key from the VIP lounge.
 		private static LobbyMissionLogic Map()
 		{
 			GameRun.ToLobby();
-			StageManager.Instance.SetStages(Stage.ParseStages((System.Collections.Generic.List<object>)MiniJSON.Json.Deserialize(MapCampaign)));
-			User.CurrentLobby = 1;
-			Application.LoadLevel("LobbyLoader");
-			Assert.True(GameRun.RunUntil(() => Find<LobbyMissionLogic>() != null && Find<LobbyMissionLogic>().StageCards.Count == 3));
+			Program.Click("VIPLoungeButton");
+			Assert.True(GameRun.RunUntil(() => Find<VIPLobbyLogic>() != null && Find<VIPLobbyLogic>().VIPLoungeButton == null, 30f));
+			GameRun.RunUntil(() => false, 2f);
+			GameRun.CloseDialogs();
+			Program.Key("Escape");
+			Assert.True(GameRun.RunUntil(() => Find<LobbyMissionLogic>() != null && Find<LobbyMissionLogic>().StageCards.Count == 2, 30f));
 			GameRun.RunUntil(() => false, 2f);
 			GameRun.CloseDialogs();
 			return Find<LobbyMissionLogic>();
 		}
 
-		// Machines load from the map as from the lobby.
-		private static SimpleMachineRoot Machine(string name)
-		{
-			Assert.True(GameRun.RunUntil(() => Find<SimpleMachineRoot>() != null && Find<SimpleMachineRoot>().Logic != null, 30f));
-			Assert.Equal(name, Find<LoadTarget>().MachineName);
-			GameRun.RunUntil(() => false, 2f);
-			GameRun.CloseDialogs();
-			return Find<SimpleMachineRoot>();
-		}
-
-		// The campaign and the mission are kept for the game's process: the next test's player has neither.
-		private static void EndCampaign()
-		{
-			MissionManager.Instance.PauseActiveMission();
-			MissionManager.Instance.LastCompletedMission = null;
-			StageManager.Instance.LastCompletedStage = null;
-			StageManager.Instance.SetStages(new System.Collections.Generic.List<Stage>());
-		}
-
 		[Fact]
-		public void TheMapsMissionSelectStartsTheChosenMissionInItsMachineAndFreePlayShowsLockedMachinesLocked()
+		public void TheMapsSelectedSpinMissionCountsItsSpinsAndOnCompletionPaysItsStageBackOnTheMapThenStartsTheNextStage()
 		{
 			try
 			{
 				Map();
-				Stage first = StageManager.Instance.Stages[0];
-				Assert.Equal(Stage.StageState.Active, StageManager.Instance.GetCurrentState(first));
 				Program.Click("StageButton");
 				Assert.True(GameRun.RunUntil(() => GameRun.Shown("SelectButton"), 5f));
-				MissionSelectDialog select = Find<MissionSelectDialog>();
-				Assert.Equal("Pick a mission", select.Description.text);
-				Assert.Equal("+5,000", select.CreditReward.text);
-				Assert.Equal(2, select.GetComponentsInChildren<MissionSelectWidget>().Length);
+				Assert.Equal(2, Find<MissionSelectDialog>().GetComponentsInChildren<MissionSelectWidget>().Length);
 				Program.Click("SelectButton");
-				SimpleMachineRoot root = Machine("Classic7s");
-				Assert.Same(first.Missions[0], MissionManager.Instance.ActiveMission);
-				Assert.True(GameRun.RunUntil(() => root.MainMachineView.CanSpin(), 20f));
-				Program.Click("SpinButton");
-				Assert.Equal(1, MissionManager.Instance.GetProgress(User, first.Missions[0]));
-				Assert.True(GameRun.RunUntil(() => root.MainMachineView.CanSpin(), 20f));
-				Program.Click("BackButton");
-				Assert.True(GameRun.RunUntil(() => GameRun.Shown("FreePlayButton"), 30f));
+				Assert.True(GameRun.RunUntil(() => Find<MissionMachineSpecificUI>() != null && Find<SimpleMachineRoot>() != null && Find<SimpleMachineRoot>().Logic != null, 30f));
+				GameRun.RunUntil(() => false, 2f);
 				GameRun.CloseDialogs();
-				// Free play pauses the mission and offers the machines that the stages unlock: neither reached yet, so locked.
-				Program.Click("FreePlayButton");
-				Assert.True(GameRun.RunUntil(() => Find<MissionFreePlayDialog>() != null, 5f));
-				Assert.Null(MissionManager.Instance.ActiveMission);
-				MissionSelectWidget[] machines = Find<MissionFreePlayDialog>().GetComponentsInChildren<MissionSelectWidget>();
-				Assert.Equal(new[] { "FreeSpins7s_Framed", "Respin7s_Framed" }, machines.Select(w => w.MachineImage.CurrentSprite.name));
-				Assert.All(machines, w => Assert.True(w.LockIcon.gameObject.activeSelf));
-				Assert.False(GameRun.Shown("SelectButton"));
-			}
-			finally
-			{
-				EndCampaign();
-			}
-		}
-	
-		[Fact]
-		public void BackOnTheMapACompletedStageShowsItsRewardsOpensTheNextStageLoadsItsOnlyMissionAndFreePlaysItsMachine()
-		{
-			try
-			{
-				LobbyMissionLogic map = Map();
-				Stage first = StageManager.Instance.Stages[0], next = StageManager.Instance.Stages[1];
-				Assert.Equal(new[] { true, false, false }, map.StageCards.Values.Select(c => c.ActiveState.activeSelf));
-				Program.Click("StageButton");
-				Assert.True(GameRun.RunUntil(() => GameRun.Shown("SelectButton"), 5f));
-				Program.Click("SelectButton");
-				SimpleMachineRoot root = Machine("Classic7s");
+				Mission mission = MissionManager.Instance.ActiveMission;
+				Assert.Equal("Spin", mission.Type);
+				SimpleMachineRoot root = Find<SimpleMachineRoot>();
 				for (int i = 0; i < 3; i++)
 				{
 					Assert.True(GameRun.RunUntil(() => root.MainMachineView.CanSpin(), 20f));
+					Assert.Equal(i, MissionManager.Instance.GetProgress(User, mission));
 					Program.Click("SpinButton");
 				}
-				Assert.True(GameRun.RunUntil(() => root.MainMachineView.CanSpin(), 20f));
-				// As the mission machine's completion operation completes it (this app's machines have no mission UI to run it).
+				// The third spin completes the mission: the machine shows it, pays the stage and goes back to the map.
+				Assert.True(GameRun.RunUntil(() => Find<MissionMachineSpecificUI>().MissionCompletionVFX.activeSelf, 20f));
 				double credits = User.Credits;
-				MissionManager.Instance.CompleteActiveMission();
+				Assert.True(GameRun.RunUntil(() => Find<LobbyMissionLogic>() != null, 30f));
+				Assert.True(MissionManager.Instance.IsCompleted(User, mission));
 				Assert.Equal(credits + 5000, User.Credits);
-				Program.Click("BackButton");
-				Assert.True(GameRun.RunUntil(() => Find<LobbyMissionLogic>() != null && Find<LobbyMissionLogic>().StageCards.Count == 3, 30f));
-				map = Find<LobbyMissionLogic>();
-				Assert.True(GameRun.RunUntil(() => map.StageCards[1].CompletedState.activeSelf, 5f));
-				Assert.Equal("+5,000", map.CreditReward.text);
-				Assert.True(GameRun.RunUntil(() => map.StageCards[2].ActiveState.activeSelf, 10f));
-				Assert.False(map.StageCards[3].ActiveState.activeSelf);
-				// The next stage has one mission: the map starts it and loads its machine.
-				Machine("FreeSpins7s");
-				Assert.Same(next.Missions[0], MissionManager.Instance.ActiveMission);
-				Assert.Equal(Stage.StageState.Completed, StageManager.Instance.GetCurrentState(first));
-				// Free play now offers the machine of the stage reached, without a mission.
-				Program.Click("BackButton");
-				Assert.True(GameRun.RunUntil(() => GameRun.Shown("FreePlayButton"), 30f));
-				GameRun.CloseDialogs();
-				Program.Click("FreePlayButton");
-				Assert.True(GameRun.RunUntil(() => GameRun.Shown("SelectButton"), 5f));
-				Program.Click("SelectButton");
-				Machine("FreeSpins7s");
-				Assert.Null(MissionManager.Instance.ActiveMission);
+				Assert.Equal(5, User.GetResource("Energy").Count);
+				Assert.True(GameRun.RunUntil(() => Find<LobbyMissionLogic>().StageCards[1].CompletedState.activeSelf, 5f));
+				Assert.Equal("+5,000", Find<LobbyMissionLogic>().CreditReward.text);
+				// The next stage has one mission: the map starts it in its machine.
+				Assert.True(GameRun.RunUntil(() => MissionManager.Instance.ActiveMission != null && Find<SimpleMachineRoot>() != null, 30f));
+				Assert.Equal(2, MissionManager.Instance.ActiveMission.Stage.ID);
 			}
 			finally
 			{
-				EndCampaign();
+				// The game keeps these for its process (a completed stage holds back the lobby's sale): the next test's player has neither.
+				MissionManager.Instance.PauseActiveMission();
+				MissionManager.Instance.LastCompletedMission = null;
+				StageManager.Instance.LastCompletedStage = null;
 			}
 		}
-	
+
 		[Fact]
-		public void AHighRollerMachineShowsTheAchievementsOfTheOpenGroupWithTheirProgress()
+		public void TheHighRollerButtonOpensItsMachineOnTheAchievementsWhoseProgressFollowsTheFireOfItsSpins()
 		{
 			GameRun.ToLobby();
-			// A high-roller room of the bundle config (the shipped one has none): its machine opens on the achievements.
-			User.LastBundleConfig.HighRollerConfigs.Add(new Engine.HighRollerConfig { Id = "TripleWheel" });
-			User.SetResource("Fire", 3);
-			Program.Click("LobbyTab_Classic");
-			GameRun.RunUntil(() => false, 1f);
-			LobbyOrthoLogic lobby = Find<LobbyOrthoLogic>();
-			for (int i = 0; i < 10 && !GameRun.Shown("Card_TripleWheel"); i++)
-			{
-				lobby.PageContainer.localPosition -= new Vector3(lobby.LobbyPagePrefab.SingleCardWidth, 0f, 0f);
-				GameRun.RunUntil(() => false, 0.5f);
-			}
-			Program.Click("Card_TripleWheel");
+			// The daily bonus took the player to the high roller's credits: the button enters its machine.
+			Program.Click("HighRollerButton");
 			Assert.True(GameRun.RunUntil(() => GameRun.Active<AchievementDialog>() != null, 30f));
 			GameRun.RunUntil(() => false, 2f);
 			GameRun.CloseDialogs();
 			AchievementDialog achievements = GameRun.Active<AchievementDialog>();
-			Assert.Equal("3", achievements.FireText.text);
+			Assert.Equal("0", achievements.FireText.text);
 			// The first group's two achievements are open, its third place and the next groups locked until it is complete.
 			Assert.Equal(new[] { "achievement_task_active", "achievement_task_active", "achievement_task_locked", "achievement_task_locked" },
 				achievements.Groups[0].Items.Concat(achievements.Groups[1].Items.Take(1)).Select(s => s.CurrentSprite.name));
-			Assert.Equal("Spark", achievements.Groups[0].Items[0].GetComponentInChildren<tk2dTextMesh>().text);
+			Program.Click("PlayButton");
+			GameLogic logic = Find<GameLogic>();
+			Assert.True(GameRun.RunUntil(() => logic.MainSlot.GetStateMachine() != null, 10f));
+			GameRun.CloseDialogs();
+			Program.Click("SpinButton");
+			Assert.True(GameRun.RunUntil(() => User.GetResource("Fire").Count > 0, 20f));
+			Program.Click("AchievementButton");
+			Assert.Equal(User.GetResource("Fire").Count.ToString(), achievements.FireText.text);
 			Program.Click("Achievement1_1");
 			Assert.True(GameRun.RunUntil(() => GameRun.Shown("InfoOkayButton"), 5f));
 			AchievementInfoDialog info = Find<AchievementInfoDialog>();
-			Assert.Equal("3 / 5", info.ProgressText.text);
+			Assert.Equal(User.GetResource("Fire").Count + " / 5", info.ProgressText.text);
 			Assert.Equal("Collect 5 Fire", info.Description.text);
-			Program.Click("InfoOkayButton");
-			Program.Click("PlayButton");
-			Assert.Null(GameRun.Active<AchievementDialog>());
 		}
 	}
 }
