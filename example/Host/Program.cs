@@ -36,7 +36,7 @@ public static class Program
 			case "": break;
 			case "wait": EngineLoop.RunFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 			case "click": Click(arg); break;
-			case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg)); EngineLoop.Step(); break;
+			case "key": Key(arg); break;
 			case "type": Type(args[0], args.Length > 1 ? args[1] : ""); break;
 			case "hold": Hold(args[0], float.Parse(args[1], System.Globalization.CultureInfo.InvariantCulture)); break;
 			case "tap": Tap(arg); break;
@@ -80,6 +80,13 @@ public static class Program
 		StartServerIfNeeded(new Uri(url));
 		Scenes.Register();
 		UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.First);
+		EngineLoop.Step();
+	}
+
+	// A key the device presses (the back key: Escape), seen by the next frame.
+	public static void Key(string name)
+	{
+		Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), name));
 		EngineLoop.Step();
 	}
 
