@@ -247,6 +247,8 @@ namespace Game.Tests.Jobs
 			GameRun.Start();
 			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CollectButton"), 60f));
 			Program.Click("CollectButton");
+			Assert.True(GameRun.RunUntil(() => GameRun.Shown("SweepstakesCloseButton")));
+			Program.Click("SweepstakesCloseButton");
 			Assert.True(GameRun.RunUntil(() => GameRun.Shown("DialogXButton")));
 			GenericDialog intro = GameRun.Active<GenericDialog>();
 			Assert.Equal("ScratcherIntroDialog(Clone)", intro.name);

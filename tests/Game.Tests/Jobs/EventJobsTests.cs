@@ -54,19 +54,19 @@ namespace Game.Tests.Jobs
 			return GameRun.Active<T>();
 		}
 
-		// A new player: the lobby opens with the daily bonus first, collected, the scratcher event's intro, closed, and the
-		// running sweepstakes' intro (closed but in its own test); the dialogs queued behind them follow.
+		// A new player: the lobby opens with the daily bonus first, collected, the running sweepstakes' intro and the scratcher
+		// event's intro behind it, closed (but in the sweepstakes' own test); the dialogs queued behind them follow.
 		static void ToLobbyPastDailyBonus(bool closeSweepstakes = true)
 		{
 			GameRun.Start();
 			Assert.True(Until(() => GameRun.Shown("CollectButton")));
 			Program.Click("CollectButton");
-			Assert.True(Until(() => GameRun.Shown("DialogXButton")));
-			Program.Click("DialogXButton");
 			Assert.True(Until(() => GameRun.Shown("SweepstakesCloseButton")));
 			if (closeSweepstakes)
 			{
 				Program.Click("SweepstakesCloseButton");
+				Assert.True(Until(() => GameRun.Shown("DialogXButton")));
+				Program.Click("DialogXButton");
 			}
 		}
 

@@ -136,7 +136,7 @@ namespace Game.Tests.Jobs
 			Program.Click("Back");
 			Program.Click("View Logs");
 			Program.Click("Logs (Off)");
-			Assert.Contains("GUI Button: Could not load app config: CrossVersionChallengesConfig\n", Program.Screen());
+			Assert.Contains("GUI Button: [Amplitude] logEvent Lobby_StartCompleted ", Program.Screen());
 			Program.Click("X");
 			Assert.DoesNotContain("\nGUI ", Program.Screen());
 		}
