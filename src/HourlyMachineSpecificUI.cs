@@ -18,11 +18,17 @@ public class HourlyMachineSpecificUI : BaseMachineSpecificUI
 
 	public void UpdateResources()
 	{
+		UpdateCredits(UserManager.Instance.User.Credits, true, false);
+	}
+
+	// The upgrade tokens show beside the credits and change with them: when the machine opens and after each spin.
+	public override void UpdateCredits(double value, bool instant = false, bool UseBetAmount = false)
+	{
+		base.UpdateCredits(value, instant, UseBetAmount);
 		if (UpgradeResource != null)
 		{
 			UpgradeResource.text = UserManager.Instance.User.GetResource("UpgradeTokens").Count.ToString();
 		}
-		UpdateCredits(UserManager.Instance.User.Credits, true, false);
 	}
 
 	public IEnumerator BeginFadeOut(float fadeOutTime)

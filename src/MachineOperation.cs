@@ -54,7 +54,7 @@ public class MachineOperation
 	{
 	}
 
-	protected void Complete()
+	public void Complete()
 	{
 		if (IsDone)
 		{

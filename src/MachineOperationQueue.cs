@@ -66,9 +66,13 @@ public class MachineOperationQueue
 	{
 		MachineOperation[] background = m_background.ToArray();
 		m_background.Clear();
+		// Cleared, a background operation ends, skippable or not (a payline cycle left running would go on showing an old spin).
 		foreach (MachineOperation operation in background)
 		{
-			operation.Skip();
+			if (!operation.Skip())
+			{
+				operation.Complete();
+			}
 		}
 	}
 

@@ -15,7 +15,7 @@ public class ShowMysteryReveal : MachineViewOperation
 		SkipBlock = true;
 	}
 
-	// Each reel whose centre shows a mystery symbol spins a mystery reel over it, then lands the symbol the spin really drew.
+	// Each reel showing mystery symbols spins a mystery reel over it, then lands on each of its cells the symbol the spin paid.
 	protected override IEnumerator Process()
 	{
 		MysteryReveal reveal = m_spin != null ? m_spin.Result.MysteryReveal : null;
@@ -23,13 +23,20 @@ public class ShowMysteryReveal : MachineViewOperation
 		{
 			yield break;
 		}
-		int center = Config.VisibleSymbolsPerReel / 2;
 		yield return new WaitForSeconds(0.5f);
-		for (int i = 0; i < View.Reels.Count && i < reveal.ActualResults.Count; i++)
+		for (int i = 0; i < View.Reels.Count && i < m_spin.Result.MachineSymbols.Count; i++)
 		{
-			Symbol actual = reveal.ActualResults[i];
-			SimpleSymbol shown = View.Reels[i].GetSymbolAtIndex(center);
-			if (actual == null || shown == null || shown.Symbol == null || shown.Symbol.Name == actual.Name)
+			List<Symbol> paid = m_spin.Result.MachineSymbols[i];
+			List<int> rows = new List<int>();
+			for (int row = 0; row < paid.Count; row++)
+			{
+				SimpleSymbol shown = View.Reels[i].GetSymbolAtIndex(row);
+				if (shown != null && shown.Symbol != null && shown.Symbol.Name != paid[row].Name)
+				{
+					rows.Add(row);
+				}
+			}
+			if (rows.Count == 0)
 			{
 				continue;
 			}
@@ -49,7 +56,10 @@ public class ShowMysteryReveal : MachineViewOperation
 				}
 				Object.Destroy(spinning);
 			}
-			View.Reels[i].SetSymbolAtIndex(center, actual);
+			foreach (int row in rows)
+			{
+				View.Reels[i].SetSymbolAtIndex(row, paid[row]);
+			}
 			GameObject vfx = View.LoadAsset<GameObject>(Config.Name + "_VFX_Win");
 			if (vfx != null)
 			{

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Linq;
 using Engine;
 using UnityEngine;
 
@@ -17,11 +16,8 @@ public class ShowStandardWinOperation : MachineViewOperation
 			return;
 		}
 		Spin spin = View.LastSpinResult.Spin;
+		// A locked reels' spin too shows what it paid, its multiplier in.
 		m_credits = spin.GetCreditsAwarded() - (jackpotWin != null ? jackpotWin.Payout.Amount : 0.0);
-		if (lockedReels)
-		{
-			m_credits = spin.Result.Winnings.Sum(w => w.Payout.Amount) * spin.BetAmount;
-		}
 		m_ratio = spin.BetAmount > 0.0 ? m_credits / spin.BetAmount : 0.0;
 		ShouldShow = m_credits > 0.0;
 		float rollup = BaseMachineSpecificUI.GetRollupSecondsForMultiplier(m_ratio, View.Machine.Config);

@@ -11,7 +11,8 @@ public class ShowStickyWildOperation : MachineViewOperation
 	{
 	}
 
-	// A wild that the machine keeps stuck on the reels is shown where it sticks, over the spinning symbols, each spin it lasts.
+	// A wild that the machine keeps stuck on the reels is shown where it sticks, over the spinning symbols, each spin it lasts
+	// (not the spin that lands it: its buff, granted by that spin, has all its turns yet).
 	protected override IEnumerator Process()
 	{
 		StickyWildsFeatureView feature = View.GetComponent<StickyWildsFeatureView>();
@@ -23,7 +24,7 @@ public class ShowStickyWildOperation : MachineViewOperation
 		foreach (Buff buff in UserManager.Instance.User.BuffManager.GetValidActiveBuffs(Config.Name, Config.BetResource))
 		{
 			StickySymbolBuff sticky = buff as StickySymbolBuff;
-			if (sticky == null || sticky.StuckSymbol == null || !sticky.StuckSymbol.IsWild() || sticky.X >= View.Reels.Count)
+			if (sticky == null || sticky.StuckSymbol == null || !sticky.StuckSymbol.IsWild() || sticky.X >= View.Reels.Count || sticky.TurnsRemaining == sticky.TotalTurns)
 			{
 				continue;
 			}

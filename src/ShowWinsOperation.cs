@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Linq;
+using Engine;
 using UnityEngine;
 
 public class ShowWinsOperation : MachineViewOperation
@@ -25,7 +27,9 @@ public class ShowWinsOperation : MachineViewOperation
 	{
 		double amount = SpecificAmount > 0.0 ? SpecificAmount : View.LastSpinResult.Spin.GetCreditsAwarded();
 		BaseMachineSpecificUI ui = View.Root.UI.CurrentSlotMachineUI;
-		ui.UpdateWin(amount, !ReplaceWin, UserManager.Instance.User.TurboSpin && ManualTime <= 0f, ManualTime);
+		// A random wild multiplier's spin shows its whole win, the multiplier in: it adds to no other.
+		bool add = !ReplaceWin && !View.LastSpinResult.Spin.Result.DisplayMechanics.OfType<RandomWildMultiplierDisplayMechanic>().Any(d => d.IsActiveInSpin);
+		ui.UpdateWin(amount, add, UserManager.Instance.User.TurboSpin && ManualTime <= 0f, ManualTime);
 		if (amount > 0.0 && !IsBigWin && View.Root.Sound != null)
 		{
 			View.Root.Sound.Play(Sound.CreditsRollup);

@@ -6,6 +6,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -118,7 +120,11 @@ public static partial class Scenes
 				Setup<StickyWildSetupScript>(root, features);
 				break;
 			case "LockedReels":
-				view.gameObject.AddComponent<LockedReelsFeatureView>();
+				// The locked reels' celebrations: the multiplier while they last, and the total they won when they end.
+				LockedReelsFeatureView locked = view.gameObject.AddComponent<LockedReelsFeatureView>();
+				locked.VFXOnTrigger = Prefab("LockedReelsActive", go => Text(go, "LockedReelsMultiplier"));
+				locked.VFXOnWin = Prefab("LockedReelsWin", null);
+				locked.VFXOnComplete = Prefab("LockedReelsComplete", go => go.GetComponent<CreditAmountTarget>().TextField = Text(go, "LockedReelsTotal"), typeof(CreditAmountTarget));
 				break;
 			case "BreakingChains":
 				ChainsMachineFeatureView chains = view.gameObject.AddComponent<ChainsMachineFeatureView>();
@@ -126,19 +132,26 @@ public static partial class Scenes
 				chains.SharedViews = new ChainsMachineFeatureView[0];
 				break;
 			case "RandomWildMultiplier":
-				view.gameObject.AddComponent<RandomWildMultiplierFeatureView>();
+				// The drawn multiplier's text stays two seconds on the screen.
+				view.gameObject.AddComponent<RandomWildMultiplierFeatureView>().EndDelay = 2f;
 				break;
 			case "MultiScatterJackpot":
+				// A module for each jackpot of the config, showing its amount.
 				root.PrefabReferences.Prefabs.Add(Prefab("MultiScatterJackpotUI", go =>
 				{
 					MultiScatterJackpotUI ui = go.AddComponent<MultiScatterJackpotUI>();
-					ui.JackpotModules = new List<MultiScatterJackpotModule>();
+					ui.JackpotModules = Enumerable.Range(1, JObject.Parse(Data(name).text)["MultiScatterJackpotConfig"]["Jackpots"].Count()).Select(i =>
+					{
+						MultiScatterJackpotModule module = Part<MultiScatterJackpotModule>(go, "Jackpot" + i);
+						module.RewardText = Text(module.gameObject, "JackpotAmount");
+						return module;
+					}).ToList();
 					FillAll(go);
 				}));
 				Setup<MultiScatterJackpotFeatureSetupScript>(root, features);
 				break;
 			case "WildBurst":
-				root.Transitions = new[] { Part<SimpleTransition>(root.gameObject, "WildBurst") };
+				root.Transitions = root.Transitions.Append(Part<SimpleTransition>(root.gameObject, "WildBurst")).ToArray();
 				Setup<WildBurstFeatureSetupScript>(root, features);
 				break;
 			case "SymbolCallOut":
@@ -159,6 +172,14 @@ public static partial class Scenes
 			CollapsingReelGameView view = Prefab("CollapsingReelGameView", null, typeof(CollapsingReelGameView)).GetComponent<CollapsingReelGameView>();
 			view.GridView = Part<CollapsingGridView>(view.gameObject, "GridView");
 			view.GridView.CollapseSeconds = 0.5f;
+			// A gem for each symbol of the config, with its match and destroyed states.
+			view.GridView.Symbols = JsonConvert.DeserializeObject<Collapsing.CollapsingReelConfig>(Data(name).text).SymbolWeights.Keys.Select(gem => new SymbolPair { Name = gem, Prefab = Prefab(gem, go =>
+			{
+				CollapsingSymbol symbol = go.AddComponent<CollapsingSymbol>();
+				symbol.ActiveState = Child(go, "Active", typeof(tk2dSprite));
+				symbol.MatchState = Child(go, "Matched");
+				symbol.DestroyedState = Child(go, "Destroyed");
+			}).GetComponent<CollapsingSymbol>() }).ToList();
 			FillAll(view.gameObject);
 			return view;
 		});

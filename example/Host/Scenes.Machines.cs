@@ -195,15 +195,19 @@ public static partial class Scenes
 	}
 }
 
-// Names a reel's symbol object after the symbol it shows ("Symbol_<name>"), so that the host's `screen` shows the reels.
+// Names a reel's symbol object after the symbol it shows ("Symbol_<name>"), so that the host's `screen` shows the reels; a part
+// of a super symbol says so, with its place in the block ("Symbol_Seven (super 2x2: 0,1)", reel and row in the block).
 public class SymbolObjectName : MonoBehaviour
 {
+	static readonly System.Reflection.FieldInfo s_Parts = typeof(SimpleSymbol).GetField("SymbolComponents", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
 	void LateUpdate()
 	{
 		SimpleSymbol symbol = GetComponent<SimpleSymbol>();
 		if (symbol != null && !string.IsNullOrEmpty(symbol.SymbolName))
 		{
-			gameObject.name = "Symbol_" + symbol.SymbolName;
+			SuperSymbolComponent part = ((List<SimpleSymbolComponent>)s_Parts.GetValue(symbol)).OfType<SuperSymbolComponent>().FirstOrDefault();
+			gameObject.name = "Symbol_" + symbol.SymbolName + (part == null ? "" : " (super " + part.Size + "x" + part.Size + ": " + part.XOffset + "," + part.YOffset + ")");
 		}
 	}
 }

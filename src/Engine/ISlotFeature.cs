@@ -18,7 +18,7 @@ namespace Engine
 			if (config.LockedReelsConfigs != null)
 			{
 				JToken token = config.LockedReelsConfigs;
-				features.Add(new LockedReelsFeature((token is JArray ? token.First : token).ToObject<LockedReelsConfig>(new JsonSerializer { ObjectCreationHandling = ObjectCreationHandling.Replace })));
+				features.Add(new LockedReelsFeature((token is JArray ? token.First : token).ToObject<LockedReelsConfig>(new JsonSerializer { ObjectCreationHandling = ObjectCreationHandling.Replace }), config.Name));
 			}
 			if (config.RacingConfigs != null && config.RacingConfigs.Count > 0)
 			{
@@ -40,6 +40,10 @@ namespace Engine
 			{
 				features.Add(new SuperStackFeature());
 			}
+			if (config.SuperSymbols != null)
+			{
+				features.Add(new SuperSymbolFeature());
+			}
 			if (config.WildBurstOptionsVariants != null)
 			{
 				features.Add(new WildBurstFeature());
@@ -55,8 +59,8 @@ namespace Engine
 			return features;
 		}
 
-		// Plays the machine's features on a spin whose reels have stopped: the window changes first (mystery symbols, locked reels,
-		// then the wins found again), then the wins of locked spins are multiplied, and the features that follow the wins move on.
+		// Plays the machine's features on a spin whose reels have stopped: the window changes first (mystery symbols...; locked reels
+		// kept their stop), then the wins of locked spins are multiplied, and the features that follow the wins move on.
 		static void Play(SlotMachine machine, Spin spin, User user)
 		{
 			SpinResult result = spin.Result;
@@ -65,19 +69,9 @@ namespace Engine
 				feature.OnSpin(machine, spin, user);
 			}
 			LockedReelsFeature locked = machine.GetFeature<LockedReelsFeature>();
-			if (locked != null && locked.Buffs.Any(b => b.TurnsRemaining > 0))
-			{
-				locked.Apply(result.MachineSymbols);
-				result.Winnings = machine.Evaluate(result.MachineSymbols, spin.BetAmount, user, spin.SpinOptions);
-				foreach (Winning winning in result.Winnings.Where(w => w.Reward != null && w.Reward.Name == "Credits"))
-				{
-					winning.Multiplier *= locked.CurrentMultiplier;
-					winning.Reward.Count *= locked.CurrentMultiplier;
-				}
-			}
 			if (locked != null)
 			{
-				locked.OnSpinEnd(result);
+				locked.OnSpinEnd(machine, spin, user);
 			}
 			BreakingChainsSlotFeature chains = machine.GetFeature<BreakingChainsSlotFeature>();
 			if (chains != null)

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace Engine
 {
 	// A reel held for the next spins: its symbols stay as they were when it locked.
@@ -8,6 +6,5 @@ namespace Engine
 		public int ReelIndex { get; set; }
 		// The strip index on its top row while it is held (SlotMachine).
 		public int Stop { get; set; }
-		public List<Symbol> Symbols { get; set; } = new List<Symbol>();
 	}
 }

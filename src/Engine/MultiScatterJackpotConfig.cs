@@ -12,19 +12,19 @@ namespace Engine
 		public List<int> MatchCounts { get; set; } = new List<int>();
 		public List<double> Jackpots { get; set; } = new List<double>();
 
-		// The jackpot that the window wins, paid to the user and noted in the spin's result; null when it wins none.
-		public MultiScatterJackpotResult GetResult(SpinResult result, double bet, User user)
+		// The jackpot that the window wins, noted in the spin's result and added to its winnings (a WinningJackpot, which the machine
+		// pays with the others); null when it wins none.
+		public MultiScatterJackpotResult GetResult(SpinResult result, double bet)
 		{
-			int count = result.MachineSymbols.Sum(reel => reel.Count(s => s.Name == Symbol));
-			int index = MatchCounts.IndexOf(count);
+			List<Symbol> scatters = result.MachineSymbols.SelectMany(reel => reel.Where(s => s.Name == Symbol)).ToList();
+			int index = MatchCounts.IndexOf(scatters.Count);
 			if (index < 0 || bet < MinBet)
 			{
 				return null;
 			}
 			Resource reward = new Resource { Name = "Credits", Count = Jackpots[index] * bet };
-			result.WinningResources.Add(reward);
-			result.MultiScatterJackpotResult = new MultiScatterJackpotResult { MatchCount = count, Reward = reward };
-			user.UpdateResource(reward);
+			result.Winnings.Add(new WinningJackpot { Payout = new Payout { Symbol = scatters[0], Type = "Scatter", Count = scatters.Count, Amount = Jackpots[index] }, Reward = reward });
+			result.MultiScatterJackpotResult = new MultiScatterJackpotResult { MatchCount = scatters.Count, Reward = reward };
 			return result.MultiScatterJackpotResult;
 		}
 	}

@@ -8,7 +8,7 @@ namespace Engine
 			MultiScatterJackpotConfig config = machine.Config.GetMultiScatterJackpotConfigForMachine(machine.Config.Name);
 			if (config != null)
 			{
-				config.GetResult(spin.Result, spin.BetAmount, user);
+				config.GetResult(spin.Result, spin.BetAmount);
 			}
 		}
 	}

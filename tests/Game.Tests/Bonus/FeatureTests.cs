@@ -26,28 +26,6 @@ namespace Game.Tests.Bonus
 		}
 
 		[Fact]
-		public void ALockedReelKeepsItsSymbolsForItsTurnsThenTheFeatureEnds()
-		{
-			var feature = new LockedReelsFeature(new LockedReelsConfig { TriggerSymbol = "L", Turns = 2, Multipliers = new List<int> { 1, 2, 3 } });
-			feature.OnSpinEnd(Result(false, Column("A", "L", "B"), Column("A", "B", "C")));
-			Assert.Equal(new[] { 0 }, feature.LockedReelResult.LockedReels);
-			for (int turn = 0; turn < 2; turn++)
-			{
-				MachineSymbols window = new MachineSymbols { Column("X", "X", "X"), Column("Y", "Y", "Y") };
-				feature.Apply(window);
-				Assert.Equal(new[] { "A", "L", "B" }, window[0].Select(s => s.Name));
-				Assert.Equal("Y", window[1][0].Name);
-				Assert.Equal(turn + 1, feature.CurrentMultiplier);
-				feature.OnSpinEnd(Result(true, window[0], window[1]));
-				Assert.Equal(turn == 1, feature.LockedReelResult.OnSpinEnd);
-			}
-			MachineSymbols after = new MachineSymbols { Column("X", "X", "X") };
-			feature.OnSpinEnd(Result(false, after[0]));
-			feature.Apply(after);
-			Assert.Equal("X", after[0][0].Name);
-		}
-
-		[Fact]
 		public void ARacingRewardIsPaidOnlyWhenThePlayersContenderLeads()
 		{
 			var config = new RacingConfig { Contenders = 2, MinMove = 1, MaxMove = 10, FinishLineDistance = 1000, SmallRewardFrequency = 0.01f, MediumRewardFrequency = 0.5f, SmallReward = 1 };
@@ -90,11 +68,10 @@ namespace Game.Tests.Bonus
 		public void ScattersPayTheJackpotOfTheirCountWhenTheBetQualifies()
 		{
 			var config = new MultiScatterJackpotConfig { Symbol = "S", MinBet = 5, MatchCounts = new List<int> { 3, 4 }, Jackpots = new List<double> { 50, 500 } };
-			var user = new User { Credits = 0 };
 			SpinResult result = Result(false, Column("S", "A", "S"), Column("S", "S", "B"));
-			Assert.Null(config.GetResult(result, 1, user));
-			Assert.Equal(4, config.GetResult(result, 10, user).MatchCount);
-			Assert.Equal(5000, user.Credits);
+			Assert.Null(config.GetResult(result, 1));
+			Assert.Equal(4, config.GetResult(result, 10).MatchCount);
+			Assert.Equal(5000, result.Winnings.OfType<WinningJackpot>().Single().Reward.Count);
 		}
 
 		[Fact]

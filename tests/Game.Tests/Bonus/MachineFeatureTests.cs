@@ -51,6 +51,20 @@ namespace Game.Tests.Bonus
 			var spin = machine.Spin(10, user, null);
 			Assert.Equal("A", spin.Result.MachineSymbols[0][1].Name);
 			Assert.Equal(200, spin.GetCreditsAwarded());
+			// Its second and last turn pays the next multiplier; then the reel spins free again.
+			spin = machine.Spin(10, user, null);
+			Assert.Equal(300, spin.GetCreditsAwarded());
+			Assert.True(spin.Result.IsLockedReelsLastSpin);
+			Assert.Equal("B", machine.Spin(10, user, null).Result.MachineSymbols[0][1].Name);
+		}
+
+		[Fact]
+		public void AnUpgradedSymbolPaysTheMultiplierOfThePlayersLevelOfIt()
+		{
+			var user = Player();
+			var machine = Machine(",'SymbolLevels':{'A':[1,2,3]}", Reel(0, "B", "A", "B"), Reel(0, "B", "A", "B"), Reel(0, "B", "A", "B"));
+			user.SetResource("TestA", 2);
+			Assert.Equal(300, machine.Spin(10, user, null).GetCreditsAwarded());
 		}
 
 		[Fact]

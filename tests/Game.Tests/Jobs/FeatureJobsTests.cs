@@ -60,30 +60,6 @@ namespace Game.Tests.Jobs
 		}
 
 		[Fact]
-		public void AStickyWildStaysOnItsCellForTheNextSpins()
-		{
-			SlotLogic logic = Machine("StickyWilds");
-			Spin first = SpinUntil(logic, s => Window(s).Any(r => r.Any(x => x.IsWild())));
-			int reel = Window(first).FindIndex(r => r.Any(x => x.IsWild()));
-			int row = Window(first)[reel].FindIndex(x => x.IsWild());
-			Assert.Equal("Wild", logic.Spin().Spin.Result.MachineSymbols[reel][row].Name);
-			Assert.Equal("Wild", logic.Spin().Spin.Result.MachineSymbols[reel][row].Name);
-		}
-
-		[Fact]
-		public void ALockSymbolLocksItsReelAndTheLockedSpinsWinsAreMultiplied()
-		{
-			SlotLogic logic = Machine("LockedReels");
-			LockedReelsFeature feature = ((SlotMachine)logic.PrimaryMachine).GetFeature<LockedReelsFeature>();
-			Spin trigger = SpinUntil(logic, s => feature.Buffs.Any(b => b.TurnsRemaining > 0));
-			List<string> locked = Window(trigger)[feature.Buffs[0].ReelIndex].Select(x => x.Name).ToList();
-			Spin next = SpinUntil(logic, s => true);
-			Assert.Equal(locked, Window(next)[feature.Buffs[0].ReelIndex].Select(x => x.Name));
-			Spin win = SpinUntil(logic, s => feature.CurrentMultiplier > 1 && s.GetCreditsAwarded() > 0);
-			Assert.All(win.Result.Winnings, w => Assert.Equal(w.Payout.Amount * 100 / 5 * w.Multiplier, w.Reward.Count, 3));
-		}
-
-		[Fact]
 		public void AWinThroughAChainedCellBreaksAChain()
 		{
 			SlotLogic logic = Machine("BreakingChains");
@@ -94,58 +70,12 @@ namespace Game.Tests.Jobs
 		}
 
 		[Fact]
-		public void WinsThroughAWildAreMultipliedByTheDrawnMultiplier()
-		{
-			SlotLogic logic = Machine("RandomWildMultiplier");
-			Spin spin = SpinUntil(logic, s => s.Result.DisplayMechanics.OfType<RandomWildMultiplierDisplayMechanic>().Single().IsActiveInSpin);
-			int multiplier = spin.Result.DisplayMechanics.OfType<RandomWildMultiplierDisplayMechanic>().Single().Multiplier;
-			Assert.Contains(multiplier, new[] { 2, 3, 5 });
-			WinningLine wild = spin.Result.Winnings.OfType<WinningLine>().First(w => w.Symbols.Any(s => s.Symbol.IsWild()));
-			Assert.Equal(wild.Payout.Amount * 100 / 5 * multiplier, wild.Reward.Count, 3);
-		}
-
-		[Fact]
-		public void EnoughCoinsAnywhereWinTheirJackpotTimesTheBet()
-		{
-			SlotLogic logic = Machine("MultiScatterJackpot");
-			Spin spin = SpinUntil(logic, s => s.Result.MultiScatterJackpotResult != null);
-			int coins = Window(spin).Sum(r => r.Count(x => x.Name == "Coin"));
-			Assert.Equal(coins, spin.Result.MultiScatterJackpotResult.MatchCount);
-			Assert.Equal(new Dictionary<int, double> { { 3, 5 }, { 4, 20 }, { 5, 100 }, { 6, 500 } }[coins] * 100, spin.Result.MultiScatterJackpotResult.Reward.Count);
-		}
-
-		[Fact]
 		public void BelowTheJackpotsMinimumBetCoinsWinNoJackpot()
 		{
 			SlotLogic logic = Machine("MultiScatterJackpot");
 			UserManager.Instance.User.BetAmount = 50;
 			Spin spin = SpinUntil(logic, s => Window(s).Sum(r => r.Count(x => x.Name == "Coin")) >= 3);
 			Assert.Null(spin.Result.MultiScatterJackpotResult);
-		}
-
-		[Fact]
-		public void AWildBurstTurnsItsCellsWildAndTheWindowPaysThem()
-		{
-			SlotLogic logic = Machine("WildBurst");
-			Spin spin = SpinUntil(logic, s => s.Result.DisplayMechanics.OfType<WildBurstDisplayMechanic>().Any());
-			Assert.All(spin.Result.DisplayMechanics.OfType<WildBurstDisplayMechanic>().Single().Points, p => Assert.Equal("Wild", Window(spin)[p.x][p.y].Name));
-		}
-
-		[Fact]
-		public void SuperStacksAllShowTheOneDrawnSymbol()
-		{
-			SlotLogic logic = Machine("SuperSymbols");
-			Spin spin = SpinUntil(logic, s => s.Result.DisplayMechanics.OfType<SuperStackDisplayMechanic>().Any() && s.GetCreditsAwarded() > 0);
-			Assert.DoesNotContain(Window(spin).SelectMany(r => r), x => x.Name == "SuperStack");
-		}
-
-		[Fact]
-		public void MysterySymbolsRevealOneSymbolAndPayWhatTheyShow()
-		{
-			SlotLogic logic = Machine("MysteryReveal");
-			Spin spin = SpinUntil(logic, s => s.Result.MysteryReveal != null);
-			Assert.DoesNotContain(Window(spin).SelectMany(r => r), x => x.Name == "Mystery");
-			Assert.Contains(spin.Result.MysteryReveal.RevealedSymbol.Name, new[] { "Seven", "Bell", "Cherry", "Bar" });
 		}
 
 		// Into a machine as the player goes (at the given level): the lobby's tab, the machine's card, its first dialogs closed.
@@ -185,6 +115,157 @@ namespace Game.Tests.Jobs
 				}
 			}
 			return false;
+		}
+
+		// One spin with the spin button, played until the machine is idle again (at most 30 seconds of game time).
+		private static Spin Play(SimpleMachineRoot root)
+		{
+			Program.Click("SpinButton");
+			Spin spin = root.LastSpinResult.Spin;
+			Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 30f));
+			return spin;
+		}
+
+		// The symbols a reel shows, top row first.
+		private static string Shown(SimpleMachineRoot root, int reel)
+		{
+			return string.Join(" ", Enumerable.Range(0, 3).Select(row => root.MainMachineView.Reels[reel].GetSymbolAtIndex(row).SymbolName));
+		}
+
+		// The reels show the window that the spin paid.
+		private static void ShowsWindow(SimpleMachineRoot root, Spin spin)
+		{
+			Assert.Equal(Window(spin).Select(r => string.Join(" ", r.Select(x => x.Name))), Enumerable.Range(0, Window(spin).Count).Select(reel => Shown(root, reel)));
+		}
+
+		private static string WinShown(SimpleMachineRoot root)
+		{
+			return root.UI.CurrentSlotMachineUI.WinDisplay.text;
+		}
+
+		[Fact]
+		public void ALockedReelHoldsItsSymbolsOnTheScreenAndALockedSpinShowsItsWinWithItsMultiplier()
+		{
+			SimpleMachineRoot root = Enter("LobbyTab_Video", "LockedReels");
+			LockedReelsFeature feature = root.MainMachineView.Machine.GetFeature<LockedReelsFeature>();
+			double run = 0;
+			Spin spin = null;
+			for (int i = 0; i < 40 && (spin == null || spin.Result.IsLockedReelsLastSpin || !spin.Result.Winnings.Any(w => w.Multiplier > 1)); i++)
+			{
+				Dictionary<int, string> held = feature.GetLockedReelBuffs(UserManager.Instance.User).Where(b => b.TurnsRemaining > 0).ToDictionary(b => b.ReelIndex, b => Shown(root, b.ReelIndex));
+				spin = Play(root);
+				ShowsWindow(root, spin);
+				Assert.All(held, h => Assert.Equal(h.Value, Shown(root, h.Key)));
+				// The win meter adds up the wins of the spins the reels are locked for.
+				run = (held.Count > 0 ? run : 0) + spin.GetCreditsAwarded();
+				Assert.Equal(run.ToString("N0"), WinShown(root));
+			}
+			Assert.Equal("x" + spin.Result.Winnings.First().Multiplier, GameRun.Active<LockedReelsFeatureView>().GetComponentsInChildren<tk2dTextMesh>().Single(t => t.name == "LockedReelsMultiplier").text);
+		}
+
+		[Fact]
+		public void AStuckWildShowsOverItsCellOnlyOnTheSpinsAfterItLanded()
+		{
+			SimpleMachineRoot root = Enter("LobbyTab_Video", "StickyWilds");
+			Engine.User user = UserManager.Instance.User;
+			Func<StickySymbolBuff[]> held = () => user.BuffManager.GetValidActiveBuffs("StickyWilds", null).OfType<StickySymbolBuff>().Where(b => b.TurnsRemaining < b.TotalTurns).ToArray();
+			Func<int> overlays = () => root.MainMachineView.Reels.Sum(r => r.GetComponentsInChildren<UnityEngine.Transform>().Count(t => t.name == "StickyWildSymbol(Clone)"));
+			Assert.True(SpinUntil(root, () =>
+			{
+				if (root.MainMachineView.Reels.Any(r => r.IsSpinning))
+				{
+					Assert.Equal(held().Length, overlays());
+				}
+				return held().Length > 0;
+			}));
+			Spin spin = root.LastSpinResult.Spin;
+			// Each wild the spin paid shows: the stuck ones over their cell, those that landed on their reel.
+			for (int reel = 0; reel < 5; reel++)
+			{
+				for (int row = 0; row < 3; row++)
+				{
+					bool stuck = held().Any(b => b.X == reel && b.Y == row);
+					Assert.Equal(Window(spin)[reel][row].IsWild(), stuck || root.MainMachineView.Reels[reel].GetSymbolAtIndex(row).SymbolName == "Wild");
+				}
+			}
+		}
+
+		[Fact]
+		public void TheDrawnWildMultiplierShowsOnTheScreenAndTheWinMeterShowsTheMultipliedWin()
+		{
+			SimpleMachineRoot root = Enter("LobbyTab_Video", "RandomWildMultiplier");
+			tk2dTextMesh text = root.MainMachineView.GetComponent<RandomWildMultiplierFeatureView>().MultiplierTextField;
+			string shown = null;
+			Assert.True(SpinUntil(root, () => (shown = text.gameObject.activeInHierarchy && text.text.StartsWith("x") ? text.text : shown) != null));
+			Spin spin = root.LastSpinResult.Spin;
+			Assert.Equal("x " + spin.Result.DisplayMechanics.OfType<RandomWildMultiplierDisplayMechanic>().Single().Multiplier, shown);
+			Assert.Equal(spin.GetCreditsAwarded().ToString("N0"), WinShown(root));
+		}
+
+		[Fact]
+		public void EnoughCoinsWinTheirJackpotWhoseModuleAndTheWinMeterShowWhatItPaid()
+		{
+			SimpleMachineRoot root = Enter("LobbyTab_Video", "MultiScatterJackpot");
+			MultiScatterJackpotFeatureView jackpots = GameRun.Active<MultiScatterJackpotFeatureView>();
+			Assert.True(SpinUntil(root, () => root.LastSpinResult.Spin.Result.MultiScatterJackpotResult != null));
+			Spin spin = root.LastSpinResult.Spin;
+			MultiScatterJackpotConfig config = root.MainMachineView.Machine.Config.GetMultiScatterJackpotConfigForMachine("MultiScatterJackpot");
+			Assert.Equal(spin.Result.MultiScatterJackpotResult.Reward.Count.ToString("N0"), jackpots.JackpotModules[config.MatchCounts.IndexOf(spin.Result.MultiScatterJackpotResult.MatchCount)].RewardText.text);
+			Assert.Equal(spin.GetCreditsAwarded().ToString("N0"), WinShown(root));
+		}
+
+		[Fact]
+		public void AWildBurstShowsItsWildsOnTheReelsAndABigWinLeavesTheMachineFreeToSpin()
+		{
+			SimpleMachineRoot root = Enter("LobbyTab_Video", "WildBurst");
+			bool burst = false, big = false;
+			for (int i = 0; i < 30 && !(burst && big); i++)
+			{
+				Spin spin = Play(root);
+				ShowsWindow(root, spin);
+				burst |= spin.Result.DisplayMechanics.OfType<WildBurstDisplayMechanic>().Any();
+				big |= spin.GetCreditsAwarded() >= spin.BetAmount * root.MainMachineView.Machine.Config.BigWinThreshold;
+			}
+			Assert.True(burst && big);
+		}
+
+		[Fact]
+		public void ASuperSymbolShowsAsOneBlockOverItsCellsAndTheyPayAsItsSymbol()
+		{
+			SimpleMachineRoot root = Enter("LobbyTab_Classic", "SuperSymbols");
+			SuperSymbolVisualBuff super = null;
+			Spin spin = null;
+			for (int i = 0; i < 30 && super == null; i++)
+			{
+				spin = Play(root);
+				ShowsWindow(root, spin);
+				super = UserManager.Instance.User.BuffManager.ActiveBuffs.OfType<SuperSymbolVisualBuff>().FirstOrDefault();
+			}
+			System.Reflection.FieldInfo parts = typeof(SimpleSymbol).GetField("SymbolComponents", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			for (int reel = super.X; reel < super.X + super.Size; reel++)
+			{
+				for (int row = super.Y; row < super.Y + super.Size; row++)
+				{
+					SimpleSymbol shown = root.MainMachineView.Reels[reel].GetSymbolAtIndex(row);
+					SuperSymbolComponent part = ((List<SimpleSymbolComponent>)parts.GetValue(shown)).OfType<SuperSymbolComponent>().Single();
+					Assert.Equal((super.SuperSymbol.Name, reel - super.X, row - super.Y), (Window(spin)[reel][row].Name, part.XOffset, part.YOffset));
+				}
+			}
+		}
+
+		[Fact]
+		public void MysterySymbolsOnEveryRowTurnOnTheScreenIntoTheSymbolTheSpinPaid()
+		{
+			SimpleMachineRoot root = Enter("LobbyTab_Classic", "MysteryReveal");
+			SlotConfig config = root.MainMachineView.Machine.Config;
+			Func<Spin, bool> offCentre = s => s.Result.FinalPositions.Select((stop, reel) => new[] { 0, 2 }.Any(row => config.Layout[reel][(stop + row) % config.Layout[reel].Count].Symbol.Name == "Mystery")).Any(m => m);
+			Spin spin = null;
+			for (int i = 0; i < 30 && (spin == null || !offCentre(spin)); i++)
+			{
+				spin = Play(root);
+				ShowsWindow(root, spin);
+			}
+			Assert.True(offCentre(spin));
 		}
 
 		[Fact]
@@ -229,18 +310,16 @@ namespace Game.Tests.Jobs
 		}
 
 		[Fact]
-		public void AnUpgradedSymbolOfTheHourlyMachinePaysItsLevelsMultiplier()
+		public void TheHourlyMachineShowsThePlayersUpgradeTokensAndItsUpgradeDialogEachSymbolsLevelAndCost()
 		{
-			SlotLogic logic = Machine("HourlyBonus");
-			Engine.User user = UserManager.Instance.User;
-			user.SetResource("UpgradeTokens", 35);
-			Symbol cherry = logic.Config.Symbols.First(s => s.Name == "Cherry");
-			UserManager.Instance.UpgradeSymbol(cherry, logic.Config, "SymbolUpgradeDialog");
-			UserManager.Instance.UpgradeSymbol(cherry, logic.Config, "SymbolUpgradeDialog");
-			Assert.Equal(2, user.GetResource("HourlyBonusCherry").Count);
-			Assert.Equal(5, user.GetResource("UpgradeTokens").Count);
-			Spin spin = SpinUntil(logic, s => s.Result.Winnings.Any(w => w.Payout.Symbol.Name == "Cherry"), 3000);
-			Assert.Equal(10 * 100 * 3, spin.Result.Winnings.Single().Reward.Count);
+			SimpleMachineRoot root = Enter("LobbyTab_Classic", "HourlyBonus");
+			Assert.Equal(UserManager.Instance.User.GetResource("UpgradeTokens").Count.ToString(), ((HourlyMachineSpecificUI)root.UI.CurrentSlotMachineUI).UpgradeResource.text);
+			Program.Click("SymbolUpgradeButton");
+			SymbolUpgradeDialog dialog = null;
+			Assert.True(GameRun.RunUntil(() => (dialog = GameRun.Active<SymbolUpgradeDialog>()) != null, 5f));
+			// A new player's symbols are at their first level, and too few tokens leave them there.
+			Assert.All(dialog.GetComponentsInChildren<SymbolContainer>(), c => Assert.Equal(("1", root.Logic.Config.SymbolUpgradeCosts[0].ToString(), false), (c.SymbolLevel.text, c.UpgradeCost.text, c.UpgradeButton.gameObject.activeSelf)));
+			Assert.Equal(root.Logic.Config.Symbols.Count, dialog.GetComponentsInChildren<SymbolContainer>().Length);
 		}
 
 		[Fact]
@@ -278,15 +357,20 @@ namespace Game.Tests.Jobs
 			PayPerSymbolConfig scalar = ((PayPerSymbolPayoutScalar)root.PrimaryView.ReelGame.PayoutScalar).Config;
 			List<Collapsing.GridOperationWithResults> operations = null;
 			root.PrimaryView.GridView.AllMatchesPlayingEvent += o => operations = o;
+			double before = 0;
 			for (int i = 0; i < 20 && operations == null; i++)
 			{
-				double before = user.Credits;
+				before = user.Credits;
 				Program.Click("SpinButton");
 				GameRun.RunUntil(() => false, 8f);
 				Assert.Equal(before - 100 + (operations == null ? 0 : 100 * operations.Select((o, k) => Enumerable.Range(k == 0 ? 0 : operations[k - 1].TotalMatched, o.Matches.Count).Sum(n => scalar.BasePay * scalar.GetScoreForMatches(n))).Sum()), user.Credits, 3);
 			}
 			Assert.NotNull(operations);
 			Assert.Equal(user.Credits.ToString("N0"), root.UI.CreditCounter.GetComponentInChildren<tk2dTextMesh>().text);
+			// The grid shows a gem in each cell of the grid left by the last collapse, top row first, and the win meter what the play paid.
+			List<List<string>> grid = operations.Last().Grid;
+			Assert.Equal(Enumerable.Range(0, 5).Reverse().SelectMany(y => grid.Select(column => column[y])), root.PrimaryView.GridView.GetComponentsInChildren<CollapsingSymbol>().Select(c => c.SymbolName));
+			Assert.Equal((user.Credits - before + 100).ToString("N0"), root.UI.WinCounter.GetComponentInChildren<tk2dTextMesh>().text);
 		}
 
 		[Fact]
