@@ -275,9 +275,12 @@ public static partial class Scenes
 	}
 }
 
-// Names a reel's symbol object after the symbol it shows ("Symbol_<name>"), so that the host's `screen` shows the reels.
+// Names a reel's symbol object after the symbol it shows ("Symbol_<name>"), so that the host's `screen` shows the reels; a part
+// of a super symbol says so, with its place in the block ("Symbol_Seven (super 2x2: 0,1)", reel and row in the block).
 public class SymbolObjectName : MonoBehaviour
 {
+	static readonly System.Reflection.FieldInfo s_Parts = typeof(SimpleSymbol).GetField("SymbolComponents", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
 	void LateUpdate()
 	{
 		SimpleSymbol symbol = GetComponent<SimpleSymbol>();
@@ -285,7 +288,8 @@ public class SymbolObjectName : MonoBehaviour
 		string name = symbol != null ? symbol.SymbolName : view != null && view.Symbol != null ? view.Symbol.Name : null;
 		if (!string.IsNullOrEmpty(name))
 		{
-			gameObject.name = "Symbol_" + name;
+			SuperSymbolComponent part = symbol == null ? null : ((List<SimpleSymbolComponent>)s_Parts.GetValue(symbol)).OfType<SuperSymbolComponent>().FirstOrDefault();
+			gameObject.name = "Symbol_" + name + (part == null ? "" : " (super " + part.Size + "x" + part.Size + ": " + part.XOffset + "," + part.YOffset + ")");
 		}
 	}
 }
