@@ -8,7 +8,6 @@ using Talvirio.Api;
 using System.Collections;
 using Talvirio;
 using System.Linq;
-using UnityEngine.Analytics;
 using UnityEngine.Networking;
 
 public class PersistedLogicManager : MonoBehaviour

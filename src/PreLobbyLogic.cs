@@ -9,7 +9,6 @@ using Talvirio.Api;
 using UnityEngine;
 using System.Linq;
 using RTTournaments;
-using UnityEngine.Analytics;
 using Talvirio;
 
 public class PreLobbyLogic : MonoBehaviour

@@ -40,13 +40,9 @@ namespace UnityEngine
 
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-		public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "SlotsGameCache"); } }
 		public static string unityVersion { get { return "5.6.7f1"; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return false; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
 		public static RuntimePlatform platform
@@ -60,13 +56,11 @@ namespace UnityEngine
 		}
 
 		public static string loadedLevelName { get { return SceneManager.GetActiveScene().name; } }
-		public static int loadedLevel { get { return SceneManager.GetActiveScene().buildIndex; } }
 
 		public static void LoadLevel(string name) { SceneManager.LoadScene(name); }
 		public static void LoadLevel(int index) { SceneManager.LoadScene(index); }
 		public static AsyncOperation LoadLevelAsync(string levelName) { return SceneManager.LoadSceneAsync(levelName); }
 		public static AsyncOperation LoadLevelAsync(int index) { return SceneManager.LoadSceneAsync(index); }
-		public static void LoadLevelAdditive(string name) { SceneManager.LoadScene(name, LoadSceneMode.Additive); }
 
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 

@@ -22,17 +22,9 @@ namespace UnityEngine
 
 		public bool Contains(string name) { return Find(name, null) != null; }
 
-		public string[] GetAllAssetNames()
-		{
-			List<string> names = new List<string>();
-			foreach (Object o in m_Assets) names.Add(o.name);
-			return names.ToArray();
-		}
-
 		public Object LoadAsset(string name) { return Find(name, null); }
 		public Object LoadAsset(string name, Type type) { return Find(name, type); }
 		public T LoadAsset<T>(string name) where T : Object { return (T)Find(name, typeof(T)); }
-		public Object[] LoadAllAssets() { return m_Assets.ToArray(); }
 
 		public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
 		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return LoadAssetAsync(name, typeof(T)); }
@@ -47,8 +39,6 @@ namespace UnityEngine
 		public void Unload(bool unloadAllLoadedObjects)
 		{
 		}
-
-		public static AssetBundle LoadFromFile(string path) { return EngineLoop.FindAssetBundle(path); }
 
 		public static AssetBundleCreateRequest LoadFromFileAsync(string path)
 		{

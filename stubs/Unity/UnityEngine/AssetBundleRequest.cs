@@ -8,6 +8,5 @@ namespace UnityEngine
 		internal AssetBundleRequest(Object asset) { m_Asset = asset; }
 
 		public Object asset { get { return m_Asset; } }
-		public Object[] allAssets { get { return m_Asset == null ? new Object[0] : new[] { m_Asset }; } }
 	}
 }

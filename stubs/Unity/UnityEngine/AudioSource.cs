@@ -12,7 +12,6 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public AudioMixerGroup outputAudioMixerGroup;
 
 		float Elapsed
@@ -56,10 +55,6 @@ namespace UnityEngine
 			pausedAt = -1f;
 		}
 
-		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f)
-		{
-		}
-
 		public void Stop()
 		{
 			startTime = -1f;
@@ -71,15 +66,6 @@ namespace UnityEngine
 			if (isPlaying)
 			{
 				pausedAt = Time.time;
-			}
-		}
-
-		public void UnPause()
-		{
-			if (pausedAt >= 0f)
-			{
-				startTime += Time.time - pausedAt;
-				pausedAt = -1f;
 			}
 		}
 	}

@@ -3,13 +3,11 @@ namespace UnityEngine
 {
 	public class Collider2D : Behaviour
 	{
-		public bool isTrigger;
 	}
 
 	public class Collision2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
 
 		public GameObject gameObject
 		{

@@ -56,7 +56,6 @@ namespace UnityEngine
 			s_UnscaledTime += FixedStep;
 			Time.s_FrameCount++;
 			Time.s_DeltaTime = (float)dt;
-			Time.s_UnscaledDeltaTime = FixedStep;
 			Time.s_Time = (float)s_Time;
 			Time.s_UnscaledTime = (float)s_UnscaledTime;
 

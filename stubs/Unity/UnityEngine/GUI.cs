@@ -129,7 +129,6 @@ namespace UnityEngine
 	{
 		public bool wordWrap;
 		public float fixedWidth;
-		public float fixedHeight;
 	}
 
 	public sealed class GUISkin : Object

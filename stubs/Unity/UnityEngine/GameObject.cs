@@ -41,7 +41,6 @@ namespace UnityEngine
 		public Transform transform { get { return m_Transform; } }
 		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy { get { return m_InScene && !m_Destroying && ActiveChain; } }
 
@@ -259,27 +258,6 @@ namespace UnityEngine
 				if (match && (!rooted || t.m_Parent == null)) return go;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in EngineLoop.SceneObjects())
-			{
-				if (go.activeInHierarchy && go.m_Tag == tag) return go;
-			}
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in EngineLoop.SceneObjects())
-			{
-				if (go.activeInHierarchy && go.m_Tag == tag) list.Add(go);
-			}
-			return list.ToArray();
 		}
 	}
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public TouchPhase phase { get; set; }
 	}
@@ -31,11 +30,6 @@ namespace UnityEngine
 		public static Touch[] touches
 		{
 			get { return new Touch[0]; }
-		}
-
-		public static int touchCount
-		{
-			get { return 0; }
 		}
 
 		// A new game (EngineLoop.Reset) counts its frames from the start again: no key nor click of the last one stays.
@@ -70,17 +64,6 @@ namespace UnityEngine
 			}
 			keyFrames[key] = FrameOf(frame);
 			return keyFrames[key] == Time.frameCount;
-		}
-
-		public static bool GetKey(KeyCode key)
-		{
-			return GetKeyDown(key);
-		}
-
-		public static bool GetKeyUp(KeyCode key)
-		{
-			int frame;
-			return keyFrames.TryGetValue(key, out frame) && frame != Pending && frame + 1 == Time.frameCount;
 		}
 
 		public static bool GetMouseButtonDown(int button)

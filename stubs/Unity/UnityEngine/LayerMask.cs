@@ -14,11 +14,6 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 		public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
 
-		public static string LayerToName(int layer)
-		{
-			lock (s_Names) return layer >= 0 && layer < s_Names.Count ? s_Names[layer] : "";
-		}
-
 		// Layers past Unity's built-in ones are the project's own: each new name takes the next free user layer (8..31).
 		public static int NameToLayer(string layerName)
 		{
@@ -33,17 +28,6 @@ namespace UnityEngine
 				}
 				return layer;
 			}
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string n in layerNames)
-			{
-				int layer = NameToLayer(n);
-				if (layer >= 0) mask |= 1 << layer;
-			}
-			return mask;
 		}
 	}
 }

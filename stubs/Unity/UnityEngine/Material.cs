@@ -43,15 +43,5 @@ namespace UnityEngine
 		{
 			keywords.Add(keyword);
 		}
-
-		public void DisableKeyword(string keyword)
-		{
-			keywords.Remove(keyword);
-		}
-
-		public bool IsKeywordEnabled(string keyword)
-		{
-			return keywords.Contains(keyword);
-		}
 	}
 }

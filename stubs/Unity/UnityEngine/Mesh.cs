@@ -52,11 +52,6 @@ namespace UnityEngine
 			set { triangleList = value != null ? (int[])value.Clone() : new int[0]; }
 		}
 
-		public int vertexCount
-		{
-			get { return vertexList.Length; }
-		}
-
 		internal Mesh Copy()
 		{
 			Mesh copy = new Mesh();

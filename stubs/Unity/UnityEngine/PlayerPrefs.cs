@@ -62,8 +62,6 @@ namespace UnityEngine
 				return Values.TryGetValue(key, out v) && v is T ? (T)v : defaultValue;
 			}
 		}
-
-		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static int GetInt(string key) { return Get(key, 0); }
@@ -76,23 +74,6 @@ namespace UnityEngine
 		public static bool HasKey(string key)
 		{
 			lock (s_Lock) return Values.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			lock (s_Lock)
-			{
-				if (Values.Remove(key)) Save();
-			}
-		}
-
-		public static void DeleteAll()
-		{
-			lock (s_Lock)
-			{
-				Values.Clear();
-				Save();
-			}
 		}
 
 		public static void Save()

@@ -28,16 +28,5 @@ namespace UnityEngine
 			foreach (Object o in EngineLoop.LoadResources(path, typeof(T))) list.Add((T)o);
 			return list.ToArray();
 		}
-
-		public static void UnloadAsset(Object assetToUnload)
-		{
-		}
-
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			AsyncOperation op = new AsyncOperation();
-			op.SetDone();
-			return op;
-		}
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine: Texture, Texture2D and RenderTexture, which keep their size and pixels and draw nothing.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -66,13 +65,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			x = Mathf.Clamp(x, 0, pixelWidth - 1);
-			y = Mathf.Clamp(y, 0, pixelHeight - 1);
-			return pixels.Length == 0 ? Color.clear : pixels[y * pixelWidth + x];
-		}
-
 		public void Apply()
 		{
 		}
@@ -124,10 +116,6 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
-		static readonly List<RenderTexture> pool = new List<RenderTexture>();
-
-		bool inUse;
-
 		public int depth { get; set; }
 
 		public RenderTexture(int width, int height, int depth)
@@ -139,26 +127,7 @@ namespace UnityEngine
 
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0)
 		{
-			foreach (RenderTexture texture in pool)
-			{
-				if (!texture.inUse && texture.width == width && texture.height == height && texture.depth == depthBuffer)
-				{
-					texture.inUse = true;
-					return texture;
-				}
-			}
-			RenderTexture created = new RenderTexture(width, height, depthBuffer);
-			created.inUse = true;
-			pool.Add(created);
-			return created;
-		}
-
-		public static void ReleaseTemporary(RenderTexture temp)
-		{
-			if (temp != null)
-			{
-				temp.inUse = false;
-			}
+			return new RenderTexture(width, height, depthBuffer);
 		}
 	}
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
 		internal static float s_Time;
 		internal static float s_UnscaledTime;
 		internal static float s_DeltaTime;
-		internal static float s_UnscaledDeltaTime;
 		internal static float s_FixedTime;
 		internal static float s_LevelLoadTime;
 		internal static int s_FrameCount;
@@ -16,19 +15,16 @@ namespace UnityEngine
 
 		public static float time { get { return s_InFixedStep ? s_FixedTime : s_Time; } }
 		public static float deltaTime { get { return s_InFixedStep ? s_FixedDeltaTime : s_DeltaTime; } }
-		public static float unscaledTime { get { return s_UnscaledTime; } }
-		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
 		public static float realtimeSinceStartup { get { return s_UnscaledTime; } }
 		public static float fixedTime { get { return s_FixedTime; } }
 		public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
 		public static int frameCount { get { return s_FrameCount; } }
-		public static float smoothDeltaTime { get { return s_DeltaTime; } }
 		public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value < 0f ? 0f : value; } }
 		public static float fixedDeltaTime { get { return s_FixedDeltaTime; } set { s_FixedDeltaTime = value > 0.0001f ? value : 0.0001f; } }
 
 		internal static void Reset()
 		{
-			s_Time = s_UnscaledTime = s_DeltaTime = s_UnscaledDeltaTime = s_FixedTime = s_LevelLoadTime = 0f;
+			s_Time = s_UnscaledTime = s_DeltaTime = s_FixedTime = s_LevelLoadTime = 0f;
 			s_FrameCount = 0;
 			s_InFixedStep = false;
 			s_TimeScale = 1f;

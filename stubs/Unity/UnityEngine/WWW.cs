@@ -114,11 +114,6 @@ namespace UnityEngine
 			get { return Encoding.UTF8.GetString(bytes); }
 		}
 
-		public Dictionary<string, string> responseHeaders
-		{
-			get { return isDone ? response.headers : new Dictionary<string, string>(); }
-		}
-
 		public Texture2D texture
 		{
 			get
@@ -139,7 +134,12 @@ namespace UnityEngine
 
 		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc = 0)
 		{
-			return new WWW(url, EngineLoop.FindAssetBundle(url));
+			AssetBundle registered = EngineLoop.FindAssetBundle(url);
+			if (registered != null)
+			{
+				Caching.MarkCached(url, version);
+			}
+			return new WWW(url, registered);
 		}
 
 		public static string EscapeURL(string s)

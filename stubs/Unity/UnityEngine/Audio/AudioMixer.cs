@@ -46,22 +46,6 @@ namespace UnityEngine.Audio
 			return snapshots.Find(snapshot => snapshot.name == name);
 		}
 
-		public void TransitionToSnapshots(AudioMixerSnapshot[] targets, float[] weights, float timeToReach)
-		{
-			int best = -1;
-			for (int i = 0; i < targets.Length; i++)
-			{
-				if (best < 0 || weights[i] > weights[best])
-				{
-					best = i;
-				}
-			}
-			if (best >= 0)
-			{
-				currentSnapshot = targets[best];
-			}
-		}
-
 		public bool SetFloat(string name, float value)
 		{
 			parameters[name] = value;

@@ -65,14 +65,18 @@ namespace UnityEngine.Networking
 		}
 	}
 
+	// A bundle asked for with a version is kept in the cache once it is loaded.
 	public sealed class DownloadHandlerAssetBundle : DownloadHandler
 	{
+		readonly long version = -1;
+
 		public DownloadHandlerAssetBundle(string url, uint crc)
 		{
 		}
 
 		public DownloadHandlerAssetBundle(string url, uint version, uint crc)
 		{
+			this.version = version;
 		}
 
 		public AssetBundle assetBundle { get; private set; }
@@ -80,6 +84,10 @@ namespace UnityEngine.Networking
 		internal bool TryRegistered(string url)
 		{
 			assetBundle = EngineLoop.FindAssetBundle(url);
+			if (assetBundle != null && version >= 0)
+			{
+				Caching.MarkCached(url, (int)version);
+			}
 			return assetBundle != null;
 		}
 
@@ -88,7 +96,7 @@ namespace UnityEngine.Networking
 			base.Receive(url, body, succeeded);
 			if (assetBundle == null && succeeded)
 			{
-				assetBundle = EngineLoop.FindAssetBundle(url);
+				TryRegistered(url);
 			}
 		}
 	}

@@ -10,7 +10,6 @@ namespace UnityEngine.Networking
 	public class UnityWebRequest : IDisposable
 	{
 		readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-		Dictionary<string, string> responseHeaders;
 		CancellationTokenSource cancel;
 		Task<WebResponse> pending;
 		UnityWebRequestAsyncOperation operation;
@@ -110,25 +109,6 @@ namespace UnityEngine.Networking
 			requestHeaders[name] = value;
 		}
 
-		public string GetRequestHeader(string name)
-		{
-			string value;
-			return requestHeaders.TryGetValue(name, out value) ? value : null;
-		}
-
-		public string GetResponseHeader(string name)
-		{
-			Poll();
-			string value;
-			return responseHeaders != null && responseHeaders.TryGetValue(name, out value) ? value : null;
-		}
-
-		public Dictionary<string, string> GetResponseHeaders()
-		{
-			Poll();
-			return responseHeaders;
-		}
-
 		public UnityWebRequestAsyncOperation Send()
 		{
 			if (operation != null)
@@ -172,7 +152,6 @@ namespace UnityEngine.Networking
 		{
 			code = response.code;
 			failure = response.error;
-			responseHeaders = response.headers;
 			if (downloadHandler != null)
 			{
 				downloadHandler.Receive(url, response.body, response.error == null && code >= 200 && code < 300);

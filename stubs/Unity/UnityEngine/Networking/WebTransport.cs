@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -13,7 +12,6 @@ namespace UnityEngine.Networking
 		public long code;
 		public string reason;
 		public byte[] body = new byte[0];
-		public Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		public string error;
 	}
 
@@ -100,8 +98,6 @@ namespace UnityEngine.Networking
 						response.code = (long)answer.StatusCode;
 						response.reason = answer.ReasonPhrase;
 						response.body = await answer.Content.ReadAsByteArrayAsync(cancel).ConfigureAwait(false);
-						AddHeaders(response.headers, answer.Headers);
-						AddHeaders(response.headers, answer.Content.Headers);
 					}
 				}
 			}
@@ -114,14 +110,6 @@ namespace UnityEngine.Networking
 				response.error = Describe(e);
 			}
 			return response;
-		}
-
-		static void AddHeaders(Dictionary<string, string> into, HttpHeaders headers)
-		{
-			foreach (KeyValuePair<string, IEnumerable<string>> header in headers)
-			{
-				into[header.Key] = string.Join(", ", header.Value);
-			}
 		}
 
 		static string Describe(Exception e)

@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement
 
 		public string name { get { return m_Name; } }
 		public int buildIndex { get { return m_Name == null ? -1 : m_BuildIndex; } }
-		public bool isLoaded { get { return m_Name != null; } }
 
 		public bool IsValid() { return m_Name != null; }
 
