@@ -10,7 +10,7 @@ public class BonusStateMachine : ScreenStateMachine
 	private bool m_playing;
 	private Queue<Resource> m_picks;
 
-	public BonusStateMachine(ISlotMachine machine, User user, ScreenBehavior view, GameLogic ui)
+	public BonusStateMachine(object machine, User user, ScreenBehavior view, GameLogic ui)
 		: base(machine, user, view, ui)
 	{
 		Wire();

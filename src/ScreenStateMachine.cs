@@ -2,7 +2,7 @@ using Engine;
 
 public class ScreenStateMachine : GameStateMachine
 {
-	public ScreenStateMachine(ISlotMachine machine, User user, ScreenBehavior view, GameLogic ui)
+	public ScreenStateMachine(object machine, User user, ScreenBehavior view, GameLogic ui)
 	{
 		Machine = machine;
 		User = user;
@@ -10,7 +10,7 @@ public class ScreenStateMachine : GameStateMachine
 		UI = ui;
 	}
 
-	public ISlotMachine Machine { get; private set; }
+	public object Machine { get; private set; }
 	public User User { get; private set; }
 	public ScreenBehavior View { get; private set; }
 	public GameLogic UI { get; private set; }

@@ -24,7 +24,7 @@ public class SlotsGameState : GameState
 
 	public ISlotMachine SlotMachine
 	{
-		get { return SlotsStateMachine.Machine; }
+		get { return (ISlotMachine)SlotsStateMachine.Machine; }
 	}
 
 	public Spin LastSpin

@@ -3,7 +3,7 @@ using System;
 namespace Engine
 {
 	// Makes offers between the config's bounds (times the bet); the player takes one, or passes while tries remain. The taken offer is paid.
-	public class DealNoDealBonusMachine : ISlotMachine
+	public class DealNoDealBonusMachine
 	{
 		private Random m_random;
 		private User m_user;
@@ -18,11 +18,6 @@ namespace Engine
 		public double High { get; private set; }
 		public double Offer { get; private set; }
 		public int Tries { get; private set; }
-
-		public string GetBetResourceName()
-		{
-			return Config.BetResource;
-		}
 
 		public void Start(User user, Random random)
 		{

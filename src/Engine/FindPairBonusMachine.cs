@@ -5,7 +5,7 @@ using System.Linq;
 namespace Engine
 {
 	// Lays each item twice on the board in a random order; the picks turn tiles up to the first one whose pair is already up, which is won.
-	public class FindPairBonusMachine : ISlotMachine
+	public class FindPairBonusMachine
 	{
 		public FindPairBonusMachine(FindPairConfig config)
 		{
@@ -13,11 +13,6 @@ namespace Engine
 		}
 
 		public FindPairConfig Config { get; private set; }
-
-		public string GetBetResourceName()
-		{
-			return Config.BetResource;
-		}
 
 		// The tiles in pick order, the last matching an earlier one; its worth is paid to the user. nonWinnings: the tiles left face down.
 		public Queue<GraphicAndResource> GetResult(User user, Random random, out Queue<GraphicAndResource> nonWinnings)

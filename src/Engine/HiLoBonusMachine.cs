@@ -6,7 +6,7 @@ namespace Engine
 {
 	// Cards 2 to 14 (ace); each guess of whether the next card is higher or lower moves one step up the win table when right
 	// and ends the game when wrong. The game pays the step reached, or the top step once it is reached.
-	public class HiLoBonusMachine : ISlotMachine
+	public class HiLoBonusMachine
 	{
 		public const int LowestCard = 2;
 		public const int HighestCard = 14;
@@ -28,11 +28,6 @@ namespace Engine
 		public double Win
 		{
 			get { return WinTable[Position]; }
-		}
-
-		public string GetBetResourceName()
-		{
-			return Config.BetResource;
 		}
 
 		// Deals the first card; the win table is in credits of the user's bet.

@@ -1,29 +1,18 @@
-using System;
-
 namespace Engine
 {
-	// A machine the player plays: the reel machines, and the bonus machines (which have their own config and play through their views).
+	// A machine the player spins: the reel machines, and the bonus machines that the reels hand on to (these have no reels, so no SlotConfig).
 	public interface ISlotMachine
 	{
-		SlotConfig Config
-		{
-			get { return null; }
-		}
+		SlotConfig Config { get; }
 
-		string GetBetResourceName()
-		{
-			return Config != null && Config.BetResource != null ? Config.BetResource : "Credits";
-		}
+		string GetBetResourceName();
 
 		string GetMachineIdentifier()
 		{
-			return Config != null ? Config.MachineCategory : GetType().Name;
+			return GetType().Name;
 		}
 
-		bool ShouldAutoSpinInTransition()
-		{
-			return Config != null && Config.AutoSpin;
-		}
+		bool ShouldAutoSpinInTransition();
 
 		T GetFeature<T>() where T : class
 		{
@@ -35,9 +24,6 @@ namespace Engine
 			return user.GetResource(GetBetResourceName()).Count > 0;
 		}
 
-		Spin Spin(double betAmount, User user, SpinOptions options)
-		{
-			throw new NotSupportedException(GetType().Name + " has no reels to spin");
-		}
+		Spin Spin(double betAmount, User user, SpinOptions options);
 	}
 }

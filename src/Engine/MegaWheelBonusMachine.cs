@@ -14,6 +14,7 @@ namespace Engine
 		}
 
 		public MegaWheelConfig Config { get; private set; }
+		SlotConfig ISlotMachine.Config { get { return null; } }
 
 		public string GetBetResourceName()
 		{

@@ -5,7 +5,7 @@ namespace Engine
 {
 	// Each offer lights two or three different bags: the prize is the sum of their values, the offer that prize times the bet.
 	// The player takes one, or passes while tries remain; the taken offer is paid.
-	public class MoneyBagsBonusMachine : ISlotMachine
+	public class MoneyBagsBonusMachine
 	{
 		private Random m_random;
 		private User m_user;
@@ -19,11 +19,6 @@ namespace Engine
 		public int Prize { get; private set; }
 		public double Offer { get; private set; }
 		public int Tries { get; private set; }
-
-		public string GetBetResourceName()
-		{
-			return Config.BetResource;
-		}
 
 		public void Start(User user, Random random)
 		{

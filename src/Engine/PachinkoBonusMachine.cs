@@ -1,7 +1,7 @@
 namespace Engine
 {
 	// A ball pays its bucket's reward times the ball's multiplier (credits also times the bet); a ball that never lands pays the expire credits.
-	public class PachinkoBonusMachine : ISlotMachine
+	public class PachinkoBonusMachine
 	{
 		public PachinkoBonusMachine(PachinkoConfig config)
 		{
@@ -9,11 +9,6 @@ namespace Engine
 		}
 
 		public PachinkoConfig Config { get; private set; }
-
-		public string GetBetResourceName()
-		{
-			return Config.BetResource;
-		}
 
 		public PachinkoReward LandInBucket(double bet, double multiplier, string bucketName, User user)
 		{

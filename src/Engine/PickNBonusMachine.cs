@@ -9,6 +9,7 @@ namespace Engine
 		}
 
 		public PickNConfig Config { get; private set; }
+		SlotConfig ISlotMachine.Config { get { return null; } }
 
 		public string GetBetResourceName()
 		{

@@ -5,7 +5,7 @@ using System.Linq;
 namespace Engine
 {
 	// Hides the config's items under the pickables in a random order; the picks reveal them in that order up to the first EndBonus.
-	public class PickRandomBonusMachine : ISlotMachine
+	public class PickRandomBonusMachine
 	{
 		public PickRandomBonusMachine(PickRandomConfig config)
 		{
@@ -13,11 +13,6 @@ namespace Engine
 		}
 
 		public PickRandomConfig Config { get; private set; }
-
-		public string GetBetResourceName()
-		{
-			return Config.BetResource;
-		}
 
 		// The picks' rewards in order (credits are bet multiples), paid to the user at once; nonWinnings: what stays hidden, credits first.
 		public Queue<Resource> GetResult(User user, Random random, out Queue<Resource> nonWinnings)

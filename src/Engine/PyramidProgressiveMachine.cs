@@ -6,7 +6,7 @@ namespace Engine
 {
 	// Each row hides its items in a random order; picks reveal them until MoveUp (on to the next row), EndBonus or a jackpot, which ends the game.
 	// The credits found and the jackpot (the user's progressive amount, then reset) are paid.
-	public class PyramidProgressiveMachine : ISlotMachine
+	public class PyramidProgressiveMachine
 	{
 		public PyramidProgressiveMachine(PyramidProgressiveConfig config)
 		{
@@ -14,11 +14,6 @@ namespace Engine
 		}
 
 		public PyramidProgressiveConfig Config { get; private set; }
-
-		public string GetBetResourceName()
-		{
-			return Config.BetResource;
-		}
 
 		// The picks in order (not paid yet); nonWinnings: what stays hidden, row by row (the rest of each row played, then the rows not reached).
 		public Queue<Resource> GetResult(User user, Random random, out Queue<Resource> nonWinnings)

@@ -13,6 +13,7 @@ namespace Engine
 		}
 
 		public SimpleMemoryWheelConfig Config { get; private set; }
+		SlotConfig ISlotMachine.Config { get { return null; } }
 		public List<int> Eliminated { get; private set; } = new List<int>();
 		public SimpleMemoryWheelResult LastResult { get; private set; }
 

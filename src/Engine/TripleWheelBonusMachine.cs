@@ -5,7 +5,7 @@ namespace Engine
 {
 	// The player picks TickersCount of the tickers; each wheel with a ticker spins. The win is (green + red) times yellow (1 when it
 	// doesn't spin) times the bet, plus the user's grand jackpot when a spun wheel stops on it and the bet qualifies.
-	public class TripleWheelBonusMachine : ISlotMachine
+	public class TripleWheelBonusMachine
 	{
 		public TripleWheelBonusMachine(TripleWheelConfig config)
 		{
@@ -13,11 +13,6 @@ namespace Engine
 		}
 
 		public TripleWheelConfig Config { get; private set; }
-
-		public string GetBetResourceName()
-		{
-			return Config.BetResource;
-		}
 
 		public int GetRewardIndex(TripleWheelResult result, TripleWheelResult.Ticker ticker)
 		{
