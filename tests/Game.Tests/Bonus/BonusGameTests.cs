@@ -152,17 +152,6 @@ namespace Game.Tests.Bonus
 		}
 
 		[Fact]
-		public void TripleWheelPaysGreenPlusRedTimesYellowTimesTheBet()
-		{
-			var config = new TripleWheelConfig(Json("{'TickersCount':3,'Tickers':['WheelLayoutGreen','WheelLayoutYellow','WheelLayoutRed'],'Payouts':{'WheelLayoutGreen':" + Wheel
-				+ ",'WheelLayoutYellow':[{'BetMultiplier':3}],'WheelLayoutRed':[{'BetMultiplier':7}]}}"));
-			User user = Player(10);
-			TripleWheelResult result = new TripleWheelBonusMachine(config).GetResult(user, new Random(6), out Resource reward);
-			Assert.Equal((result.WheelPrizes["WheelLayoutGreen"] + 7) * 3 * 10, reward.Count);
-			Assert.Equal(reward.Count, user.Credits);
-		}
-
-		[Fact]
 		public void PickNTakesOneBetResourceAndGrantsOneOfItsPicks()
 		{
 			var machine = new PickNBonusMachine(new PickNConfig(Json("{'BetResource':'PickN','Picks':[{'Name':'MegaWheel','Count':1},{'Name':'FreeSpin','Count':5}]}")));

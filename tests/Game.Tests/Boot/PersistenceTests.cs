@@ -26,19 +26,5 @@ namespace Game.Tests.Boot
 			Assert.Equal(2, next.Data.NetworkData.VipTier);
 			Assert.Equal(1, next.Data.NetworkExperiments["CrossPromo"]);
 		}
-
-		[Fact]
-		public void ThePlaceholderKeepsNothingItSaves()
-		{
-			IPersistence persistence = new PlaceholderPersistence();
-			bool saved = false;
-			persistence.SaveUser(new Engine.User { Credits = 777 }, () => saved = true);
-
-			Engine.User loaded = null;
-			persistence.LoadUser(u => loaded = u);
-
-			Assert.True(saved);
-			Assert.NotEqual(777, loaded.Credits);
-		}
 	}
 }

@@ -83,7 +83,7 @@ namespace Game.Tests.Jobs
 		}
 
 		[Fact]
-		public void PaidPurchaseIsCreditedAndCelebrated()
+		public void PaidPurchaseIsCreditedAndCelebratedAndGrantsVIPPointsThatRaiseTheTier()
 		{
 			VIPPurchaseDialog store = OpenStore();
 			double credits = UserManager.Instance.User.Credits;
@@ -94,15 +94,6 @@ namespace Game.Tests.Jobs
 			Assert.Equal(credits + granted, UserManager.Instance.User.Credits);
 			Assert.Equal(string.Format("{0:n0}", granted), GameRun.Active<PurchaseCelebrationDialog>().CreditsText.text);
 			Assert.Equal(499, UserManager.Instance.User.GetResource("LastPurchase").Count);
-		}
-
-		[Fact]
-		public void PaidPurchaseGrantsVIPPointsThatRaiseTheTier()
-		{
-			OpenStore();
-			IAP.AllowNextPurchase = true;
-			Program.Click("Buy6");
-			Assert.True(GameRun.RunUntil(() => GameRun.Shown("CelebrationCloseButton"), 5f));
 			Assert.Equal(500, VIPUserEx.GetVIPPoints(UserManager.Instance.User));
 			Assert.Equal(1, VIPUserEx.CalculateVIPTier(UserManager.Instance.User));
 			Assert.Equal("Silver", PlatformConstants.GetConfig<VIPConfig>().Tiers[1].Name);
