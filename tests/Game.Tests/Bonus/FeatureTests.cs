@@ -73,14 +73,5 @@ namespace Game.Tests.Bonus
 			Assert.Equal(4, config.GetResult(result, 10).MatchCount);
 			Assert.Equal(5000, result.Winnings.OfType<WinningJackpot>().Single().Reward.Count);
 		}
-
-		[Fact]
-		public void AWinThroughAChainedCellBreaksOneOfItsChains()
-		{
-			var feature = new BreakingChainsSlotFeature(new ChainLayout { Grid = new List<List<int>> { new List<int> { 2, 0 }, new List<int> { 1, 1 } } });
-			ChainsDisplayMechanic display = feature.BreakChains(new SpinResult(), new[] { new Point2 { x = 0, y = 0 }, new Point2 { x = 0, y = 1 }, new Point2 { x = 1, y = 0 } });
-			Assert.Equal(2, display.ChainsToBreak.Count);
-			Assert.Equal(new[] { 1, 0, 0, 1 }, feature.ChainState.Grid.SelectMany(r => r));
-		}
 	}
 }

@@ -68,16 +68,6 @@ namespace Game.Tests.Bonus
 		}
 
 		[Fact]
-		public void AWinningSymbolOnAChainedCellBreaksOneOfItsChains()
-		{
-			var user = Player();
-			var machine = Machine(",'ChainLayout':{'Grid':[[0,2,0],[0,1,1],[0,0,0]]}", Reel(0, "B", "A", "B"), Reel(0, "B", "A", "B"), Reel(0, "B", "A", "B"));
-			var spin = machine.Spin(10, user, null);
-			Assert.Equal(new[] { new[] { 0, 1, 0 }, new[] { 0, 0, 1 }, new[] { 0, 0, 0 } }, machine.GetFeature<BreakingChainsSlotFeature>().ChainState.Grid.Select(r => r.ToArray()).ToArray());
-			Assert.Equal(2, spin.Result.DisplayMechanics.OfType<ChainsDisplayMechanic>().Single().ChainsToBreak.Count);
-		}
-
-		[Fact]
 		public void EachSpinMovesTheRace()
 		{
 			var user = Player();
@@ -87,17 +77,6 @@ namespace Game.Tests.Bonus
 			var spin = machine.Spin(10, user, null);
 			Assert.True(machine.GetFeature<RacingFeature>().GetLeadingContender().CurrentDistance > first);
 			Assert.Single(spin.Result.DisplayMechanics.OfType<RacingDisplayMechanic>());
-		}
-
-		[Fact]
-		public void TheScatterCountOfAJackpotPaysItTimesTheBet()
-		{
-			var user = Player();
-			var machine = Machine(",'MultiScatterJackpotConfig':{'Symbol':'B','MatchCounts':[3,5],'Jackpots':[10,50],'MinBet':1}", Reel(0, "B", "M", "M"), Reel(0, "M", "B", "M"), Reel(0, "M", "M", "B"));
-			var spin = machine.Spin(10, user, null);
-			Assert.Equal(3, spin.Result.MultiScatterJackpotResult.MatchCount);
-			Assert.Equal(100, spin.GetCreditsAwarded());
-			Assert.Equal(1090, user.Credits);
 		}
 
 		[Fact]

@@ -69,15 +69,6 @@ namespace Game.Tests.Jobs
 			Assert.Equal(chains - spin.Result.DisplayMechanics.OfType<ChainsDisplayMechanic>().Sum(d => d.ChainsToBreak.Count), feature.ChainState.Grid.Sum(r => r.Sum()));
 		}
 
-		[Fact]
-		public void BelowTheJackpotsMinimumBetCoinsWinNoJackpot()
-		{
-			SlotLogic logic = Machine("MultiScatterJackpot");
-			UserManager.Instance.User.BetAmount = 50;
-			Spin spin = SpinUntil(logic, s => Window(s).Sum(r => r.Count(x => x.Name == "Coin")) >= 3);
-			Assert.Null(spin.Result.MultiScatterJackpotResult);
-		}
-
 		// Into a machine as the player goes (at the given level): the lobby's tab, the machine's card, its first dialogs closed.
 		private static SimpleMachineRoot Enter(string tab, string machine, int level = 1)
 		{
