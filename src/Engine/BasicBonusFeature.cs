@@ -1,6 +1,6 @@
 namespace Engine
 {
-	public class BasicBonusFeature
-	{
-	}
+    public class BasicBonusFeature
+    {
+    }
 }

@@ -1,7 +1,7 @@
 namespace Engine
 {
-	public class Bet
-	{
-		public double BetAmount { get; set; }
-	}
+    public class Bet
+    {
+        public double BetAmount { get; set; }
+    }
 }

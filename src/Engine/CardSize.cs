@@ -1,12 +1,12 @@
 namespace Engine
 {
-	public enum CardSize
-	{
-		Single,
-		Tall,
-		Big,
-		Medium,
-		Featured,
-		DeluxeSmall
-	}
+    public enum CardSize
+    {
+        Single,
+        Tall,
+        Big,
+        Medium,
+        Featured,
+        DeluxeSmall
+    }
 }

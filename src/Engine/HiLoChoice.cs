@@ -1,8 +1,8 @@
 namespace Engine
 {
-	public enum HiLoChoice
-	{
-		Hi,
-		Lo
-	}
+    public enum HiLoChoice
+    {
+        Hi,
+        Lo
+    }
 }

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 
 namespace Engine
 {
-	public class HypeHint
-	{
-		public Dictionary<HypeType, double> ChanceMap;
-	}
+    public class HypeHint
+    {
+        public Dictionary<HypeType, double> ChanceMap;
+    }
 }

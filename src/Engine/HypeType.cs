@@ -1,11 +1,11 @@
 namespace Engine
 {
-	public enum HypeType
-	{
-		RESPIN_PICK,
-		RESPIN_ALL,
-		SUPER_SPIN,
-		SLOW_TEASE,
-		ANTICIPATION
-	}
+    public enum HypeType
+    {
+        RESPIN_PICK,
+        RESPIN_ALL,
+        SUPER_SPIN,
+        SLOW_TEASE,
+        ANTICIPATION
+    }
 }

@@ -4,11 +4,11 @@ using System.Linq;
 
 namespace Engine
 {
-	public static class HypeTypeHelper
-	{
-		public static IEnumerable<HypeType> AllTypes()
-		{
-			return Enum.GetValues(typeof(HypeType)).Cast<HypeType>();
-		}
-	}
+    public static class HypeTypeHelper
+    {
+        public static IEnumerable<HypeType> AllTypes()
+        {
+            return Enum.GetValues(typeof(HypeType)).Cast<HypeType>();
+        }
+    }
 }

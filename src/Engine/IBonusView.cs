@@ -2,12 +2,12 @@ using System;
 
 namespace Engine
 {
-	public interface IBonusView
-	{
-		event Action OnComplete;
+    public interface IBonusView
+    {
+        event Action OnComplete;
 
-		void Reset();
+        void Reset();
 
-		void GameOver(double amount);
-	}
+        void GameOver(double amount);
+    }
 }

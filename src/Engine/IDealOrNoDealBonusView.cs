@@ -2,24 +2,24 @@ using System;
 
 namespace Engine
 {
-	public interface IDealOrNoDealBonusView
-	{
-		event Action OnTakeDeal;
+    public interface IDealOrNoDealBonusView
+    {
+        event Action OnTakeDeal;
 
-		event Action OnPassDeal;
+        event Action OnPassDeal;
 
-		event Action OnBegin;
+        event Action OnBegin;
 
-		event Action OnComplete;
+        event Action OnComplete;
 
-		void SetOfferInfo(double low, double high, int tries);
+        void SetOfferInfo(double low, double high, int tries);
 
-		void SetCurrentOffer(double value, int tries);
+        void SetCurrentOffer(double value, int tries);
 
-		void UpdateTries(int tries);
+        void UpdateTries(int tries);
 
-		void CompleteBonus(double amount);
+        void CompleteBonus(double amount);
 
-		void Reset();
-	}
+        void Reset();
+    }
 }

@@ -3,28 +3,28 @@ using System.Collections.Generic;
 
 namespace Engine
 {
-	public interface IHiLoBonusView
-	{
-		event Action OnComplete;
+    public interface IHiLoBonusView
+    {
+        event Action OnComplete;
 
-		event Action OnDisplayCompleted;
+        event Action OnDisplayCompleted;
 
-		event Action<HiLoChoice> OnHiLoChoice;
+        event Action<HiLoChoice> OnHiLoChoice;
 
-		void Init(List<double> winTable);
+        void Init(List<double> winTable);
 
-		void Reset();
+        void Reset();
 
-		void DisplayValue(int value, bool initial, bool success);
+        void DisplayValue(int value, bool initial, bool success);
 
-		void ShowResult(bool success);
+        void ShowResult(bool success);
 
-		void HideResult();
+        void HideResult();
 
-		void GameOver(double amount);
+        void GameOver(double amount);
 
-		void UpdateRewards(int pos);
+        void UpdateRewards(int pos);
 
-		void SetButtonState(bool higher, bool lower, bool highSelected, bool lowSelected);
-	}
+        void SetButtonState(bool higher, bool lower, bool highSelected, bool lowSelected);
+    }
 }

@@ -2,24 +2,24 @@ using System;
 
 namespace Engine
 {
-	public interface IMoneyBagsBonusView
-	{
-		event Action OnTakeDeal;
+    public interface IMoneyBagsBonusView
+    {
+        event Action OnTakeDeal;
 
-		event Action OnPassDeal;
+        event Action OnPassDeal;
 
-		event Action OnBegin;
+        event Action OnBegin;
 
-		event Action OnComplete;
+        event Action OnComplete;
 
-		void SetOfferInfo(int tries);
+        void SetOfferInfo(int tries);
 
-		void SetCurrentOffer(double value, int prize, int tries);
+        void SetCurrentOffer(double value, int prize, int tries);
 
-		void UpdateTries(int tries);
+        void UpdateTries(int tries);
 
-		void CompleteBonus(double amount);
+        void CompleteBonus(double amount);
 
-		void Reset();
-	}
+        void Reset();
+    }
 }

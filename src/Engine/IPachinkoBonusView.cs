@@ -2,16 +2,16 @@ using System;
 
 namespace Engine
 {
-	public interface IPachinkoBonusView
-	{
-		event Action<PachinkoReward> OnReward;
+    public interface IPachinkoBonusView
+    {
+        event Action<PachinkoReward> OnReward;
 
-		event Action OnComplete;
+        event Action OnComplete;
 
-		void Init(double curBetAmount, int ballCount);
+        void Init(double curBetAmount, int ballCount);
 
-		void UpdateBallText();
+        void UpdateBallText();
 
-		void Reset();
-	}
+        void Reset();
+    }
 }

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 
 namespace Engine
 {
-	public interface IPickRandomBonusView
-	{
-		event Action OnComplete;
+    public interface IPickRandomBonusView
+    {
+        event Action OnComplete;
 
-		void InitWinnings(Queue<Resource> winnings, Queue<Resource> nonWinnings);
+        void InitWinnings(Queue<Resource> winnings, Queue<Resource> nonWinnings);
 
-		void Reset();
-	}
+        void Reset();
+    }
 }

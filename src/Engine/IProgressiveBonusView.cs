@@ -3,14 +3,14 @@ using System.Collections.Generic;
 
 namespace Engine
 {
-	public interface IProgressiveBonusView
-	{
-		event Action OnComplete;
+    public interface IProgressiveBonusView
+    {
+        event Action OnComplete;
 
-		void InitWinnings(Queue<Resource> winnings, Queue<Resource> nonWinnings);
+        void InitWinnings(Queue<Resource> winnings, Queue<Resource> nonWinnings);
 
-		void UpdateCredits(double amount);
+        void UpdateCredits(double amount);
 
-		void Reset();
-	}
+        void Reset();
+    }
 }

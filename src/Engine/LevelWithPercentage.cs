@@ -1,8 +1,8 @@
 namespace Engine
 {
-	public class LevelWithPercentage
-	{
-		public Level Level { get; set; }
-		public float Percent { get; set; }
-	}
+    public class LevelWithPercentage
+    {
+        public Level Level { get; set; }
+        public float Percent { get; set; }
+    }
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Engine
 {
-	public class MachineMask : List<ReelMask>
-	{
-	}
+    public class MachineMask : List<ReelMask>
+    {
+    }
 }

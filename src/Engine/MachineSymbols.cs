@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Engine
 {
-	public class MachineSymbols : List<List<Symbol>>
-	{
-	}
+    public class MachineSymbols : List<List<Symbol>>
+    {
+    }
 }

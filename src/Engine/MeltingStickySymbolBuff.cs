@@ -1,6 +1,6 @@
 namespace Engine
 {
-	public class MeltingStickySymbolBuff : StickySymbolBuff
-	{
-	}
+    public class MeltingStickySymbolBuff : StickySymbolBuff
+    {
+    }
 }

@@ -1,8 +1,8 @@
 namespace Engine
 {
-	public class Point2
-	{
-		public int x { get; set; }
-		public int y { get; set; }
-	}
+    public class Point2
+    {
+        public int x { get; set; }
+        public int y { get; set; }
+    }
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Engine
 {
-	public class ReelMask : List<bool>
-	{
-	}
+    public class ReelMask : List<bool>
+    {
+    }
 }

@@ -1,8 +1,8 @@
 namespace Engine
 {
-	public class Resource
-	{
-		public string Name { get; set; }
-		public double Count { get; set; }
-	}
+    public class Resource
+    {
+        public string Name { get; set; }
+        public double Count { get; set; }
+    }
 }

@@ -1,6 +1,6 @@
 namespace Engine
 {
-	public class SuperStackSymbolBuff : StickySymbolBuff
-	{
-	}
+    public class SuperStackSymbolBuff : StickySymbolBuff
+    {
+    }
 }

@@ -1,6 +1,6 @@
 namespace Engine
 {
-	public class SuperSymbolReplaceBuff : StickySymbolBuff
-	{
-	}
+    public class SuperSymbolReplaceBuff : StickySymbolBuff
+    {
+    }
 }

@@ -1,6 +1,6 @@
 namespace Engine
 {
-	public class SyncHiddenSymbolBuff : StickySymbolBuff
-	{
-	}
+    public class SyncHiddenSymbolBuff : StickySymbolBuff
+    {
+    }
 }

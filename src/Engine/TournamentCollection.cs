@@ -2,10 +2,10 @@ using System.Collections.Generic;
 
 namespace Engine
 {
-	public class TournamentCollection
-	{
-		public TournamentPlayer UserPlayer;
-		public int TournamentsPlayed;
-		public Dictionary<string, Tournament> Tournaments = new Dictionary<string, Tournament>();
-	}
+    public class TournamentCollection
+    {
+        public TournamentPlayer UserPlayer;
+        public int TournamentsPlayed;
+        public Dictionary<string, Tournament> Tournaments = new Dictionary<string, Tournament>();
+    }
 }

@@ -1,8 +1,8 @@
 namespace Engine
 {
-	public class TournamentConfig
-	{
-		public double Time;
-		public double TargetScoreScalar;
-	}
+    public class TournamentConfig
+    {
+        public double Time;
+        public double TargetScoreScalar;
+    }
 }

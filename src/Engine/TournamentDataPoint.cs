@@ -2,15 +2,15 @@ using System;
 
 namespace Engine
 {
-	public class TournamentDataPoint
-	{
-		public TimeSpan Time;
-		public double StartScore;
-		public double EndScore;
+    public class TournamentDataPoint
+    {
+        public TimeSpan Time;
+        public double StartScore;
+        public double EndScore;
 
-		public TournamentDataPoint DeepCopy()
-		{
-			return (TournamentDataPoint)MemberwiseClone();
-		}
-	}
+        public TournamentDataPoint DeepCopy()
+        {
+            return (TournamentDataPoint)MemberwiseClone();
+        }
+    }
 }

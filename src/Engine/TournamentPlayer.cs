@@ -1,14 +1,14 @@
 namespace Engine
 {
-	public class TournamentPlayer
-	{
-		public string Name;
-		public string FacebookId;
-		public string GameId;
+    public class TournamentPlayer
+    {
+        public string Name;
+        public string FacebookId;
+        public string GameId;
 
-		public TournamentPlayer DeepCopy()
-		{
-			return (TournamentPlayer)MemberwiseClone();
-		}
-	}
+        public TournamentPlayer DeepCopy()
+        {
+            return (TournamentPlayer)MemberwiseClone();
+        }
+    }
 }

@@ -1,6 +1,6 @@
 namespace Engine
 {
-	public class TradeResult : Winning
-	{
-	}
+    public class TradeResult : Winning
+    {
+    }
 }

@@ -1,6 +1,6 @@
 namespace Engine
 {
-	public class TradeSource : Winning
-	{
-	}
+    public class TradeSource : Winning
+    {
+    }
 }

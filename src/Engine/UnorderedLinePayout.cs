@@ -1,6 +1,6 @@
 namespace Engine
 {
-	public class UnorderedLinePayout : Payout
-	{
-	}
+    public class UnorderedLinePayout : Payout
+    {
+    }
 }

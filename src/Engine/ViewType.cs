@@ -1,9 +1,9 @@
 namespace Engine
 {
-	public enum ViewType
-	{
-		SlotMachine,
-		SimpleSlot,
-		TournamentBoard
-	}
+    public enum ViewType
+    {
+        SlotMachine,
+        SimpleSlot,
+        TournamentBoard
+    }
 }

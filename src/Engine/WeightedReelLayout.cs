@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Engine
 {
-	public class WeightedReelLayout : List<WeightedSymbol>
-	{
-	}
+    public class WeightedReelLayout : List<WeightedSymbol>
+    {
+    }
 }

@@ -1,8 +1,8 @@
 namespace Engine
 {
-	public class WheelReward
-	{
-		public string RewardType { get; set; }
-		public double Weight { get; set; }
-	}
+    public class WheelReward
+    {
+        public string RewardType { get; set; }
+        public double Weight { get; set; }
+    }
 }

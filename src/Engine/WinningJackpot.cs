@@ -1,6 +1,6 @@
 namespace Engine
 {
-	public class WinningJackpot : Winning
-	{
-	}
+    public class WinningJackpot : Winning
+    {
+    }
 }

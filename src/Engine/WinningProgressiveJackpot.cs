@@ -1,7 +1,7 @@
 namespace Engine
 {
-	public class WinningProgressiveJackpot : Winning
-	{
-		public string JackPotTier { get; set; }
-	}
+    public class WinningProgressiveJackpot : Winning
+    {
+        public string JackPotTier { get; set; }
+    }
 }

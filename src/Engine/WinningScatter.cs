@@ -2,9 +2,9 @@ using System.Collections.Generic;
 
 namespace Engine
 {
-	public class WinningScatter : Winning
-	{
-		public List<SymbolWithPosition> Symbols { get; set; }
-		public List<Point2> Matches { get; set; }
-	}
+    public class WinningScatter : Winning
+    {
+        public List<SymbolWithPosition> Symbols { get; set; }
+        public List<Point2> Matches { get; set; }
+    }
 }

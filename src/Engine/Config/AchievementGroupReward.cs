@@ -1,7 +1,7 @@
 namespace Engine.Config
 {
-	public class AchievementGroupReward
-	{
-		public string RewardText { get; set; }
-	}
+    public class AchievementGroupReward
+    {
+        public string RewardText { get; set; }
+    }
 }

@@ -1,6 +1,6 @@
 namespace Talvirio.Api
 {
-	public interface ITalvirioRequest
-	{
-	}
+    public interface ITalvirioRequest
+    {
+    }
 }

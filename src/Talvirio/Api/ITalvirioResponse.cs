@@ -1,6 +1,6 @@
 namespace Talvirio.Api
 {
-	public interface ITalvirioResponse
-	{
-	}
+    public interface ITalvirioResponse
+    {
+    }
 }

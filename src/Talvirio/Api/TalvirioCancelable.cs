@@ -1,4 +1,4 @@
 namespace Talvirio.Api
 {
-	public delegate void TalvirioCancelable(string reason);
+    public delegate void TalvirioCancelable(string reason);
 }

@@ -1,10 +1,10 @@
 namespace Talvirio.Api
 {
-	public enum TalvirioVerb
-	{
-		Get,
-		Post,
-		Put,
-		Delete
-	}
+    public enum TalvirioVerb
+    {
+        Get,
+        Post,
+        Put,
+        Delete
+    }
 }
