@@ -21,6 +21,13 @@ public class HourlyMachineSpecificUI : BaseMachineSpecificUI
 	{
 		base.Init();
 		LobbyButton.OnUp += UI.GotoLobby;
+		// A level reached on the session's free spins grants credits that no spin takes or pays: they show with its dialog.
+		UI.OnLevelUpDialogClosed += UpdateResources;
+	}
+
+	private void OnDisable()
+	{
+		UI.OnLevelUpDialogClosed -= UpdateResources;
 	}
 
 	public void UpdateResources()
@@ -36,6 +43,17 @@ public class HourlyMachineSpecificUI : BaseMachineSpecificUI
 		{
 			UpgradeResource.text = UserManager.Instance.User.GetResource("UpgradeTokens").Count.ToString();
 		}
+	}
+
+	// The count-up of the credits completes once the spin has settled, as on the classic machines: the wins and level-up
+	// grants of the session's free spins show.
+	public override void CompleteUpdateCredits()
+	{
+		if (CreditTween != null)
+		{
+			CreditTween.Complete();
+		}
+		StopUpdateCreditsAnimations();
 	}
 
 	public IEnumerator BeginFadeOut(float fadeOutTime)

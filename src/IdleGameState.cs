@@ -33,6 +33,11 @@ public class IdleGameState : SlotsGameState
 			return;
 		}
 		View.StopAnimations(false);
+		// The win counter starts each spin from none, as the machine's entry shows it; the free spins add up their wins.
+		if (!(SlotsStateMachine is AutoSpinSlotsStateMachine))
+		{
+			GameLogic.UI.CurrentSlotMachineUI.UpdateWin(0, false, true);
+		}
 		LastSpin = SlotMachine.Spin(User.BetAmount, User, null);
 		// The free spins' counter shows those left after this one.
 		foreach (FreeSpinAmountTarget counter in View.GetComponentsInChildren<FreeSpinAmountTarget>())

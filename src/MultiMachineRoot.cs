@@ -100,12 +100,14 @@ public class MultiMachineRoot : SimpleMachineRoot
 		}
 	}
 
-	// Each view shows its own machine's win; once all have shown theirs, the win meter shows what the spin won in all.
+	// Each view shows its own machine's win; once all have shown theirs, the win meter shows what the spin won in all, and
+	// the credit counter the player's credits (each view's count-up stops where its own operations end).
 	private void ShowTotalWin()
 	{
 		if (Spins != null && MachineViews.All(v => v.CanSpin()))
 		{
 			UI.CurrentSlotMachineUI.UpdateWin(Spins.Sum(s => s.GetCreditsAwarded()), false, true);
+			UI.CurrentSlotMachineUI.UpdateCredits(User.Credits, true);
 		}
 	}
 

@@ -24,8 +24,11 @@ public class PromotionEventStartIncentive : EventStartIncentive
 		set { m_event = value; }
 	}
 
+	// A queue with no start time leaves the event's start at DateTime.MinValue: the event starts when its queue reaches it, which
+	// is no time to announce, so the incentive targets its creation (a past target schedules no notification).
 	public override Incentive Init()
 	{
-		return Init(Event, 2100 + PromotionEventKey.Aggregate(0, (h, c) => (h * 31 + c) % 100), Util.ConvertToUTC(Event.ScheduledStartDate));
+		DateTime start = Event.ScheduledStartDate == DateTime.MinValue ? DateTime.UtcNow : Util.ConvertToUTC(Event.ScheduledStartDate);
+		return Init(Event, 2100 + PromotionEventKey.Aggregate(0, (h, c) => (h * 31 + c) % 100), start);
 	}
 }

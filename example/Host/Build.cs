@@ -18,10 +18,10 @@ public static partial class Scenes
 	// Types one scene holds once: a field of such a type is wired to the existing one, never given a new child.
 	static readonly string[] Shared = { "UILogic", "PersistedLogicManager", "GameLogic", "SimpleMachineRoot", "LobbyOrthoLogic", "SlotsAudioManager", "UnityRunner" };
 
-	// Components that the code looks up on a GameObject field's object (Class.Field: Component).
+	// Components that the code looks up on a GameObject field's object (Class.Field: Components, separated by spaces).
 	static readonly Dictionary<string, string> Needs = new Dictionary<string, string>
 	{
-		{ "UILogic.ModalBG", "tk2dSprite" }, { "UILogic.ModalPrefab", "tk2dSprite" }, { "UILogic.CoinDropEmitter", "UnityEngine.ParticleSystem" },
+		{ "UILogic.ModalBG", "tk2dSprite tk2dUIItem" }, { "UILogic.ModalPrefab", "tk2dSprite" }, { "UILogic.CoinDropEmitter", "UnityEngine.ParticleSystem" },
 		{ "UILogic.FreeSpinSummaryDialog", "tk2dTextMesh" }, { "VIPPurchaseDialog.CardContainer", "tk2dUIItem" },
 		{ "LobbyCarousel.InitialBanner", "UnityEngine.BoxCollider" }, { "AutoPaylineElement.LayoutRoot", "UnityEngine.MeshFilter" },
 		{ "RacingFeatureView.GoalProgressIcon", "tk2dSprite" }, { "RacingFeatureView.InTheLeadToaster", "CreditAmountTarget" },
@@ -214,7 +214,7 @@ public static partial class Scenes
 			object value = Default(f.FieldType, f.Name, owner, depth);
 			if (need != null && value is GameObject)
 			{
-				Add((GameObject)value, new[] { Game(need) ?? typeof(tk2dSprite).Assembly.GetType(need) });
+				Add((GameObject)value, need.Split(' ').Select(n => Game(n) ?? typeof(tk2dSprite).Assembly.GetType(n)).ToArray());
 			}
 			if (value != null)
 			{

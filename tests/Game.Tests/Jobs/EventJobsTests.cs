@@ -117,21 +117,20 @@ namespace Game.Tests.Jobs
 			Assert.Equal("StoreWeekend", GameEventManager.Instance.ActivePromotionEvents(false).Single().Key);
 		}
 	
-		// Job 61: the raffle of the remote config's machine event on Classic7s, from level 3 (where its bets open). Its info
-		// dialog offers the qualifying bets, each spin at one drops a ticket, and each ticket is a chance to win the raffle: the
-		// pre-bonus dialog, the bonus game, and the win dialog paying the multiplier (2) times the round's average bet. The
-		// raffle takes its tickets: the next round, at another bet, starts from none and pays on its own bets.
+		// Job 61: the raffle of the remote config's machine event on Classic7s, from level 1. Its info dialog offers the highest
+		// bet and the lowest that qualifies (500), each spin at one drops a ticket, and each ticket is a chance to win the
+		// raffle: the pre-bonus dialog, the bonus game, and the win dialog paying the multiplier (2) times the round's average
+		// bet. The raffle takes its tickets: the next round, at the highest bet, starts from none and pays on its own bets.
 		[Fact]
 		public void MachineEventRafflePaysOnceForTheTicketsOfItsRound()
 		{
 			GameRun.ToLobby();
 			SimpleMachineRoot root = EnterClassic7s(() => GameRun.Shown("MachineEventTop"));
-			SpinToLevel(3);
 			UILogic ui = UnityEngine.Object.FindObjectOfType<UILogic>();
 			foreach (string bet in new[] { "BetButton2", "BetButton1" })
 			{
 				Program.Click("MachineEventTop");
-				Assert.True(Until(() => GameRun.Active<MachineEventInfoDialog>() != null));
+				Assert.Equal("500", Next<MachineEventInfoDialog>().Bet2Text.text);
 				Program.Click(bet);
 				double amount = UserManager.Instance.User.BetAmount;
 				int tickets = 0;
@@ -197,6 +196,11 @@ namespace Game.Tests.Jobs
 			Assert.Equal(spin.BetAmount, tournament.UserTotalBet);
 			Assert.Equal(spin.GetCreditsAwarded(), tournament.UserCurrentScore);
 			Assert.True(Until(() => GameRun.Active<TournamentWindow>().PrizePoolValue.text == spin.BetAmount.ToString("N0")));
+			// The window's button opens its more-info screen over the modal background, whose tap closes it.
+			Program.Click("CloseButton");
+			Assert.True(GameRun.Active<TournamentWindow>().WindowScreen.Open);
+			Program.Click("ModalBG");
+			Assert.False(GameRun.Active<TournamentWindow>().WindowScreen.Open);
 		}
 
 		// Job 67: the remote config's sweepstakes runs: the lobby shows its intro once, whose Enter button opens the store; a

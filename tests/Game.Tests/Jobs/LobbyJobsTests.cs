@@ -123,6 +123,7 @@ namespace Game.Tests.Jobs
 			}
 			double won = spins.Sum(r => r.Spin.GetCreditsAwarded());
 			Assert.True(won > 0);
+			Assert.True(GameRun.RunUntil(() => root.UI.CurrentSlotMachineUI.CreditDisplay.text == UserManager.Instance.User.Credits.ToString("N0"), 10f));
 			((HourlyMachineSpecificUI)root.UI.CurrentSlotMachineUI).SessionTimer.SetEnd(System.DateTime.UtcNow);
 			SpinStatsDialog dialog = null;
 			Assert.True(GameRun.RunUntil(() => (dialog = GameRun.Active<SpinStatsDialog>()) != null, 10f));

@@ -119,8 +119,8 @@ namespace Game.Tests.Jobs
 		}
 
 		// Job 74: a click on the admin object opens the admin page's home; the screen lists the buttons its GUI drew, which the
-		// host's click presses. The incentive page's cheat moves the last play back six hours; the log page shows the game's log
-		// lines; X closes the page.
+		// host's click presses. The incentive page's cheats move the last play back six hours and the incentives an hour; the
+		// log page shows the game's log lines; X closes the page.
 		[Fact]
 		public void TheAdminPageOpensOnItsObjectAndItsIncentiveCheatMovesTheLastPlayBackSixHours()
 		{
@@ -133,6 +133,12 @@ namespace Game.Tests.Jobs
 			DateTime played = user.Stats.LastPlayed.Value;
 			Program.Click("Shift last played by 6 hours");
 			Assert.Equal(played.AddHours(-6), user.Stats.LastPlayed.Value);
+			// Two shifts of all incentives move each target two hours earlier; one that falls in the past comes 5 s from the press.
+			System.Collections.Generic.List<DateTime> targets = user.PendingIncentives.Select(i => i.TargetTime).ToList();
+			Program.Click("Shift all incentives by 1 hour");
+			Program.Click("Shift all incentives by 1 hour");
+			DateTime now = DateTime.UtcNow;
+			Assert.All(user.PendingIncentives.Zip(targets), p => Assert.True(p.Second.AddHours(-2) > now ? p.First.TargetTime == p.Second.AddHours(-2) : p.First.TargetTime > now && p.First.TargetTime <= now.AddSeconds(5)));
 			Program.Click("Back");
 			Program.Click("View Logs");
 			Program.Click("Logs (Off)");

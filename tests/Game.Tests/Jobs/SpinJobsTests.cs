@@ -197,7 +197,7 @@ namespace Game.Tests.Jobs
 				Assert.True(GameRun.RunUntil(() => root.MachineViews.All(v => v.CanSpin() && !v.Reels.Any(r => r.IsSpinning)), 60f));
 				double grants = GameConfig.Instance.Levels.Where(l => l.LevelNum > level && l.LevelNum <= user.Level.LevelNum).Sum(l => l.CreditGrant);
 				Assert.Equal(before - 3 * spins[0].BetAmount + spins.Sum(s => s.GetCreditsAwarded()) + grants, user.Credits);
-				Assert.True(GameRun.RunUntil(() => ui.WinDisplay.text == spins.Sum(s => s.GetCreditsAwarded()).ToString("N0")));
+				Assert.True(GameRun.RunUntil(() => ui.WinDisplay.text == spins.Sum(s => s.GetCreditsAwarded()).ToString("N0") && ui.CreditDisplay.text == user.Credits.ToString("N0")));
 				for (int m = 0; m < 3; m++)
 				{
 					Assert.Equal(spins[m].Result.Winnings.Sum(w => w.Payout.Amount) * spins[m].BetAmount, spins[m].GetCreditsAwarded());
@@ -437,6 +437,14 @@ namespace Game.Tests.Jobs
 			Assert.True(GameRun.RunUntil(() => ui.LevelUI.GetComponentsInChildren<tk2dTextMesh>().First(t => t.name == "LevelText").text == "2"));
 			Assert.Equal(credits + spin.Result.SpinCost.Count + spin.GetCreditsAwarded() + user.Level.CreditGrant, user.Credits);
 			Assert.True(GameRun.RunUntil(() => ui.WinDisplay.text == spin.GetCreditsAwarded().ToString("N0") && ui.CreditDisplay.text == user.Credits.ToString("N0"), 60f));
+			// A losing spin after the win shows the win counter as the entry shows it.
+			Assert.True(GameRun.RunUntil(() => view.GetStateMachine().CurrentState is IdleGameState, 60f));
+			GameRun.CloseDialogs();
+			UnityEngine.Random.InitState(1);
+			Program.Click("SpinButton");
+			Assert.Empty(((SlotsStateMachine)view.GetStateMachine()).LastSpin.Result.Winnings);
+			Assert.True(GameRun.RunUntil(() => view.GetStateMachine().CurrentState is IdleGameState, 60f));
+			Assert.Equal("0", ui.WinDisplay.text);
 		}
 
 		[Fact]
