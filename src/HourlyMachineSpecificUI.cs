@@ -45,15 +45,11 @@ public class HourlyMachineSpecificUI : BaseMachineSpecificUI
 		}
 	}
 
-	// The count-up of the credits completes once the spin has settled, as on the classic machines: the wins and level-up
-	// grants of the session's free spins show.
+	// Once the spin has settled the counters show the player's credits and tokens: the session's free spins' wins.
 	public override void CompleteUpdateCredits()
 	{
-		if (CreditTween != null)
-		{
-			CreditTween.Complete();
-		}
-		StopUpdateCreditsAnimations();
+		base.CompleteUpdateCredits();
+		UpdateResources();
 	}
 
 	public IEnumerator BeginFadeOut(float fadeOutTime)
