@@ -90,7 +90,7 @@ public static partial class Scenes
 		{
 			// The hourly machine: its own root (bonus sessions, symbol upgrades) and reels whose symbols show their upgrade level.
 			HourlyBonusMachineRoot hourly = Upgrade<HourlyBonusMachineRoot>(simple);
-			hourly.MainMachineView.Reels = hourly.MainMachineView.Reels.Select(r => (SimpleReelView)Upgrade<UpgradeableReelView>(r)).ToList();
+			hourly.MainMachineView.Reels = hourly.MainMachineView.Reels.ToList().Select(r => (SimpleReelView)Upgrade<UpgradeableReelView>(r)).ToList();
 			return;
 		}
 		GenericMachineRoot root = Upgrade<GenericMachineRoot>(simple);
