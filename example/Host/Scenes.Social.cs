@@ -67,7 +67,7 @@ public static partial class Scenes
 	static tk2dSprite Picture(GameObject cell)
 	{
 		tk2dSprite image = Part<tk2dSprite>(cell, "Image");
-		image.GetComponent<MeshFilter>().sharedMesh = new Mesh { uv = new Vector2[4] };
+		image.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[4], uv = new Vector2[4] };
 		return image;
 	}
 }
