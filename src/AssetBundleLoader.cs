@@ -121,6 +121,11 @@ public class AssetBundleLoader
 					m_WWW.Dispose ();
                     m_WWW = UnityWebRequest.GetAssetBundle(url, (uint)version, crc);
 					yield return m_WWW.Send();
+					if(m_WWW.error == null && (m_WWW.downloadHandler as DownloadHandlerAssetBundle).assetBundle != null)
+					{
+						success = true;
+						break;
+					}
 				}
 				else
 				{
