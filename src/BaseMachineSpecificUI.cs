@@ -200,7 +200,9 @@ public abstract class BaseMachineSpecificUI : MonoBehaviour
 		if (ChallengeProgressSprite != null) {
 			ChallengeProgressBarDimensions = ChallengeProgressSprite.dimensions;
 		}
-		ChallengeUI.gameObject.SetActive(false);
+		if (ChallengeUI != null) {
+			ChallengeUI.gameObject.SetActive(false);
+		}
 		UpdateChallengeUI();
 
 		if (MasteryToaster != null) {
