@@ -757,7 +757,10 @@ public class ChallengeManager
             {
                 foreach (Challenge activeChallenge in challenges)
                 {
-                    AddProgress(UserManager.Instance.User, activeChallenge);
+                    if (activeChallenge is CollectHourlyChallenge)
+                    {
+                        AddProgress(UserManager.Instance.User, activeChallenge);
+                    }
                 }
             }
         }
