@@ -38,7 +38,7 @@ namespace Collapsing
 			List<List<string>> grid = Enumerable.Range(0, Config.Width).Select(x => new List<string>()).ToList();
 			Fill(grid, max > 0);
 			result.StartingGrid = Copy(grid);
-			while (FindMatches(grid).Count > 0)
+			while (result.Operations.Count < max && FindMatches(grid).Count > 0)
 			{
 				GridOperationWithResults collapse = Collapse(grid, result.Operations.Count == 0 ? 0 : result.Operations.Last().TotalMatched, result.Operations.Count, result.Operations.Count + 1 < max);
 				result.Operations.Add(collapse);
