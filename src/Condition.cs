@@ -111,10 +111,10 @@ public abstract class Condition
 				switch (effectCooldownString)
 				{
 				case "Challenge":
-					conditions.Add(new CooldownCondition(hours, key, (data["UseLocalTime"] as bool?) ?? false, CooldownCondition.CooldownType.Challenge));
+					conditions.Add(new CooldownCondition(hours, key, data.ContainsKey("UseLocalTime") && ((data["UseLocalTime"] as bool?) ?? false), CooldownCondition.CooldownType.Challenge));
 					break;
 				case "Event":
-					conditions.Add(new CooldownCondition(hours, key, (data["UseLocalTime"] as bool?) ?? false, CooldownCondition.CooldownType.Event));
+					conditions.Add(new CooldownCondition(hours, key, data.ContainsKey("UseLocalTime") && ((data["UseLocalTime"] as bool?) ?? false), CooldownCondition.CooldownType.Event));
 					break;
 				default:
 					throw new NotImplementedException("Cooldown of type: " + effectCooldownString + " is not supported.");
@@ -128,10 +128,10 @@ public abstract class Condition
 				switch (cooldownString)
 				{
 				case "Challenge":
-					conditions.Add(new DownTimeCondition(hours, key, (data["UseLocalTime"] as bool?) ?? false, DownTimeCondition.DownTimeType.Challenge));
+					conditions.Add(new DownTimeCondition(hours, key, data.ContainsKey("UseLocalTime") && ((data["UseLocalTime"] as bool?) ?? false), DownTimeCondition.DownTimeType.Challenge));
 					break;
 				case "Event":
-					conditions.Add(new DownTimeCondition(hours, key, (data["UseLocalTime"] as bool?) ?? false, DownTimeCondition.DownTimeType.Event));
+					conditions.Add(new DownTimeCondition(hours, key, data.ContainsKey("UseLocalTime") && ((data["UseLocalTime"] as bool?) ?? false), DownTimeCondition.DownTimeType.Event));
 					break;
 				default:
 					throw new NotImplementedException("Down Time of type: " + cooldownString + " is not supported.");
