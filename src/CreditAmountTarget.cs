@@ -52,6 +52,7 @@ public class CreditAmountTarget : MonoBehaviour
     if ( m_tweenSequence != null )
     {
       m_tweenSequence.Kill();
+      CleanSound();
     }
     
     m_targetAmount = creditAmount;
@@ -63,6 +64,7 @@ public class CreditAmountTarget : MonoBehaviour
     if ( m_tweenSequence != null )
     {
       m_tweenSequence.Kill();
+      CleanSound();
     }
     
     if ( RollUpTimeOverride > 0.0f )
