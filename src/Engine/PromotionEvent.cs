@@ -115,7 +115,7 @@ namespace Engine
 
         public override DateTime GetNextStartDate()
         {
-            return UserManager.Instance.User.GetDate(Key + "_StartDate").Value;
+            return UserManager.Instance.User.GetDate(Key + "_StartDate") ?? ScheduledStartDate;
         }
 
 
