@@ -31,7 +31,7 @@ namespace Engine
                 MegaWheelPayout payout = Config.Payouts[wheel][index];
                 result.Indexes[wheel] = index;
                 result.WheelPrizes[wheel] = payout.BetMultiplier;
-                if (!string.IsNullOrEmpty(payout.JackpotType))
+                if (!string.IsNullOrEmpty(payout.JackpotType) && result.JackpotType != "GrandJackpot")
                 {
                     result.JackpotType = payout.JackpotType;
                 }
