@@ -29,7 +29,7 @@ namespace Engine
                 return;
             }
             Point2 centre = cells[index];
-            JToken shape = config.WildBurstShapeVariants == null ? new JArray(new JArray(0, 0)) : config.WildBurstShapeVariants.Current;
+            JToken shape = config.WildBurstShapeVariants == null ? new JArray((object)new JArray(0, 0)) : config.WildBurstShapeVariants.Current;
             WildBurstDisplayMechanic display = new WildBurstDisplayMechanic();
             foreach (JToken offset in shape.Children())
             {
