@@ -112,16 +112,21 @@ public class FBFriendCell : MonoBehaviour
 
         PendingProfilePictures.Add(url);
 
-        using (UnityWebRequest www = UnityWebRequest.GetTexture(url))
+        try
         {
-            yield return www.Send();
-
-            if (callback != null)
+            using (UnityWebRequest www = UnityWebRequest.GetTexture(url))
             {
-                callback((www.downloadHandler as DownloadHandlerTexture).texture);
+                yield return www.Send();
+
+                if (callback != null)
+                {
+                    callback((www.downloadHandler as DownloadHandlerTexture).texture);
+                }
             }
         }
-
-        PendingProfilePictures.Remove(url);
+        finally
+        {
+            PendingProfilePictures.Remove(url);
+        }
     }
 }
