@@ -72,7 +72,13 @@ public class FlushVFXComponent {
 
                     if (segmentHeight == flushConfig.Height) {
                         unfilteredFlushSpawnData.Add(new FlushSpawnDatum(flushConfig.Symbol, reelIndex, startIndex, flushConfig.Height, flushConfig.Width));
+                        startIndex = -1;
+                        segmentHeight = 0;
                     }
+                }
+                else {
+                    startIndex = -1;
+                    segmentHeight = 0;
                 }
             }
         }
