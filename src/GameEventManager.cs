@@ -278,6 +278,7 @@ public class GameEventManager
         {
             UserManager.Instance.User.SetDate("ActivePromotionCached", DateTime.Now);
             var events = UncachedActivePromotionEvents();
+            events.ForEach(s => s.Activate());
             this.CachedActivePromotionEvents = events;
             var now = DateTime.Now;
             TimeSpan d = now - start;
