@@ -29,8 +29,8 @@ public class GenderCondition : Condition
 				
 			FBUser fbUser = FacebookManager.Instance.LocalUser;
 
-			if(!string.IsNullOrEmpty(fbUser.Gender) && fbUser.Gender.ToLower() == Gender){
-				return true;
+			if(!string.IsNullOrEmpty(fbUser.Gender)){
+				return fbUser.Gender.ToLower() == Gender;
 			}
 		}
 		return IncludeUnknown;
