@@ -225,11 +225,7 @@ public class HDReelView : SimpleReelView
 	                                 bool instant = false,
 	                                 Action shiftCompletedCallback = null)
 	{		
-		float x = SymbolHolder.transform.localRotation.x;
-		Quaternion targetRotation = new Quaternion	(	x + direction * SymbolRotation,
-		                               				SymbolHolder.transform.localRotation.y,
-		                               				SymbolHolder.transform.localRotation.z,
-		                               				SymbolHolder.transform.localRotation.w);
+		Quaternion targetRotation = SymbolHolder.transform.localRotation * Quaternion.AngleAxis(direction * SymbolRotation, Vector3.right);
 						
 		GameObject shiftAnimationInstance = null;
 		if(instant)
@@ -257,13 +253,13 @@ public class HDReelView : SimpleReelView
 		int newIndex = symbolView.VisibleIndex - direction;
 		if (newIndex >= VisibleSymbolHeight + BUFFER_SYMBOL_COUNT)
 		{
-			localRotation.x += SymbolViews.Count * SymbolRotation;
+			localRotation = localRotation * Quaternion.AngleAxis(SymbolViews.Count * SymbolRotation, Vector3.right);
 			newIndex = symbolView.VisibleIndex - SymbolViews.Count;
 			symbolView.WeightedSymbol = GetSymbolSafely(CurrentIndex + newIndex);
 		}
 		else if (newIndex < -BUFFER_SYMBOL_COUNT)
 		{
-			localRotation.x -= SymbolViews.Count * SymbolRotation;
+			localRotation = localRotation * Quaternion.AngleAxis(-SymbolViews.Count * SymbolRotation, Vector3.right);
 			newIndex = symbolView.VisibleIndex + SymbolViews.Count;
 			symbolView.WeightedSymbol = GetSymbolSafely(CurrentIndex + newIndex);
 		}
@@ -318,7 +314,7 @@ public class HDReelView : SimpleReelView
 		int totalShiftsRemaining = 0;
 		for(int s = 0; s < shifts; s++)
 		{			
-			totalShiftsRemaining += SymbolViews.Count;
+			totalShiftsRemaining++;
 			sequence.AppendCallback(()=>{
 				int shiftIndex = (int)Math.Ceiling((double)view.Machine.Config.VisibleSymbolsPerReel / 2) + direction - 1;
 				ShiftSymbol(null, direction, shiftAnimation, shiftIndex, shiftSpeed, false, ()=>{
