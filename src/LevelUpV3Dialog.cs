@@ -27,6 +27,7 @@ public class LevelUpV3Dialog : MonoBehaviour
     public float WaitTimeTillClose;
     public float CountMoneyTime;
     private List<Tweener> Tweens;
+    private Coroutine closeRoutine;
 
     public int displayRewardAmount { get; set; }
 
@@ -50,8 +51,8 @@ public class LevelUpV3Dialog : MonoBehaviour
 
     private void ShowLevelUpGUI()
     {
-        Open();
         InitTweens();
+        Open();
 
         this.transform.localPosition = new Vector3(165, AnimateOutPositionY, -20);
         Tweens.Add(HOTween.From(StarLeft.transform, AnimationInZoomDuration, new TweenParms().Prop("localScale", new Vector3(0, 0, 0)).Ease(EaseType.EaseOutBack)));
@@ -74,7 +75,7 @@ public class LevelUpV3Dialog : MonoBehaviour
         else
         {
             CompleteEvent();
-            StopCoroutine("CloseToaster");
+            StopCloseToaster();
             int l = Tweens.Count;
             for (int x = 0; x < l; x++)
             {
@@ -82,7 +83,15 @@ public class LevelUpV3Dialog : MonoBehaviour
                 Tweens[x].Kill();
             }
             Tweens.Clear();
+            StopCloseToaster();
         }
+    }
+
+    private void StopCloseToaster()
+    {
+        if (closeRoutine != null)
+            StopCoroutine(closeRoutine);
+        closeRoutine = null;
     }
 
     public void Update()
@@ -103,7 +112,7 @@ public class LevelUpV3Dialog : MonoBehaviour
 
     public void OnClose()
     {
-        StartCoroutine(CloseToaster());
+        closeRoutine = StartCoroutine(CloseToaster());
     }
 
     private IEnumerator CloseToaster()
