@@ -359,6 +359,10 @@ public class LobbyCard : DownloadableLobbyCard
                 this.StartCoroutine(NewTagAnimation(this.NewTag));
             }
         }
+        else if (this.NewTag != null)
+        {
+            this.NewTag.SetActive(false);
+        }
 
         if(lobbyItem is SpecialLobbyCardItem)
         {
@@ -386,6 +390,7 @@ public class LobbyCard : DownloadableLobbyCard
         else if (this.Image != null)
         {
             Image.gameObject.SetActive(true);
+            IsProgressive = GameLogic.IsMachineProgressive(bundle.Name);
 
             if (Util.RemoteLobbyCardMap.ContainsKey(bundle.Name) && cardState != CardState.FeaturedPointer)
             {
@@ -517,9 +522,9 @@ public class LobbyCard : DownloadableLobbyCard
             }
         }
 
-        if (lobbyItem.Size == Engine.CardSize.Featured && IsFeaturedMachine && this.FeaturedTag != null)
+        if (this.FeaturedTag != null)
         {
-            this.FeaturedTag.SetActive(true);
+            this.FeaturedTag.SetActive(lobbyItem.Size == Engine.CardSize.Featured && IsFeaturedMachine);
         }
 
         if (LevelText != null)
@@ -624,13 +629,13 @@ public class LobbyCard : DownloadableLobbyCard
         MachineName = Bundle.Name;
 
         IsHighRoller = GameLogic.IsHighRoller(bundle.Name);
-        if (this.ProgressiveTag != null && IsProgressive)
+        if (this.ProgressiveTag != null)
         {
-            this.ProgressiveTag.SetActive(true);
+            this.ProgressiveTag.SetActive(IsProgressive);
         }
-        if (this.HighRollerTag != null && IsHighRoller)
+        if (this.HighRollerTag != null)
         {
-            this.HighRollerTag.SetActive(true);
+            this.HighRollerTag.SetActive(IsHighRoller);
         }
 
         if (DescriptionText != null)
@@ -693,7 +698,10 @@ public class LobbyCard : DownloadableLobbyCard
                 DynamicMinBet.text = bundle.Description;
                 DynamicMinBet.gameObject.SetActive(true);
             }
-            DescriptionText.gameObject.SetActive(false);
+            if (DescriptionText != null)
+            {
+                DescriptionText.gameObject.SetActive(false);
+            }
 
             // Display the mastery level
             var masteryLevel = UserManager.Instance.GetMasteryLevelForMachine(bundle.Name);
