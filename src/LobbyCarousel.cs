@@ -197,7 +197,7 @@ public class LobbyCarousel : MonoBehaviour
     /// <returns>The coroutine enumerator.</returns>
     private IEnumerator StartCarousel()
     {
-        if (Cards.Count > 0)
+        if (Cards.Count > 0 || m_initialMachineBanner != null)
         {
             Cards.Shuffle();
             if (InitialBanner != null)
@@ -216,11 +216,11 @@ public class LobbyCarousel : MonoBehaviour
                     {
                         Cards.Remove(card);
                         Destroy(card);
-
-                        Cards.Insert(0, m_initialMachineBanner);
                         break;
                     }
                 }
+
+                Cards.Insert(0, m_initialMachineBanner);
             }
 
             // Space the rest of the cards out on the carousel
