@@ -1284,10 +1284,6 @@ public class LobbyOrthoLogic : LobbyBaseBehaviour {
 
     private void SetActiveFilter(string key)
     {
-        if (!UserManager.Instance.User.HasString("LobbyFilter")) {
-            return;
-        }
-
         UserManager.Instance.User.SetString("LobbyFilter", key);
 
         var baseColor = new Color( 38/255f, 106/255f, 154/255f );
