@@ -167,6 +167,9 @@ public class LobbyPage : MonoBehaviour
                         {
                             if(featuredMachineLobbyItem.Size == CardSize.Single || featuredMachineLobbyItem.Size == CardSize.Tall)
                             {
+                                if (FeaturedPointer != null) RecycleCardInstance(FeaturedPointer);
+                                if (FeaturedCardSingle != null) RecycleCardInstance(FeaturedCardSingle);
+                                if (FeaturedCardTall != null) RecycleCardInstance(FeaturedCardTall);
                                 FeaturedPointer = AddCard(column, new LobbyItem()
                                     {
                                         Name = featuredMachine,
