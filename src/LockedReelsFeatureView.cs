@@ -319,7 +319,7 @@ public class LockedReelsFeatureView : MonoBehaviour
                     VFXTriggerComplete = true;
                     if(ShouldDestroyTriggerVFXBeforeRespin)
                     {
-                        VFXOnTrigger.SetActive(false);
+                        if (SpawnedVFX != null) { SpawnedVFX.SetActive(false); }
                     }
                 });
                 sequence.Play();
