@@ -12,6 +12,7 @@ class MachineEventGameDialog : MachineEventsBaseDialog
     public override void Close()
     {
         View.gameObject.SetActive(false);
-        MonoBehaviour.Destroy(View);
+        MonoBehaviour.Destroy(View.gameObject);
+        base.Close();
     }
 }
