@@ -253,6 +253,7 @@ public class MarqueeDialog : DialogView
 
     private void DisplayFailureDialog(string title, string text)
     {
+        StopLoading();
         ShowPage(FailPage);
 
         if (title != null)

@@ -361,19 +361,33 @@ namespace Game.Tests.Jobs
 		}
 
 		// Job 66: Marquee Rewards (on by the app's MarqueeRewardsConfig) from the lobby's menu: the login page refuses empty
-		// fields; a member's account number and birthday link the account through the server, whose details the account page
-		// shows, and the link pays its reward.
+		// fields; a wrong birthday gets the server's refusal on the failure page, its loading indicator gone; a member's account
+		// number and birthday link the account through the server, whose details the account page shows, and the link pays
+		// its reward.
 		[Fact]
 		public void MarqueeRewardsFromTheMenuLinksAMembersAccountAndPaysTheLinkReward()
 		{
 			GameRun.ToLobby();
-			Program.Click(UnityEngine.Object.FindObjectOfType<LobbyOrthoLogic>().MenuButtonSM.gameObject.activeSelf ? "MenuButtonSM" : "MenuButton");
+			string menu = UnityEngine.Object.FindObjectOfType<LobbyOrthoLogic>().MenuButtonSM.gameObject.activeSelf ? "MenuButtonSM" : "MenuButton";
+			Program.Click(menu);
 			Assert.True(Until(() => GameRun.Shown("MarqueeButton")));
 			Program.Click("MarqueeButton");
 			MarqueeDialog dialog = Next<MarqueeDialog>();
 			Program.Click("MarqueeIntroOkButton");
 			Program.Click("MarqueeLoginOkButton");
 			Assert.True(dialog.InvalidEntryText.gameObject.activeSelf);
+			Program.Run("type MarqueeAccountInput 1234567");
+			Program.Run("type MarqueeBirthdayInput 01021981");
+			Program.Click("MarqueeLoginOkButton");
+			Assert.True(Until(() => GameRun.Shown("MarqueeFailOkButton")));
+			Assert.Equal("Invalid Account", dialog.FailPageTitle.text);
+			Assert.False(dialog.Loading.activeSelf);
+			Program.Click("MarqueeFailOkButton");
+			Program.Click(menu);
+			Assert.True(Until(() => GameRun.Shown("MarqueeButton")));
+			Program.Click("MarqueeButton");
+			dialog = Next<MarqueeDialog>();
+			Program.Click("MarqueeIntroOkButton");
 			Program.Run("type MarqueeAccountInput 1234567");
 			Program.Run("type MarqueeBirthdayInput 01021980");
 			double credits = UserManager.Instance.User.Credits;
