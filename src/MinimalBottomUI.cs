@@ -45,9 +45,9 @@ public class MinimalBottomUI : BaseBottomUI
 
     public override void UpdateBetDisplay(string text)
     {
-        int calc = 0;
+        long calc = 0;
         string batLabel = string.Empty;
-        int realValue = System.Convert.ToInt32(text.Replace(",",string.Empty));
+        long realValue = System.Convert.ToInt64(text.Replace(",",string.Empty));
 
         if (realValue >= 1000000000)
         {
