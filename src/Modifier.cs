@@ -11,7 +11,7 @@ public class Modifier
         get
         {
             List<Modifier> modifiers = GameEventManager.Instance.ActiveEvent != null
-                ? GameEventManager.Instance.ActiveEvent.Modifiers
+                ? new List<Modifier>(GameEventManager.Instance.ActiveEvent.Modifiers)
                 : new List<Modifier>();
             
             List<PromotionEvent> events = GameEventManager.Instance.ActivePromotionEvents();
