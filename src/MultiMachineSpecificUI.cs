@@ -51,6 +51,7 @@ public class MultiMachineSpecificUI : BaseMachineSpecificUI
                 break;
             case BaseMachineSpecificUI.SPIN_BUTTON_STATE_AUTOSPIN:
 				// For some reason, Unity reset its value to 30.
+				CancelReenableSleep();
 				Screen.sleepTimeout = SleepTimeout.NeverSleep;
 				SpinImageButton.SetState(1);
                 break;
