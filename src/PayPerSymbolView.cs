@@ -90,7 +90,7 @@ public class PayPerSymbolView : MonoBehaviour, IPayoutScalarView
 		
 		if(GlowSprite != null)
 		{
-			HOTween.To(GlowSprite, AnimateSeconds, parms);
+			HOTween.To(GlowSprite, AnimateSeconds, new TweenParms().Prop("dimensions", new Vector2(Width * percent, FillSprite.dimensions.y)).Ease(EaseType.Linear));
 			
 			var color = GlowSprite.color;
 			color.a = 0;
