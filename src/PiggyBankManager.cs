@@ -86,6 +86,10 @@ public class PiggyBankManager
                 {
                     // Find the first bank we haven't purchased yet
                     PiggyBank bank = PiggyBanks.Find(b => b.Name == package.Name);
+                    if (bank == null)
+                    {
+                        continue;
+                    }
 
                     // If we've already purchased it...
                     if (user.PiggyBanksPurchased.ContainsKey(bank.Name))
