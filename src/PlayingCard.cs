@@ -70,6 +70,7 @@ public class PlayingCard : MonoBehaviour
 		}
 		
 		FaceUp = faceup;
+		if(instant && callback != null) callback();
 	}
 	
 	public void ToggleAssets(bool faceup)
