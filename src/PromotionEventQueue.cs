@@ -61,7 +61,7 @@ public class PromotionEventQueue
 
 		if (Type == QueueType.LINEAR)
 		{
-			return ActiveLinearEvents(max, active);
+			return ActiveLinearEvents(Math.Min(max, MaxConcurrent - alreadyActiveCount), active);
 		}
 		else if (Type == QueueType.CYCLIC)
 		{
@@ -69,7 +69,7 @@ public class PromotionEventQueue
 		}
 		else if (Type == QueueType.RANDOM)
 		{
-			return ActiveRandomEvents(max, active);
+			return ActiveRandomEvents(Math.Min(max, MaxConcurrent - alreadyActiveCount), active);
 		}
 
 		throw new Exception("Type not supported!");
@@ -118,7 +118,7 @@ public class PromotionEventQueue
 			DateTime dayOfWeekUpdated = new DateTime(dayOfWeek.Year, dayOfWeek.Month, dayOfWeek.Day, 0, 0, 0);
 			DateTime startTime = dayOfWeekUpdated + StartTime;
 			DateTime endTime = startTime.AddMinutes(Duration);
-			if (DateTime.Now >= startTime && DateTime.Now <= endTime) {
+			if ((DateTime.Now >= startTime && DateTime.Now <= endTime) || (DateTime.Now >= startTime.AddDays(-7) && DateTime.Now <= endTime.AddDays(-7))) {
 				return true;
 			}
 		}
@@ -133,6 +133,9 @@ public class PromotionEventQueue
 			DateTime dayOfWeek = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek+DayOfWeekIndexMap[day]);
 			DateTime dayOfWeekUpdated = new DateTime(dayOfWeek.Year, dayOfWeek.Month, dayOfWeek.Day, 0, 0, 0);
 			DateTime startTime = dayOfWeekUpdated + StartTime;
+			if (startTime > now && Duration != 0) {
+				startTime = startTime.AddDays(-7);
+			}
 			DateTime endTime = startTime.AddMinutes(Duration);
 			var approxLastEndTime = now.AddMinutes(-Duration);
 			if (approxLastEndTime <= startTime) {
