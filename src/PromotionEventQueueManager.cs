@@ -136,7 +136,7 @@ public class PromotionEventQueueManager
 				
 				var activeEvents = queue.NextActiveEvents(maxLeft, nextScheduledEvents);
 				nextScheduledEvents.AddRange(activeEvents);
-				maxLeft -= nextScheduledEvents.Count;
+				maxLeft -= activeEvents.Count;
 			}
 			
 			return nextScheduledEvents;
@@ -173,8 +173,8 @@ public class PromotionEventQueueManager
             PromotionEvent.Expire(remove);
         }
 		
-		List<string> uniqueSortedSchduledEvents = UserManager.Instance.User.ScheduledPromotionalEvents.Distinct().ToList();
-        List<string> uniqueSortedActiveEvents = UserManager.Instance.User.ActivePromotionalEvents.Distinct().ToList();
+		List<string> uniqueSortedSchduledEvents = (UserManager.Instance.User.ScheduledPromotionalEvents ?? new List<string>()).Distinct().ToList();
+        List<string> uniqueSortedActiveEvents = (UserManager.Instance.User.ActivePromotionalEvents ?? new List<string>()).Distinct().ToList();
         UserManager.Instance.User.ActivePromotionalEvents = uniqueSortedActiveEvents;		
 		UserManager.Instance.User.ScheduledPromotionalEvents = uniqueSortedSchduledEvents;
 	}
