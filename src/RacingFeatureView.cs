@@ -920,6 +920,7 @@ public class RacingFeatureView : MonoBehaviour
 
     private void OnDestroy()
     {
+        MachineView.Root.PreBetAction -= OnBetChange;
         LobbyActionReset();
     }
 }
