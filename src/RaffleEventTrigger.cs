@@ -56,7 +56,7 @@ public sealed class RaffleEventTrigger : MachineEventTrigger {
 		if (machineEvent.ResourceCount > Data.Total) {
 			for (int i = Data.Total; i < machineEvent.ResourceCount; i++) {
 				int win = Rand.Next(0, 100);
-				if (WinTable.ContainsKey(i) && win >= WinTable[i]) {
+				if (WinTable.ContainsKey(i) && win < WinTable[i] && Data.Winnings.Count < MaxWins) {
 					foreach (var enumData in MultiplierTable) {
 						int multRand = Rand.Next(0, 100);
 						if (multRand <= enumData.Value) {

@@ -136,7 +136,7 @@ namespace Game.Tests.Jobs
 				int tickets = 0;
 				do
 				{
-					Assert.True(++tickets <= 10);
+					Assert.True(++tickets <= 40);
 					Program.Click("SpinButton");
 					Assert.True(GameRun.RunUntil(() => !root.MainMachineView.Reels.Any(r => r.IsSpinning) && !root.MainMachineView.IsBlockingUIActions(), 60f));
 					// The dialogs a spin brings (level-ups, offers) are closed until the raffle's shows or none is left.
