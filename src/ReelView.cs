@@ -1051,6 +1051,11 @@ public class ReelView : MonoBehaviour
             SymbolView match = stickySymbolViews.Find(s => s.CurrentStickyPos == buff.Y);
             if (match != null && match.Symbol == buff.StuckSymbol)
                 continue;
+            if (match != null)
+            {
+                SymbolViewPool.Instance.ReleaseSymbolView(match);
+                stickySymbolViews.Remove(match);
+            }
 
             SymbolView overlappingView = GetSymbolAtRelative(buff.Y);
 
