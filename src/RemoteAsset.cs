@@ -196,6 +196,8 @@ public class RemoteMachine : RemoteAsset
             yield return request;
             Machine = request.asset as GameObject;
         }
+
+        assetBundle.Unload(false);
     }
 }
 
