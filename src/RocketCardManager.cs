@@ -36,8 +36,10 @@ public class RocketCardManager {
     }
 
     public void RegisterAlbum(RocketCardAlbum album) {
-        Albums = new Dictionary<string, RocketCardAlbum>();
-        Albums.Add(album.Name, album);
+        if (Albums == null) {
+            Albums = new Dictionary<string, RocketCardAlbum>();
+        }
+        Albums[album.Name] = album;
     }
 
     public bool IsFeatureEnabled() {
