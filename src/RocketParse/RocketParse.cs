@@ -44,7 +44,8 @@ namespace RocketParse {
 				request.SetHeader("X-Parse-Session-Token", RPUser.CurrentUser.SessionToken);
 			}
 
-			var www = UnityWebRequest.Post(request.URL, request.PostData);
+			var www = new UnityWebRequest(request.URL, "POST");
+			www.uploadHandler = new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(request.PostData));
 			www.downloadHandler = new DownloadHandlerBuffer();
 
 			foreach(var kvp in request.Headers) {
@@ -153,7 +154,7 @@ namespace RocketParse {
 
 			Debug.Log(request.ResponseBody);
 			Dictionary<string, object> responseDict = Json.Deserialize(request.ResponseBody) as Dictionary<string, object>;
-			if(responseDict.ContainsKey("objectId")) {
+			if(responseDict != null && responseDict.ContainsKey("objectId")) {
 				data["objectId"] = responseDict["objectId"];
 			}
 
@@ -181,7 +182,7 @@ namespace RocketParse {
 
 			Debug.Log(request.ResponseBody);
 			Dictionary<string, object> responseDict = Json.Deserialize(request.ResponseBody) as Dictionary<string, object>;
-			List<object> results = responseDict.ContainsKey("results") ? responseDict["results"] as List<object> : new List<object>();
+			List<object> results = (responseDict != null && responseDict.ContainsKey("results")) ? responseDict["results"] as List<object> : new List<object>();
 			RPObject firstResult = results.Count > 0 ? new RPObject(className, results[0] as Dictionary<string, object>) : null;
 
 			if(onComplete != null) {
@@ -324,6 +325,7 @@ namespace RocketParse {
 				} catch(Exception e) {
 					Debug.LogError("Error processing response for user: " + e);
 					Debug.LogError("Response was: " + request.ResponseBody);
+					break;
 				}
 			} while(user == null);
 

@@ -117,14 +117,10 @@ namespace GameServer
 			return null;
 		}
 
-		// A JSON body; UnityWebRequest.Post (RocketParse) sends it url-escaped as a form value.
+		// A JSON body.
 		public JObject Json()
 		{
 			string text = Encoding.UTF8.GetString(Body).Trim();
-			if (text.Length > 0 && text[0] != '{')
-			{
-				text = WebUtility.UrlDecode(text).Trim();
-			}
 			return text.Length == 0 ? new JObject() : Jsons.Parse(text);
 		}
 

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Networking: UnityWebRequest, which does real HTTP in the background (see WebTransport) and shows the answer on the main thread once it is in.
 using System;
 using System.Collections.Generic;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -22,6 +21,10 @@ namespace UnityEngine.Networking
 		}
 
 		public UnityWebRequest(string url) : this(url, "GET", null, null)
+		{
+		}
+
+		public UnityWebRequest(string url, string method) : this(url, method, null, null)
 		{
 		}
 
@@ -80,13 +83,6 @@ namespace UnityEngine.Networking
 		public static UnityWebRequest Put(string uri, byte[] bodyData)
 		{
 			return new UnityWebRequest(uri, "PUT", new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
-		}
-
-		public static UnityWebRequest Post(string uri, string postData)
-		{
-			UploadHandlerRaw upload = new UploadHandlerRaw(Encoding.UTF8.GetBytes(WWW.EscapeURL(postData ?? string.Empty)));
-			upload.contentType = "application/x-www-form-urlencoded";
-			return new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), upload);
 		}
 
 		public static UnityWebRequest GetTexture(string uri)
