@@ -17,6 +17,7 @@ public class SaleLobbyLogic : MonoBehaviour
         {
             SaleButton.OnClick += SaleButton_OnClick;
         }
+        StartCoroutine(SaleCheckCoroutine());
         //if experiment is enabled, ignore CRM intervention
         if (UserManager.Instance.GetExperiment("DisableCRMIntervention") == 0)
         {

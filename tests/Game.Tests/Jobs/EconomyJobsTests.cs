@@ -137,6 +137,7 @@ namespace Game.Tests.Jobs
 			Assert.Equal("$4.99", sale.PurchaseButtons[0].GetComponent<GenericButton>().ButtonText);
 			Assert.Equal("WAS $6.99", sale.WasCost[0].text);
 			Assert.StartsWith("23:5", sale.SaleTimer.text);
+			Assert.StartsWith("23:5", Object.FindObjectOfType<SaleLobbyLogic>().SaleTimer.text);
 			double credits = user.Credits;
 			IAP.AllowNextPurchase = true;
 			Program.Click("SaleBuy1");
