@@ -15,6 +15,10 @@ public class ScrollPrompt : MonoBehaviour
     void Start ()
     {
 	    startPos = this.transform.localPosition;
+        if (Area != null)
+        {
+            Area.OnPageLanded += Area_OnPageLanded;
+        }
         if (pageNumber == 0)
         {
             Activate();
@@ -24,6 +28,14 @@ public class ScrollPrompt : MonoBehaviour
             Deactivate();
         }
 	}
+
+    void OnDestroy()
+    {
+        if (Area != null)
+        {
+            Area.OnPageLanded -= Area_OnPageLanded;
+        }
+    }
 
     private void Area_OnPageLanded(int page)
     {

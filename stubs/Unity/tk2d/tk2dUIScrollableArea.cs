@@ -19,6 +19,9 @@ public class tk2dUIScrollableArea : MonoBehaviour
 	private float pageSize = 1f;
 	private float percent;
 
+	// Raised with the page (PageSize apart) that the content comes to rest on.
+	public event System.Action<int> OnPageLanded;
+
 	public float ContentLength
 	{
 		get { return contentLength; }
@@ -50,14 +53,18 @@ public class tk2dUIScrollableArea : MonoBehaviour
 		get { return percent; }
 		set
 		{
-			percent = Mathf.Clamp01(value);
-			PlaceContent();
+			SetScrollPercentWithoutEvent(value);
+			if (OnPageLanded != null)
+			{
+				OnPageLanded(Mathf.RoundToInt(percent * Mathf.Max(0f, contentLength - visibleAreaLength) / pageSize));
+			}
 		}
 	}
 
 	public void SetScrollPercentWithoutEvent(float newScrollPercent)
 	{
-		Value = newScrollPercent;
+		percent = Mathf.Clamp01(newScrollPercent);
+		PlaceContent();
 	}
 
 	private void PlaceContent()
