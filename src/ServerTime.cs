@@ -102,7 +102,11 @@ public static class ServerTime
                 request.AttemptRetry();
                 return;
             }
-            socket.BeginReceive(request.Buffer, 0, request.Buffer.Length, SocketFlags.None, OnReceiveCallback, request);
+            IAsyncResult receiveResult = socket.BeginReceive(request.Buffer, 0, request.Buffer.Length, SocketFlags.None, OnReceiveCallback, request);
+            if (!receiveResult.AsyncWaitHandle.WaitOne(socket.ReceiveTimeout))
+            {
+                socket.Close();
+            }
         }
         catch (Exception e)
         {
