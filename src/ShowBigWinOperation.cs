@@ -107,6 +107,7 @@ public class ShowBigWinOperation : MachineViewOperation
 		}
 		if (AnimationToUse == null)
 		{
+			Complete();
 			yield break;
 		}
 		base.View.Root.ResetMusicIdle();
@@ -191,7 +192,10 @@ public class ShowBigWinOperation : MachineViewOperation
 	protected override void OnSkippedOrCompleted()
 	{
 		base.View.Root.ResetMusicIdle();
-		base.View.Root.UI.CurrentSlotMachineUI.StartUpdateCreditsAnimations(base.View.LastSpinResult.Spin.GetCreditsAwarded(), base.View.IsSecondaryMachine());
+		if (base.View.LastSpinResult.Spin != null)
+		{
+			base.View.Root.UI.CurrentSlotMachineUI.StartUpdateCreditsAnimations(base.View.LastSpinResult.Spin.GetCreditsAwarded(), base.View.IsSecondaryMachine());
+		}
 		m_transitionToUse = null;
 		if (!(m_animationInstance == null))
 		{
