@@ -97,6 +97,10 @@ public class ShowBonusWinOperation : MachineViewOperation
 				Complete();
 			}
 		}
+		else
+		{
+			Complete();
+		}
 	}
 
 	public override bool Skip()
