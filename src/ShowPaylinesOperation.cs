@@ -443,7 +443,6 @@ public class ShowPaylinesOperation : MachineViewOperation {
 	AnimatedEffect ShowWin(Winning win, int cycleIndex, Symbol onlySymbol = null) {
 		MachineMask mask = CreateWinMaskAndFadeNonWinningSymbols(win);
 		AnimatedEffect animation = new AnimatedEffect();
-		m_animatingLines.Add(animation);
 		if (win is WinningLine) {
 			WinningLine line = win as WinningLine;
 			Payline payline = line.Payline;
