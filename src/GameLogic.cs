@@ -1226,7 +1226,8 @@ public class GameLogic : MonoBehaviour
 
 		double prevBetAmount = Bet;
 		Bet = UserManager.Instance.SetBet(AdjustBet(1));
-		UI.TournamentWindow.StartTournament("null");
+		if(UI.TournamentWindow != null)
+			UI.TournamentWindow.StartTournament("null");
 		UI.CurrentSlotMachineUI.ModifyProgressiveUI(prevBetAmount, Bet);
 		
 		bool sameBet = Mathf.Approximately((float) Bet, (float) prevBetAmount);
@@ -1254,7 +1255,8 @@ public class GameLogic : MonoBehaviour
 
 		double prevBetAmount = Bet;
 		Bet = UserManager.Instance.SetBet(AdjustBet(-1));
-		UI.TournamentWindow.StartTournament("null");
+		if(UI.TournamentWindow != null)
+			UI.TournamentWindow.StartTournament("null");
 		UI.CurrentSlotMachineUI.ModifyProgressiveUI(prevBetAmount, Bet);
 		
 		UI.CurrentSlotMachineUI.ShowBetReminder(false, Bet);
@@ -1306,7 +1308,8 @@ public class GameLogic : MonoBehaviour
 		Bet = UserManager.Instance.SetBet(AdjustBet(1, 0, true));
 		SlotsAudioManager.Instance.Play(
 			UI.CurrentSlotMachineUI.BetButtonSounds[UI.CurrentSlotMachineUI.BetButtonSounds.Length - 1]);
-		UI.TournamentWindow.StartTournament("null");
+		if(UI.TournamentWindow != null)
+			UI.TournamentWindow.StartTournament("null");
 		UI.CurrentSlotMachineUI.ModifyProgressiveUI(prevBetAmount, Bet);
 
 		bool sameBet = Mathf.Approximately((float) Bet, (float) prevBetAmount);

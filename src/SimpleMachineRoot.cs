@@ -1239,7 +1239,10 @@ public class SimpleMachineRoot : MonoBehaviour
     AudioClip audioClip = null;
     int size = ConfigManager.Instance.GetBetsForLevel(UserManager.Instance.User.Level.LevelNum + 10, Logic.PrimaryMachine.Config.Name).Count;
 
-    UI.TournamentWindow.StartTournament("null");
+    if (UI.TournamentWindow != null)
+    {
+      UI.TournamentWindow.StartTournament("null");
+    }
 
     switch (RecentBetButtonPressed)
     {
