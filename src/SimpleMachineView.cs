@@ -371,6 +371,7 @@ public class SimpleMachineView : SimpleMachineFeature
         OperationQueue.Push(new LambdaOperation(() => {
             for (int i = 0; i < Reels.Count; ++i)
             {
+                Reels[i].OnReelStopped -= OnReelStopped;
                 Reels[i].OnReelStopped += OnReelStopped;
             }
         }));
