@@ -370,7 +370,7 @@ public class SimpleMegaWheelMachine : SimpleMachineFeature
 			{
 				WheelResults[index].SetValue(betMultiplier.ToString());
 				
-				if(Wedges != null)
+				if(Wedges != null && Wedges[index] != null)
 				{
 					Wedges[index].SetText(betMultiplier.ToString(), index);
 				}
