@@ -7,11 +7,11 @@ public class SimpleShiver : MonoBehaviour
 
     private void Start()
     {
-        this.startRotation = new Vector3(this.transform.localRotation.x, this.transform.localRotation.y, this.transform.localRotation.z);
+        this.startRotation = this.transform.localEulerAngles;
     }
 
     private void Update()
     {
-        this.transform.localRotation = Quaternion.Euler(new Vector3(this.transform.localRotation.x, this.transform.localRotation.y, startRotation.z + Random.Range(-this.shiverPower, this.shiverPower)));
+        this.transform.localRotation = Quaternion.Euler(new Vector3(startRotation.x, startRotation.y, startRotation.z + Random.Range(-this.shiverPower, this.shiverPower)));
     }
 }
