@@ -95,7 +95,10 @@ public class StageManager
         User user = UserManager.Instance.User;
 
         Stage activeStage = GetActiveStage();
-        CompleteStage(activeStage);
+        if (activeStage != null)
+        {
+            CompleteStage(activeStage);
+        }
     }
 
     public void CompleteStage(Stage stage, bool grantRewards = true)
