@@ -206,7 +206,11 @@ public class SymbolView : MonoBehaviour
 		{
 			return;
 		}
-		tk2dSpriteAnimator animator = SymbolImage.GetComponent<tk2dSpriteAnimator>() ?? SymbolImage.AddComponent<tk2dSpriteAnimator>();
+		tk2dSpriteAnimator animator = SymbolImage.GetComponent<tk2dSpriteAnimator>();
+		if (animator == null)
+		{
+			animator = SymbolImage.AddComponent<tk2dSpriteAnimator>();
+		}
 		animator.Library = Animations;
 		animator.enabled = true;
 		animator.Play(clip, clip.fps > 0f ? startFrame / clip.fps : 0f, clip.fps);
