@@ -454,7 +454,7 @@ namespace Talvirio.Api
 
     public static int CalculateExponentialBackoff(int retries, int cap = Int32.MaxValue)
     {
-      return Math.Min(1 << Math.Max(Math.Min(retries - 1, 31), 0), cap);
+      return Math.Min(1 << Math.Max(Math.Min(retries - 1, 30), 0), cap);
     }
 
     private struct WebRequestGenerator
