@@ -110,6 +110,7 @@ namespace Talvirio
 			Experiments = new NetworkExperiments(RocketNetwork.Id, networkConfigResponse);
 			
 			TalvirioCore.Cache.UpdateConfigVersion(networkConfigResponse.FileVersion);
+			ConfigState = State.Initialized;
 		}
 	}
 	
