@@ -303,9 +303,9 @@ namespace Talvirio
 
             RocketNetworkResponse response = (RocketNetworkResponse)obj;
             
-            UpdateNetworkData(response);
-
             AuthenticationState = State.Authenticated;
+
+            UpdateNetworkData(response);
 
             if (OnAuthenticated != null)
             {
@@ -389,7 +389,7 @@ namespace Talvirio
                     return;
                 }
 
-                if (value <= NetworkData.TotalSpend)
+                if (value <= GameData.TotalSpend)
                 {
                     return;
                 }
