@@ -178,6 +178,7 @@ public class TalvirioPersistence : IPersistence
         if (facebookUser == null || AccessToken.CurrentAccessToken == null || string.IsNullOrEmpty(AccessToken.CurrentAccessToken.TokenString))
         {
             UnityEngine.Debug.LogError("Could not load facebook network data. Cannot load user from web.");
+            onComplete(null);
             return;
         }
 
@@ -302,6 +303,12 @@ public class TalvirioPersistence : IPersistence
     {
         FacebookManager.Instance.LoadRemoteOrCachedUser((facebookUser) =>
         {
+            if (facebookUser == null || AccessToken.CurrentAccessToken == null || string.IsNullOrEmpty(AccessToken.CurrentAccessToken.TokenString))
+            {
+                UnityEngine.Debug.LogError("Could not load facebook network data. Cannot load user from web.");
+                onFailure();
+                return;
+            }
             RocketUserLoadRequest loadRequest = BuildLoadRequest(facebookUser);
             TalvirioHandler loadHandler = new TalvirioHandler((response) => HandleFBSyncUserResponse(onComplete, response),
                 (loadError) =>
@@ -345,7 +352,7 @@ public class TalvirioPersistence : IPersistence
         User resultUser = CreateUserIfNull(ParseUser(loadResponse));
 
         TalvirioPersistence persistence = new TalvirioPersistence();
-        persistence.m_webUser = resultUser;
+        persistence.m_webUser = resultUser.ToSavableDeepCopy();
         persistence.m_talvirioObjectId = loadResponse.User.ObjectId;
         persistence.m_sessionIdentifer = loadResponse.SessionIdentifier;
 
