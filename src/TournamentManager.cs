@@ -140,6 +140,7 @@ public class TournamentManager
                 };
                 if (tournament.Opponents == null)
                 {
+                    tournamentsRequested.Remove(machineName);
                     if (error != null)
                     {
                         error();
