@@ -656,8 +656,9 @@ public class TournamentWindow : MonoBehaviour
 						}
 						else
 						{
-							int tier = Util.CalculateVIPTierByPoints(tournament.Opponents[i].VIPPoints);
-							players[i].SetInfoResult(tournament.Opponents[i].Player, i, tier, (long)tournament.Opponents[i].CurrentScore, false, reward);
+							int opponentIndex = i > rank ? i - 1 : i;
+							int tier = Util.CalculateVIPTierByPoints(tournament.Opponents[opponentIndex].VIPPoints);
+							players[i].SetInfoResult(tournament.Opponents[opponentIndex].Player, i, tier, (long)tournament.Opponents[opponentIndex].CurrentScore, false, reward);
 						}
 					}
 					
@@ -670,8 +671,8 @@ public class TournamentWindow : MonoBehaviour
 					{
 						int playerIndex = players.Count - 1;
 						double playerReward = user.CalculateTournamentRewardForPlace(machineName, playerIndex);
-						int tier = Util.CalculateVIPTierByPoints(tournament.Opponents[playerIndex].VIPPoints);
-						ResultPlayerContainer4.SetInfoResult(tournament.Opponents[playerIndex].Player, playerIndex, tier, (long)tournament.Opponents[playerIndex].CurrentScore, false, playerReward);
+						int tier = Util.CalculateVIPTierByPoints(tournament.Opponents[playerIndex - 1].VIPPoints);
+						ResultPlayerContainer4.SetInfoResult(tournament.Opponents[playerIndex - 1].Player, playerIndex, tier, (long)tournament.Opponents[playerIndex - 1].CurrentScore, false, playerReward);
 					}
 				}
 			}
