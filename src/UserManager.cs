@@ -269,7 +269,7 @@ public class UserManager {
     public IEnumerator Initialize() {
         {
             if (!string.IsNullOrEmpty(PlatformConstants.FACEBOOK_APP_ID)) {
-                bool waitingForFBAuth = false;
+                bool waitingForFBAuth = true;
                 FB.Init(PlatformConstants.FACEBOOK_APP_ID, true, true, true, true, true, "en_US", null, null, () => {
                     waitingForFBAuth = false;
                     if( OnFBInitialized != null )
@@ -1199,11 +1199,12 @@ public class UserManager {
             } else {
                 dialog = uiLogic.ShowVIPMemberDialog(true, new UnityEngine.Vector3(-340, 220, 0), "VIPLevelUp");
             }
+            int previousVipTier = LastVipTier;
             dialog.OnDialogClosed += ()=> {
                 VIPConfig vcfg = PlatformConstants.GetConfig<VIPConfig>();
                 VIPTier[] tierList = vcfg.Tiers;
 
-                int oldPoints = tierList[LastVipTier].PointRequirement;
+                int oldPoints = tierList[previousVipTier].PointRequirement;
                 int newPoints = tierList[currentTier].PointRequirement;
 
                 List<LobbyCard> cards = Util.FindAllLobbyCards();
