@@ -63,7 +63,7 @@ public class VIPPackageRowWithPages : VIPPackageRow
         {
             decimal value = (decimal)package.Price / new decimal(100);
             ButtonDollarText.text = "$" + decimal.Truncate(value);
-            ButtonCentsText.text = "." + decimal.Truncate((value - decimal.Truncate(value)) * new decimal(100));
+            ButtonCentsText.text = "." + decimal.Truncate((value - decimal.Truncate(value)) * new decimal(100)).ToString("00");
         }
         if (VIPPointText != null)
         {
