@@ -51,9 +51,9 @@ public class cs_lightChainController_v_2 : MonoBehaviour
         }
         for (index = 0; index < this._child.Length; ++index)
         {
-            this.glowTime[index] = this.cycleTime / (float) this._child.Length * Mathf.Abs((float) (this._child.Length / 2 - index)) * 2f;
-            this.lightsTime[index] = this.cycleTime / (float) this._child.Length * Mathf.Abs((float) (this._child.Length / 2 - index)) * 2f + 0.05f;
-            this.shineTime[index] = this.cycleTime / (float) this._child.Length * Mathf.Abs((float) (this._child.Length / 2 - index)) * 2f + 0.1f;
+            this.glowTime[index] = Mathf.Repeat(this.cycleTime / (float) this._child.Length * Mathf.Abs((float) (this._child.Length / 2 - index)) * 2f, this.cycleTime);
+            this.lightsTime[index] = Mathf.Repeat(this.cycleTime / (float) this._child.Length * Mathf.Abs((float) (this._child.Length / 2 - index)) * 2f + 0.05f, this.cycleTime);
+            this.shineTime[index] = Mathf.Repeat(this.cycleTime / (float) this._child.Length * Mathf.Abs((float) (this._child.Length / 2 - index)) * 2f + 0.1f, this.cycleTime);
             this.glowBurst[index] = false;
             this.lightsBurst[index] = false;
             this.shineBurst[index] = false;
