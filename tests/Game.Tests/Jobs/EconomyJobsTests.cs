@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Jobs
 {
-	// The economy's jobs (45-51) from the start, as example/Host runs them.
+	// The economy's jobs from the start, as example/Host runs them.
 	[Collection("Engine")]
 	public class EconomyJobsTests
 	{
@@ -102,7 +102,7 @@ namespace Game.Tests.Jobs
 			Assert.Equal("Silver", PlatformConstants.GetConfig<VIPConfig>().Tiers[1].Name);
 		}
 
-		// Job 46: the lounge button (experiment VIPLobby) takes the player to the VIP lounge, whose VIP card shows the tier and
+		// The lounge button (experiment VIPLobby) takes the player to the VIP lounge, whose VIP card shows the tier and
 		// points that the player's purchase reached, beside the lounge's machine cards.
 		[Fact]
 		public void TheLoungeButtonEntersTheVIPLoungeWhoseCardShowsThePlayersTierAndPoints()
@@ -231,7 +231,7 @@ namespace Game.Tests.Jobs
 			Assert.True(GameRun.RunUntil(() => GameRun.Active<WheelPurchaseSweetener>() == null, 3f));
 		}
 
-		// Job 50: the scratcher event grants its free tickets once a day; its intro dialog shows at the start, and the lobby's
+		// The scratcher event grants its free tickets once a day; its intro dialog shows at the start, and the lobby's
 		// button opens the event dialog with the player's tickets.
 		[Fact]
 		public void TheScratcherEventGrantsItsFreeTicketsOnceADayAndItsButtonShowsThem()
@@ -273,7 +273,7 @@ namespace Game.Tests.Jobs
 			return GameRun.Active<T>();
 		}
 
-		// Job 51: with the hourly bonus collected, the hourly machine offers another session for energy. Without energy the
+		// With the hourly bonus collected, the hourly machine offers another session for energy. Without energy the
 		// dialog leads to the store's energy page; once a package is paid it asks again and spends the energy.
 		[Fact]
 		public void TheHourlyMachinesExtraSessionCostsEnergyWhichTheStoresEnergyPageSells()

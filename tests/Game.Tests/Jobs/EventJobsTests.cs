@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Jobs
 {
-	// The events' jobs (60-71) from the start, as example/Host runs them.
+	// The events' jobs from the start, as example/Host runs them.
 	[Collection("Engine")]
 	public class EventJobsTests
 	{
@@ -117,7 +117,7 @@ namespace Game.Tests.Jobs
 			Assert.Equal("StoreWeekend", GameEventManager.Instance.ActivePromotionEvents(false).Single().Key);
 		}
 	
-		// Job 61: the raffle of the remote config's machine event on Classic7s, from level 1. Its info dialog offers the highest
+		// The raffle of the remote config's machine event on Classic7s, from level 1. Its info dialog offers the highest
 		// bet and the lowest that qualifies (500), each spin at one drops a ticket, and each ticket is a chance to win the
 		// raffle: the pre-bonus dialog, the bonus game, and the win dialog paying the multiplier (2) times the round's average
 		// bet. The raffle takes its tickets: the next round, at the highest bet, starts from none and pays on its own bets.
@@ -161,7 +161,7 @@ namespace Game.Tests.Jobs
 			}
 		}
 
-		// Job 63: the remote config's intervention for the players past level 1 (its cohort): a new player's first spin
+		// The remote config's intervention for the players past level 1 (its cohort): a new player's first spin
 		// passes the level, and back in the lobby the intervention's dialog offers its bonus credits, paid on OK.
 		[Fact]
 		public void InterventionOfThePlayersCohortShowsInTheLobbyAndPaysItsBonusCredits()
@@ -181,7 +181,7 @@ namespace Game.Tests.Jobs
 			Assert.Null(GameRun.Active<InterventionDialog>());
 		}
 
-		// Job 64: Classic7s has a tournament (game config, TournamentsV2): its window joins the bracket of the player's bet
+		// Classic7s has a tournament (game config, TournamentsV2): its window joins the bracket of the player's bet
 		// from the server, and a spin counts its bet and win into the player's score and the prize pool that the window shows.
 		[Fact]
 		public void TournamentWindowOfTheMachineCountsTheSpinIntoTheScoreAndThePrizePool()
@@ -203,7 +203,7 @@ namespace Game.Tests.Jobs
 			Assert.False(GameRun.Active<TournamentWindow>().WindowScreen.Open);
 		}
 
-		// Job 67: the remote config's sweepstakes runs: the lobby shows its intro once, whose Enter button opens the store; a
+		// The remote config's sweepstakes runs: the lobby shows its intro once, whose Enter button opens the store; a
 		// paid package gives its entries for each dollar.
 		[Fact]
 		public void SweepstakesIntroLeadsToTheStoreWhosePurchaseGivesEntriesForEachDollar()
@@ -218,7 +218,7 @@ namespace Game.Tests.Jobs
 			Assert.Equal(49, SweepstakesMananger.Instance.GetActiveSweepstakesCount());
 		}
 
-		// Job 68: a player who has spun a machine more than 100 times is asked, on leaving it, to rate it (NPS). The submit
+		// A player who has spun a machine more than 100 times is asked, on leaving it, to rate it (NPS). The submit
 		// button answers only once a rating is picked, and then pays the survey's reward.
 		[Fact]
 		public void NPSSurveyOnLeavingAMachineOfMoreThanAHundredSpinsPaysForARating()
@@ -242,7 +242,7 @@ namespace Game.Tests.Jobs
 			Assert.Null(GameRun.Active<NPSDialog>());
 		}
 
-		// Job 68: on the player's third session, once the lobby's bonus is collected and its timer runs, the lobby offers to
+		// On the player's third session, once the lobby's bonus is collected and its timer runs, the lobby offers to
 		// rate the game; five stars lead to the review page, and once rated the offer is gone.
 		[Fact]
 		public void RateUsButtonOfTheLobbyOpensTheRatingWhoseFiveStarsLeadToTheReview()
@@ -263,7 +263,7 @@ namespace Game.Tests.Jobs
 			Assert.True(Until(() => GameRun.Active<RateAppDialogV2>() == null && !GameRun.Shown("RateAppPostBonusUI")));
 		}
 
-		// Job 69: a level-up past level 5 in a machine asks for the player's email address. A malformed address is not sent;
+		// A level-up past level 5 in a machine asks for the player's email address. A malformed address is not sent;
 		// a good one is saved with the player, sent to the server and paid with the sign-up reward.
 		[Fact]
 		public void EmailRequestAfterALevelUpPaysItsRewardForAGoodAddressOnly()
@@ -299,7 +299,7 @@ namespace Game.Tests.Jobs
 			Assert.True(UserManager.Instance.User.Level.LevelNum >= level);
 		}
 
-		// Job 70: no code of the game opens NetworkIssuesDialog; with the server out of reach (the host's auto-start skipped)
+		// No code of the game opens NetworkIssuesDialog; with the server out of reach (the host's auto-start skipped)
 		// the game's answer is to play on from what it ships: the lobby opens on the app's own config, and a game event
 		// whose picture can't be downloaded shows no dialog.
 		[Fact]
@@ -337,7 +337,7 @@ namespace Game.Tests.Jobs
 			}
 		}
 	
-		// Job 71: the push plugin hands its token, then a push arrives while the game runs (the host's push): PushHandler
+		// The push plugin hands its token, then a push arrives while the game runs (the host's push): PushHandler
 		// (hooked by the pipeline's InitPushHandler step) records it with the device's token.
 		[Fact]
 		public void PushReceivedWhileActiveIsRecordedWithTheDeviceToken()
@@ -360,7 +360,7 @@ namespace Game.Tests.Jobs
 			Assert.Equal("device-token-1", logged["token"]);
 		}
 
-		// Job 66: Marquee Rewards (on by the app's MarqueeRewardsConfig) from the lobby's menu: the login page refuses empty
+		// Marquee Rewards (on by the app's MarqueeRewardsConfig) from the lobby's menu: the login page refuses empty
 		// fields; a wrong birthday gets the server's refusal on the failure page, its loading indicator gone; a member's account
 		// number and birthday link the account through the server, whose details the account page shows, and the link pays
 		// its reward.
@@ -399,7 +399,7 @@ namespace Game.Tests.Jobs
 			Assert.True(MarqueeRewardsManager.Instance.IsLinked());
 		}
 
-		// Job 65: with the real-time tournament stand-in that GAME_RT_PORT names in the served remote config, the spins of a
+		// With the real-time tournament stand-in that GAME_RT_PORT names in the served remote config, the spins of a
 		// machine post their bets and wins; back in the lobby the weekly leaders button shows the player's rank that the
 		// stand-in computed, and its summary the week's score (the wins).
 		[Fact]

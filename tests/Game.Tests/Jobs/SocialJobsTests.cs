@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Jobs
 {
-	// The social jobs (72-74) from the start, as example/Host runs them: the Facebook stand-in logs in the user that the
+	// The social jobs from the start, as example/Host runs them: the Facebook stand-in logs in the user that the
 	// GAME_FB_USER file names (two app friends, one friend to invite, one gift waiting from a friend).
 	[Collection("Engine")]
 	public class SocialJobsTests
@@ -118,7 +118,7 @@ namespace Game.Tests.Jobs
 			Assert.True(GameRun.Shown("FacebookButton"));
 		}
 
-		// Job 74: a click on the admin object opens the admin page's home; the screen lists the buttons its GUI drew, which the
+		// A click on the admin object opens the admin page's home; the screen lists the buttons its GUI drew, which the
 		// host's click presses. The incentive page's cheats move the last play back six hours and the incentives an hour; the
 		// log page shows the game's log lines; X closes the page.
 		[Fact]
