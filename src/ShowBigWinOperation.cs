@@ -34,25 +34,25 @@ public class ShowBigWinOperation : MachineViewOperation
 		{
 			return;
 		}
-		double num = base.View.LastSpinResult.Spin.GetCreditsAwarded();
+		double winAmount = base.View.LastSpinResult.Spin.GetCreditsAwarded();
 		if (creditOverrideAmount.HasValue)
 		{
-			num = creditOverrideAmount.Value;
+			winAmount = creditOverrideAmount.Value;
 		}
 		if (winJackpot != null)
 		{
-			num -= winJackpot.Payout.Amount;
+			winAmount -= winJackpot.Payout.Amount;
 		}
 		double betAmount = base.View.LastSpinResult.Spin.BetAmount;
 		if (betAmount > 0.0)
 		{
-			m_winRatio = num / betAmount;
+			m_winRatio = winAmount / betAmount;
 			m_creditRollupDuration = BaseMachineSpecificUI.GetRollupSecondsForMultiplier(m_winRatio, view.Machine.Config);
 		}
-		if (m_winRatio >= (double)base.View.Machine.Config.BigWinThreshold)
+		if (m_winRatio >= base.View.Machine.Config.BigWinThreshold)
 		{
 			ShouldShow = true;
-			if (m_winRatio >= (double)base.View.Machine.Config.UltraWinThreshold && base.View.Root.UltraWinAnimation.Prefab != null)
+			if (m_winRatio >= base.View.Machine.Config.UltraWinThreshold && base.View.Root.UltraWinAnimation.Prefab != null)
 			{
 				AnimationToUse = base.View.Root.UltraWinAnimation;
 				if (base.View.Machine.Config.UltraWinDurationOverride > 0f)
@@ -60,7 +60,7 @@ public class ShowBigWinOperation : MachineViewOperation
 					m_creditRollupDuration = base.View.Machine.Config.UltraWinDurationOverride;
 				}
 			}
-			else if (m_winRatio >= (double)base.View.Machine.Config.MegaWinThreshold && base.View.Root.MegaWinAnimation.Prefab != null)
+			else if (m_winRatio >= base.View.Machine.Config.MegaWinThreshold && base.View.Root.MegaWinAnimation.Prefab != null)
 			{
 				AnimationToUse = base.View.Root.MegaWinAnimation;
 				if (base.View.Machine.Config.MegaWinDurationOverride > 0f)
@@ -68,17 +68,17 @@ public class ShowBigWinOperation : MachineViewOperation
 					m_creditRollupDuration = base.View.Machine.Config.MegaWinDurationOverride;
 				}
 			}
-			else if (m_winRatio >= (double)base.View.Machine.Config.BigWinThreshold && base.View.Root.BigWinAnimation.Prefab != null)
+			else if (m_winRatio >= base.View.Machine.Config.BigWinThreshold && base.View.Root.BigWinAnimation.Prefab != null)
 			{
-				float num2 = 10f;
+				float maxDuration = 10f;
 				UXConfig config = PlatformConstants.GetConfig<UXConfig>();
 				if (config != null && config.BigWinMaxDuration > 0f)
 				{
-					num2 = config.BigWinMaxDuration;
+					maxDuration = config.BigWinMaxDuration;
 				}
-				if (m_winRatio > (double)num2)
+				if (m_winRatio > maxDuration)
 				{
-					base.View.Root.BigWinAnimation.Duration = num2;
+					base.View.Root.BigWinAnimation.Duration = maxDuration;
 				}
 				else
 				{
@@ -132,8 +132,7 @@ public class ShowBigWinOperation : MachineViewOperation
 					}
 				};
 			}
-			SimpleTransition simpleTransition = m_transitionToUse;
-			simpleTransition.OnComplete = (Action)Delegate.Combine(simpleTransition.OnComplete, new Action(OnTransitionComplete));
+			m_transitionToUse.OnComplete += OnTransitionComplete;
 			m_transitionToUse.Trigger();
 			yield break;
 		}
@@ -209,25 +208,24 @@ public class ShowBigWinOperation : MachineViewOperation
 		base.View.Root.StartFadeMusic();
 		if (m_transitionToUse != null)
 		{
-			SimpleTransition simpleTransition = m_transitionToUse;
-			simpleTransition.OnComplete = (Action)Delegate.Remove(simpleTransition.OnComplete, new Action(OnTransitionComplete));
+			m_transitionToUse.OnComplete -= OnTransitionComplete;
 		}
 		Complete();
 	}
 
 	private void TrySetCreditTarget(GameObject instance)
 	{
-		CreditAmountTarget componentInChildren = instance.GetComponentInChildren<CreditAmountTarget>();
+		CreditAmountTarget creditTarget = instance.GetComponentInChildren<CreditAmountTarget>();
 		double creditsAwarded = base.View.LastSpinResult.Spin.GetCreditsAwarded();
-		double num = creditsAwarded / base.View.LastSpinResult.Spin.BetAmount;
-		float num2 = BaseMachineSpecificUI.GetRollupSecondsForMultiplier(num, base.View.Machine.Config);
-		if (Mathf.Approximately(num2, 0f))
+		double winRatio = creditsAwarded / base.View.LastSpinResult.Spin.BetAmount;
+		float rollupSeconds = BaseMachineSpecificUI.GetRollupSecondsForMultiplier(winRatio, base.View.Machine.Config);
+		if (Mathf.Approximately(rollupSeconds, 0f))
 		{
-			num2 = AnimationToUse.Duration * 0.6f;
+			rollupSeconds = AnimationToUse.Duration * 0.6f;
 		}
-		if (componentInChildren != null)
+		if (creditTarget != null)
 		{
-			componentInChildren.Increment(creditsAwarded, false, num2);
+			creditTarget.Increment(creditsAwarded, false, rollupSeconds);
 		}
 	}
 }
