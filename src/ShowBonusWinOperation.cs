@@ -40,7 +40,7 @@ public class ShowBonusWinOperation : MachineViewOperation
 				WinRatio = creditAmount / betAmount;
 				CreditRollupDuration = BaseMachineSpecificUI.GetRollupSecondsForMultiplier(WinRatio, view.Machine.Config);
 			}
-			if (WinRatio >= (double)base.View.Machine.Config.BigWinThreshold)
+			if (WinRatio >= base.View.Machine.Config.BigWinThreshold)
 			{
 				ShouldShow = true;
 				AnimationToUse = base.View.Root.BonusWinAnimation;
@@ -79,8 +79,7 @@ public class ShowBonusWinOperation : MachineViewOperation
 						}
 					};
 				}
-				SimpleTransition simpleTransition = TransitionToUse;
-				simpleTransition.OnComplete = (Action)Delegate.Combine(simpleTransition.OnComplete, new Action(OnTransitionComplete));
+				TransitionToUse.OnComplete += OnTransitionComplete;
 				TransitionToUse.Trigger();
 			}
 			else
@@ -142,8 +141,7 @@ public class ShowBonusWinOperation : MachineViewOperation
 	{
 		if (TransitionToUse != null)
 		{
-			SimpleTransition simpleTransition = TransitionToUse;
-			simpleTransition.OnComplete = (Action)Delegate.Remove(simpleTransition.OnComplete, new Action(OnTransitionComplete));
+			TransitionToUse.OnComplete -= OnTransitionComplete;
 		}
 		Complete();
 	}
