@@ -27,7 +27,7 @@ public class ShowTransitionOperation : MachineOperation
 			yield break;
 		}
 		Transition.gameObject.SetActive(true);
-		Transition.OnComplete = (Action)Delegate.Combine(Transition.OnComplete, new Action(OnTransitionComplete));
+		Transition.OnComplete += OnTransitionComplete;
 		Transition.Trigger();
 		while (!m_finished)
 		{
@@ -47,7 +47,7 @@ public class ShowTransitionOperation : MachineOperation
 
 	private void OnTransitionComplete()
 	{
-		Transition.OnComplete = (Action)Delegate.Remove(Transition.OnComplete, new Action(OnTransitionComplete));
+		Transition.OnComplete -= OnTransitionComplete;
 		Transition.gameObject.SetActive(false);
 		m_finished = true;
 	}
