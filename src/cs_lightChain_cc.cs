@@ -19,7 +19,7 @@ public class cs_lightChain_cc : MonoBehaviour
     private void Update()
     {
         this.timer += Time.deltaTime;
-        if ((double) this.timer > (double) this.cycleTime)
+        if (this.timer > this.cycleTime)
         {
             this.timer -= this.cycleTime;
         }
@@ -28,31 +28,31 @@ public class cs_lightChain_cc : MonoBehaviour
             this.h = 360f / this.cycleTime * this.timer;
         }
         this.h /= 60f;
-        int num1 = (int) Mathf.Floor(this.h);
-        float num2 = this.h - (float) num1;
-        float num3 = 0.0f;
-        float num4 = (float) (1.0 * (1.0 - 1.0 * (double) num2));
-        float num5 = (float) (1.0 * (1.0 - 1.0 * (1.0 - (double) num2)));
+        int hueSector = (int) Mathf.Floor(this.h);
+        float hueFraction = this.h - (float) hueSector;
+        float low = 0.0f;
+        float falling = (float) (1.0 * (1.0 - 1.0 * hueFraction));
+        float rising = (float) (1.0 * (1.0 - 1.0 * (1.0 - hueFraction)));
         Color color;
-        switch (num1)
+        switch (hueSector)
         {
             case 0:
-                color = new Color(1f, num5, num3);
+                color = new Color(1f, rising, low);
                 break;
             case 1:
-                color = new Color(num4, 1f, num3);
+                color = new Color(falling, 1f, low);
                 break;
             case 2:
-                color = new Color(num3, 1f, num5);
+                color = new Color(low, 1f, rising);
                 break;
             case 3:
-                color = new Color(num3, num4, 1f);
+                color = new Color(low, falling, 1f);
                 break;
             case 4:
-                color = new Color(num5, num3, 1f);
+                color = new Color(rising, low, 1f);
                 break;
             default:
-                color = new Color(1f, num3, num4);
+                color = new Color(1f, low, falling);
                 break;
         }
         cs_lightChain_cc.currentColor.r = color.r;
