@@ -40,13 +40,13 @@ public class cs_lightChainController_h_2 : MonoBehaviour
         this._child[this._child.Length - 1]._t.position = position;
         for (index = 0; index < this._child.Length; ++index)
         {
-            for (int index1 = 0; index1 < this._child.Length - index - 1; ++index1)
+            for (int left = 0; left < this._child.Length - index - 1; ++left)
             {
-                if ((double) this._child[index1]._t.position.x > (double) this._child[index1 + 1]._t.position.x)
+                if (this._child[left]._t.position.x > this._child[left + 1]._t.position.x)
                 {
-                    SingleLight singleLight = this._child[index1];
-                    this._child[index1] = this._child[index1 + 1];
-                    this._child[index1 + 1] = singleLight;
+                    SingleLight leftLight = this._child[left];
+                    this._child[left] = this._child[left + 1];
+                    this._child[left + 1] = leftLight;
                 }
             }
         }
@@ -55,22 +55,22 @@ public class cs_lightChainController_h_2 : MonoBehaviour
             this.glowTime[index] = this.cycleTime / (float) this._child.Length * Mathf.Abs((float) (this._child.Length - Mathf.Abs(this._child.Length / 2 - index))) * 2f;
             this.lightsTime[index] = this.cycleTime / (float) this._child.Length * Mathf.Abs((float) (this._child.Length - Mathf.Abs(this._child.Length / 2 - index))) * 2f + 0.05f;
             this.shineTime[index] = this.cycleTime / (float) this._child.Length * Mathf.Abs((float) (this._child.Length - Mathf.Abs(this._child.Length / 2 - index))) * 2f + 0.1f;
-            if ((double) this.glowTime[index] > (double) this.cycleTime)
+            if (this.glowTime[index] > this.cycleTime)
                 this.glowTime[index] -= this.cycleTime;
-            if ((double) this.lightsTime[index] > (double) this.cycleTime)
+            if (this.lightsTime[index] > this.cycleTime)
                 this.lightsTime[index] -= this.cycleTime;
-            if ((double) this.shineTime[index] > (double) this.cycleTime)
+            if (this.shineTime[index] > this.cycleTime)
                 this.shineTime[index] -= this.cycleTime;
             this.glowBurst[index] = false;
             this.lightsBurst[index] = false;
             this.shineBurst[index] = false;
         }
-        float x1 = this._child[0]._t.position.x;
-        float x2 = this._child[this._child.Length - 1]._t.position.x;
+        float firstX = this._child[0]._t.position.x;
+        float lastX = this._child[this._child.Length - 1]._t.position.x;
         for (index = 0; index < this._child.Length; ++index)
         {
             position = this._child[index]._t.position;
-            position.x = x1 + (x2 - x1) / (float) this._child.Length * (float) index + (x2 - x1) / Mathf.Pow((float) this._child.Length, 2f) * (float) index;
+            position.x = firstX + (lastX - firstX) / (float) this._child.Length * (float) index + (lastX - firstX) / Mathf.Pow((float) this._child.Length, 2f) * (float) index;
             this._child[index]._t.position = position;
         }
     }
@@ -81,23 +81,23 @@ public class cs_lightChainController_h_2 : MonoBehaviour
         for (int index = 0; index < this._child.Length; ++index)
         {
             this._child[index].SetColor(cs_lightChain_cc.currentColor);
-            if ((double) this.timer >= (double) this.glowTime[index] && !this.glowBurst[index])
+            if (this.timer >= this.glowTime[index] && !this.glowBurst[index])
             {
                 this._child[index].EmitGlow();
                 this.glowBurst[index] = true;
             }
-            if ((double) this.timer >= (double) this.lightsTime[index] && !this.lightsBurst[index])
+            if (this.timer >= this.lightsTime[index] && !this.lightsBurst[index])
             {
                 this._child[index].EmitLights();
                 this.lightsBurst[index] = true;
             }
-            if ((double) this.timer >= (double) this.shineTime[index] && !this.shineBurst[index])
+            if (this.timer >= this.shineTime[index] && !this.shineBurst[index])
             {
                 this._child[index].EmitShine();
                 this.shineBurst[index] = true;
             }
         }
-        if ((double) this.timer <= (double) this.cycleTime)
+        if (this.timer <= this.cycleTime)
             return;
         this.timer -= this.cycleTime;
         for (int index = 0; index < this._child.Length; ++index)
