@@ -39,13 +39,13 @@ public class cs_lightChainController_v_2 : MonoBehaviour
         this._child[this._child.Length - 1]._t.position = position;
         for (index = 0; index < this._child.Length; ++index)
         {
-            for (int index1 = 0; index1 < this._child.Length - index - 1; ++index1)
+            for (int left = 0; left < this._child.Length - index - 1; ++left)
             {
-                if ((double) this._child[index1]._t.position.y > (double) this._child[index1 + 1]._t.position.y)
+                if (this._child[left]._t.position.y > this._child[left + 1]._t.position.y)
                 {
-                    SingleLight singleLight = this._child[index1];
-                    this._child[index1] = this._child[index1 + 1];
-                    this._child[index1 + 1] = singleLight;
+                    SingleLight leftLight = this._child[left];
+                    this._child[left] = this._child[left + 1];
+                    this._child[left + 1] = leftLight;
                 }
             }
         }
@@ -58,12 +58,12 @@ public class cs_lightChainController_v_2 : MonoBehaviour
             this.lightsBurst[index] = false;
             this.shineBurst[index] = false;
         }
-        float y1 = this._child[0]._t.position.y;
-        float y2 = this._child[this._child.Length - 1]._t.position.y;
+        float firstY = this._child[0]._t.position.y;
+        float lastY = this._child[this._child.Length - 1]._t.position.y;
         for (index = 0; index < this._child.Length; ++index)
         {
             position = this._child[index]._t.position;
-            position.y = y1 + (y2 - y1) / (float) this._child.Length * (float) index + (y2 - y1) / Mathf.Pow((float) this._child.Length, 2f) * (float) index;
+            position.y = firstY + (lastY - firstY) / (float) this._child.Length * (float) index + (lastY - firstY) / Mathf.Pow((float) this._child.Length, 2f) * (float) index;
             this._child[index]._t.position = position;
         }
     }
@@ -74,23 +74,23 @@ public class cs_lightChainController_v_2 : MonoBehaviour
         for (int index = 0; index < this._child.Length; ++index)
         {
             this._child[index].SetColor(cs_lightChain_cc.currentColor);
-            if ((double) this.timer >= (double) this.glowTime[index] && !this.glowBurst[index])
+            if (this.timer >= this.glowTime[index] && !this.glowBurst[index])
             {
                 this._child[index].EmitGlow();
                 this.glowBurst[index] = true;
             }
-            if ((double) this.timer >= (double) this.lightsTime[index] && !this.lightsBurst[index])
+            if (this.timer >= this.lightsTime[index] && !this.lightsBurst[index])
             {
                 this._child[index].EmitLights();
                 this.lightsBurst[index] = true;
             }
-            if ((double) this.timer >= (double) this.shineTime[index] && !this.shineBurst[index])
+            if (this.timer >= this.shineTime[index] && !this.shineBurst[index])
             {
                 this._child[index].EmitShine();
                 this.shineBurst[index] = true;
             }
         }
-        if ((double) this.timer <= (double) this.cycleTime)
+        if (this.timer <= this.cycleTime)
             return;
         this.timer -= this.cycleTime;
         for (int index = 0; index < this._child.Length; ++index)
