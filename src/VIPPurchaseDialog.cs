@@ -105,8 +105,8 @@ public class VIPPurchaseDialog : DialogView
                 } }, false, 0L, false, 0d);
             };
         }
-        int num = VIPUserEx.CalculateVIPTier(UserManager.Instance.User, config.Tiers);
-        Populate(num, config);
+        int tierIndex = VIPUserEx.CalculateVIPTier(UserManager.Instance.User, config.Tiers);
+        Populate(tierIndex, config);
         CloseButton.OnClick += OnClose;
     }
 
@@ -194,32 +194,31 @@ public class VIPPurchaseDialog : DialogView
         }
         List<PurchasePackage> packagesForPage = PlatformConstants.PurchaseManager.GetPackagesForPage("MainPage", 6);
         packagesForPage.Sort((PurchasePackage p1, PurchasePackage p2) => p2.Price - p1.Price);
-        VIPTier vIPTier = config.Tiers[tierIndex];
-        Sale activeSale = SaleManager.Instance.ActiveSale;
-        bool flag = activeSale != null && packagesForPage.Exists((PurchasePackage package) => package.Modifier == PurchasePackage.PackageModifier.Sale);
+        VIPTier tier = config.Tiers[tierIndex];
+        bool saleActive = SaleManager.Instance.ActiveSale != null && packagesForPage.Exists((PurchasePackage package) => package.Modifier == PurchasePackage.PackageModifier.Sale);
         if (SweepstakesNumber != null && SweepstakesMananger.Instance.GetActiveSweepstakesOrNull() != null)
         {
             SweepstakesNumber.text = SweepstakesMananger.Instance.GetActiveSweepstakesCount().ToString();
         }
         if (SaleContainer != null)
         {
-            SaleContainer.SetActive(flag);
+            SaleContainer.SetActive(saleActive);
         }
         if (PackageRows.Length != packagesForPage.Count)
         {
             throw new InvalidOperationException(string.Concat("VIPConfig tier ", tierIndex, " has ", packagesForPage.Count, " packages defined but the UI supports ", PackageRows.Length));
         }
-        PurchasePackage purchasePackage = packagesForPage[packagesForPage.Count - 1];
-        float num = (float)purchasePackage.GetGrantValue("Base_Credits");
-        float smallestCreditsPerDollar = num / ((float)purchasePackage.Price / 100f);
+        PurchasePackage cheapestPackage = packagesForPage[packagesForPage.Count - 1];
+        float cheapestBaseCredits = (float)cheapestPackage.GetGrantValue("Base_Credits");
+        float smallestCreditsPerDollar = cheapestBaseCredits / ((float)cheapestPackage.Price / 100f);
         for (int i = 0; i < PackageRows.Length; i++)
         {
-            PurchasePackage package2 = packagesForPage[i];
-            VIPPackageRow vIPPackageRow = PackageRows[i];
-            vIPPackageRow.Populate(package2, config, smallestCreditsPerDollar, flag);
+            PurchasePackage package = packagesForPage[i];
+            VIPPackageRow row = PackageRows[i];
+            row.Populate(package, config, smallestCreditsPerDollar, saleActive);
             if (!Populated)
             {
-                vIPPackageRow.OnBuyClick += OnBuyClick;
+                row.OnBuyClick += OnBuyClick;
             }
         }
         if (SaleHeader != null && Header != null)
@@ -227,7 +226,7 @@ public class VIPPurchaseDialog : DialogView
             Header.SetActive(true);
             SaleHeader.SetActive(false);
         }
-        if (flag)
+        if (saleActive)
         {
             if (SaleHeader != null && Header != null)
             {
@@ -242,14 +241,14 @@ public class VIPPurchaseDialog : DialogView
                 {
                     SalePercentageDiscount.text = $"{SaleManager.Instance.ActiveSale.PercentageDiscount * 100f}%";
                 }
-                string text = SaleManager.Instance.FormatRemainingTime(SaleManager.Instance.ActiveSale);
+                string remainingTime = SaleManager.Instance.FormatRemainingTime(SaleManager.Instance.ActiveSale);
                 if (SaleTimeTitleText != null)
                 {
-                    SaleTimeLeftText.gameObject.SetActive(!string.IsNullOrEmpty(text));
-                    SaleTimeTitleText.gameObject.SetActive(!string.IsNullOrEmpty(text));
+                    SaleTimeLeftText.gameObject.SetActive(!string.IsNullOrEmpty(remainingTime));
+                    SaleTimeTitleText.gameObject.SetActive(!string.IsNullOrEmpty(remainingTime));
                     if (SaleTimeLeftText.gameObject.activeSelf)
                     {
-                        SaleTimeLeftText.text = text;
+                        SaleTimeLeftText.text = remainingTime;
                     }
                 }
                 if (SaleContainer != null)
@@ -264,7 +263,7 @@ public class VIPPurchaseDialog : DialogView
             }
             if (UserManager.Instance.GetExperiment("AddsToVIP") > 0)
             {
-                InitVIPCardIcon(vIPTier);
+                InitVIPCardIcon(tier);
                 if (SaleContainer != null)
                 {
                     SaleContainer.transform.localScale = new UnityEngine.Vector3(VIPStackingSaleIconScale, VIPStackingSaleIconScale, 1f);
@@ -278,11 +277,11 @@ public class VIPPurchaseDialog : DialogView
                     VIPStacking.SetActive(true);
                     if (VIPStackingIcon != null)
                     {
-                        VIPStackingIcon.SetSprite(vIPTier.Name);
+                        VIPStackingIcon.SetSprite(tier.Name);
                     }
                     if (VIPStackingAmount != null)
                     {
-                        VIPStackingAmount.text = vIPTier.CreditBonusPercent * 100f + "% CREDITS";
+                        VIPStackingAmount.text = tier.CreditBonusPercent * 100f + "% CREDITS";
                     }
                 }
             }
@@ -297,32 +296,32 @@ public class VIPPurchaseDialog : DialogView
             {
                 VIPStacking.SetActive(false);
             }
-            InitVIPCardIcon(vIPTier);
+            InitVIPCardIcon(tier);
         }
         if (LevelNameText != null)
         {
-            LevelNameText.text = vIPTier.Name.ToUpper() + " VIP";
+            LevelNameText.text = tier.Name.ToUpper() + " VIP";
         }
-        double vIPPoints = VIPUserEx.GetVIPPoints(UserManager.Instance.User);
+        double vipPoints = VIPUserEx.GetVIPPoints(UserManager.Instance.User);
         if (PointsText != null)
         {
-            PointsText.text = $"{vIPPoints:n0}";
+            PointsText.text = $"{vipPoints:n0}";
         }
-        double num2 = 0.0;
+        double pointsToNextTier = 0.0;
         if (tierIndex + 1 < config.Tiers.Length)
         {
-            num2 = config.Tiers[tierIndex + 1].PointRequirement - (int)vIPPoints;
+            pointsToNextTier = config.Tiers[tierIndex + 1].PointRequirement - (int)vipPoints;
         }
         if (PointsRemainingText != null)
         {
-            if (num2 == 0.0)
+            if (pointsToNextTier == 0.0)
             {
                 PointsRemainingText.gameObject.SetActive(false);
             }
             else
             {
-                VIPTier vIPTier2 = config.Tiers[tierIndex + 1];
-                PointsRemainingText.text = $"Just {num2:n0} more points to {vIPTier2.Name} VIP";
+                VIPTier nextTier = config.Tiers[tierIndex + 1];
+                PointsRemainingText.text = $"Just {pointsToNextTier:n0} more points to {nextTier.Name} VIP";
             }
         }
         Populated = true;
@@ -333,10 +332,10 @@ public class VIPPurchaseDialog : DialogView
         if (CardContainer != null)
         {
             CardContainer.gameObject.SetActive(true);
-            tk2dUIItem component = CardContainer.GetComponent<tk2dUIItem>();
-            if (component != null)
+            tk2dUIItem cardButton = CardContainer.GetComponent<tk2dUIItem>();
+            if (cardButton != null)
             {
-                component.OnClick += ShowVIPMemberDialog;
+                cardButton.OnClick += ShowVIPMemberDialog;
             }
             if (tierConfig.Name == VIPUserEx.VIPLevelNone)
             {
@@ -367,8 +366,8 @@ public class VIPPurchaseDialog : DialogView
                 else if (VIPCardMini != null)
                 {
                     VIPCardMiniInstance = Util.InstantiateOnParent(VIPCardMini, CardContainer.transform);
-                    VIPCardMini component2 = VIPCardMiniInstance.GetComponent<VIPCardMini>();
-                    component2.Init();
+                    VIPCardMini cardMini = VIPCardMiniInstance.GetComponent<VIPCardMini>();
+                    cardMini.Init();
                     VIPCardMiniInstance.transform.localPosition = new UnityEngine.Vector3(-3.15f, -0.86f, 0f);
                     VIPCardMiniInstance.transform.localRotation = UnityEngine.Quaternion.Euler(0f, 0f, 10f);
                 }
@@ -402,8 +401,8 @@ public class VIPPurchaseDialog : DialogView
                 else if (VIPCardMini != null)
                 {
                     VIPCardMiniInstance = Util.InstantiateOnParent(VIPCardMini, CardContainer.transform);
-                    VIPCardMini component3 = VIPCardMiniInstance.GetComponent<VIPCardMini>();
-                    component3.Init();
+                    VIPCardMini cardMini = VIPCardMiniInstance.GetComponent<VIPCardMini>();
+                    cardMini.Init();
                     VIPCardMiniInstance.transform.localPosition = new UnityEngine.Vector3(-3.15f, -0.86f, 0f);
                     VIPCardMiniInstance.transform.localRotation = UnityEngine.Quaternion.Euler(0f, 0f, 10f);
                 }
@@ -433,19 +432,19 @@ public class VIPPurchaseDialog : DialogView
 
     protected void ShowVIPMemberDialog()
     {
-        UILogic uILogic = (UILogic)UnityEngine.Object.FindObjectOfType(typeof(UILogic));
-        if (uILogic != null)
+        UILogic uiLogic = (UILogic)UnityEngine.Object.FindObjectOfType(typeof(UILogic));
+        if (uiLogic != null)
         {
-            VIPMemberDialog vIPMemberDialog;
-            if (UserManager.Instance.GetExperiment("VIP_UIv2") == 1 && uILogic.CurrentSlotMachineUI != null)
+            VIPMemberDialog memberDialog;
+            if (UserManager.Instance.GetExperiment("VIP_UIv2") == 1 && uiLogic.CurrentSlotMachineUI != null)
             {
-                vIPMemberDialog = uILogic.CurrentSlotMachineUI.UIShowVIPMemberDialog("VIPLevelUp", false);
+                memberDialog = uiLogic.CurrentSlotMachineUI.UIShowVIPMemberDialog("VIPLevelUp", false);
             }
             else
             {
-                vIPMemberDialog = uILogic.ShowVIPMemberDialog(false, new UnityEngine.Vector3(-340f, 220f, 0f), "VIPLevelUp", VIPMemberDialog.AnimationType.Default, null, false);
+                memberDialog = uiLogic.ShowVIPMemberDialog(false, new UnityEngine.Vector3(-340f, 220f, 0f), "VIPLevelUp", VIPMemberDialog.AnimationType.Default, null, false);
             }
-            uILogic.ShowPurchaseDialog("afterVIPDialog", string.Empty, null, "MainPage");
+            uiLogic.ShowPurchaseDialog("afterVIPDialog", string.Empty, null, "MainPage");
             Close();
         }
     }
@@ -476,32 +475,32 @@ public class VIPPurchaseDialog : DialogView
 
     public void AnimateIn()
     {
-        UnityEngine.Vector3 localScale = base.transform.localScale;
-        UnityEngine.Vector3 localScale2 = base.transform.localScale;
-        localScale2.Scale(new UnityEngine.Vector3(0.2f, 0.2f, 0.2f));
-        base.transform.localScale = localScale2;
-        HOTween.To(base.gameObject.transform, 0.3f, new TweenParms().Prop("localScale", localScale));
+        UnityEngine.Vector3 targetScale = base.transform.localScale;
+        UnityEngine.Vector3 startScale = base.transform.localScale;
+        startScale.Scale(new UnityEngine.Vector3(0.2f, 0.2f, 0.2f));
+        base.transform.localScale = startScale;
+        HOTween.To(base.gameObject.transform, 0.3f, new TweenParms().Prop("localScale", targetScale));
     }
 
     protected virtual void OnBuyClick(PurchasePackage package)
     {
         UnityEngine.Debug.Log("Purchasing package " + package.Name + " from ID:" + package.PlatformId);
-        UILogic uILogic = (UILogic)UnityEngine.Object.FindObjectOfType(typeof(UILogic));
-        if (!(uILogic == null))
+        UILogic uiLogic = (UILogic)UnityEngine.Object.FindObjectOfType(typeof(UILogic));
+        if (!(uiLogic == null))
         {
             PurchaseExecutor purchaseExecutor;
             if (SweepstakesMananger.Instance.GetActiveSweepstakesOrNull() != null)
             {
-                purchaseExecutor = uILogic.DialogManager.CreateDialog<PurchaseExecutor>("PurchaseExecutor_sweepstakes", "DialogPrefabs/");
+                purchaseExecutor = uiLogic.DialogManager.CreateDialog<PurchaseExecutor>("PurchaseExecutor_sweepstakes", "DialogPrefabs/");
             }
             else
             {
-                purchaseExecutor = uILogic.DialogManager.CreateDialog<PurchaseExecutor>("PurchaseExecutor", "DialogPrefabs/");
+                purchaseExecutor = uiLogic.DialogManager.CreateDialog<PurchaseExecutor>("PurchaseExecutor", "DialogPrefabs/");
             }
-            purchaseExecutor.OnClose = (Action)System.Delegate.Combine(purchaseExecutor.OnClose, new Action(OnCloseInternal));
-            purchaseExecutor.OnSuccess = (Action)System.Delegate.Combine(purchaseExecutor.OnSuccess, new Action(PurchaseSuccess));
+            purchaseExecutor.OnClose += OnCloseInternal;
+            purchaseExecutor.OnSuccess += PurchaseSuccess;
             purchaseExecutor.Init(package, "VIPDialog" + (Suffix ?? string.Empty), string.Empty, true);
-            uILogic.DialogManager.Queue(purchaseExecutor, true);
+            uiLogic.DialogManager.Queue(purchaseExecutor, true);
             if (SweepstakesMananger.Instance.ShouldShowEmailDialog())
             {
                 EmailRequestManager.Instance.AttemptToCollectSweepstakes();
@@ -511,21 +510,20 @@ public class VIPPurchaseDialog : DialogView
 
     public void Update()
     {
-        Sale activeSale = SaleManager.Instance.ActiveSale;
-        bool flag = activeSale != null;
-        if (SaleContainer != null && SaleContainer.activeSelf && !flag)
+        bool saleActive = SaleManager.Instance.ActiveSale != null;
+        if (SaleContainer != null && SaleContainer.activeSelf && !saleActive)
         {
             Populate(VIPUserEx.CalculateVIPTier(UserManager.Instance.User), Config);
         }
-        if (flag)
+        if (saleActive)
         {
-            string text = SaleManager.Instance.FormatRemainingTime(SaleManager.Instance.ActiveSale);
+            string remainingTime = SaleManager.Instance.FormatRemainingTime(SaleManager.Instance.ActiveSale);
             if (SaleTimeLeftText != null)
             {
-                SaleTimeLeftText.gameObject.SetActive(!string.IsNullOrEmpty(text));
+                SaleTimeLeftText.gameObject.SetActive(!string.IsNullOrEmpty(remainingTime));
                 if (SaleTimeLeftText.gameObject.activeSelf)
                 {
-                    SaleTimeLeftText.text = text;
+                    SaleTimeLeftText.text = remainingTime;
                 }
             }
         }
@@ -541,8 +539,8 @@ public class VIPPurchaseDialog : DialogView
         {
             this.OnPurchaseComplete();
         }
-        UILogic uILogic = (UILogic)UnityEngine.Object.FindObjectOfType(typeof(UILogic));
-        ChallengeManager.Instance.UpdatePurchaseChallenge(uILogic, UserManager.Instance.User, true);
+        UILogic uiLogic = (UILogic)UnityEngine.Object.FindObjectOfType(typeof(UILogic));
+        ChallengeManager.Instance.UpdatePurchaseChallenge(uiLogic, UserManager.Instance.User, true);
         RemoteSeedConfig.TryGrantPurchaseSeed();
     }
 }
