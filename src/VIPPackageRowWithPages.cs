@@ -15,21 +15,21 @@ public class VIPPackageRowWithPages : VIPPackageRow
     {
         SafeStart();
         Package = package;
-        string text = "Credits";
+        string resourceName = "Credits";
         if (!isMainPage)
         {
-            ResourceConfig config2 = PlatformConstants.GetConfig<ResourceConfig>();
-            if (config2 != null)
+            ResourceConfig resourceConfig = PlatformConstants.GetConfig<ResourceConfig>();
+            if (resourceConfig != null)
             {
-                text = config2.ResourceName;
+                resourceName = resourceConfig.ResourceName;
             }
         }
         if (ResourceTween != null)
         {
             ResourceTween.Complete();
         }
-        double grantValue = package.GetGrantValue(text);
-        float num = (float)package.GetGrantValue("Base_" + text);
+        double grantValue = package.GetGrantValue(resourceName);
+        float baseAmount = (float)package.GetGrantValue("Base_" + resourceName);
         if (IconSprite != null)
         {
             IconSprite.gameObject.SetActive(isMainPage);
@@ -40,12 +40,12 @@ public class VIPPackageRowWithPages : VIPPackageRow
         }
         if (CreditText != null)
         {
-            CreditText.text = string.Format("{0:n0}", num);
+            CreditText.text = string.Format("{0:n0}", baseAmount);
             if (saleActive)
             {
                 if (UserManager.Instance.GetExperiment("AddsToVIP") > 0)
                 {
-                    credits = num;
+                    credits = baseAmount;
                     ResourceTween = HOTween.To(this, 2f, new TweenParms().Prop("Credits", new PlugDouble(grantValue)).Delay(0.9f));
                 }
                 else
@@ -53,17 +53,17 @@ public class VIPPackageRowWithPages : VIPPackageRow
                     CreditText.text = string.Format("{0:n0}", grantValue);
                 }
             }
-            else if (grantValue > (double)num)
+            else if (grantValue > baseAmount)
             {
-                credits = num;
+                credits = baseAmount;
                 ResourceTween = HOTween.To(this, 2f, new TweenParms().Prop("Credits", new PlugDouble(grantValue)).Delay(0.9f));
             }
         }
         if (BuyButton != null)
         {
-            decimal value = (decimal)package.Price / new decimal(100);
-            ButtonDollarText.text = "$" + decimal.Truncate(value);
-            ButtonCentsText.text = "." + decimal.Truncate((value - decimal.Truncate(value)) * new decimal(100)).ToString("00");
+            decimal price = (decimal)package.Price / new decimal(100);
+            ButtonDollarText.text = "$" + decimal.Truncate(price);
+            ButtonCentsText.text = "." + decimal.Truncate((price - decimal.Truncate(price)) * new decimal(100)).ToString("00");
         }
         if (VIPPointText != null)
         {
@@ -85,18 +85,18 @@ public class VIPPackageRowWithPages : VIPPackageRow
                 SaleSprite.gameObject.SetActive(false);
             }
         }
-        float num2 = num / ((float)package.Price / 100f);
-        if (ExtraInfoRoot != null && smallestCreditsPerDollar > 0f && num2 != smallestCreditsPerDollar && SaleManager.Instance.ActiveSale == null)
+        float amountPerDollar = baseAmount / ((float)package.Price / 100f);
+        if (ExtraInfoRoot != null && smallestCreditsPerDollar > 0f && amountPerDollar != smallestCreditsPerDollar && SaleManager.Instance.ActiveSale == null)
         {
-            float num3 = Estimate(num / smallestCreditsPerDollar);
-            float num4 = Estimate(num3 - (float)package.Price / 100f);
-            float num5 = UnityEngine.Mathf.Round(num4 / num3 * 100f);
-            if (num5 > 0f && num4 > 0f)
+            float worth = Estimate(baseAmount / smallestCreditsPerDollar);
+            float saving = Estimate(worth - (float)package.Price / 100f);
+            float savingPercent = UnityEngine.Mathf.Round(saving / worth * 100f);
+            if (savingPercent > 0f && saving > 0f)
             {
                 ExtraInfoRoot.SetActive(true);
             }
             ValueText.transform.parent.gameObject.SetActive(true);
-            ValueText.text = $"${num3:n0}";
+            ValueText.text = $"${worth:n0}";
             ValueText.Commit();
         }
     }
