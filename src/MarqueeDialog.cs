@@ -96,10 +96,10 @@ public class MarqueeDialog : DialogView
 
     private bool IsValid()
     {
-        long outValue;
-        bool useless = long.TryParse(BirthdayInput.Text, out outValue);
+        long birthdayNumber;
+        bool birthdayIsNumber = long.TryParse(BirthdayInput.Text, out birthdayNumber);
 
-        return useless && AccountNumberInput.Text.Length > 0 && BirthdayInput.Text.Length == 8;
+        return birthdayIsNumber && AccountNumberInput.Text.Length > 0 && BirthdayInput.Text.Length == 8;
     }
 
     private void AttemptToLink()
