@@ -258,12 +258,12 @@ public class SimpleReelView : MonoBehaviour
 	protected void JumpToStopTargetIndex()
 	{
 		int direction = GetDirection();
-		int num = WrapIndexSafely(direction * BUFFER_SYMBOL_COUNT + StopIndex + direction * (VisibleSymbolHeight + BUFFER_SYMBOL_COUNT));
-		if (ModAlignSwaps == 2 && CurrentIndex % ModAlignSwaps != num % ModAlignSwaps)
+		int targetIndex = WrapIndexSafely(direction * BUFFER_SYMBOL_COUNT + StopIndex + direction * (VisibleSymbolHeight + BUFFER_SYMBOL_COUNT));
+		if (ModAlignSwaps == 2 && CurrentIndex % ModAlignSwaps != targetIndex % ModAlignSwaps)
 		{
-			num += direction;
+			targetIndex += direction;
 		}
-		CurrentIndex = num;
+		CurrentIndex = targetIndex;
 	}
 
 	public void ScaleSpeed(float percent, bool directSetting = false)
@@ -310,28 +310,28 @@ public class SimpleReelView : MonoBehaviour
 			}
 			return;
 		}
-		int num = 1;
-		float num2 = VelocityY * Time.deltaTime * 50f;
-		if (StopIndex != -1 && num2 > HalfSymbolHeight)
+		int steps = 1;
+		float distance = VelocityY * Time.deltaTime * 50f;
+		if (StopIndex != -1 && distance > HalfSymbolHeight)
 		{
-			num = Math.Max(1, Mathf.CeilToInt(num2 / HalfSymbolHeight));
-			num2 /= (float)num;
+			steps = Math.Max(1, Mathf.CeilToInt(distance / HalfSymbolHeight));
+			distance /= (float)steps;
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < steps; i++)
 		{
 			if (OnReelSpin != null)
 			{
-				OnReelSpin(this, num2);
+				OnReelSpin(this, distance);
 			}
 			foreach (SimpleSymbol symbolView in SymbolViews)
 			{
 				Vector3 localPosition = symbolView.transform.localPosition;
-				localPosition.y -= num2;
-				int visibleIndexFromPosition = GetVisibleIndexFromPosition(localPosition.y);
-				if (visibleIndexFromPosition >= VisibleSymbolHeight + BUFFER_SYMBOL_COUNT)
+				localPosition.y -= distance;
+				int visibleIndex = GetVisibleIndexFromPosition(localPosition.y);
+				if (visibleIndex >= VisibleSymbolHeight + BUFFER_SYMBOL_COUNT)
 				{
 					localPosition.y += (float)SymbolViews.Count * SymbolHeight;
-					visibleIndexFromPosition = GetVisibleIndexFromPosition(localPosition.y);
+					visibleIndex = GetVisibleIndexFromPosition(localPosition.y);
 					if (!OverrideSuperSymbol(symbolView))
 					{
 						symbolView.WeightedSymbol = GetNextSymbol();
@@ -341,10 +341,10 @@ public class SimpleReelView : MonoBehaviour
 						OnSymbolRotation(this, symbolView);
 					}
 				}
-				else if (visibleIndexFromPosition < -BUFFER_SYMBOL_COUNT)
+				else if (visibleIndex < -BUFFER_SYMBOL_COUNT)
 				{
 					localPosition.y -= (float)SymbolViews.Count * SymbolHeight;
-					visibleIndexFromPosition = GetVisibleIndexFromPosition(localPosition.y);
+					visibleIndex = GetVisibleIndexFromPosition(localPosition.y);
 					if (!OverrideSuperSymbol(symbolView))
 					{
 						symbolView.WeightedSymbol = GetNextSymbol();
@@ -355,7 +355,7 @@ public class SimpleReelView : MonoBehaviour
 					}
 				}
 				symbolView.transform.localPosition = localPosition;
-				symbolView.VisibleIndex = visibleIndexFromPosition;
+				symbolView.VisibleIndex = visibleIndex;
 			}
 			if (MustPassIndex != -1)
 			{
@@ -407,11 +407,11 @@ public class SimpleReelView : MonoBehaviour
 				{
 					return false;
 				}
-				SuperSymbolVisualBuff superSymbolVisualBuff2 = b as SuperSymbolVisualBuff;
-				int num2 = StopIndex + BUFFER_SYMBOL_COUNT + superSymbolVisualBuff2.Y;
-				symbolStartIndex = num2;
-				int num3 = StopIndex + BUFFER_SYMBOL_COUNT + superSymbolVisualBuff2.Y + superSymbolVisualBuff2.Size;
-				return !superSymbolVisualBuff2.IsTeasedMiss && superSymbolVisualBuff2.X <= ReelIndex && superSymbolVisualBuff2.X + superSymbolVisualBuff2.Size > ReelIndex && num2 <= unwrappedNextCurrentIndex && num3 > unwrappedNextCurrentIndex;
+				SuperSymbolVisualBuff visualBuff = b as SuperSymbolVisualBuff;
+				int buffStartIndex = StopIndex + BUFFER_SYMBOL_COUNT + visualBuff.Y;
+				symbolStartIndex = buffStartIndex;
+				int buffEndIndex = StopIndex + BUFFER_SYMBOL_COUNT + visualBuff.Y + visualBuff.Size;
+				return !visualBuff.IsTeasedMiss && visualBuff.X <= ReelIndex && visualBuff.X + visualBuff.Size > ReelIndex && buffStartIndex <= unwrappedNextCurrentIndex && buffEndIndex > unwrappedNextCurrentIndex;
 			}) as SuperSymbolVisualBuff);
 		}
 		else if (StartIndex != -1)
@@ -422,18 +422,18 @@ public class SimpleReelView : MonoBehaviour
 				{
 					return false;
 				}
-				SuperSymbolVisualBuff superSymbolVisualBuff3 = b as SuperSymbolVisualBuff;
-				int num = StartIndex - superSymbolVisualBuff3.Size;
-				foreach (int teaseOffset in superSymbolVisualBuff3.TeaseOffsets)
+				SuperSymbolVisualBuff visualBuff = b as SuperSymbolVisualBuff;
+				int teaseIndex = StartIndex - visualBuff.Size;
+				foreach (int teaseOffset in visualBuff.TeaseOffsets)
 				{
-					num = WrapIndexSafely(num - (teaseOffset + superSymbolVisualBuff3.Size));
-					int num2 = (nextCurrentIndex < num) ? (nextCurrentIndex + ReelSymbols.Count) : nextCurrentIndex;
-					int num3 = num + BUFFER_SYMBOL_COUNT;
-					symbolStartIndex = num3;
-					int num4 = num + BUFFER_SYMBOL_COUNT + superSymbolVisualBuff3.Size;
-					if (superSymbolVisualBuff3.X <= ReelIndex && superSymbolVisualBuff3.X + superSymbolVisualBuff3.Size > ReelIndex && num3 <= num2 && num4 > num2)
+					teaseIndex = WrapIndexSafely(teaseIndex - (teaseOffset + visualBuff.Size));
+					int unwrappedNextCurrentIndex = (nextCurrentIndex < teaseIndex) ? (nextCurrentIndex + ReelSymbols.Count) : nextCurrentIndex;
+					int buffStartIndex = teaseIndex + BUFFER_SYMBOL_COUNT;
+					symbolStartIndex = buffStartIndex;
+					int buffEndIndex = teaseIndex + BUFFER_SYMBOL_COUNT + visualBuff.Size;
+					if (visualBuff.X <= ReelIndex && visualBuff.X + visualBuff.Size > ReelIndex && buffStartIndex <= unwrappedNextCurrentIndex && buffEndIndex > unwrappedNextCurrentIndex)
 					{
-						MustPassIndex = WrapIndexSafely(num3);
+						MustPassIndex = WrapIndexSafely(buffStartIndex);
 						return true;
 					}
 				}
@@ -443,12 +443,12 @@ public class SimpleReelView : MonoBehaviour
 		if (superSymbolVisualBuff != null)
 		{
 			GetNextSymbol();
-			int currentIndex = (CurrentIndex < symbolStartIndex) ? (CurrentIndex + ReelSymbols.Count) : CurrentIndex;
+			int unwrappedCurrentIndex = (CurrentIndex < symbolStartIndex) ? (CurrentIndex + ReelSymbols.Count) : CurrentIndex;
 			WeightedSymbol weightedSymbol = new WeightedSymbol
 			{
 				Symbol = superSymbolVisualBuff.SuperSymbol
 			};
-			symbolView.AddSymbolComponent(new SuperSymbolComponent(superSymbolVisualBuff, ReelIndex - superSymbolVisualBuff.X, currentIndex - symbolStartIndex));
+			symbolView.AddSymbolComponent(new SuperSymbolComponent(superSymbolVisualBuff, ReelIndex - superSymbolVisualBuff.X, unwrappedCurrentIndex - symbolStartIndex));
 			symbolView.WeightedSymbol = weightedSymbol;
 			return true;
 		}
@@ -469,11 +469,11 @@ public class SimpleReelView : MonoBehaviour
 			}
 			return;
 		}
-		float num = FollowingCurve.Evaluate(ElapsedCurveTime);
+		float curveOffset = FollowingCurve.Evaluate(ElapsedCurveTime);
 		foreach (SimpleSymbol symbolView in SymbolViews)
 		{
 			float visibleStopPosition = GetVisibleStopPosition(symbolView.VisibleIndex);
-			visibleStopPosition -= SymbolHeight * num;
+			visibleStopPosition -= SymbolHeight * curveOffset;
 			Vector3 localPosition = symbolView.transform.localPosition;
 			localPosition.y = visibleStopPosition;
 			symbolView.transform.localPosition = localPosition;
@@ -557,8 +557,8 @@ public class SimpleReelView : MonoBehaviour
 	protected virtual void CreateSymbolStrip()
 	{
 		SymbolViews = new List<SimpleSymbol>();
-		int num = VisibleSymbolHeight + 2 * BUFFER_SYMBOL_COUNT;
-		for (int i = 0; i < num; i++)
+		int symbolCount = VisibleSymbolHeight + 2 * BUFFER_SYMBOL_COUNT;
+		for (int i = 0; i < symbolCount; i++)
 		{
 			SimpleSymbol simpleSymbol = UnityEngine.Object.Instantiate(SymbolViewPrefab);
 			simpleSymbol.ReelIndex = ReelIndex;
@@ -573,10 +573,10 @@ public class SimpleReelView : MonoBehaviour
 		}
 		for (int j = 0; j < SymbolViews.Count; j++)
 		{
-			int index = ((j == 0) ? (SymbolViews.Count - 1) : (j - 1));
-			int index2 = (j + 1) % SymbolViews.Count;
-			SymbolViews[j].Previous = SymbolViews[index];
-			SymbolViews[j].Next = SymbolViews[index2];
+			int previousIndex = ((j == 0) ? (SymbolViews.Count - 1) : (j - 1));
+			int nextIndex = (j + 1) % SymbolViews.Count;
+			SymbolViews[j].Previous = SymbolViews[previousIndex];
+			SymbolViews[j].Next = SymbolViews[nextIndex];
 		}
 		if (OnCreateSymbolStrip != null)
 		{
@@ -642,9 +642,9 @@ public class SimpleReelView : MonoBehaviour
 
 	public virtual void ShiftSymbol(SimpleSymbol symbolView, int direction, GameObject shiftAnimation, int animatingSymbolIndex, float shiftSymbolSpeed, bool instant = false, Action shiftCompletedCallback = null)
 	{
-		float y = symbolView.transform.localPosition.y;
-		symbolView.ShiftingY = y;
-		float y2 = y + (float)direction * SymbolHeight;
+		float startY = symbolView.transform.localPosition.y;
+		symbolView.ShiftingY = startY;
+		float targetY = startY + (float)direction * SymbolHeight;
 		GameObject shiftAnimationInstance = null;
 		if (shiftAnimation != null && symbolView.VisibleIndex == animatingSymbolIndex)
 		{
@@ -655,11 +655,11 @@ public class SimpleReelView : MonoBehaviour
 		}
 		if (instant)
 		{
-			symbolView.transform.localPosition = new Vector3(symbolView.transform.localPosition.x, y2, symbolView.transform.localPosition.z);
+			symbolView.transform.localPosition = new Vector3(symbolView.transform.localPosition.x, targetY, symbolView.transform.localPosition.z);
 			ReelShiftComplete(symbolView, direction, shiftAnimationInstance, shiftCompletedCallback);
 			return;
 		}
-		TweenParms parms = new TweenParms().Prop("ShiftingY", y2).Ease(EaseType.EaseInOutBack).OnUpdate(delegate
+		TweenParms parms = new TweenParms().Prop("ShiftingY", targetY).Ease(EaseType.EaseInOutBack).OnUpdate(delegate
 		{
 			symbolView.transform.localPosition = new Vector3(symbolView.transform.localPosition.x, symbolView.ShiftingY, symbolView.transform.localPosition.z);
 		})
@@ -673,21 +673,21 @@ public class SimpleReelView : MonoBehaviour
 	public virtual void ReelShiftComplete(SimpleSymbol symbolView, int direction, GameObject shiftAnimationInstance, Action shiftCompletedCallback)
 	{
 		Vector3 localPosition = symbolView.transform.localPosition;
-		int num = symbolView.VisibleIndex - direction;
-		if (num >= VisibleSymbolHeight + BUFFER_SYMBOL_COUNT)
+		int visibleIndex = symbolView.VisibleIndex - direction;
+		if (visibleIndex >= VisibleSymbolHeight + BUFFER_SYMBOL_COUNT)
 		{
 			localPosition.y += (float)SymbolViews.Count * SymbolHeight;
-			num -= SymbolViews.Count;
-			symbolView.WeightedSymbol = GetSymbolSafely(CurrentIndex + num);
+			visibleIndex -= SymbolViews.Count;
+			symbolView.WeightedSymbol = GetSymbolSafely(CurrentIndex + visibleIndex);
 		}
-		else if (num < -BUFFER_SYMBOL_COUNT)
+		else if (visibleIndex < -BUFFER_SYMBOL_COUNT)
 		{
 			localPosition.y -= (float)SymbolViews.Count * SymbolHeight;
-			num += SymbolViews.Count;
-			symbolView.WeightedSymbol = GetSymbolSafely(CurrentIndex + num);
+			visibleIndex += SymbolViews.Count;
+			symbolView.WeightedSymbol = GetSymbolSafely(CurrentIndex + visibleIndex);
 		}
 		symbolView.transform.localPosition = localPosition;
-		symbolView.VisibleIndex = num;
+		symbolView.VisibleIndex = visibleIndex;
 		if (shiftAnimationInstance != null)
 		{
 			UnityEngine.Object.Destroy(shiftAnimationInstance);
@@ -700,25 +700,25 @@ public class SimpleReelView : MonoBehaviour
 
 	public virtual void ShiftImmediate(int i, int reelIndex, SimpleMachineView view)
 	{
-		int num = 1;
+		int direction = 1;
 		if (i < 0)
 		{
-			num = -1;
+			direction = -1;
 		}
-		int num2 = Math.Abs(i);
+		int shiftCount = Math.Abs(i);
 		GameObject shiftAnimation = null;
 		if (view is DeluxeMachine)
 		{
 			shiftAnimation = (view as DeluxeMachine).SymbolSlidingInstance;
 		}
-		for (int j = 0; j < num2; j++)
+		for (int j = 0; j < shiftCount; j++)
 		{
-			int animatingSymbolIndex = (int)Math.Ceiling((float)view.Machine.Config.VisibleSymbolsPerReel / 2f) + num - 1;
+			int animatingSymbolIndex = (int)Math.Ceiling((float)view.Machine.Config.VisibleSymbolsPerReel / 2f) + direction - 1;
 			foreach (SimpleSymbol symbolView in SymbolViews)
 			{
-				ShiftSymbol(symbolView, num, shiftAnimation, animatingSymbolIndex, 0f, instant: true);
+				ShiftSymbol(symbolView, direction, shiftAnimation, animatingSymbolIndex, 0f, instant: true);
 			}
-			if (j == num2 - 1)
+			if (j == shiftCount - 1)
 			{
 				view.OnShiftComplete(reelIndex, i);
 			}
@@ -733,7 +733,7 @@ public class SimpleReelView : MonoBehaviour
 		{
 			direction = -1;
 		}
-		int num = Math.Abs(i);
+		int shiftCount = Math.Abs(i);
 		GameObject shiftAnimation = null;
 		if (view is DeluxeMachine)
 		{
@@ -741,7 +741,7 @@ public class SimpleReelView : MonoBehaviour
 		}
 		Holoville.HOTween.Sequence sequence = new Holoville.HOTween.Sequence();
 		int totalShiftsRemaining = 0;
-		for (int j = 0; j < num; j++)
+		for (int j = 0; j < shiftCount; j++)
 		{
 			totalShiftsRemaining += SymbolViews.Count;
 			sequence.AppendCallback(delegate
@@ -760,7 +760,7 @@ public class SimpleReelView : MonoBehaviour
 				}
 			});
 			sequence.AppendInterval(shiftStepDelay);
-			if (j == num - 1)
+			if (j == shiftCount - 1)
 			{
 				sequence.AppendCallback(delegate
 				{
@@ -791,21 +791,20 @@ public class SimpleReelView : MonoBehaviour
 
 	public virtual void ShakeReel(float time, float speed, int direction = 1)
 	{
-		float num = 0f;
-		num = (float)direction * speed;
+		float offset = (float)direction * speed;
 		float y = base.transform.localPosition.y;
 		Holoville.HOTween.Sequence sequence = new Holoville.HOTween.Sequence();
-		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y + num * 2f, base.transform.localPosition.z)).Ease(EaseType.Linear)));
+		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y + offset * 2f, base.transform.localPosition.z)).Ease(EaseType.Linear)));
 		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y, base.transform.localPosition.z)).Ease(EaseType.Linear)));
-		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y - num * 2f, base.transform.localPosition.z)).Ease(EaseType.Linear)));
+		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y - offset * 2f, base.transform.localPosition.z)).Ease(EaseType.Linear)));
 		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y, base.transform.localPosition.z)).Ease(EaseType.Linear)));
-		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y + num * 2f, base.transform.localPosition.z)).Ease(EaseType.Linear)));
+		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y + offset * 2f, base.transform.localPosition.z)).Ease(EaseType.Linear)));
 		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y, base.transform.localPosition.z)).Ease(EaseType.Linear)));
-		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y - num * 2f, base.transform.localPosition.z)).Ease(EaseType.Linear)));
+		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y - offset * 2f, base.transform.localPosition.z)).Ease(EaseType.Linear)));
 		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y, base.transform.localPosition.z)).Ease(EaseType.Linear)));
-		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y + num * 2f, base.transform.localPosition.z)).Ease(EaseType.Linear)));
+		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y + offset * 2f, base.transform.localPosition.z)).Ease(EaseType.Linear)));
 		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y, base.transform.localPosition.z)).Ease(EaseType.Linear)));
-		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y - num * 2f, base.transform.localPosition.z)).Ease(EaseType.Linear)));
+		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y - offset * 2f, base.transform.localPosition.z)).Ease(EaseType.Linear)));
 		sequence.Append(HOTween.To(base.transform, time, new TweenParms().Prop("localPosition", new Vector3(base.transform.localPosition.x, y, base.transform.localPosition.z)).Ease(EaseType.Linear)));
 		sequence.Play();
 	}
