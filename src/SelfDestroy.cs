@@ -6,6 +6,6 @@ public class SelfDestroy : MonoBehaviour
 
     private void Start()
     {
-        Destroy((Object) this.gameObject, this._delay);
+        Destroy(this.gameObject, this._delay);
     }
 }
