@@ -244,28 +244,32 @@ public class HDReelView : SimpleReelView
 		
 	}
 	
-	public override void ReelShiftComplete(SimpleSymbol symbolView, 
+	// The holder's turn moved every symbol one place: each takes its new place, and one past the strip's end goes round to its other end, as in Update.
+	public override void ReelShiftComplete(SimpleSymbol shiftedView, 
 	                                      	int direction, 
 	                                      	GameObject shiftAnimationInstance,
 	                                      	Action shiftCompletedCallback)
 	{	
-		Quaternion localRotation = SymbolHolder.transform.localRotation;
-		int newIndex = symbolView.VisibleIndex - direction;
-		if (newIndex >= VisibleSymbolHeight + BUFFER_SYMBOL_COUNT)
+		foreach(SimpleSymbol symbolView in SymbolViews)
 		{
-			localRotation = localRotation * Quaternion.AngleAxis(SymbolViews.Count * SymbolRotation, Vector3.right);
-			newIndex = symbolView.VisibleIndex - SymbolViews.Count;
-			symbolView.WeightedSymbol = GetSymbolSafely(CurrentIndex + newIndex);
+			float wrapRotation = 0;
+			int newIndex = symbolView.VisibleIndex - direction;
+			if (newIndex >= VisibleSymbolHeight + BUFFER_SYMBOL_COUNT)
+			{
+				wrapRotation = SymbolViews.Count * SymbolRotation;
+				newIndex -= SymbolViews.Count;
+				symbolView.WeightedSymbol = GetSymbolSafely(CurrentIndex + newIndex);
+			}
+			else if (newIndex < -BUFFER_SYMBOL_COUNT)
+			{
+				wrapRotation = -SymbolViews.Count * SymbolRotation;
+				newIndex += SymbolViews.Count;
+				symbolView.WeightedSymbol = GetSymbolSafely(CurrentIndex + newIndex);
+			}
+			
+			symbolView.transform.parent.RotateAround(SymbolHolder.transform.position, new Vector3(1, 0, 0), wrapRotation);
+			symbolView.VisibleIndex = newIndex;
 		}
-		else if (newIndex < -BUFFER_SYMBOL_COUNT)
-		{
-			localRotation = localRotation * Quaternion.AngleAxis(-SymbolViews.Count * SymbolRotation, Vector3.right);
-			newIndex = symbolView.VisibleIndex + SymbolViews.Count;
-			symbolView.WeightedSymbol = GetSymbolSafely(CurrentIndex + newIndex);
-		}
-		
-		symbolView.transform.localRotation = localRotation;
-		symbolView.VisibleIndex = newIndex;
 		
 		if(shiftAnimationInstance != null)
 			Destroy(shiftAnimationInstance);
