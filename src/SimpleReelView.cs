@@ -187,12 +187,12 @@ public class SimpleReelView : MonoBehaviour
 		SymbolWidth = size.x;
 		SymbolHeight = ReelHeight / (float)visibleSymbolHeight;
 		HalfSymbolHeight = SymbolHeight / 2f;
-		ExtendedReelHeight = (float)(visibleSymbolHeight + 2 * BUFFER_SYMBOL_COUNT) * SymbolHeight;
 		SlotConfig = config;
 		if (SlotConfig.SuperSymbols != null)
 		{
 			BUFFER_SYMBOL_COUNT = 2;
 		}
+		ExtendedReelHeight = (float)(visibleSymbolHeight + 2 * BUFFER_SYMBOL_COUNT) * SymbolHeight;
 		SymbolSwaps = new List<SymbolSwapData>();
 		CreateSymbolStrip();
 	}

@@ -232,6 +232,8 @@ namespace Game.Tests.Jobs
 				ShowsWindow(root, spin);
 				super = UserManager.Instance.User.BuffManager.ActiveBuffs.OfType<SuperSymbolVisualBuff>().FirstOrDefault();
 			}
+			// With super symbols the strip holds two symbols above and two below the window: each place reads back as its own.
+			Assert.All(root.MainMachineView.Reels, r => Assert.Equal(Enumerable.Range(-2, 7), Enumerable.Range(-2, 7).Select(v => r.GetVisibleIndexFromPosition(r.GetVisibleStopPosition(v)))));
 			System.Reflection.FieldInfo parts = typeof(SimpleSymbol).GetField("SymbolComponents", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 			for (int reel = super.X; reel < super.X + super.Size; reel++)
 			{
