@@ -349,7 +349,18 @@ public class TalvirioPersistence : IPersistence
 
         RocketUserLoadResponse loadResponse = (RocketUserLoadResponse)response;
 
-        User resultUser = CreateUserIfNull(ParseUser(loadResponse));
+        User parsedUser = ParseUser(loadResponse);
+        if (parsedUser == null && loadResponse.User.GameData != null)
+        {
+            // The saved progress is there but can't be read: no new user may be saved over it.
+            if (onComplete != null)
+            {
+                onComplete(null, null);
+            }
+            return;
+        }
+
+        User resultUser = CreateUserIfNull(parsedUser);
 
         TalvirioPersistence persistence = new TalvirioPersistence();
         persistence.m_webUser = resultUser.ToSavableDeepCopy();

@@ -68,6 +68,39 @@ namespace Game.Tests.Jobs
 			}
 		}
 
+		// The server keeps progress for the Facebook user that this game can't read (a field of another type): the connect
+		// says that it failed, grants nothing and leaves that progress as it was.
+		[Fact]
+		public void AFacebookLoginWhoseSavedProgressCantBeReadGrantsNothingAndLeavesIt()
+		{
+			try
+			{
+				string file = Path.Combine(Path.GetTempPath(), "GameTests-fb-user-200.json");
+				File.WriteAllText(file, "{ \"id\": \"200\", \"name\": \"Eve Old\", \"friends\": [] }");
+				ToLobby(file);
+				const string saved = "{ \"HighestGrantedLevel\": \"ten\" }";
+				using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient { BaseAddress = new Uri(Environment.GetEnvironmentVariable("GAME_SERVER_URL") + "/1/users/") })
+				{
+					Func<System.Net.Http.HttpResponseMessage, Newtonsoft.Json.Linq.JToken> user = r => Newtonsoft.Json.Linq.JObject.Parse(r.Content.ReadAsStringAsync().Result)["user"];
+					Newtonsoft.Json.Linq.JToken created = user(http.PostAsync("", new System.Net.Http.StringContent("{ \"authNetwork\": 1, \"authData\": { \"networkId\": \"200\" } }")).Result);
+					http.PutAsync((string)created["objectId"], new System.Net.Http.StringContent(new Newtonsoft.Json.Linq.JObject { ["gameData"] = saved }.ToString())).Wait();
+					double credits = UserManager.Instance.User.Credits;
+					Program.Click("FacebookButton");
+					Assert.True(GameRun.RunUntil(() => GameRun.Shown("LoginButton"), 5f));
+					Program.Click("LoginButton");
+					Assert.True(GameRun.RunUntil(() => GameRun.Active<GenericDialog>() != null, 5f));
+					Assert.StartsWith("There was an error synchronizing your progress.", GameRun.Active<GenericDialog>().BodyText.text);
+					Assert.Equal(credits, UserManager.Instance.User.Credits);
+					GameRun.RunUntil(() => false, 2f);
+					Assert.Equal(saved, (string)user(http.GetAsync((string)created["objectId"]).Result)["gameData"]);
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_FB_USER", null);
+			}
+		}
+
 		[Fact]
 		public void AGiftSentToAFriendWaitsADayAndAFriendsGiftIsClaimedForItsCredits()
 		{
