@@ -321,6 +321,11 @@ namespace RocketParse {
 
 				try {
 					user = new RPUser(request.ResponseBody);
+					if(request.Error != null || user.ContainsKey("error")) {
+						Debug.LogError("Error logging in user: " + (request.Error ?? user["error"]));
+						user = null;
+						break;
+					}
 					CurrentUser = user;
 				} catch(Exception e) {
 					Debug.LogError("Error processing response for user: " + e);
