@@ -402,6 +402,8 @@ public class UserManager {
             Save();
         } catch (Exception e) {
             Debug.LogError(e.Message);
+            // What was read before the bad value stays: a retry would read the same file again over the player's progress.
+            user.SetFlag("MigratedFromHaxe");
         }
     }
 
