@@ -111,6 +111,9 @@ public class PromotionEventQueueManager
 	{
 		get
 		{
+			if (UserManager.Instance.User == null) {
+				return new List<PromotionEvent>();
+			}
 			ExpireEvents();
 			List<PromotionEvent> nextScheduledEvents = new List<PromotionEvent>();
 			int currentlyScheduled = 0;
