@@ -1,6 +1,6 @@
 namespace Talvirio.Api.Responses
 {
-	public class TournamentRunResult
+	public class TournamentRunResult : ITalvirioResponse
 	{
 		public TournamentPlayerResult TournamentPlayerResult { get; set; }
 		public int Level { get; set; }
