@@ -4,7 +4,7 @@ using Engine;
 
 namespace Collapsing
 {
-	// Each match of a symbol pays its symbols at the tier of its own size: bigger matches pay more a symbol.
+	// The cells of a symbol that a collapse matches pay at the tier of how many they are: the more of a symbol, the more each pays.
 	public class ScalePerSymbolScalar : IPayoutScalar
 	{
 		public ScalePerSymbolScalar(PayPerSymbolConfig config)
